@@ -1,0 +1,15 @@
+/*
+ * MonoBehaviour whose Start and Update bodies are both empty.
+ */
+using UnityEngine;
+
+public class ActionInvoker : MonoBehaviour {
+	void Start () {
+        
+	}
+	
+	void Update () {
+	
+	}
+
+}

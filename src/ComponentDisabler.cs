@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ComponentDisabler : MonoBehaviour {
+
+	void Start () {
+	    
+	}
+	
+	void Update () {
+	    
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CrashHandler : MonoBehaviour
+{
+	void Start()
+	{
+	}
+}

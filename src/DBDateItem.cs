@@ -1,0 +1,79 @@
+using Mono.Data.Sqlite;
+using System;
+
+[Serializable]
+public class DBDateItem : DBDataAbstract
+{
+    public float PositionX;
+    public float PositionY;
+    public string Guid;
+    public ItemsTypes ItemType;
+    public ItemBehaviour.ItemState State;
+    public int Count;
+
+
+    public DBDateItem()
+    {
+    }
+
+    public override void Fill(SqliteDataReader reader)
+    {
+        base.Fill(reader);
+
+        PositionX = reader.GetFloat(2);
+        PositionY = reader.GetFloat(3);
+        Guid = reader.GetString(4);
+        ItemType = (ItemsTypes) reader.GetInt32(5);
+        State = (ItemBehaviour.ItemState) reader.GetInt32(6);
+    }
+
+    public override string ReadyToFillParamsStringQueryPart
+    {
+        get
+        {
+            return base.ReadyToFillParamsStringQueryPart +
+                   "PositionX = {1}, PositionY = {2}, Guid = '{3}', ItemType = {4}, State = {5}";
+        }
+    }
+
+
+    public override string UpdateParamsStringQueryPart
+    {
+        get
+        {
+            return string.Format(ReadyToFillParamsStringQueryPart, level,
+                PositionX,
+                PositionY,
+                EscapeSql(Guid),
+                (int) ItemType,
+                (int) State);
+        }
+    }
+
+
+    public override string ParamsListStringQueryPart
+    {
+        get
+        {
+            return base.ParamsListStringQueryPart + " PositionX, PositionY, Guid, ItemType, State";
+        }
+    }
+
+    public override string ParamsFillListStringQueryPart
+    {
+        get
+        {
+            return string.Format(base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}",
+                PositionX,
+                PositionY,
+                EscapeSql(Guid),
+                (int) ItemType,
+                (int) State);
+        }
+    }
+
+    private static string EscapeSql(string value)
+    {
+        return value == null ? null : value.Replace("'", "''");
+    }
+}

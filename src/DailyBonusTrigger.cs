@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DailyBonusTrigger : WorldButtonTrigger
+{
+    public DailyBonusController controller;
+
+    protected override bool CanOpen()
+    {
+        return base.CanOpen() && controller.CanGetBonus();
+    }
+}

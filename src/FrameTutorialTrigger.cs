@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FrameTutorialTrigger : MonoBehaviour {
+
+	public FrameTutorialTypes type;
+}

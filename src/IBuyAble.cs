@@ -1,0 +1,8 @@
+public interface IBuyAble
+{
+    void OnBuy();
+
+    void OnActivate();
+
+    void OnDeactivate();
+}

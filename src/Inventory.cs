@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Inventory : Singleton<Inventory> {
+
+    void Awake ()
+    {
+        Instance = this;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ItemBehaviourAnimationTrigger : MonoBehaviour {
+
+	public ItemBehaviour itemBehaviour;
+
+	public void Action()
+	{
+		itemBehaviour.OnCenterFlyAnimation();
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * Logs every frame this object's name and its distance to camera.
+ */
+using UnityEngine;
+
+public class ParallaxDebuger : MonoBehaviour
+{
+    public Transform camera;
+
+    private void Update()
+    {
+        Debug.Log(base.gameObject.name + " " + Vector3.Distance(base.transform.position, camera.position));
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Empty billing demo that only inherits the disabled-feature demo base.
+ */
+using UnityEngine;
+using VoxelBusters.RuntimeSerialization;
+using VoxelBusters.Utility;
+
+namespace VoxelBusters.NativePlugins.Demo
+{
+	public class BillingDemo : NPDisabledFeatureDemo
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WearSlot : MonoBehaviour {
+
+    public string slot;
+    public string backSlot;
+
+}
