@@ -1,4 +1,3 @@
-using Singleton;
 using System.Collections;
 using UnityEngine;
 

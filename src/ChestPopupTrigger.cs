@@ -2,7 +2,6 @@
  * Passes 2D trigger entries on to the base animator trigger, except while the tutorial reports
  * chests as blocked.
  */
-using Knights;
 using UnityEngine;
 
 public class ChestPopupTrigger : SimpleAnimatorTrigger

@@ -9,7 +9,6 @@ using UnityEngine;
 using Spine;
 using Spine.Unity;
 using Spine.Unity.Modules;
-using DG.Tweening;
 
 public class DogAnimationSlotAutoChanger : MonoBehaviour
 {

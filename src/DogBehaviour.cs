@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using NorbeLor.EnemyObject.Thicket;
-using NorbeLor.PackedInterface.Items;
 using UnityEngine;
 
 public class DogBehaviour: ExEvent.EventBehaviour {

@@ -1,5 +1,4 @@
 using System;
-using Holoville.HOTween;
 using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;

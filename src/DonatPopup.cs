@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AOT;
 using AmazonApi;
 using Assets._Code;
-using Holoville.HOTween;
 using UnityEngine;
 using System.Collections;
 using SmartLocalization;

@@ -2,7 +2,6 @@
  * World button trigger for a gate: it caches the sibling GateBehaviour in Start and sets up each
  * shown button as that gate's button.
  */
-using Knights;
 using UnityEngine;
 using NorbeLor.Gates;
 

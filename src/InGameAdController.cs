@@ -3,7 +3,6 @@
  * ad finished. When no ad is ready, ShowAD returns without ever invoking the callback.
  */
 using System;
-using Knights;
 using UnityEngine;
 using UnityEngine.Advertisements;
 

@@ -3,7 +3,6 @@
  * only while the item is in the world. Start applies the current visibility of the item's sprite
  * once.
  */
-using Knights;
 using UnityEngine;
 
 public class ItemLightTrigger : MonoBehaviour

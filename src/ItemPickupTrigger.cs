@@ -1,6 +1,4 @@
 using System;
-using HaskellProcessData.HaskellProcessData.DB;
-using HaskellProcessData.HaskellProcessData.Phantom;
 using UnityEngine;
 
 public class ItemPickupTrigger : MonoBehaviour {

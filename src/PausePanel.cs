@@ -1,5 +1,3 @@
-using Holoville.HOTween;
-using Singleton;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQO;
 using UnityEngine;
 
 public class SaveController : Singleton<SaveController>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UI.UpgradeWindow;
 /// <summary>
 /// Диапазон от 1 до 0
 /// </summary>

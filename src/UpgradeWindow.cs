@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using SmartLocalization;
-using SmartLocalization.Formatters;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine;

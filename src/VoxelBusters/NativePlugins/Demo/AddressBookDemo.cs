@@ -3,7 +3,6 @@
  * base.
  */
 using UnityEngine;
-using VoxelBusters.RuntimeSerialization;
 using VoxelBusters.Utility;
 
 namespace VoxelBusters.NativePlugins.Demo

@@ -2,7 +2,6 @@
  * Empty billing demo that only inherits the disabled-feature demo base.
  */
 using UnityEngine;
-using VoxelBusters.RuntimeSerialization;
 using VoxelBusters.Utility;
 
 namespace VoxelBusters.NativePlugins.Demo

@@ -1,0 +1,54 @@
+// The start: does the engine's part. It registers the scenes (Scenes.cs), loads the first one and runs frames,
+// feeding input from a script, one command a line (see README).
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        if (args.Length != 1)
+        {
+            Console.Error.WriteLine("usage: dotnet run --project example -- SCRIPT");
+            return 2;
+        }
+        Scenes.Start();
+        foreach (string raw in File.ReadAllLines(args[0]))
+        {
+            string line = raw.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries))) break;
+            if (Host.QuitRequested) break;
+        }
+        return 0;
+    }
+
+    private static bool Run(string[] cmd)
+    {
+        switch (cmd[0])
+        {
+            case "wait": Host.Run(Number(cmd[1])); return true;
+            case "click": Host.Click(Target(cmd[1])); Host.Frame(); return true;
+            case "down": Host.PointerDown(Target(cmd[1])); Host.Frame(); return true;
+            case "up": Host.PointerUp(Target(cmd[1])); Host.Frame(); return true;
+            case "drag": Host.Drag(Target(cmd[1]), new Vector2(Number(cmd[2]), Number(cmd[3]))); Host.Frame(); return true;
+            case "pause": Host.ApplicationPause(true); return true;
+            case "resume": Host.ApplicationPause(false); Host.Frame(); return true;
+            case "screen": Console.Write(Scenes.Screen()); return true;
+            case "quit": Application.Quit(); return false;
+        }
+        throw new ArgumentException("unknown command: " + cmd[0]);
+    }
+
+    private static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    private static GameObject Target(string path)
+    {
+        var go = Host.FindByPath(path);
+        if (go == null) throw new ArgumentException("no object at " + path);
+        return go;
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine's Bounds (an axis-aligned box), written from the game's calls
+// (Collider2D.bounds, and the sprite and renderer bounds of the rendering stand-in).
+namespace UnityEngine
+{
+    /// <summary>An axis-aligned box (a collider's or a sprite's extent).</summary>
+    public struct Bounds
+    {
+        private Vector3 m_Center;
+        private Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 min { get { return m_Center - m_Extents; } }
+        public Vector3 max { get { return m_Center + m_Extents; } }
+
+        public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
+    }
+}

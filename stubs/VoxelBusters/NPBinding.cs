@@ -1,0 +1,47 @@
+// Stand-in for VoxelBusters Native Plugins: the entry point to the native features the game uses
+// (only the "rate my app" prompt of the utility feature). There is no store to open here:
+// asking for a review shows nothing and changes nothing.
+using VoxelBusters.NativePlugins;
+
+public static class NPBinding
+{
+    private static readonly NativeUtility utility = new NativeUtility();
+
+    public static NativeUtility Utility
+    {
+        get { return utility; }
+    }
+}
+
+namespace VoxelBusters.NativePlugins
+{
+    public class NativeUtility
+    {
+        private readonly RateMyApp rateMyApp = new RateMyApp();
+
+        public RateMyApp RateMyApp
+        {
+            get { return rateMyApp; }
+        }
+    }
+
+    public class RateMyApp
+    {
+        /// <summary>The texts of the prompt (the game passes them through its localization).</summary>
+        public RateMyAppSettings m_rateMyAppSettings = new RateMyAppSettings();
+
+        /// <summary>Would show the review prompt with these texts; here nothing is shown.</summary>
+        public void AskForReviewNow(string rateItButtonText, string remindMeLaterButtonText, string dontAskButtonText, string title, string message)
+        {
+        }
+    }
+
+    public class RateMyAppSettings
+    {
+        public string Title = "Rate this app";
+        public string Message = "If you enjoy this app, please take a moment to rate it.";
+        public string RateItButtonText = "Rate it";
+        public string RemindMeLaterButtonText = "Remind me later";
+        public string DontAskButtonText = "No, thanks";
+    }
+}
