@@ -1,7 +1,12 @@
 // The scenes, built as the editor would have built them: objects, the project's own components, the
 // inspector values and references. Shared by the start (Program.cs) and the tests.
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using UnityEngine.Audio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -23,10 +28,165 @@ public static class Scenes
         new GameObject("FirstSceneGameLoader").AddComponent<FirstSceneGameLoader>();
     }
 
-    // The splash, the main menu and the controllers that live across scenes.
+    // The splash, the main menu and the controllers that live across scenes (shown after the splash).
     private static void Begin()
     {
-        new GameObject("MainMenu");
+        var controllers = new GameObject("Controllers");
+        controllers.SetActive(false);
+        controllers.AddComponent<SQOController>();
+        controllers.AddComponent<SQLiteController>();
+        controllers.AddComponent<DBController>();
+        controllers.AddComponent<SaveController>();
+        var levels = controllers.AddComponent<LevelController>();
+        levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0));
+        Sounds(controllers.transform);
+        new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
+
+        var window = MainMenu();
+        var splash = new GameObject("Splash");
+        var logo = splash.AddComponent<LogoVideoController>();
+        logo.splash = Wire(splash.AddComponent<SplashController>());
+        logo.mainMenuController = window;
+        logo.controllers = controllers;
+    }
+
+    private static void Sounds(Transform parent)
+    {
+        var sounds = Wire(Child(parent, "Sounds").AddComponent<SoundsController>());
+        foreach (AudioTypes code in Enum.GetValues(typeof(AudioTypes)))
+            sounds.sounds.Add(new AudioEntry { code = code, sound = new AudioClip(code.ToString(), 1f) });
+        sounds.source.Add(Child(sounds.transform, "source").AddComponent<AudioSource>());
+        sounds.sourceUI.Add(Child(sounds.transform, "sourceUI").AddComponent<AudioSource>());
+    }
+
+    public static AbstractLocationData Location(GameObject go, int saveId)
+    {
+        var data = go.AddComponent<LocationData>();
+        data.SaveID = saveId;
+        data.Width = 52;
+        data.Height = 90;
+        return data;
+    }
+
+    // The menu: a man throws toys that the dog brings back; Play hides the menu and loads the game.
+    private static MainMenuWindow MainMenu()
+    {
+        var menu = new GameObject("MainMenu", typeof(RectTransform));
+        menu.AddComponent<Canvas>();
+        var window = menu.AddComponent<MainMenuWindow>();
+        window.enabled = false;
+        window.anim = menu.AddComponent<Animation>();
+        window.anim.playAutomatically = false;
+        window.anim.AddClip(Clip("MainWindowShow", 1f, "Idle"), "MainWindowShow");
+        window.anim.AddClip(Clip("MainWindowIdle", 2f, null, true), "MainWindowIdle");
+        window.anim.AddClip(Clip("MainWindowHide", 0.5f, "OnCloseAnimFinish"), "MainWindowHide");
+
+        var man = Child(menu.transform, "Man");
+        window.manAnimation = man.AddComponent<Animator>();
+        man.AddComponent<MainMenuWindowMan>().window = window;
+        var moves = new RuntimeAnimatorController();
+        moves.AddState("Idle", Clip("Idle", 2f, null, true));
+        moves.AddState("Throw", Clip("Throw", 1f, "Throw"));
+        moves.AddState("Happy", Clip("Happy", 1f, null));
+        moves.AddState("IdleAction", Clip("IdleAction", 1f, null));
+        foreach (var state in new[] { "Throw", "Happy", "IdleAction" }) moves.AddTransition(state, null, "Idle");
+        window.manAnimation.runtimeAnimatorController = moves;
+
+        var dog = Child(menu.transform, "Dog");
+        var skeleton = new Spine.Unity.SkeletonDataAsset();
+        skeleton.AddAnimation("Idle", 1f);
+        skeleton.AddAnimation("IdleOfOf", 1f);
+        skeleton.AddAnimation("Run", 0.5f);
+        skeleton.AddAnimation("DropToy", 1f);
+        skeleton.AddEvent("DropToy", "Drop", 0.8f);
+        var dogAnimation = dog.AddComponent<Spine.Unity.SkeletonAnimation>();
+        dogAnimation.skeletonDataAsset = skeleton;
+        dogAnimation.AnimationName = "Idle";
+        dogAnimation.loop = true;
+        window.dogAnimation = dogAnimation;
+        window.dogRigidBody = dog.AddComponent<Rigidbody2D>();
+        window.dogRigidBody.bodyType = RigidbodyType2D.Kinematic;
+
+        window.sprites = new[] { new Sprite("Ball"), new Sprite("Bone"), new Sprite("Stick") };
+        window.ballSprite = window.sprites[0];
+        window.dogToyPositions = new Vector3[window.sprites.Length];
+        window.dogToyScale = Enumerable.Repeat(Vector3.one, window.sprites.Length).ToArray();
+        window.dogToyRotations = new Vector3[window.sprites.Length];
+        window.dogSize = Vector3.one;
+        window.dogPosXLeft = -8;
+        window.dogPosXStart = 0;
+        window.camera = Child(menu.transform, "Camera");
+        window.delayableStartObject = Child(menu.transform, "Buttons");
+        window.delayableStartObject.SetActive(false);
+        window.button = Button(window.delayableStartObject.transform, "Play", window, "StartLoad");
+        Button(window.delayableStartObject.transform, "Tutorial", window, "StartTutorial");
+        window.text = Child(menu.transform, "Text").AddComponent<Text>();
+        window.flyingObjects = new GameObject[0];
+        return Wire(window);
+    }
+
+    public static Button Button(Transform parent, string name, UnityEngine.Object target, string method)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        var button = go.AddComponent<Button>();
+        button.onClick.AddPersistentListener(target, method);
+        var label = new GameObject("Label", typeof(RectTransform));
+        label.transform.SetParent(go.transform, false);
+        label.AddComponent<Text>().text = name;
+        return button;
+    }
+
+    /// <summary>A clip as the art would give it: a name, a length, and an event at its end when named.</summary>
+    public static AnimationClip Clip(string name, float length, string endEvent, bool loop = false)
+    {
+        var clip = new AnimationClip { name = name, length = length, isLooping = loop };
+        if (endEvent != null) clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
+        return clip;
+    }
+
+    private static readonly AudioMixer mixer = new AudioMixer("Master", "inGameSnapshot", "inGameSlowSnapshot",
+        "inWindowSnapshot", "MutedSnapshot", "sleepSnapshot", "LoaderSnapshot", "comicsSnapshot", "FrameTutorialSnapShot");
+
+    /// <summary>
+    /// Sets the inspector references a component's scene would hold and that are still empty: each component
+    /// field gets a child object of that name holding it, art gets a blank placeholder of that name, lists and
+    /// arrays start empty. Fields set before stay as they are.
+    /// </summary>
+    public static T Wire<T>(T component) where T : Component
+    {
+        for (Type t = component.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsInitOnly) continue;
+                object value = f.GetValue(component);
+                if (value is UnityEngine.Object o ? o != null : value != null) continue;
+                object made = Make(f.FieldType, f.Name, component.transform);
+                if (made != null) f.SetValue(component, made);
+            }
+        return component;
+    }
+
+    private static object Make(Type type, string name, Transform parent)
+    {
+        if (type == typeof(GameObject)) return Child(parent, name);
+        if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            return type == typeof(Transform) ? Child(parent, name).transform : Child(parent, name).AddComponent(type);
+        if (type == typeof(Sprite)) return new Sprite(name);
+        if (type == typeof(AudioClip)) return new AudioClip(name, 1f);
+        if (type == typeof(AudioMixerSnapshot)) return mixer.FindSnapshot(name) ?? new AudioMixer(name, name).FindSnapshot(name);
+        if (type == typeof(string)) return "";
+        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+        if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+        return null;
+    }
+
+    public static GameObject Child(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
     }
 
     /// <summary>What a player would see: each active UI element that shows something, and each active window.</summary>
@@ -43,6 +203,7 @@ public static class Scenes
         var text = t.GetComponent<Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) sb.AppendLine(path + ": \"" + text.text + "\"");
         var image = t.GetComponent<Image>();
+        if (image != null && image.enabled && image.type == Image.Type.Filled) sb.AppendLine(path + ": fill " + image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null && toggle.enabled) sb.AppendLine(path + ": " + (toggle.isOn ? "on" : "off"));
         var button = t.GetComponent<Button>();

@@ -84,7 +84,7 @@ public abstract class AbstractItem : MonoBehaviour
         }
     }
 
-	public virtual void OnGetByRoll(int count, bool sound, Vector2? overridePos = null)
+	public virtual void OnGetByRoll(int count, bool sound = true, Vector2? overridePos = null)
     {
 		SoundsController.instance.PlaySoundUI(AudioTypes.OBJECT_PLACE_BAG, 0f);
 

@@ -60,7 +60,7 @@ public class ActionScrollBehaviour : AbstractItem, IBuyAble
 		return false;
 	}
 
-    public void OnBuy(bool b)
+    public void OnBuy(bool b = true)
     {
         BillingController.instance.BuyItem(storeID);
     }

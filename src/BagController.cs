@@ -173,7 +173,7 @@ public class BagController : Singleton<BagController>
         SetBag((float)_itemsInBag.Count / (float)Total);
     }
 
-    public void Save(bool fullSave)
+    public void Save(bool fullSave = false)
     {
         if (!save && !fullSave)
         {
@@ -262,7 +262,7 @@ public class BagController : Singleton<BagController>
         if (BagBar.Value >= 1)
         {
             StatsController.instance.ShowBag();
-            if (IngameTutorial.GetKey(IngameTutorialTypes.BAG) == BoolEnum.NONE)
+            if (IngameTutorial.GetKey(IngameTutorialTypes.BAG) == IngameTutorialState.NOT_STARTED)
             {
                 IngameTutorial.StartTutorial(IngameTutorialTypes.BAG);
             }

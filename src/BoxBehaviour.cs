@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using factoryFramework.database;
 
 public class BoxBehaviour : ChestBehaviour
 {

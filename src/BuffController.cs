@@ -11,6 +11,7 @@ using UnityEngine.UI;
 
 public class BuffController : Singleton<BuffController>
 {
+    public static BuffController instance { get { return Instance; } }
     public static Action<BuffType> onChangeBuff;
     /// <summary>
     /// A type stays in the map after its items come off and holds 0 there, which the getters treat

@@ -1,3 +1,4 @@
+using factoryFramework.database;
 public class ChunkData : DBDataAbstract
 {
 	[Sqo.Attributes.Index]

@@ -9,6 +9,9 @@ using Random = UnityEngine.Random;
 // ReSharper disable once CheckNamespace
 public class CollectionComics : AbstractComics
 {
+    private Color minColor = new Color(1f, 1f, 1f, 0f);
+    private Color maxColor = new Color(1f, 1f, 1f, 1f);
+
     public override bool IsEnable()
     {
         return PlayerPrefs.HasKey("comics_2");

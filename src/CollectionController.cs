@@ -105,7 +105,7 @@ public class CollectionController : Singleton<CollectionController>
         base.Awake();
     }
 
-    public void Save(bool full)
+    public void Save(bool full = false)
     {
         if (!collectionChanged && !full)
         {

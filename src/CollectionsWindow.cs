@@ -79,7 +79,7 @@ public class CollectionsWindow : AbstractWindow<CollectionsWindow>
 	}
 
 	//Сообщить о том что нужно обновить состояния
-	public void OnCollectionUpdate(string guid, bool quest, bool fromLoad = false)
+	public void OnCollectionUpdate(string guid, bool quest = false, bool fromLoad = false)
 	{
 		bool haveCompleted = Singleton<CollectionController>.Instance.HaveCollectionsCompleted();
 

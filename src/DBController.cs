@@ -13,6 +13,7 @@ using NorbeLor.Gates;
 using NorbeLor.Tunnel;
 using NorbeLor.Spikes;
 using NorbeLor.EnemyObject.Idol;
+using factoryFramework.database;
 
 public class DBController : Singleton<DBController>
 {
@@ -35,6 +36,12 @@ public class DBController : Singleton<DBController>
 	public const int CHUNK_SIDE_SIZEY = 5;
 	public const int CHUNK_COUNT_X = 13;
 	public const int CHUNK_COUNT_Y = 18;
+
+	public const int PARAMKEY_ENERGY_HP = SaveController.ENERGY_CONTROLLER;
+	public const int PARAMKEY_BONUS_IG = SaveController.ENERGY_BONUS;
+	public const int PARAMKEY_FOOD_HP = SaveController.FOOD_CONTROLLER;
+	public const int PARAMKEY_PLAYER_HP = SaveController.HP_CONTROLLER;
+	public const int PARAMKEY_UNLIM_ENERGY = SaveController.UNLIM_ENERGY;
 
 	public List<DBDataUBlock> deleteBlocksInNext = new List<DBDataUBlock>();
 	public List<DBDataAbstract> deleteObjectsInNext = new List<DBDataAbstract>();
@@ -420,17 +427,17 @@ public class DBController : Singleton<DBController>
 		return Singleton<SQLiteController>.Instance.GetObjectsAny<T>(level);
 	}
 
-	public IEnumerable<T> GetObjects<T>(int level) where T : DBDataAbstract
+	public List<T> GetObjects<T>(int level) where T : DBDataAbstract
 	{
 		return Singleton<SQLiteController>.Instance.GetObjects<T>(level);
 	}
 
-	public DBParametrData GetParamData(int param, int level)
+	public DBParametrData GetParamData(int param, int level = 0)
 	{
 		return Singleton<SQLiteController>.Instance.GetParamData(param, level);
 	}
 
-	public int AddObject<T>(object data, bool category = false) where T : DBDataAbstract
+	public int AddObject<T>(T data, bool category = false) where T : DBDataAbstract
 	{
 		Singleton<SQLiteController>.Instance.AddObject<T>(data);
 		return (data as DBDataAbstract).OID;

@@ -2,6 +2,7 @@ using System;
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 using UnityEngine;
+using factoryFramework.database;
 
 [Serializable]
 public class DBDataBlock : DBDataAbstract

@@ -1,4 +1,5 @@
 using Mono.Data.Sqlite;
+using factoryFramework.database;
 
 public class DBDataThicket : DBDataAbstract
 {

@@ -1,6 +1,7 @@
 using System;
 using Mono.Data.Sqlite;
 using UnityEngine;
+using factoryFramework.database;
 
 [Serializable]
 public class DBDataTunnel : DBDataAbstract

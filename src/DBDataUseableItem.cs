@@ -1,6 +1,7 @@
 using Mono.Data.Sqlite;
 
 using System;
+using factoryFramework.database;
 
 [Serializable]
 public class DBDataUseableItem : DBDataAbstract

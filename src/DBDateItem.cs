@@ -1,5 +1,6 @@
 using Mono.Data.Sqlite;
 using System;
+using factoryFramework.database;
 
 [Serializable]
 public class DBDateItem : DBDataAbstract

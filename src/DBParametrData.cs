@@ -2,6 +2,7 @@ using System;
 using Mono.Data.Sqlite;
 using Sqo.Attributes;
 using UnityEngine;
+using factoryFramework.database;
 
 [Serializable]
 public class DBParametrData : DBDataAbstract
@@ -26,7 +27,7 @@ public class DBParametrData : DBDataAbstract
     {
     }
 
-    public DBParametrData(int paramid, int level)
+    public DBParametrData(int paramid, int level = 0)
     {
         this.paramid = paramid;
         this.level = level;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AmazonApi;
-using Assets._Code;
 using UnityEngine;
 using System.Collections;
 using SmartLocalization;

@@ -31,9 +31,9 @@ public class EnergyController : Singleton<EnergyController>
 
     private const int ENERGY_U_KEY_ID = 2;
 
-    public bool IsUnderBoundaryValue(bool forSLow)
+    public bool IsUnderBoundaryValue(bool checkB = true)
     {
-        if (forSLow)
+        if (checkB)
         {
             return Bar.Value <= 0.01f;
         }

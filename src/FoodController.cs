@@ -187,7 +187,7 @@ public class FoodController : Singleton<FoodController>
     {
     }
 
-    public bool IsUnderBoundaryValue(bool forSlowDog)
+    public bool IsUnderBoundaryValue(bool forSlowDog = true)
     {
         if (forSlowDog)
             return Bar.Value <= 0f;

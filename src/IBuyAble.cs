@@ -1,8 +1,4 @@
 public interface IBuyAble
 {
-    void OnBuy();
-
-    void OnActivate();
-
-    void OnDeactivate();
+    void OnBuy(bool onlyInventory = true);
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using factoryFramework.database;
 
 /// <summary>
 /// Incell enemy behaviour.

@@ -208,13 +208,13 @@ public class InventoryElement : MonoBehaviour, IPointerEnterHandler, IPointerExi
         }
     }
 
-    public void SetBlockedObjectsToDown(bool down)
+    public void SetBlockedObjectsToDown(bool enable)
     {
         if (blockedPrice == null)
         {
             return;
         }
-        blockedPrice.transform.SetParent(down ? parentDown : parentLeft);
+        blockedPrice.transform.SetParent(enable ? parentDown : parentLeft);
         blockedPrice.transform.localPosition = Vector3.zero;
         blockedPrice.transform.localScale = Vector3.one;
     }

@@ -190,7 +190,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     }
 
 
-    public void AddToSlot(bool inventory, int slot, int count, int source)
+    public void AddToSlot(bool inventory, int slot, int count, int source = -1)
     {
         try
         {
@@ -531,7 +531,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         return items.Values.Where((i) => i.IsBuyable() && i.GetBuyAbleParams().Currency == BuyAbleItem.CurrencyType.Real).ToList();
     }
 
-    public void Save(bool full)
+    public void Save(bool full = false)
     {
         if (inventoryChanged || full)
         {

@@ -163,7 +163,8 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         Free,
         IsFlyingToBag,
         InBag,
-        IsSelling
+        IsSelling,
+        InWorld = Underground
     };
     public ItemState _state = ItemState.Underground;
     public ItemState state
@@ -290,7 +291,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         }
     }
 
-    public void SetIsContainedFalse(bool wakeUpRigidbody, bool checkValue = false)
+    public void SetIsContainedFalse(bool wakeUpRigidbody = true, bool checkValue = false)
     {
         if (checkValue && !IsContainded)
         {

@@ -357,7 +357,7 @@ public class ItemPanelController : MonoBehaviour
 		}
 	}
 
-	public void CloseIgnoreAnimation(bool timeForce)
+	public void CloseIgnoreAnimation(bool timeForce = false)
 	{
 		// Unlike Close, this runs even during an animation and leaves time scale alone.
 		if (!closed)

@@ -275,7 +275,7 @@ public class ItemsController : Singleton<ItemsController>
     /// Saves all useable items, then only Items entries that are Free after the next step;
     /// Underground and InBag entries are not saved here.
     /// </summary>
-    public void Save(bool onExit)
+    public void Save(bool onExit = false)
     {
         var count = useableItemsBehaviour.Count;
         for (var i = 0; i < count; i++)

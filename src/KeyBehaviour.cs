@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using factoryFramework.database;
 
 public class KeyBehaviour : ItemBehaviour
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using factoryFramework.database;
 
 public class LineOfLineEnemy : MonoBehaviour
 {

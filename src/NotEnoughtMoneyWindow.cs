@@ -18,7 +18,7 @@ public class NotEnoughtMoneyWindow : MonoBehaviour
     public void InitAndShow(AbstractItem item)
     {
         BuyAbleItem buyParams = item.GetBuyAbleParams();
-        if (buyParams.Currency != GoldAsGoods.CurrencyType.Money)
+        if (buyParams.Currency != BuyAbleItem.CurrencyType.Gold)
         {
             Hide();
             return;

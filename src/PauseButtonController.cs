@@ -70,11 +70,11 @@ public class PauseButtonController : MonoBehaviour
             animation.Play("Click");
             if (panel.pauseGO.activeSelf)
             {
-                panel.Close(dissmis: false);
+                panel.Close(false);
             }
             else
             {
-                panel.ShowPause(ignoreAnim: false);
+                panel.ShowPause(false);
             }
         }
     }

@@ -161,7 +161,7 @@ public class PlayerController : Singleton<PlayerController>, Healthable
 
     void Movement_RequestHealthDecrease(object sender, DogBehaviour.RequestHealthDecreaseArgs e)
     {
-        if (e.Type == DogBehaviour.RequestHealthDecreaseArgs.RequstType.Gain)
+        if (e.Type == DogBehaviour.RequestHealthDecreaseArgs.RequstType.Drop)
         {
             Singleton<HealthController>.Instance.AddHealth(e.Value);
         }

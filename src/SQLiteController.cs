@@ -7,6 +7,7 @@ using System.IO;
 using System.Data.Common;
 using System.Threading;
 using System.Collections.Generic;
+using factoryFramework.database;
 
 /// <summary>
 /// Controlla interazioni con SQLite, utilizza Singleton pattern
@@ -340,7 +341,7 @@ public class SQLiteController : Singleton<SQLiteController>
     /// <typeparam name="T">Вид объекта</typeparam>
     /// <param name="level">Уровень</param>
     /// <returns></returns>
-    public IEnumerable<T> GetObjects<T>(int level) where T : DBDataAbstract
+    public List<T> GetObjects<T>(int level) where T : DBDataAbstract
     {
         if (LevelController.ISTutorialStarted())
         {

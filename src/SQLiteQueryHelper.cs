@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using factoryFramework.database;
 
 /// <summary>
 /// Класс-помощник SQL запросов

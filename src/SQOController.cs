@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 using Sqo;
+using factoryFramework.database;
 
 /// <summary>
 /// Контроллер БД Siaqodb

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using factoryFramework.database;
 
 public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 {

@@ -79,7 +79,7 @@ public class SoundsController : MonoBehaviour
     public AudioMixerSnapshot inGameSlowSnapshot;
     public AudioMixerSnapshot MutedSnapshot;
     public AudioMixerSnapshot sleepSnapshot;
-    public AudioTypes GetRandomSoundType(AudioTypes[] args)
+    public AudioTypes GetRandomSoundType(params AudioTypes[] args)
     {
         var n = Random.Range(0, args.Length);
         return args[n];
@@ -317,7 +317,7 @@ public class SoundsController : MonoBehaviour
         aS.Play();
     }
 
-    public void PlayRandomSound(AudioTypes[] types, bool loop)
+    public void PlayRandomSound(AudioTypes[] types, bool loop = false)
     {
         var n = Random.Range(0, types.Length);
         PlaySound(types[n], loop);
@@ -629,6 +629,11 @@ public class SoundsController : MonoBehaviour
         }
     }
 
+    public void StopSound()
+    {
+        StopIdle();
+    }
+
     public void StopSound(AudioTypes dogEat)
     {
         AudioEntry entry;
@@ -778,7 +783,7 @@ public class SoundsController : MonoBehaviour
         return entry.sound;
     }
 
-    public void OnWindowOrPauseOpen(bool nullTimeScale = false)
+    public void OnWindowOrPauseOpen(bool force = false)
     {
         if (isMuted)
         {
@@ -802,14 +807,14 @@ public class SoundsController : MonoBehaviour
         sourceRun.Play();
     }
 
-    public void OnWindoworPauseClose(bool nullTimeScale = false)
+    public void OnWindoworPauseClose(bool force = false)
     {
         if (isMuted)
         {
             return;
         }
 
-        SetSlowSound(SlowDogController.IsSlowDog(), nullTimeScale ? 0.5f : 1f);
+        SetSlowSound(SlowDogController.IsSlowDog(), force ? 0.5f : 1f);
     }
 
     public void StopRunSound()

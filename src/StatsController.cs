@@ -146,7 +146,7 @@ public class StatsController : MonoBehaviour
         return true;
     }
 
-    public bool ShowFoodAnim(bool showForce)
+    public bool ShowFoodAnim(bool showForce = false)
     {
         if (!DeathContoller.Instance.IsAlive)
             return false;

@@ -161,7 +161,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 	}
 
 
-	public void Save(bool full)
+	public void Save(bool full = false)
 	{
 		int count = CircleStonesList.Count + SquareStonesList.Count;
 		count = 0;

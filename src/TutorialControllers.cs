@@ -400,7 +400,7 @@ public static class ExPrefabSearcher
 }
 
 public static class Shaker {
-    public static void Shake<T>(IList<T> list, int count = int.MaxValue) where T : UnityEngine.Object {
+    public static void Shake<T>(this IList<T> list, int count = int.MaxValue) where T : UnityEngine.Object {
         for (int i = 0; i < list.Count && i < count; i++) {
             int r = UnityEngine.Random.Range(i, list.Count);
             var pos = list[r];

@@ -18,6 +18,9 @@ public class ComicsEntry
 
 public class UniversalComics : AbstractComics
 {
+    private Color min = new Color(1f, 1f, 1f, 0f);
+    private Color max = new Color(1f, 1f, 1f, 1f);
+
     public string saveCode;
 
     public ComicsEntry[] frames;

@@ -132,7 +132,7 @@ public class WearController : Singleton<WearController>
     /// state and set time into the parameter record, using the cached record or creating one with
     /// the key pair that Load reads.
     /// </summary>
-    public void Save(bool full)
+    public void Save(bool full = false)
     {
         if(!durtySave || full)
             return;

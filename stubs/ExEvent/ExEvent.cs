@@ -14,6 +14,9 @@ namespace ExEvent
     {
         public readonly Type EventType;
         public ExEventHandlerAttribute(Type eventType) { EventType = eventType; }
+
+        // The game passes false here for some handlers; delivery is the same: every registered live handler.
+        public ExEventHandlerAttribute(Type eventType, bool flag) { EventType = eventType; }
     }
 
     public abstract class BaseEvent

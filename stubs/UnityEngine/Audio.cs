@@ -62,6 +62,8 @@ namespace UnityEngine
 
         public float volume { get; set; } = 1f;
 
+        public float pitch { get; set; } = 1f;
+
         /// <summary>True from Play (or PlayDelayed) until Stop or the clip's end, while the source is active and enabled.</summary>
         public bool isPlaying { get { return playing && isActiveAndEnabled; } }
 

@@ -195,20 +195,24 @@ namespace UnityEngine
             DragMove(delta);
         }
 
-        /// <summary>Not in the engine: the pointer, held down, moves by delta screen pixels.</summary>
+        /// <summary>
+        /// Not in the engine: the pointer, held down, moves by delta screen pixels. The first move begins the drag
+        /// where the pointer went down (as if the engine's drag threshold were zero), then drags.
+        /// </summary>
         public static void DragMove(Vector2 delta)
         {
             PointerEventData data = pressData;
             if (data == null) { SetPointer((Vector2)Input.mousePosition + delta, Input.held); return; }
+            if (dragHandler != null && !pressDragging)
+            {
+                data.delta = Vector2.zero;
+                Execute<IBeginDragHandler>(dragHandler, h => h.OnBeginDrag(data));
+                pressDragging = true;
+            }
             data.delta = delta;
             data.position = data.position + delta;
             SetPointer(data.position, true);
             if (dragHandler == null) return;
-            if (!pressDragging)
-            {
-                Execute<IBeginDragHandler>(dragHandler, h => h.OnBeginDrag(data));
-                pressDragging = true;
-            }
             if (pressHandler != dragHandler)
             {
                 if (pressHandler != null) Execute<IPointerUpHandler>(pressHandler, h => h.OnPointerUp(data));

@@ -82,6 +82,13 @@ namespace UnityEngine
             return (float)(Math.Acos(cos) * (180.0 / Math.PI));
         }
 
+        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+        {
+            Vector2 d = target - current;
+            float dist = d.magnitude;
+            return dist <= maxDistanceDelta || dist == 0f ? target : current + d / dist * maxDistanceDelta;
+        }
+
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -520,6 +527,10 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
+        public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+
+        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+
         public static float Clamp01(float value)
         {
             if (value < 0f) return 0f;
@@ -561,6 +572,8 @@ namespace UnityEngine
         public float x { get { return m_x; } set { m_x = value; } }
         public float y { get { return m_y; } set { m_y = value; } }
         public float width { get { return m_width; } set { m_width = value; } }
+
+        public Vector2 size { get { return new Vector2(m_width, m_height); } set { m_width = value.x; m_height = value.y; } }
         public float height { get { return m_height; } set { m_height = value; } }
 
         /// <summary>True when the two rectangles share some area (edges touching does not count).</summary>

@@ -22,14 +22,22 @@ public class StartTests : IDisposable
     }
 
     [Fact]
-    public void BootLoadsTheMenuSceneAndRemovesTheLoader()
+    public void BootShowsTheMenuAndPlayLoadsTheSavedLocation()
     {
         Scenes.Start();
         Assert.True(Handheld.ActivityIndicatorShown);
-        Host.Run(0.5f);
+        Host.Run(3f);
         Assert.Contains("_Begin", Host.LoadedScenes);
         Assert.Null(GameObject.Find("FirstSceneGameLoader"));
         Assert.False(Handheld.ActivityIndicatorShown);
+        Assert.Contains("MainMenu/Buttons/Play: [button]", Scenes.Screen());
+
+        Host.RegisterScene("Loading", () => new GameObject("Loading"));
+        PlayerPrefs.SetString("SkipTutorial", "true");
+        Host.Click(Host.FindByPath("Play"));
+        Host.Run(2f);
+        Assert.Equal(0, LevelController.currentLevel);
+        Assert.Equal(new[] { "Loading" }, Host.LoadedScenes);
         Assert.Empty(Host.Errors);
     }
 }

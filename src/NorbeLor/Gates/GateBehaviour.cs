@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using factoryFramework.database;
 
 namespace NorbeLor.Gates {
 	public class GateBehaviour : ICanBeInTemplate, IGuidObject {

@@ -10,6 +10,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using factoryFramework.database;
 
 namespace NorbeLor.Spikes
 {

@@ -17,6 +17,13 @@ namespace UnityEngine.UI
 
         public virtual Material material { get; set; }
 
+        private static Material defaultGraphicMaterial;
+
+        public virtual Material defaultMaterial
+        {
+            get { return defaultGraphicMaterial ?? (defaultGraphicMaterial = new Material(Shader.Find("UI/Default"))); }
+        }
+
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -24,7 +31,17 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
+        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+
+        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
+
         private float fillAmountField = 1f;
+
+        /// <summary>How the sprite is drawn; the scene sets it, the host reads it (Filled: fillAmount shows).</summary>
+        public Type type { get; set; } = Type.Simple;
+
+        /// <summary>Which way a Filled image fills; the scene sets it.</summary>
+        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
 
         public Sprite sprite { get; set; }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Assets.Scripts.Dev.Scripts.Database;
 
 namespace NorbeLor.EnemyObject.BlockGenerator
 {

@@ -1,0 +1,18 @@
+/// <summary>
+/// Animations of the dog. 5 and 6 are cast from ints: the side and the downward "can't dig".
+/// </summary>
+public enum DogAnimations
+{
+    Idle = 0,
+    Dig = 1,
+    DigDown = 2,
+    JetPack = 3,
+    FlyDown = 4,
+    DontDig = 5,
+    DontDigDown = 6,
+    JumpDown,
+    Death,
+    EatIdle,
+    FoodEnd,
+    FoodIsComing
+}

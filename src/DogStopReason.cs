@@ -1,0 +1,6 @@
+public enum DogStopReason
+{
+    Just,
+    Sleep,
+    Death
+}

@@ -1,0 +1,5 @@
+public enum EnemiesTypes
+{
+    INCELLDIACTIVE = 0,
+    SHELL
+}

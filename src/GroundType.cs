@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The art of a ground layer.
+/// </summary>
+public class GroundType : MonoBehaviour
+{
+    public Sprite mainSprite;
+}

@@ -1,0 +1,213 @@
+/*
+ * The loader of the "Loading" scene. Start loads the location LevelController holds (the tutorial
+ * when ToTutorial is set): it opens the save, raises OnLoad, has MapController load or generate the
+ * map, raises InitByLocation, brings back the saved objects, writes a new map in full, raises
+ * OnFinishLoad and OnLevelLoad, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
+ * Start runs again, in place, for every change of location.
+ */
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using NorbeLor.Spikes;
+using NorbeLor.EnemyObject.Thicket;
+using NorbeLor.EnemyObject.Idol;
+
+public class LoadingScreen : MonoBehaviour
+{
+    public static LoadingScreen instance;
+
+    public static bool ToTutorial;
+    public static bool IS_LOADING_NOW;
+
+    public static event Action OnLevelLoad;
+
+    public GameObject screen;
+    public Image progressBar;
+
+    private bool loading;
+    private static bool sessionLoaded;
+    private DBController autoSaveStartedOn;
+
+    public LoadingScreen()
+    {
+        instance = this;
+    }
+
+    public void Start()
+    {
+        if (loading)
+            return;
+        StartCoroutine(Load());
+    }
+
+    IEnumerator Load()
+    {
+        loading = true;
+        IS_LOADING_NOW = true;
+        SetProgress(0);
+        if (screen != null)
+            screen.SetActive(true);
+
+        if (SoundsController.instance != null)
+        {
+            Try(SoundsController.instance.StartLoaderMusic);
+            Try(SoundsController.instance.DestroyMainMenuSource);
+        }
+
+        if (SceneChanger.instance != null && SceneChanger.instance.objectsToDelete != null)
+        {
+            foreach (GameObject go in SceneChanger.instance.objectsToDelete)
+            {
+                if (go != null)
+                    Destroy(go);
+            }
+        }
+
+        yield return null;
+
+        DBController db = Singleton<DBController>.Instance;
+        yield return db.InitDB();
+        SetProgress(10);
+
+        LevelController levels = Singleton<LevelController>.Instance;
+        AbstractLocationData data = ToTutorial ? levels.FindLocation(LevelController.TUTORIAL_LEVEL) : LevelController.currentLevelData;
+        ToTutorial = false;
+        if (data == null)
+            data = levels.FindLocation(LevelController.currentLevel);
+        if (data == null)
+        {
+            Debug.LogError("No location data for level " + LevelController.currentLevel);
+            IS_LOADING_NOW = false;
+            loading = false;
+            yield break;
+        }
+        levels.SetLocation(data);
+
+        bool tutorial = LevelController.ISTutorialStarted();
+        if (!tutorial && !sessionLoaded)
+            Try(db.SaveCurrentVersion);
+
+        bool mapSaved = !tutorial && db.GetObjectsAny<DBDataUBlock>(LevelController.currentLevel);
+
+        ApplicationEvents.OnLoad.Call();
+        SetProgress(20);
+        yield return null;
+
+        Try(MapController.Instance.LoadOrGenerate);
+        SetProgress(60);
+        yield return null;
+
+        Try(Singleton<StonesController>.Instance.SpawnUnderMap);
+        ApplicationEvents.InitByLocation.Call();
+        SetProgress(70);
+        yield return null;
+
+        if (!tutorial)
+        {
+            yield return Run(Singleton<ItemsController>.Instance.LoadIfPossible());
+            yield return Run(Singleton<StonesController>.Instance.LoadIfPossible());
+            Try(SpikesBehaviour.Load);
+            Try(ThicketBehaviour.Load);
+            Try(IdolBehaviour.Load);
+
+            if (!sessionLoaded)
+            {
+                // Values that change while the game is closed.
+                Try(Singleton<EnergyController>.Instance.Load);
+                Try(Singleton<HealthController>.Instance.Load);
+                Try(Singleton<FoodController>.Instance.Load);
+                Try(Singleton<MoneyController>.Instance.Load);
+                Try(Singleton<CrystalController>.Instance.Load);
+                sessionLoaded = true;
+            }
+        }
+
+        Try(Singleton<PlayerController>.Instance.Init);
+        if (Singleton<CellPathfind>.Instance != null)
+            Try(Singleton<CellPathfind>.Instance.Init);
+        yield return null;
+
+        if (!tutorial && !mapSaved)
+        {
+            // A new map: everything on it is written now, the generated flag last.
+            while (db.autoSavingNow)
+                yield return null;
+            db.StartTransaction();
+            yield return Run(db.SaveFull());
+            db.FinishTransaction(true);
+            while (SQLiteController.Commiting)
+                yield return null;
+            db.autoSavingNow = false;
+        }
+
+        SetProgress(100);
+        ApplicationEvents.OnFinishLoad.Call();
+        if (OnLevelLoad != null)
+            Try(OnLevelLoad);
+
+        if (!tutorial && autoSaveStartedOn != db)
+        {
+            db.StartAutoSave();
+            autoSaveStartedOn = db;
+        }
+
+        if (SoundsController.instance != null)
+        {
+            Try(() => SoundsController.instance.StartAmbient(Singleton<PlayerController>.Instance.transform));
+            Try(SoundsController.instance.StopLoaderMusic);
+        }
+
+        if (screen != null)
+            screen.SetActive(false);
+        IS_LOADING_NOW = false;
+        loading = false;
+    }
+
+    /// <summary>
+    /// Runs a loading routine step by step; the numbers it yields are load percentages.
+    /// </summary>
+    IEnumerator Run(IEnumerator routine)
+    {
+        while (true)
+        {
+            try
+            {
+                if (!routine.MoveNext())
+                    yield break;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                yield break;
+            }
+            if (routine.Current is int)
+            {
+                SetProgress((int)routine.Current);
+                yield return null;
+            }
+            else
+            {
+                yield return routine.Current;
+            }
+        }
+    }
+
+    private void SetProgress(int percent)
+    {
+        if (progressBar != null)
+            progressBar.fillAmount = percent / 100f;
+    }
+
+    private static void Try(Action step)
+    {
+        try
+        {
+            step();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NorbeLor.EnemyObject.Idol
+{
+    public enum GraphicVector
+    {
+        up,
+        down,
+        left,
+        right
+    }
+}

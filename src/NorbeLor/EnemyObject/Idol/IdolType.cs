@@ -1,0 +1,9 @@
+namespace NorbeLor.EnemyObject.Idol
+{
+    public enum IdolType
+    {
+        poisoner,
+        turret,
+        splitter
+    }
+}

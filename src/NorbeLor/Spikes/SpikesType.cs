@@ -1,0 +1,10 @@
+namespace NorbeLor.Spikes
+{
+    public enum SpikesType
+    {
+        top = 0,
+        right,
+        down,
+        left
+    }
+}

@@ -1,0 +1,60 @@
+/*
+ * Award window of grandma's location task: shows the task's award items with their counts; its
+ * button gives them through TaskLocationController.GetAward and closes the window.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+public class QuestAwardWindow : MonoBehaviour
+{
+    public Image[] awardIcons;
+    public Text[] awardCounts;
+
+    private TaskLocationData task;
+
+    public void ShowAsTask(TaskLocationData data)
+    {
+        task = data;
+        var award = data.award;
+        for (int i = 0; i < awardIcons.Length; i++)
+        {
+            bool has = award != null && i < award.Length && award[i] != null && award[i].item != null;
+            awardIcons[i].gameObject.SetActive(has);
+            if (i < awardCounts.Length)
+                awardCounts[i].gameObject.SetActive(has);
+            if (!has)
+                continue;
+
+            var item = award[i].item;
+            if (item is GoldAsGoods)
+                awardIcons[i].sprite = (item as GoldAsGoods).GetIcon(award[i].countSize);
+            else
+                awardIcons[i].sprite = item.GetIcon();
+            if (i < awardCounts.Length)
+                awardCounts[i].text = award[i].countSize.ToString();
+        }
+
+        gameObject.SetActive(true);
+        SoundsController.instance.PlaySoundUI(AudioTypes.GET_REWARD, 0f);
+        UIEvents.OnWindowShow.Call(gameObject);
+    }
+
+    /// <summary>
+    /// Award button.
+    /// </summary>
+    public void TakeAward()
+    {
+        if (task == null)
+            return;
+        task = null;
+        Singleton<TaskLocationController>.Instance.GetAward();
+        SoundsController.instance.PlaySound(AudioTypes.COLLECTION_COMPLETED);
+        Hide();
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+        UIEvents.OnWindowHide.Call(gameObject);
+    }
+}
