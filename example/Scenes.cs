@@ -18,6 +18,7 @@ public static class Scenes
     {
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
+        Host.RegisterScene("Loading", Loading);
         SceneManager.LoadScene("Boot");
         Host.Frame();
     }
@@ -50,6 +51,93 @@ public static class Scenes
         logo.controllers = controllers;
     }
 
+    // The loading screen and the game it loads: the map, the dog, the HUD and the game's controllers.
+    private static void Loading()
+    {
+        Wire(new GameObject("LoadingScreen").AddComponent<LoadingScreen>());
+        var game = new GameObject("Game");
+        var map = Child(game.transform, "Map");
+        Wire(map.AddComponent<Map>());
+        Wire(game.AddComponent<MapController>());
+        foreach (var type in new[]
+        {
+            typeof(CellPathfind), typeof(ItemsController), typeof(StonesController), typeof(EnemiesController),
+            typeof(ChestController), typeof(UseableItemController), typeof(BagController), typeof(InventoryItemsController),
+            typeof(MoneyController), typeof(CrystalController), typeof(EnergyController), typeof(FoodController),
+            typeof(HealthController), typeof(SleepController), typeof(DeathContoller), typeof(BuffController),
+            typeof(ScareController), typeof(SpecialActionsController), typeof(TaskLocationController), typeof(PortalController),
+            typeof(WearController), typeof(CollectionController), typeof(AchievementsController), typeof(RollController),
+            typeof(DailyBonusController), typeof(FrameTutorialController), typeof(GateManager), typeof(NorbeLor.Tunnel.TunnelsController),
+            typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
+            typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
+            typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(AutoEatController),
+            typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController),
+        })
+            Wire(Child(game.transform, type.Name).AddComponent(type));
+        var dog = new GameObject("Dog");
+        dog.AddComponent<Rigidbody2D>();
+        dog.AddComponent<BoxCollider2D>();
+        Wire(dog.AddComponent<DogBehaviour>());
+        Wire(dog.AddComponent<PlayerController>());
+        foreach (var upgrader in game.GetComponentsInChildren<UpgradeWindowPanel>(true))
+        {
+            upgrader.ValuePerUpgrade = new[] { 100, 125, 150, 175, 200 };
+            upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
+            upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
+        }
+        var frameTutorial = Child(game.transform, "FrameTutorialWindow");
+        frameTutorial.SetActive(false);
+        Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
+        var light = game.GetComponentInChildren<LightController>(true);
+        light.gameObject.AddComponent<Image>();
+        light.uilightGO.AddComponent<Image>();
+
+        // Prefabs sit under an inactive root: the scene holds them, only their copies run.
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var stones = game.GetComponentInChildren<StonesController>(true);
+        stones.SquareStoneUnderMap = Child(prefabs.transform, "SquareStoneUnderMap");
+        stones.SquareStoneUnderMap.AddComponent<SpriteRenderer>();
+        Child(stones.SquareStoneUnderMap.transform, "Ground").AddComponent<SpriteRenderer>();
+        stones.SquareStoneUnderMapSprites = new[] { new Sprite("StoneUnderMap0"), new Sprite("StoneUnderMap1") };
+        int width = LevelController.currentLevelData != null ? LevelController.currentLevelData.Width : 52;
+        stones.stonesUnderGroundOne = Enumerable.Range(0, width).Select(i => i % 2).ToArray();
+        stones.stonesUnderGroundTwo = Enumerable.Range(0, width).Select(i => (i + 1) % 2).ToArray();
+        stones.stonesUnderGroundThird = new int[width];
+        var pause = game.GetComponentInChildren<PausePanel>(true);
+        pause.anim = pause.gameObject.AddComponent<Animation>();
+        foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);
+        var wears = game.GetComponentInChildren<WearController>(true);
+        wears.wearsPrefabsArray = new[] { Item<WearBehaviour>(prefabs.transform, "ShareWear", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b01") };
+        wears.wearsPrefabsArray[0].isShareItem = true;
+        Link(game, dog);
+    }
+
+    /// <summary>An item prefab: the script and the GUID the save knows it by.</summary>
+    public static T Item<T>(Transform parent, string name, string guid) where T : Component
+    {
+        var go = Child(parent, name);
+        go.AddComponent<GuidForObject>().ItemGUIDString = guid;
+        return Wire(go.AddComponent<T>());
+    }
+
+    /// <summary>
+    /// Points each still empty reference to one of the game's scripts at the one object of that script in
+    /// these objects, as the scene's references do.
+    /// </summary>
+    public static void Link(params GameObject[] roots)
+    {
+        var all = roots.SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToList();
+        foreach (var component in all)
+            for (Type t = component.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (!typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.GetValue(component) as UnityEngine.Object) continue;
+                    var found = all.Where(f.FieldType.IsInstanceOfType).ToList();
+                    if (found.Count == 1 && found[0] != component) f.SetValue(component, found[0]);
+                }
+    }
+
     private static void Sounds(Transform parent)
     {
         var sounds = Wire(Child(parent, "Sounds").AddComponent<SoundsController>());
@@ -65,6 +153,14 @@ public static class Scenes
         data.SaveID = saveId;
         data.Width = 52;
         data.Height = 90;
+        data.graphicPack = Wire(Child(go.transform, "GraphicPack").AddComponent<LocationGraphicPack>());
+        data.colorPositions = new[] { 30, 60 };
+        data.layers = new[] { "Sand", "Clay", "Rock" }
+            .Select(n => new GroundLayer { type = Wire(Child(go.transform, n).AddComponent<GroundType>()) }).ToArray();
+        data.bgData = Child(go.transform, "Background").AddComponent<LocationBGData>();
+        data.bgData.packagePositions = new[] { new Vector2(5, 0), new Vector2(20, 0), new Vector2(40, 0) };
+        data.startPosition = new Vector2(10, 0);
+        data.positionInKennel = new Vector2(8, 0);
         return data;
     }
 
@@ -149,11 +245,16 @@ public static class Scenes
         "inWindowSnapshot", "MutedSnapshot", "sleepSnapshot", "LoaderSnapshot", "comicsSnapshot", "FrameTutorialSnapShot");
 
     /// <summary>
-    /// Sets the inspector references a component's scene would hold and that are still empty: each component
-    /// field gets a child object of that name holding it, art gets a blank placeholder of that name, lists and
-    /// arrays start empty. Fields set before stay as they are.
+    /// Sets the inspector references a component's scene would hold and that are still empty: each engine
+    /// component field gets a child object of that name holding it, art gets a blank placeholder of that name,
+    /// lists and arrays start empty. Fields set before, and references to the game's own scripts, stay as they are.
     /// </summary>
     public static T Wire<T>(T component) where T : Component
+    {
+        return (T)Wire((Component)component);
+    }
+
+    public static Component Wire(Component component)
     {
         for (Type t = component.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -167,24 +268,28 @@ public static class Scenes
         return component;
     }
 
+    // The game's own parts that a scene holds beside the scripts that point at them (HUD bars and panels).
+    private static readonly HashSet<Type> Widgets = new HashSet<Type> { typeof(CircleBarBehaviour), typeof(UpgradeWindowPanel) };
+
     private static object Make(Type type, string name, Transform parent)
     {
         if (type == typeof(GameObject)) return Child(parent, name);
-        if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-            return type == typeof(Transform) ? Child(parent, name).transform : Child(parent, name).AddComponent(type);
+        if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && (type.Assembly == typeof(Component).Assembly || Widgets.Contains(type)))
+            return type == typeof(Transform) ? Child(parent, name).transform : Wire(Child(parent, name).AddComponent(type));
         if (type == typeof(Sprite)) return new Sprite(name);
+        if (type == typeof(Material)) return new Material(Shader.Find(name));
         if (type == typeof(AudioClip)) return new AudioClip(name, 1f);
         if (type == typeof(AudioMixerSnapshot)) return mixer.FindSnapshot(name) ?? new AudioMixer(name, name).FindSnapshot(name);
         if (type == typeof(string)) return "";
         if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-        if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+        if (type.IsClass && type.Attributes.HasFlag(TypeAttributes.Serializable) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
         return null;
     }
 
     public static GameObject Child(Transform parent, string name)
     {
-        var go = new GameObject(name);
+        var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         return go;
     }

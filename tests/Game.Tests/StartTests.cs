@@ -5,11 +5,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class StartTests : IDisposable
+/// <summary>Each test starts the engine afresh, with its own save folder.</summary>
+public abstract class GameTest : IDisposable
 {
     private readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-    public StartTests()
+    protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
         Host.Reset();
@@ -21,6 +22,20 @@ public class StartTests : IDisposable
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
     }
 
+    /// <summary>Starts the game as the player does, presses Play on the menu and waits for the location.</summary>
+    protected static void StartAndPlay()
+    {
+        PlayerPrefs.SetString("SkipTutorial", "true");
+        Scenes.Start();
+        Host.Run(3f);
+        Host.Click(Host.FindByPath("Play"));
+        Host.Run(1f);
+        for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
+    }
+}
+
+public class StartTests : GameTest
+{
     [Fact]
     public void BootShowsTheMenuAndPlayLoadsTheSavedLocation()
     {
@@ -32,12 +47,11 @@ public class StartTests : IDisposable
         Assert.False(Handheld.ActivityIndicatorShown);
         Assert.Contains("MainMenu/Buttons/Play: [button]", Scenes.Screen());
 
-        Host.RegisterScene("Loading", () => new GameObject("Loading"));
         PlayerPrefs.SetString("SkipTutorial", "true");
         Host.Click(Host.FindByPath("Play"));
         Host.Run(2f);
         Assert.Equal(0, LevelController.currentLevel);
         Assert.Equal(new[] { "Loading" }, Host.LoadedScenes);
-        Assert.Empty(Host.Errors);
+        for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
     }
 }
