@@ -16,6 +16,11 @@ public static class Scenes
     /// <summary>Registers every scene and loads the first one, as the player does at launch.</summary>
     public static void Start()
     {
+        // The project's layers (its settings): the dog stands on Map, Stones and Spikes (the code's mask 18944).
+        LayerMask.SetLayerName(8, "Player");
+        LayerMask.SetLayerName(9, "Map");
+        LayerMask.SetLayerName(11, "Stones");
+        LayerMask.SetLayerName(14, "Spikes");
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
         Host.RegisterScene("Loading", Loading);
@@ -85,6 +90,14 @@ public static class Scenes
             upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
             upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
         }
+        var camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>().orthographic = true;
+        var follow = camera.AddComponent<FollowBehaviour>();
+        follow.isPlayerFollowObject = true;
+        var panel = game.GetComponentInChildren<ItemPanelController>(true);
+        panel.elements = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY)
+            .Select(i => Wire(Child(panel.transform, "Slot" + i).AddComponent<InventoryElement>())).ToArray();
         var frameTutorial = Child(game.transform, "FrameTutorialWindow");
         frameTutorial.SetActive(false);
         Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
@@ -161,6 +174,7 @@ public static class Scenes
         data.bgData.packagePositions = new[] { new Vector2(5, 0), new Vector2(20, 0), new Vector2(40, 0) };
         data.startPosition = new Vector2(10, 0);
         data.positionInKennel = new Vector2(8, 0);
+        data.levelRange = new Vector4(0, 10, data.Width, -data.Height);
         return data;
     }
 

@@ -290,7 +290,7 @@ namespace UnityEngine
             foreach (var b in LiveBehaviours()) if (b.enabled && !b.destroyed) Call(b, "Update");
             ResumeCoroutines(Wait.Update);
             RunInvokes();
-            foreach (var c in Live<Component>().ToList()) if (!c.destroyed) c.EngineUpdate();
+            foreach (var c in Live<Component>().Where(Ticks).ToList()) if (!c.destroyed) c.EngineUpdate();
             foreach (var b in LiveBehaviours()) if (b.enabled && !b.destroyed) Call(b, "LateUpdate");
             foreach (var b in LiveBehaviours()) if (b.enabled && !b.destroyed) Call(b, "OnGUI");
             ResumeCoroutines(Wait.EndOfFrame);
@@ -301,6 +301,17 @@ namespace UnityEngine
         public static void Run(float seconds, float dt = 1f / 30f)
         {
             for (float t = 0; t < seconds - 1e-4f && !QuitRequested; t += dt) Frame(dt);
+        }
+
+        private static readonly Dictionary<Type, bool> ticking = new Dictionary<Type, bool>();
+
+        // Whether a component's type has per-frame engine work (overrides EngineUpdate).
+        private static bool Ticks(Component c)
+        {
+            Type t = c.GetType();
+            if (!ticking.TryGetValue(t, out bool ticks))
+                ticking[t] = ticks = t.GetMethod("EngineUpdate", BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType != typeof(Component);
+            return ticks;
         }
 
         private static void RunStarts()

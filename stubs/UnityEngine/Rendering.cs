@@ -123,7 +123,9 @@ namespace UnityEngine
         internal override void EngineUpdate()
         {
             bool hasScripts = false;
-            foreach (var c in go.components) if (c is MonoBehaviour) { hasScripts = true; break; }
+            foreach (var c in go.components)
+                if (c is MonoBehaviour && (Host.FindMethod(c.GetType(), "OnBecameVisible", 0) != null || Host.FindMethod(c.GetType(), "OnBecameInvisible", 0) != null))
+                { hasScripts = true; break; }
             if (!hasScripts) { lastVisible = false; return; }
             bool wasVisible = lastVisible && lastVisibilityFrame == Time.frameCount - 1;
             bool visible = isVisible;

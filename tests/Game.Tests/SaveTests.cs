@@ -15,5 +15,32 @@ public class SaveTests : GameTest
         Assert.NotNull(db.GetParamData(SaveController.MAP_GENERATED));
         Assert.Equal(52 * 90, db.GetObjects<DBDataUBlock>(0).Count);
         Assert.Equal(MapController.MAP_WIDTH * MapController.MAP_HEIGTH, db.GetObjects<DBDataUBlock>(0).Count);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AutosaveWritesEveryTenSeconds()
+    {
+        StartAndPlay();
+        MoneyController.Instance.AddMoney(40);
+        Host.Run(11f);
+        Assert.Equal(MoneyController.Instance.Money, Singleton<DBController>.Instance.GetParamData(200).IntValue);
+    }
+
+    [Fact]
+    public void PauseSavesAndTheNextStartResumesIt()
+    {
+        StartAndPlay();
+        MoneyController.Instance.AddMoney(77);
+        int money = MoneyController.Instance.Money;
+        float x = PlayerController.Instance.transform.position.x + 3f;
+        PlayerController.Instance.transform.position = new Vector3(x, PlayerController.Instance.transform.position.y, 0f);
+        Host.ApplicationPause(true);
+
+        Host.Reset();
+        StartAndPlay();
+        Assert.Equal(money, MoneyController.Instance.Money);
+        Assert.Equal(x, PlayerController.Instance.transform.position.x, 2);
+        Assert.Empty(Host.Errors);
     }
 }
