@@ -82,6 +82,11 @@ public static class Scenes
         var dog = new GameObject("Dog");
         dog.AddComponent<Rigidbody2D>();
         dog.AddComponent<BoxCollider2D>();
+        var dogSkeleton = new Spine.Unity.SkeletonDataAsset();
+        foreach (var name in Enum.GetNames(typeof(DogAnimations)).Concat(new[] { "Run" })) dogSkeleton.AddAnimation(name, 1f);
+        var dogAnimation = Child(dog.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>();
+        dogAnimation.skeletonDataAsset = dogSkeleton;
+        dog.AddComponent<DogAnimator>().skeletonAnimation = dogAnimation;
         Wire(dog.AddComponent<DogBehaviour>());
         Wire(dog.AddComponent<PlayerController>());
         foreach (var upgrader in game.GetComponentsInChildren<UpgradeWindowPanel>(true))
@@ -297,7 +302,7 @@ public static class Scenes
         if (type == typeof(string)) return "";
         if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-        if (type.IsClass && type.Attributes.HasFlag(TypeAttributes.Serializable) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+        if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
         return null;
     }
 
@@ -313,6 +318,14 @@ public static class Scenes
     {
         var sb = new StringBuilder();
         foreach (var root in Host.RootObjects) Describe(root.transform, root.name, sb);
+        var dog = DogBehaviour.instance;
+        if (dog != null && dog.gameObject.activeInHierarchy)
+        {
+            var animation = dog.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
+            var current = animation != null && animation.state != null ? animation.state.GetCurrent(0) : null;
+            sb.AppendLine("Dog: cell (" + Mathf.RoundToInt(dog.transform.position.x) + ", " + Mathf.RoundToInt(-dog.transform.position.y)
+                + "), " + (current != null ? current.Animation.Name : "no animation"));
+        }
         return sb.ToString();
     }
 
