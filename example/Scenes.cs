@@ -45,6 +45,7 @@ public static class Scenes
         controllers.AddComponent<SaveController>();
         var levels = controllers.AddComponent<LevelController>();
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0));
+        levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
         new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
 

@@ -344,6 +344,7 @@ namespace UnityEngine
         {
             QuitRequested = true;
             foreach (var b in behaviours.Where(b => !b.destroyed && b.awoken).ToList()) Call(b, "OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
         // ---- scenes -------------------------------------------------------------------------------

@@ -43,4 +43,34 @@ public class SaveTests : GameTest
         Assert.Equal(x, PlayerController.Instance.transform.position.x, 2);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheMenusTutorialStartWipesTheSave()
+    {
+        StartAndPlay();
+        Host.ApplicationPause(true);
+        Host.Reset();
+        Scenes.Start();
+        Host.Run(3f);
+        Assert.NotNull(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));
+        Host.Click(Host.FindByPath("MainMenu/Buttons/Tutorial"));
+        Assert.Null(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));
+        Assert.Empty(Singleton<DBController>.Instance.GetObjects<DBDataUBlock>(0));
+        Assert.False(PlayerPrefs.HasKey("SkipTutorial"));
+    }
+
+    [Fact]
+    public void ClearingTheSaveFromThePausePanelQuitsWithNothingLeft()
+    {
+        StartAndPlay();
+        Host.ApplicationPause(true);
+        PausePanel.Instance.ClearDB();
+        Assert.True(Host.QuitRequested);
+        Host.Reset();
+        Assert.False(PlayerPrefs.HasKey("SkipTutorial"));
+        Scenes.Start();
+        Host.Run(3f);
+        Assert.Null(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));
+        Assert.Null(Singleton<DBController>.Instance.GetParamData(200));
+    }
 }
