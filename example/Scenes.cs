@@ -77,7 +77,7 @@ public static class Scenes
             typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(AutoEatController),
-            typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController),
+            typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
         var dog = new GameObject("Dog");
@@ -107,6 +107,7 @@ public static class Scenes
         var frameTutorial = Child(game.transform, "FrameTutorialWindow");
         frameTutorial.SetActive(false);
         Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
+        game.GetComponentInChildren<SlowDogController>(true).fadeGO.AddComponent<Image>();
         var light = game.GetComponentInChildren<LightController>(true);
         light.gameObject.AddComponent<Image>();
         light.uilightGO.AddComponent<Image>();
@@ -171,9 +172,9 @@ public static class Scenes
         var data = go.AddComponent<LocationData>();
         data.SaveID = saveId;
         data.Width = 52;
-        data.Height = 90;
+        data.Height = 30;
         data.graphicPack = Wire(Child(go.transform, "GraphicPack").AddComponent<LocationGraphicPack>());
-        data.colorPositions = new[] { 30, 60 };
+        data.colorPositions = new[] { 10, 20 };
         data.layers = new[] { "Sand", "Clay", "Rock" }
             .Select(n => new GroundLayer { type = Wire(Child(go.transform, n).AddComponent<GroundType>()) }).ToArray();
         data.bgData = Child(go.transform, "Background").AddComponent<LocationBGData>();

@@ -35,7 +35,7 @@ public class DBAchievementData : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level, EscapeSql(achievementGuid), currentStageIndex, progress, (int)status);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, EscapeSql(achievementGuid), currentStageIndex, progress, (int)status);
         }
     }
 
@@ -51,7 +51,7 @@ public class DBAchievementData : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "'{0}', {1}, {2}, {3}", EscapeSql(achievementGuid), currentStageIndex, progress, (int)status);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "'{0}', {1}, {2}, {3}", EscapeSql(achievementGuid), currentStageIndex, progress, (int)status);
         }
     }
 }

@@ -52,7 +52,7 @@ public class DBDataStone : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 PositionX,
                 PositionY,
                 Circle ? 1 : 0,
@@ -78,7 +78,7 @@ public class DBDataStone : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, '{3}', {4}, {5}, {6}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, '{3}', {4}, {5}, {6}",
                 PositionX,
                 PositionY,
                 Circle ? 1 : 0,

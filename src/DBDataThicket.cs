@@ -31,7 +31,7 @@ public class DBDataThicket : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 positionX,
                 positionY);
         }
@@ -47,7 +47,7 @@ public class DBDataThicket : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}",
                 positionX,
                 positionY);
         }

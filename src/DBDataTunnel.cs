@@ -44,7 +44,7 @@ public class DBDataTunnel : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 positionX,
                 positionY, (int) Class, NumElement);
         }
@@ -63,7 +63,7 @@ public class DBDataTunnel : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}",
                 positionX,
                 positionY, (int)Class, NumElement);
         }

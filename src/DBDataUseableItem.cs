@@ -47,7 +47,7 @@ public class DBDataUseableItem : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 PositionX,
                 PositionY,
                 EscapeSql(Guid),
@@ -70,7 +70,7 @@ public class DBDataUseableItem : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}",
                 PositionX,
                 PositionY,
                 EscapeSql(Guid),

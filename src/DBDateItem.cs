@@ -42,7 +42,7 @@ public class DBDateItem : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 PositionX,
                 PositionY,
                 EscapeSql(Guid),
@@ -64,7 +64,7 @@ public class DBDateItem : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}",
                 PositionX,
                 PositionY,
                 EscapeSql(Guid),

@@ -78,7 +78,7 @@ public class DBParametrData : DBDataAbstract
     {
         get
         {
-            return string.Format(ReadyToFillParamsStringQueryPart, level,
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level,
                 paramid,
                 FloatValue,
                 SerializedDate,
@@ -106,7 +106,7 @@ public class DBParametrData : DBDataAbstract
     {
         get
         {
-            return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, '{6}', '{7}'",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, '{6}', '{7}'",
                 paramid,
                 FloatValue,
                 SerializedDate,
@@ -127,8 +127,8 @@ public class DBParametrData : DBDataAbstract
     [Ignore]
     public string SerializedDate
     {
-        set { DateTimeValue = DateTime.Parse(value); }
+        set { DateTimeValue = DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
 
-        get { return "'" + DateTimeValue.ToString("yyyy-MM-dd HH:mm:ss") + "'"; }
+        get { return "'" + DateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'"; }
     }
 }

@@ -26,7 +26,8 @@ public class LoadingScreen : MonoBehaviour
     public Image progressBar;
 
     private bool loading;
-    private static bool sessionLoaded;
+    // Once per session: this object lives as long as the game, SceneChanger reuses it for each location.
+    private bool sessionLoaded;
     private DBController autoSaveStartedOn;
 
     public LoadingScreen()

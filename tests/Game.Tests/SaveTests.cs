@@ -13,7 +13,7 @@ public class SaveTests : GameTest
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "DB.s3db")));
         var db = Singleton<DBController>.Instance;
         Assert.NotNull(db.GetParamData(SaveController.MAP_GENERATED));
-        Assert.Equal(52 * 90, db.GetObjects<DBDataUBlock>(0).Count);
+        Assert.Equal(52 * 30, db.GetObjects<DBDataUBlock>(0).Count);
         Assert.Equal(MapController.MAP_WIDTH * MapController.MAP_HEIGTH, db.GetObjects<DBDataUBlock>(0).Count);
         Assert.Empty(Host.Errors);
     }
@@ -23,7 +23,8 @@ public class SaveTests : GameTest
     {
         StartAndPlay();
         MoneyController.Instance.AddMoney(40);
-        Host.Run(11f);
+        Host.Run(12f);
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
         Assert.Equal(MoneyController.Instance.Money, Singleton<DBController>.Instance.GetParamData(200).IntValue);
     }
 
@@ -35,7 +36,7 @@ public class SaveTests : GameTest
         int money = MoneyController.Instance.Money;
         float x = PlayerController.Instance.transform.position.x + 3f;
         PlayerController.Instance.transform.position = new Vector3(x, PlayerController.Instance.transform.position.y, 0f);
-        Host.ApplicationPause(true);
+        PauseAndSave();
 
         Host.Reset();
         StartAndPlay();
@@ -48,7 +49,7 @@ public class SaveTests : GameTest
     public void TheMenusTutorialStartWipesTheSave()
     {
         StartAndPlay();
-        Host.ApplicationPause(true);
+        PauseAndSave();
         Host.Reset();
         Scenes.Start();
         Host.Run(3f);
@@ -63,7 +64,7 @@ public class SaveTests : GameTest
     public void ClearingTheSaveFromThePausePanelQuitsWithNothingLeft()
     {
         StartAndPlay();
-        Host.ApplicationPause(true);
+        PauseAndSave();
         PausePanel.Instance.ClearDB();
         Assert.True(Host.QuitRequested);
         Host.Reset();

@@ -14,6 +14,10 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
         Host.Reset();
+        // A new process: the loader's statics start unset, as they do at launch.
+        LevelController.currentLevel = LevelController.currentMainLevel = 0;
+        LevelController.currentLevelData = null;
+        LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = false;
     }
 
     public void Dispose()
@@ -31,6 +35,13 @@ public abstract class GameTest : IDisposable
         Host.Click(Host.FindByPath("Play"));
         Host.Run(1f);
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
+    }
+
+    /// <summary>The app loses focus: the game saves, and its commit thread finishes.</summary>
+    protected static void PauseAndSave()
+    {
+        Host.ApplicationPause(true);
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
     }
 }
 

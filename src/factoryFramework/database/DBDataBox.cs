@@ -71,7 +71,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, EscapeSql(Guid), IsClosed? 1 : 0, (int)type, _inGround ? 1 : 0);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, EscapeSql(Guid), IsClosed? 1 : 0, (int)type, _inGround ? 1 : 0);
             }
         }
 
@@ -87,7 +87,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}", PositionX, PositionY, EscapeSql(Guid), IsClosed ? 1 : 0, (int)type, _inGround? 1 : 0);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}, {5}", PositionX, PositionY, EscapeSql(Guid), IsClosed ? 1 : 0, (int)type, _inGround? 1 : 0);
             }
         }
 

@@ -88,7 +88,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
             }
         }
 
@@ -104,7 +104,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}", PositionX, PositionY, (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}", PositionX, PositionY, (int)state, StartPositionX, StartPositionY, FloatValue, (int)Type);
             }
         }
     }

@@ -45,7 +45,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, positionX, positionY, (int)Class, IsOpen ? 1 : 0, Number);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, positionX, positionY, (int)Class, IsOpen ? 1 : 0, Number);
             }
         }
 
@@ -61,7 +61,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}", positionX, positionY, (int)Class, IsOpen? 1 : 0, Number);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}", positionX, positionY, (int)Class, IsOpen? 1 : 0, Number);
             }
         }
     }

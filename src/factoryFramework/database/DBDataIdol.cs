@@ -43,7 +43,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, positionX, positionY, (int)type, (int)graphicBody, (int)sideBody);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, positionX, positionY, (int)type, (int)graphicBody, (int)sideBody);
             }
         }
 
@@ -59,7 +59,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}", positionX, positionY, (int)type, (int)graphicBody, (int)sideBody);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}", positionX, positionY, (int)type, (int)graphicBody, (int)sideBody);
             }
         }
     }

@@ -44,7 +44,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, EscapeSql(Guid));
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, PositionX, PositionY, EscapeSql(Guid));
             }
         }
 
@@ -60,7 +60,7 @@ namespace factoryFramework.database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, EscapeSql(Guid));
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}'", PositionX, PositionY, EscapeSql(Guid));
             }
         }
     }

@@ -47,7 +47,7 @@ namespace Assets.Scripts.Dev.Scripts.Database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, positionX, positionY, EscapeSql(Guid),positionEndX, positionEndY);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, positionX, positionY, EscapeSql(Guid),positionEndX, positionEndY);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Assets.Scripts.Dev.Scripts.Database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}", positionX, positionY, EscapeSql(Guid), positionEndX, positionEndY);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, '{2}', {3}, {4}", positionX, positionY, EscapeSql(Guid), positionEndX, positionEndY);
             }
         }
     }

@@ -60,7 +60,7 @@ namespace Assets.Scripts.Dev.Scripts.Database
         {
             get
             {
-                return string.Format(ReadyToFillParamsStringQueryPart, level, positionX, positionY, positionStartX, positionStartY, positionEndX, positionEndY, velocityX, velocityY, ToForward ? 1: 0);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, ReadyToFillParamsStringQueryPart, level, positionX, positionY, positionStartX, positionStartY, positionEndX, positionEndY, velocityX, velocityY, ToForward ? 1: 0);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Assets.Scripts.Dev.Scripts.Database
         {
             get
             {
-                return string.Format(base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}", positionX, positionY, positionStartX, positionStartY, positionEndX, positionEndY, velocityX, velocityY,  ToForward? 1: 0);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}", positionX, positionY, positionStartX, positionStartY, positionEndX, positionEndY, velocityX, velocityY,  ToForward? 1: 0);
             }
         }
     }
