@@ -44,7 +44,9 @@ public class SQOController : Singleton<SQOController>
     /// </summary>
     public bool DBInit()
     {
-        return false;
+        if (!System.IO.Directory.Exists(Application.persistentDataPath + "/sqo")) return false;
+        db = new Sqo.Siaqodb(Application.persistentDataPath + "/sqo");
+        return true;
     }
 
 
@@ -115,7 +117,8 @@ public class SQOController : Singleton<SQOController>
 
     public int AddObject<T>(object data, bool category = false) where T : DBDataAbstract
     {
-		return 0;
+		_db.StoreObject(data);
+		return ((T)data).OID;
     }
 
 	public void DeleteObject(object obj) 

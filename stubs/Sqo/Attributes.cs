@@ -1,5 +1,5 @@
 // Stand-in for the Siaqodb object database: the field/property markers the game's data classes carry.
-// The in-memory store keeps whole objects, so these only mark members and change nothing.
+// The store keeps and writes whole objects, so these only mark members and change nothing.
 using System;
 
 namespace Sqo.Attributes

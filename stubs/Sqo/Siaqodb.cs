@@ -1,9 +1,15 @@
-// Stand-in for the Siaqodb object database: a small in-memory object store.
-// Objects are kept in one table per exact runtime type; nothing is written to disk.
+// Stand-in for the Siaqodb object database: a small object store kept in the folder given to new Siaqodb(path).
+// Objects are kept in one table per exact runtime type. Each table is one XML file in that folder (the type's
+// full name + ".xml", written by DataContractSerializer with every object tagged with its type), read when the
+// store is opened and rewritten by each StoreObject, Delete, DropType and Flush. new Siaqodb() stays in memory.
 // Query<T>() returns a snapshot of the objects stored as type T, so the ordinary
 // LINQ-to-Objects operators (Where, Count, Any, DefaultIfEmpty, First, ...) work on it.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml;
 using Sqo.Transactions;
 
 namespace Sqo
@@ -14,7 +20,7 @@ namespace Sqo
         private readonly object gate = new object();
         private bool closed;
 
-        /// <summary>Folder the database would live in; kept only for information (the store is in memory).</summary>
+        /// <summary>Folder the database lives in; null keeps it in memory.</summary>
         public string Path { get; private set; }
 
         public Siaqodb()
@@ -24,6 +30,11 @@ namespace Sqo
         public Siaqodb(string path)
         {
             Path = path;
+            if (!Directory.Exists(path)) return;
+            foreach (var file in Directory.GetFiles(path, "*.xml"))
+                using (var stream = File.OpenRead(file))
+                    foreach (var obj in (List<object>)Serializer().ReadObject(stream))
+                        StoreNow(obj);
         }
 
         /// <summary>Stores an object (once; storing the same instance again keeps a single entry).</summary>
@@ -33,14 +44,20 @@ namespace Sqo
             lock (gate)
             {
                 CheckOpen();
-                List<object> table;
-                if (!tables.TryGetValue(obj.GetType(), out table))
-                {
-                    table = new List<object>();
-                    tables.Add(obj.GetType(), table);
-                }
-                if (!ContainsReference(table, obj)) table.Add(obj);
+                StoreNow(obj);
+                Save();
             }
+        }
+
+        private void StoreNow(object obj)
+        {
+            List<object> table;
+            if (!tables.TryGetValue(obj.GetType(), out table))
+            {
+                table = new List<object>();
+                tables.Add(obj.GetType(), table);
+            }
+            if (!ContainsReference(table, obj)) table.Add(obj);
         }
 
         /// <summary>The objects stored as type T, as a snapshot taken now.</summary>
@@ -73,6 +90,7 @@ namespace Sqo
                     if (ReferenceEquals(table[i], obj))
                     {
                         table.RemoveAt(i);
+                        Save();
                         return;
                     }
                 }
@@ -105,13 +123,18 @@ namespace Sqo
             {
                 CheckOpen();
                 tables.Remove(type);
+                Save();
             }
         }
 
-        /// <summary>Nothing is buffered on the way to disk; kept for the callers.</summary>
+        /// <summary>Writes every table to the folder (each change already does).</summary>
         public void Flush()
         {
-            lock (gate) CheckOpen();
+            lock (gate)
+            {
+                CheckOpen();
+                Save();
+            }
         }
 
         /// <summary>One entry per type that currently has a table in the store.</summary>
@@ -141,6 +164,46 @@ namespace Sqo
         private void CheckOpen()
         {
             if (closed) throw new InvalidOperationException("The database is closed.");
+        }
+
+        /// <summary>Writes one file per table and removes the files of tables that are gone.</summary>
+        private void Save()
+        {
+            if (Path == null) return;
+            Directory.CreateDirectory(Path);
+            foreach (var file in Directory.GetFiles(Path, "*.xml"))
+                if (!tables.Keys.Any(t => FileOf(t) == file)) File.Delete(file);
+            foreach (var table in tables)
+                using (var stream = File.Create(FileOf(table.Key)))
+                    Serializer().WriteObject(stream, table.Value);
+        }
+
+        private string FileOf(Type type)
+        {
+            return System.IO.Path.Combine(Path, type.FullName + ".xml");
+        }
+
+        private static DataContractSerializer Serializer()
+        {
+            return new DataContractSerializer(typeof(List<object>), new DataContractSerializerSettings { DataContractResolver = new TypeNames() });
+        }
+
+        /// <summary>Tags each object with its type's full name and assembly, so any stored type reads back.</summary>
+        private sealed class TypeNames : DataContractResolver
+        {
+            public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
+            {
+                if (knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace)) return true;
+                var names = new XmlDictionary();
+                typeName = names.Add(type.FullName);
+                typeNamespace = names.Add(type.Assembly.GetName().Name);
+                return true;
+            }
+
+            public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
+            {
+                return knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null) ?? Type.GetType(typeName + ", " + typeNamespace);
+            }
         }
 
         private static bool ContainsReference(List<object> table, object obj)

@@ -65,6 +65,8 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, resource, pref cache and clock: a fresh start for a test.</summary>
         public static void Reset()
         {
+            // As the player quits: every live object is disabled and destroyed, then forgotten.
+            foreach (var go in gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) DestroyNow(go);
             foreach (var go in gameObjects.ToArray()) go.destroyed = true;
             foreach (var b in behaviours) b.destroyed = true;
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();

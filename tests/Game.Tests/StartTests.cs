@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,7 @@ public abstract class GameTest : IDisposable
         LevelController.currentLevel = LevelController.currentMainLevel = 0;
         LevelController.currentLevelData = null;
         LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = false;
+        typeof(SQLiteController).GetField("transaction", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
