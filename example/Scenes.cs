@@ -108,6 +108,7 @@ public static class Scenes
         frameTutorial.SetActive(false);
         Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
         game.GetComponentInChildren<SlowDogController>(true).fadeGO.AddComponent<Image>();
+        game.GetComponentInChildren<CollectionsWindow>(true).gameObject.SetActive(false);
         var light = game.GetComponentInChildren<LightController>(true);
         light.gameObject.AddComponent<Image>();
         light.uilightGO.AddComponent<Image>();
@@ -334,6 +335,13 @@ public static class Scenes
     private static void Describe(Transform t, string path, StringBuilder sb)
     {
         if (!t.gameObject.activeInHierarchy) return;
+        if (t.GetComponentInParent<Canvas>() == null)
+        {
+            // Only what sits on a canvas is on screen; the dog is described apart.
+            if (t.GetComponents<MonoBehaviour>().Any(IsWindow)) sb.AppendLine(path + ": [window]");
+            foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);
+            return;
+        }
         var text = t.GetComponent<Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) sb.AppendLine(path + ": \"" + text.text + "\"");
         var image = t.GetComponent<Image>();
