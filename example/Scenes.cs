@@ -45,6 +45,7 @@ public static class Scenes
         controllers.AddComponent<SaveController>();
         var levels = controllers.AddComponent<LevelController>();
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0));
+        levels.locations.Add(Location(Child(controllers.transform, "Location1"), 1));
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
         new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
@@ -131,6 +132,25 @@ public static class Scenes
         var wears = game.GetComponentInChildren<WearController>(true);
         wears.wearsPrefabsArray = new[] { Item<WearBehaviour>(prefabs.transform, "ShareWear", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b01") };
         wears.wearsPrefabsArray[0].isShareItem = true;
+        // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold; grandma and her award window.
+        var tasks = game.GetComponentInChildren<TaskLocationController>(true);
+        var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
+        tasks.datas = new[] { 0, 1 }.Select(day =>
+        {
+            var task = Child(tasks.transform, "Task" + day).AddComponent<TaskLocationData>();
+            task.day = day;
+            task.award = new[] { new AchivementAwardEntry { item = gold } };
+            typeof(AchivementAwardEntry).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(task.award[0], 50);
+            return task;
+        }).ToArray();
+        var grandmaSkeleton = new Spine.Unity.SkeletonDataAsset();
+        foreach (var name in new[] { "Idle", "Talk", "Jump" }) grandmaSkeleton.AddAnimation(name, 1f);
+        var grandma = Child(game.transform, "Grandma").AddComponent<GrandmaCharacterController>();
+        (grandma.anim = Child(grandma.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = grandmaSkeleton;
+        grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
+        var awardWindow = Child(game.transform, "QuestAwardWindow");
+        awardWindow.SetActive(false);
+        Wire(awardWindow.AddComponent<QuestAwardWindow>());
         Link(game, dog);
     }
 

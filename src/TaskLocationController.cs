@@ -295,8 +295,8 @@ public class TaskLocationController : Singleton<TaskLocationController>
 
 	/// <summary>
 	/// Takes the first entry in array order whose day exceeds the finished one, so datas needs
-	/// ascending day order to advance one step at a time; if none is larger, currentData stays
-	/// unchanged.
+	/// ascending day order to advance one step at a time; if none is larger, the chain ends and the
+	/// last task stays COMPLETED with grandma hidden.
 	/// </summary>
 	private void TryStartNewTask()
 	{
@@ -306,10 +306,10 @@ public class TaskLocationController : Singleton<TaskLocationController>
 			if (data.day > oldDayQuest)
 			{
 				currentData = data;
+				MakeAvailableTask();
 				break;
 			}
 		}
-		MakeAvailableTask();
 		if (GetStateOfCurrentTask() == TaskLocationState.COMPLETED)
 		{
 			SetActiveGrandma(false, grandmaForce);

@@ -1,0 +1,79 @@
+using System;
+using Mono.Data.Sqlite;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class TaskLocationTests : GameTest
+{
+    private static void PlayOnLocation1()
+    {
+        StartAndPlay();
+        if (LevelController.currentLevel != 1) Singleton<LevelController>.Instance.GoToLocation(1);
+        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        Assert.Equal(1, LevelController.currentMainLevel);
+    }
+
+    [Fact]
+    public void GrandmasDailyTaskIsDoneAwardedAndTheNextDaysTaskUnlocksAfterARestart()
+    {
+        PlayOnLocation1();
+        var tasks = Singleton<TaskLocationController>.Instance;
+        var grandma = GrandmaCharacterController.Instance.gameObject;
+        Assert.Equal(TaskLocationState.NOT_STARTED, tasks.GetStateOfCurrentTask());
+        Assert.True(grandma.activeSelf && tasks.stickerAvailable.activeSelf);
+
+        tasks.ShowTask();
+        Assert.Equal(TaskLocationState.STARTED, tasks.GetStateOfCurrentTask());
+        Assert.False(grandma.activeSelf);
+        tasks.OnGetTaskItem();
+        Assert.Equal(TaskLocationState.WAIT_AWARD, tasks.GetStateOfCurrentTask());
+        Assert.True(grandma.activeSelf);
+        tasks.ShowTask();
+        Assert.True(tasks.windowAward.gameObject.activeSelf);
+        int money = MoneyController.Instance.Money;
+        tasks.windowAward.TakeAward();
+        Assert.Equal(money + 50, MoneyController.Instance.Money);
+        // Day 1's task waits for tomorrow.
+        Assert.Equal(TaskLocationState.WAIT_AVAILABLE, tasks.GetStateOfCurrentTask());
+        Assert.False(grandma.activeSelf);
+        Assert.Empty(Host.Errors);
+
+        PauseAndSave();
+        var saved = Singleton<DBController>.Instance.GetParamData(5500, 1);
+        Assert.Equal((int)TaskLocationState.WAIT_AVAILABLE, saved.IntValue);
+        Assert.Equal("1", saved.StringValue);
+        Host.Reset();
+        // A day passes: the saved first-run date moves one day back.
+        using (var con = new SqliteConnection("URI=file:" + Path.Combine(Application.persistentDataPath, "DB.s3db")))
+        {
+            con.Open();
+            var cmd = con.CreateCommand();
+            cmd.CommandText = "UPDATE DBParametrData SET DateTimeValue = @d WHERE ParamID = 5500 AND level = 1";
+            var date = cmd.CreateParameter();
+            date.ParameterName = "@d";
+            date.Value = saved.DateTimeValue.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            cmd.Parameters.Add(date);
+            Assert.Equal(1, cmd.ExecuteNonQuery());
+        }
+
+        PlayOnLocation1();
+        tasks = Singleton<TaskLocationController>.Instance;
+        Assert.Equal(TaskLocationState.NOT_STARTED, tasks.GetStateOfCurrentTask());
+        Assert.True(GrandmaCharacterController.Instance.gameObject.activeSelf);
+        Assert.Equal(money + 50, MoneyController.Instance.Money);
+
+        // Day 1 is the last task: once awarded, the chain ends instead of offering it again.
+        tasks.ShowTask();
+        tasks.OnGetTaskItem();
+        tasks.ShowTask();
+        tasks.windowAward.TakeAward();
+        Assert.Equal(money + 100, MoneyController.Instance.Money);
+        Assert.Equal(TaskLocationState.COMPLETED, tasks.GetStateOfCurrentTask());
+        Assert.False(GrandmaCharacterController.Instance.gameObject.activeSelf);
+        PauseAndSave();
+        Assert.Equal("1", Singleton<DBController>.Instance.GetParamData(5500, 1).StringValue);
+        Assert.Empty(Host.Errors);
+    }
+}
