@@ -28,8 +28,9 @@ public class EnemiesController : Singleton<EnemiesController>
         Singleton<EnemiesController>.Instance = this;
     }
 
-    [ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
-    public void InitByLocation(ApplicationEvents.InitByLocation e)
+    // A location starts loading: the previous location's enemies go.
+    [ExEventHandler(typeof(ApplicationEvents.OnLoad))]
+    public void Clear(ApplicationEvents.OnLoad e)
     {
         foreach (var enemy in enemies.ToList())
         {
@@ -47,8 +48,9 @@ public class EnemiesController : Singleton<EnemiesController>
         changedRecords.Clear();
     }
 
-    [ExEventHandler(typeof(ApplicationEvents.OnLoad))]
-    public void OnLoad(ApplicationEvents.OnLoad e)
+    // The map is there: the saved enemies and hazards come back on it.
+    [ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
+    public void InitByLocation(ApplicationEvents.InitByLocation e)
     {
         foreach (var data in Singleton<DBController>.Instance.GetObjects<DBDataEnemy>(LevelController.currentLevel).ToList())
         {

@@ -9,9 +9,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using NorbeLor.Spikes;
-using NorbeLor.EnemyObject.Thicket;
-using NorbeLor.EnemyObject.Idol;
 
 public class LoadingScreen : MonoBehaviour
 {
@@ -108,9 +105,6 @@ public class LoadingScreen : MonoBehaviour
         {
             yield return Run(Singleton<ItemsController>.Instance.LoadIfPossible());
             yield return Run(Singleton<StonesController>.Instance.LoadIfPossible());
-            Try(SpikesBehaviour.Load);
-            Try(ThicketBehaviour.Load);
-            Try(IdolBehaviour.Load);
 
             if (!sessionLoaded)
             {
