@@ -77,7 +77,14 @@ public class AchievementWindowPanel : EventBehaviour
 
     private void SetAwards()
     {
-        var award = stage.award;
+        ShowAwards(stage.award, awardIcons, awardCounts);
+    }
+
+    /// <summary>
+    /// Shows each award item's icon and count; the icons and counts beyond the awards are hidden.
+    /// </summary>
+    public static void ShowAwards(AchivementAwardEntry[] award, Image[] awardIcons, Text[] awardCounts)
+    {
         for (int i = 0; i < awardIcons.Length; i++)
         {
             bool has = award != null && i < award.Length && award[i] != null && award[i].item != null;

@@ -15,24 +15,7 @@ public class QuestAwardWindow : MonoBehaviour
     public void ShowAsTask(TaskLocationData data)
     {
         task = data;
-        var award = data.award;
-        for (int i = 0; i < awardIcons.Length; i++)
-        {
-            bool has = award != null && i < award.Length && award[i] != null && award[i].item != null;
-            awardIcons[i].gameObject.SetActive(has);
-            if (i < awardCounts.Length)
-                awardCounts[i].gameObject.SetActive(has);
-            if (!has)
-                continue;
-
-            var item = award[i].item;
-            if (item is GoldAsGoods)
-                awardIcons[i].sprite = (item as GoldAsGoods).GetIcon(award[i].countSize);
-            else
-                awardIcons[i].sprite = item.GetIcon();
-            if (i < awardCounts.Length)
-                awardCounts[i].text = award[i].countSize.ToString();
-        }
+        AchievementWindowPanel.ShowAwards(data.award, awardIcons, awardCounts);
 
         gameObject.SetActive(true);
         SoundsController.instance.PlaySoundUI(AudioTypes.GET_REWARD, 0f);
