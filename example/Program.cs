@@ -33,8 +33,12 @@ public static class Program
             case "wait": Host.Run(Number(cmd[1])); return true;
             case "click": Host.Click(Target(cmd[1])); Host.Frame(); return true;
             case "down": Host.PointerDown(Target(cmd[1])); Host.Frame(); return true;
-            case "up": Host.PointerUp(Target(cmd[1])); Host.Frame(); return true;
-            case "drag": Host.Drag(Target(cmd[1]), new Vector2(Number(cmd[2]), Number(cmd[3]))); Host.Frame(); return true;
+            case "up": if (cmd.Length > 1) Host.PointerUp(Target(cmd[1])); else Host.DragRelease(); Host.Frame(); return true;
+            case "drag":
+                Host.DragBegin(Target(cmd[1]), new Vector2(Number(cmd[2]), Number(cmd[3])));
+                if (cmd.Length < 5 || cmd[4] != "hold") Host.DragRelease();
+                Host.Frame();
+                return true;
             case "pause": Host.ApplicationPause(true); return true;
             case "resume": Host.ApplicationPause(false); Host.Frame(); return true;
             case "screen": Console.Write(Scenes.Screen()); return true;

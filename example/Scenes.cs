@@ -79,23 +79,51 @@ public static class Scenes
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(AutoEatController),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
+            typeof(DustSpawner), typeof(ParamsDecreaser),
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
         var dog = new GameObject("Dog");
         dog.AddComponent<Rigidbody2D>();
-        dog.AddComponent<BoxCollider2D>();
+        var dogCollider = dog.AddComponent<BoxCollider2D>();
+        dogCollider.size = new Vector2(0.8f, 0.9f);
+        // A round collider takes over while the jetpack flies.
+        var flyCollider = dog.AddComponent<CircleCollider2D>();
+        flyCollider.radius = 0.45f;
+        flyCollider.enabled = false;
         var dogSkeleton = new Spine.Unity.SkeletonDataAsset();
         foreach (var name in Enum.GetNames(typeof(DogAnimations)).Concat(new[] { "Run" })) dogSkeleton.AddAnimation(name, 1f);
         var dogAnimation = Child(dog.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>();
         dogAnimation.skeletonDataAsset = dogSkeleton;
         dog.AddComponent<DogAnimator>().skeletonAnimation = dogAnimation;
-        Wire(dog.AddComponent<DogBehaviour>());
+        var dogBehaviour = Wire(dog.AddComponent<DogBehaviour>());
+        dogBehaviour.DigSpeed = 1.5f;
+        dogBehaviour.ClimbSpeed = 3f;
+        dogBehaviour.JumpDownForce = 150f;
+        dogBehaviour.otherCollider = dogCollider;
+        dogBehaviour.flycollider = flyCollider;
+        // Food and energy drain four times a second.
+        game.GetComponentInChildren<ParamsDecreaser>(true).frequency = 4;
+        // Falls of four cells and more hurt, more the deeper (capped at 14 cells).
+        game.GetComponentInChildren<HealthController>(true).FallDamageForCells = Enumerable.Range(0, 15).Select(i => i < 4 ? 0 : i * 5).ToArray();
         Wire(dog.AddComponent<PlayerController>());
         foreach (var upgrader in game.GetComponentsInChildren<UpgradeWindowPanel>(true))
         {
             upgrader.ValuePerUpgrade = new[] { 100, 125, 150, 175, 200 };
             upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
             upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
+        }
+        // The HUD: gold, crystals and the round bars of food, energy and health.
+        var hud = new GameObject("HUD", typeof(RectTransform));
+        hud.AddComponent<Canvas>();
+        game.GetComponentInChildren<MoneyController>(true).MoneyText.Add(Child(hud.transform, "Gold").AddComponent<Text>());
+        game.GetComponentInChildren<CrystalController>(true).CrystalText.Add(Child(hud.transform, "Crystals").AddComponent<Text>());
+        var bars = new[] { ("Food", game.GetComponentInChildren<FoodController>(true).Bar), ("Energy", game.GetComponentInChildren<EnergyController>(true).Bar),
+            ("Health", game.GetComponentInChildren<HealthController>(true).Bar) };
+        foreach (var (name, bar) in bars)
+        {
+            bar.name = name;
+            bar.transform.SetParent(hud.transform, false);
+            bar.fill.type = Image.Type.Filled;
         }
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
@@ -200,8 +228,8 @@ public static class Scenes
             .Select(n => new GroundLayer { type = Wire(Child(go.transform, n).AddComponent<GroundType>()) }).ToArray();
         data.bgData = Child(go.transform, "Background").AddComponent<LocationBGData>();
         data.bgData.packagePositions = new[] { new Vector2(5, 0), new Vector2(20, 0), new Vector2(40, 0) };
-        data.startPosition = new Vector2(10, 0);
-        data.positionInKennel = new Vector2(8, 0);
+        data.startPosition = new Vector2(10, 1);
+        data.positionInKennel = new Vector2(8, 1);
         data.levelRange = new Vector4(0, 10, data.Width, -data.Height);
         return data;
     }

@@ -174,7 +174,7 @@ public class CellPathfind : Singleton<CellPathfind> {
         if(pathfindMap == null) return;
         var old = pathfindMap[i, j] == 0;
         pathfindMap[i, j] = 0;
-        if(old && OnChangeMap != null) OnChangeMap(new IVector2(i, j));
+        if(!old && OnChangeMap != null) OnChangeMap(new IVector2(i, j));
     }
 
     public List<Vector2> GetPath(Vector2 start, Vector2 end,bool withDig,bool ignoreLimit = false) {

@@ -1198,7 +1198,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			epsilonDelta = Mathf.Abs(transform.position.y - _moveToY) > EpsilonMove;
 			bool moveToY = (up && transform.position.y < _moveToY) || (!up && transform.position.y > _moveToY);
 			move = epsilonDelta && moveToY;
-			if  ((up && _moveToY < transform.position.x) || (!up && _moveToY > transform.position.x)) {
+			if  ((up && _moveToY < transform.position.y) || (!up && _moveToY > transform.position.y)) {
 				move = false;
 			}
 

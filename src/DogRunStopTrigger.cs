@@ -22,12 +22,12 @@ public class DogRunStopTrigger : MonoBehaviour
 
     void StateOnEnd(Spine.TrackEntry trackEntry)
     {
-        if (waitRunStop && trackEntry.trackIndex.ToString() == "Scent")
+        if (waitRunStop && trackEntry.Animation.Name == "Scent")
         {
             waitRunStop = false;
             Invoke("PlayDontDig", 0.0f);
         }
-        if (trackEntry.trackIndex.ToString() == "DontDig")
+        if (trackEntry.Animation.Name == "DontDig")
             run = true;
     }
 

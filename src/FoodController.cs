@@ -18,7 +18,7 @@ public class FoodController : Singleton<FoodController>
     public float frequency = 2; //Раз в сколько убавляем 
     private const int FOOD_U_KEY_ID = 3;
     DBParametrData data;
-    public float debugModify;
+    public float debugModify = 1;
     public DogBehaviour dogBehaviour;
     public DeathContoller deathContoller;
 
@@ -158,9 +158,9 @@ public class FoodController : Singleton<FoodController>
     private float GetDigK()
     {
         if (dogBehaviour._digObject != null)
-            return Mathf.Max(1, foodDegreesByPosition[(int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10)]);
+            return Mathf.Max(1, foodDegreesByPosition[Mathf.Min((int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10), foodDegreesByPosition.Length - 1)]);
         else
-            return Mathf.Max(1, foodDegreesByPosition[(int)(Mathf.Abs(dogBehaviour.transform.position.y) / 10)]);
+            return Mathf.Max(1, foodDegreesByPosition[Mathf.Min((int)(Mathf.Abs(dogBehaviour.transform.position.y) / 10), foodDegreesByPosition.Length - 1)]);
     }
 
     void OnUpgradeFood()

@@ -209,7 +209,7 @@ public class HealthController : Singleton<HealthController>, Healthable
     public static float GetDamageForFearDig(int depth)
     {
         depth = Mathf.Abs(depth);
-        return DAMAGE_FOR_FEARDIG[depth / 10];
+        return DAMAGE_FOR_FEARDIG[Mathf.Min(depth / 10, DAMAGE_FOR_FEARDIG.Length - 1)];
     }
 
     public void AddHealth(float value)

@@ -243,6 +243,12 @@ public class MapController : Singleton<MapController>
             lid.size = new Vector2(1f, 0.1f);
             lid.offset = new Vector2(0f, 0.45f);
             topBlock.Lid = lid;
+            // The hole itself: the lid closes once the dog has left it upward.
+            GameObject hole = new GameObject("Hole");
+            hole.layer = go.layer;
+            hole.transform.SetParent(go.transform, false);
+            hole.AddComponent<BoxCollider2D>().isTrigger = true;
+            hole.AddComponent<TriggerBehaviour>().Target = go;
             block = topBlock;
         }
         else

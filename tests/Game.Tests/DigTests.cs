@@ -1,0 +1,124 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The dog on the map, driven by the joystick as the player drives it.</summary>
+public class DigTests : GameTest
+{
+    private static DogBehaviour Dog { get { return DogBehaviour.instance; } }
+
+    /// <summary>Drags the joystick by (dx, dy) screen pixels and holds it for the given seconds, then lets go.</summary>
+    private static void Hold(float dx, float dy, float seconds)
+    {
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(dx, dy));
+        Host.Run(seconds);
+        Host.DragRelease();
+        Host.Run(1f);
+    }
+
+    private static bool Dug(int x, int y) { return MapController.getBC(new Vector2(x, y)).IsEmpty; }
+
+    [Fact]
+    public void TheDogRunsBothWaysOnTheSurfaceAndInATunnel()
+    {
+        StartAndPlay();
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(200, 0));
+        Host.Run(0.5f);
+        Assert.Equal(MovementState.Run, Dog.state);
+        Host.DragRelease();
+        Host.Frame();
+        Assert.InRange(Dog.transform.position.x, 10.8f, 11.2f);
+        Hold(-200, 0, 1f);
+        Assert.InRange(Dog.transform.position.x, 8.8f, 9.2f);
+        Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
+
+        // A tunnel two cells long in the top row: the dog runs back along it.
+        Hold(0, -200, 0.5f);
+        Hold(200, 0, 1.2f);
+        Assert.Equal(11, Mathf.RoundToInt(Dog.transform.position.x));
+        Hold(-200, 0, 0.8f);
+        Assert.Equal(9, Mathf.RoundToInt(Dog.transform.position.x));
+        Assert.Equal(0, Mathf.RoundToInt(Dog.transform.position.y));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void HoldingDownKeepsDiggingAtACostAndTheDugCellsStayAfterAReload()
+    {
+        StartAndPlay();
+        float food = FoodController.Instance.Value, energy = EnergyController.Instance.Value;
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Run(0.3f);
+        Assert.Equal(MovementState.Dig, Dog.state);
+        Assert.Equal("DigDown", Dog.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+        Host.Run(0.7f);
+        Host.DragRelease();
+        Host.Run(1f);
+        Assert.Equal(-1, Mathf.RoundToInt(Dog.transform.position.y));
+        Assert.True(Dug(10, 0) && Dug(10, -1) && !Dug(10, -2));
+        Assert.True(FoodController.Instance.Value < food && EnergyController.Instance.Value < energy);
+
+        PauseAndSave();
+        Host.Reset();
+        StartAndPlay();
+        Assert.True(Dug(10, 0) && Dug(10, -1) && !Dug(10, -2));
+        Assert.Equal(-1, Mathf.RoundToInt(Dog.transform.position.y));
+        Assert.Empty(Host.Errors);
+    }
+
+    private static void AssertDownIsRefused()
+    {
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Frame();
+        Assert.Equal("DontDigDown", Dog.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+        Host.DragRelease();
+        Host.Run(1.5f);
+        Assert.False(Dug(10, 0));
+    }
+
+    [Fact]
+    public void ARefusedDigPlaysTheCantDigAnimation()
+    {
+        StartAndPlay();
+        MapController.getBC(new Vector2(10, 0)).IsDigable = false;
+        AssertDownIsRefused();
+
+        // Out of food, the dog does not dig either.
+        MapController.getBC(new Vector2(10, 0)).IsDigable = true;
+        FoodController.Instance.SetFood(0, true);
+        AssertDownIsRefused();
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheJetpackLiftsTheDogAHighFallHurtsAndTheDogJumpsIntoAHole()
+    {
+        StartAndPlay();
+        Hold(0, -200, 0.5f);
+        Assert.Equal(0, Mathf.RoundToInt(Dog.transform.position.y));
+        // Up and to the right, out of the hole: the lid closes behind the dog, which lands beside it.
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(100, 200));
+        Host.Run(1.3f);
+        Assert.Equal(MovementState.Climb, Dog.state);
+        Host.DragRelease();
+        Host.Run(1f);
+        Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
+        Assert.True(Dog.transform.position.x > 10.5f);
+        float health = HealthController.Instance._Value;
+
+        // Straight up to the ceiling of the sky, then a fall of four cells and more.
+        Hold(0, 200, 2f);
+        Assert.Equal(MovementState.Idle, Dog.state);
+        Assert.True(HealthController.Instance._Value < health - 20);
+
+        // Back over the hole; down jumps in.
+        float x = Dog.transform.position.x;
+        Hold(-200, 0, (x - 10f) / Dog.moveSpeed);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Frame();
+        Assert.Equal(MovementState.JumpDown, Dog.state);
+        Host.DragRelease();
+        Host.Run(2f);
+        Assert.Equal(0, Mathf.RoundToInt(Dog.transform.position.y));
+        Assert.Empty(Host.Errors);
+    }
+}
