@@ -42,6 +42,7 @@ public static class Program
             case "pause": Host.ApplicationPause(true); return true;
             case "resume": Host.ApplicationPause(false); Host.Frame(); return true;
             case "screen": Console.Write(Scenes.Screen()); return true;
+            case "version": Application.version = cmd[1]; return true;
             case "quit": Application.Quit(); return false;
         }
         throw new ArgumentException("unknown command: " + cmd[0]);

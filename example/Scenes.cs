@@ -286,6 +286,7 @@ public static class Scenes
         window.delayableStartObject.SetActive(false);
         window.button = Button(window.delayableStartObject.transform, "Play", window, "StartLoad");
         Button(window.delayableStartObject.transform, "Tutorial", window, "StartTutorial");
+        Button(window.delayableStartObject.transform, "SkipTutorial", window, "SkipTutorial");
         window.text = Child(menu.transform, "Text").AddComponent<Text>();
         window.flyingObjects = new GameObject[0];
         return Wire(window);

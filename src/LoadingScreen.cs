@@ -32,6 +32,27 @@ public class LoadingScreen : MonoBehaviour
         instance = this;
     }
 
+    // The scene's other scripts read the location in their Start.
+    void Awake()
+    {
+        ChooseLocation();
+    }
+
+    private static bool ChooseLocation()
+    {
+        LevelController levels = Singleton<LevelController>.Instance;
+        if (levels == null)
+            return false;
+        AbstractLocationData data = ToTutorial ? levels.FindLocation(LevelController.TUTORIAL_LEVEL) : LevelController.currentLevelData;
+        ToTutorial = false;
+        if (data == null)
+            data = levels.FindLocation(LevelController.currentLevel);
+        if (data == null)
+            return false;
+        levels.SetLocation(data);
+        return true;
+    }
+
     public void Start()
     {
         if (loading)
@@ -68,19 +89,13 @@ public class LoadingScreen : MonoBehaviour
         yield return db.InitDB();
         SetProgress(10);
 
-        LevelController levels = Singleton<LevelController>.Instance;
-        AbstractLocationData data = ToTutorial ? levels.FindLocation(LevelController.TUTORIAL_LEVEL) : LevelController.currentLevelData;
-        ToTutorial = false;
-        if (data == null)
-            data = levels.FindLocation(LevelController.currentLevel);
-        if (data == null)
+        if (!ChooseLocation())
         {
             Debug.LogError("No location data for level " + LevelController.currentLevel);
             IS_LOADING_NOW = false;
             loading = false;
             yield break;
         }
-        levels.SetLocation(data);
 
         bool tutorial = LevelController.ISTutorialStarted();
         if (!tutorial && !sessionLoaded)

@@ -58,6 +58,10 @@ public class SaveTests : GameTest
         Assert.Null(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));
         Assert.Empty(Singleton<DBController>.Instance.GetObjects<DBDataUBlock>(0));
         Assert.False(PlayerPrefs.HasKey("SkipTutorial"));
+        // The tutorial location loads, with every script of the scene reading it from its start.
+        Host.Run(2f);
+        Assert.Equal(LevelController.TUTORIAL_LEVEL, LevelController.currentLevel);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
