@@ -50,7 +50,7 @@ public class SaveTests : GameTest
     {
         StartAndPlay();
         PauseAndSave();
-        Host.Reset();
+        NewProcess();
         Scenes.Start();
         Host.Run(3f);
         Assert.NotNull(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));

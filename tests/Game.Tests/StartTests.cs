@@ -14,8 +14,13 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+        NewProcess();
+    }
+
+    /// <summary>The game quits and starts again: the engine is reset, and the loader's statics start unset, as at launch.</summary>
+    protected static void NewProcess()
+    {
         Host.Reset();
-        // A new process: the loader's statics start unset, as they do at launch.
         LevelController.currentLevel = LevelController.currentMainLevel = 0;
         LevelController.currentLevelData = null;
         LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = false;
