@@ -125,6 +125,14 @@ public static class Scenes
             bar.transform.SetParent(hud.transform, false);
             bar.fill.type = Image.Type.Filled;
         }
+        // The depth meter: a scale of the map's depth that slides with the dog, hidden on the surface.
+        var meter = Child(hud.transform, "DepthMeter");
+        var depth = meter.AddComponent<DepthMeter>();
+        depth.canvas = meter.AddComponent<CanvasGroup>();
+        depth.dogTransform = dog.transform;
+        depth.PanelHeight = 400;
+        depth.PanelHeightWithCircleOffset = 360;
+        Wire(depth).scalesTransform.sizeDelta = depth.countersTransform.sizeDelta = new Vector2(40, 900);
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>().orthographic = true;
@@ -391,6 +399,8 @@ public static class Scenes
             foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);
             return;
         }
+        var group = t.GetComponent<CanvasGroup>();
+        if (group != null && group.alpha == 0) return;
         var text = t.GetComponent<Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) sb.AppendLine(path + ": \"" + text.text + "\"");
         var image = t.GetComponent<Image>();

@@ -121,4 +121,20 @@ public class DigTests : GameTest
         Assert.Equal(0, Mathf.RoundToInt(Dog.transform.position.y));
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheDepthMeterShowsUndergroundAndFollowsTheDog()
+    {
+        StartAndPlay();
+        var meter = Object.FindObjectOfType<DepthMeter>();
+        Host.Run(1f);
+        Assert.Equal(0f, meter.canvas.alpha);
+        float surface = meter.circle.anchoredPosition.y;
+
+        Hold(0, -200, 1.6f);
+        Assert.Equal(-2, Mathf.RoundToInt(Dog.transform.position.y));
+        Assert.Equal(1f, meter.canvas.alpha);
+        Assert.True(meter.circle.anchoredPosition.y < surface);
+        Assert.Empty(Host.Errors);
+    }
 }
