@@ -44,7 +44,13 @@ public static class Scenes
         controllers.AddComponent<DBController>();
         controllers.AddComponent<SaveController>();
         var levels = controllers.AddComponent<LevelController>();
-        levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0));
+        // The first location is pre-created: its template buries a round stone and a box.
+        var template = Child(controllers.transform, "Location0Template");
+        template.SetActive(false);
+        var layout = template.AddComponent<GenerateTemplate>();
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "RoundStone").AddComponent<DropStoneBehaviour>().gameObject, x = 14, depth = 0 });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "Box").AddComponent<BoxBehaviour>().gameObject, x = 11, depth = 1 });
+        levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0, layout));
         levels.locations.Add(Location(Child(controllers.transform, "Location1"), 1));
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
@@ -162,6 +168,10 @@ public static class Scenes
         stones.stonesUnderGroundOne = Enumerable.Range(0, width).Select(i => i % 2).ToArray();
         stones.stonesUnderGroundTwo = Enumerable.Range(0, width).Select(i => (i + 1) % 2).ToArray();
         stones.stonesUnderGroundThird = new int[width];
+        // A round stone falls once the cell under it is dug, a square one stays; both on the Stones layer.
+        stones.RoundStone = Stone(prefabs.transform, "RoundStone", true);
+        stones.SquareStone = Stone(prefabs.transform, "SquareStone", false);
+        game.GetComponentInChildren<ChestController>(true).boxPrefab = Box(prefabs.transform);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = pause.gameObject.AddComponent<Animation>();
         foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);
@@ -188,6 +198,39 @@ public static class Scenes
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
         Link(game, dog);
+    }
+
+    private static GameObject Stone(Transform parent, string name, bool round)
+    {
+        var go = Child(parent, name);
+        go.layer = 11;
+        go.AddComponent<Rigidbody2D>();
+        if (round)
+        {
+            go.AddComponent<CircleCollider2D>().radius = 0.45f;
+            Wire(go.AddComponent<AudioDistanceSource>());
+            Wire(go.AddComponent<DropStoneBehaviour>());
+        }
+        else
+            Wire(go.AddComponent<SquareStoneBehaviour>());
+        return go;
+    }
+
+    // A buried box: its body holds still in the ground until dug out; a landing breaks it open.
+    private static BoxBehaviour Box(Transform parent)
+    {
+        var go = Child(parent, "Box");
+        var box = go.AddComponent<BoxBehaviour>();
+        box.rigidbody2D = go.AddComponent<Rigidbody2D>();
+        box.rigidbody2D.bodyType = RigidbodyType2D.Kinematic;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+        var trigger = Child(go.transform, "Trigger");
+        trigger.AddComponent<BoxCollider2D>().isTrigger = true;
+        box.Trigger = trigger.AddComponent<ReferedTrigger>();
+        var hint = Child(go.transform, "Hint");
+        hint.AddComponent<BoxCollider2D>().isTrigger = true;
+        (box.boxtrigger = hint.AddComponent<BoxTrigger>()).ChestBehaviour = box;
+        return Wire(box);
     }
 
     /// <summary>An item prefab: the script and the GUID the save knows it by.</summary>
@@ -224,9 +267,15 @@ public static class Scenes
         sounds.sourceUI.Add(Child(sounds.transform, "sourceUI").AddComponent<AudioSource>());
     }
 
-    public static AbstractLocationData Location(GameObject go, int saveId)
+    public static AbstractLocationData Location(GameObject go, int saveId, GenerateTemplate template = null)
     {
-        var data = go.AddComponent<LocationData>();
+        AbstractLocationData data;
+        if (template != null)
+            data = go.AddComponent<PreCreatedLocationData>();
+        else
+            data = go.AddComponent<LocationData>();
+        if (template != null)
+            ((PreCreatedLocationData)data).template = template;
         data.SaveID = saveId;
         data.Width = 52;
         data.Height = 30;
@@ -325,7 +374,8 @@ public static class Scenes
 
     /// <summary>
     /// Sets the inspector references a component's scene would hold and that are still empty: each engine
-    /// component field gets a child object of that name holding it, art gets a blank placeholder of that name,
+    /// component field gets a child object of that name holding it, art gets a blank placeholder of that name (one
+    /// for a set of sprites),
     /// lists and arrays start empty. Fields set before, and references to the game's own scripts, stay as they are.
     /// </summary>
     public static T Wire<T>(T component) where T : Component
@@ -356,6 +406,7 @@ public static class Scenes
         if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && (type.Assembly == typeof(Component).Assembly || Widgets.Contains(type)))
             return type == typeof(Transform) ? Child(parent, name).transform : Wire(Child(parent, name).AddComponent(type));
         if (type == typeof(Sprite)) return new Sprite(name);
+        if (type == typeof(Sprite[])) return new[] { new Sprite(name) };
         if (type == typeof(Material)) return new Material(Shader.Find(name));
         if (type == typeof(AudioClip)) return new AudioClip(name, 1f);
         if (type == typeof(AudioMixerSnapshot)) return mixer.FindSnapshot(name) ?? new AudioMixer(name, name).FindSnapshot(name);
@@ -383,10 +434,18 @@ public static class Scenes
         {
             var animation = dog.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
             var current = animation != null && animation.state != null ? animation.state.GetCurrent(0) : null;
-            sb.AppendLine("Dog: cell (" + Mathf.RoundToInt(dog.transform.position.x) + ", " + Mathf.RoundToInt(-dog.transform.position.y)
-                + "), " + (current != null ? current.Animation.Name : "no animation"));
+            sb.AppendLine("Dog: " + Cell(dog.transform) + ", " + (current != null ? current.Animation.Name : "no animation"));
         }
+        foreach (var stone in UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>())
+            sb.AppendLine("Stone: " + Cell(stone.transform) + (stone.isDroppped ? ", fallen" : ", in the ground"));
+        foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
+            sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();
+    }
+
+    private static string Cell(Transform t)
+    {
+        return "cell (" + Mathf.RoundToInt(t.position.x) + ", " + Mathf.RoundToInt(-t.position.y) + ")";
     }
 
     private static void Describe(Transform t, string path, StringBuilder sb)

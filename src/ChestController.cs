@@ -80,6 +80,17 @@ public class ChestController : Singleton<ChestController>
         }
     }
 
+    /// <summary>
+    /// A new box buried in the cell.
+    /// </summary>
+    public void SpawnBox(Vector2 cell)
+    {
+        BoxBehaviour box = Instantiate(boxPrefab, transform);
+        box.gameObject.SetActive(true);
+        box.Load(cell.x, cell.y, null, new DBDataBox());
+        boxes.Add(box);
+    }
+
     public void Save()
     {
         boxes.RemoveAll(b => b == null);

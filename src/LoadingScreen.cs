@@ -1,8 +1,8 @@
 /*
  * The loader of the "Loading" scene. Start loads the location LevelController holds (the tutorial
  * when ToTutorial is set): it opens the save, raises OnLoad, has MapController load or generate the
- * map, raises InitByLocation, brings back the saved objects, writes a new map in full, raises
- * OnFinishLoad and OnLevelLoad, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
+ * map, raises InitByLocation, brings back the saved objects, fills a new map from its template and
+ * writes it in full, raises OnFinishLoad and OnLevelLoad, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
  * Start runs again, in place, for every change of location.
  */
 using System;
@@ -133,6 +133,8 @@ public class LoadingScreen : MonoBehaviour
             }
         }
 
+        if (!mapSaved)
+            Try(MapController.Instance.PlaceTemplate);
         Try(Singleton<PlayerController>.Instance.Init);
         if (Singleton<CellPathfind>.Instance != null)
             Try(Singleton<CellPathfind>.Instance.Init);

@@ -188,6 +188,27 @@ public class MapController : Singleton<MapController>
         }
     }
 
+    /// <summary>
+    /// A new pre-created location: puts what its template holds into the cells.
+    /// </summary>
+    public void PlaceTemplate()
+    {
+        PreCreatedLocationData data = LevelController.currentLevelData as PreCreatedLocationData;
+        if (data == null || data.template == null)
+            return;
+        foreach (GenerateTemplate.Entry entry in data.template.entries)
+        {
+            Vector2 cell = new Vector2(entry.x, -entry.depth);
+            FilledBlockController block = getBC(cell) as FilledBlockController;
+            if (entry.prefab.GetComponent<DropStoneBehaviour>() != null || entry.prefab.GetComponent<SquareStoneBehaviour>() != null)
+                Singleton<StonesController>.Instance.SpawnStone(block, entry.prefab.GetComponent<DropStoneBehaviour>() != null, false, false, new DBDataStone());
+            else if (entry.prefab.GetComponent<BoxBehaviour>() != null)
+                Singleton<ChestController>.Instance.SpawnBox(cell);
+            else if (entry.prefab.GetComponent<ICanBeInTemplate>() != null)
+                entry.prefab.GetComponent<ICanBeInTemplate>().Spawn(cell.x, cell.y, entry.spawnParams);
+        }
+    }
+
     static DBDataUBlock NewElement(int x, int depth, BlockType type)
     {
         return new DBDataUBlock(LevelController.currentLevel)

@@ -578,6 +578,8 @@ namespace UnityEngine
 
         private static float scaledDelta;
         internal static bool inFixedStep;
+        // The system clock when the run began: the device's clock goes on from there with the frames (UnbiasedTime).
+        internal static DateTime startedUtc = DateTime.UtcNow;
 
         internal static void Advance(float dt)
         {
@@ -591,6 +593,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             time = unscaledTime = unscaledDeltaTime = scaledDelta = 0f;
+            startedUtc = DateTime.UtcNow;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -137,4 +137,60 @@ public class DigTests : GameTest
         Assert.True(meter.circle.anchoredPosition.y < surface);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void AStoneOverADugCellShakesFallsAndHurtsTheDogAndTNTBreaksAnUnbreakableOne()
+    {
+        StartAndPlay();
+        // The location's template buried a round stone in cell (14, 0); the dog digs in under it.
+        var stone = Object.FindObjectOfType<DropStoneBehaviour>();
+        Assert.Equal(new Vector3(14, 0, 0), stone.transform.position);
+        Hold(200, 0, 2.5f);
+        Hold(0, -200, 1f);
+        Hold(-200, 0, 0.5f);
+        Assert.Equal(new Vector2(14, -1), (Vector2)MapController.getBC(Dog.transform.position).Position);
+        float health = HealthController.Instance._Value;
+        Assert.False(stone.isDroppped);
+        Host.Run(2f);
+        Assert.True(stone != null && HealthController.Instance._Value >= health);
+        Host.Run(2f);
+        Assert.True(stone == null);
+        Assert.True(HealthController.Instance._Value < health);
+
+        // An unbreakable stone lands in the shaft; dynamite beside it breaks it.
+        Singleton<StonesController>.Instance.SpawnCircleStoneFree(15, 0, new DBDataStone(), null, true);
+        Host.Run(1f);
+        var unbreakable = Object.FindObjectOfType<DropStoneBehaviour>();
+        Assert.Equal(-1, Mathf.RoundToInt(unbreakable.transform.position.y));
+        var tnt = new GameObject("TNT").AddComponent<TNTBehaviour>();
+        tnt.transform.position = new Vector3(15, -1, 0);
+        tnt.Explode();
+        Host.Frame();
+        Assert.True(unbreakable == null);
+    }
+
+    [Fact]
+    public void ABuriedBoxDugOutFallsAndBreaksOpen()
+    {
+        StartAndPlay();
+        // The template buried a box in cell (11, 1). A shaft at x 10 leads beside it; one at x 12 and a
+        // cell dug from it leave the cell under the box open.
+        var box = Object.FindObjectOfType<BoxBehaviour>();
+        Hold(0, -200, 1f);
+        Hold(0, 200, 1f);
+        Hold(200, 0, 1f);
+        Hold(0, -200, 1.4f);
+        Hold(-200, 0, 0.2f);
+        Hold(200, 0, 0.3f);
+        Hold(0, 200, 1.4f);
+        Assert.True(box.closed && box.transform.position == new Vector3(11, -1, 0));
+        Hold(-200, 0, (Dog.transform.position.x - 10f) / Dog.moveSpeed);
+        Hold(0, -200, 0.1f);
+        Assert.Equal(new Vector2(10, -1), (Vector2)MapController.getBC(Dog.transform.position).Position);
+
+        Hold(200, 0, 0.2f);
+        Assert.Equal(-2, Mathf.RoundToInt(box.transform.position.y));
+        Assert.False(box.closed);
+        Assert.Empty(Host.Errors);
+    }
 }
