@@ -82,8 +82,11 @@ public class DigTests : GameTest
         MapController.getBC(new Vector2(10, 0)).IsDigable = false;
         AssertDownIsRefused();
 
-        // Out of food, the dog does not dig either.
+        // Out of energy, the dog is too sleepy to dig; out of food, it does not dig either.
         MapController.getBC(new Vector2(10, 0)).IsDigable = true;
+        EnergyController.Instance.SetEnergy(0.5f, true);
+        AssertDownIsRefused();
+        EnergyController.Instance.SetEnergy(100, true);
         FoodController.Instance.SetFood(0, true);
         AssertDownIsRefused();
         Assert.Empty(Host.Errors);
