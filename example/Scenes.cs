@@ -83,7 +83,7 @@ public static class Scenes
             typeof(DailyBonusController), typeof(FrameTutorialController), typeof(GateManager), typeof(NorbeLor.Tunnel.TunnelsController),
             typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
-            typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(AutoEatController),
+            typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
             typeof(DustSpawner), typeof(ParamsDecreaser),
         })
@@ -101,6 +101,23 @@ public static class Scenes
         var dogAnimation = Child(dog.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>();
         dogAnimation.skeletonDataAsset = dogSkeleton;
         dog.AddComponent<DogAnimator>().skeletonAnimation = dogAnimation;
+        // At home the dog eats for gold once it stands still: its eating script meets the kennel's trigger.
+        Wire(dog.AddComponent<AutoEatController>());
+        Wire(Child(dog.transform, "EatProgress").AddComponent<ProgressBarController>());
+        var kennel = Child(game.transform, "Kennel");
+        kennel.transform.position = new Vector3(8, 1, 0);
+        kennel.AddComponent<BoxCollider2D>().isTrigger = true;
+        kennel.AddComponent<ComeHomeLowEnergyTrigger>();
+        var home = Wire(kennel.AddComponent<MultipleTrigger>());
+        // The kennel's stickers (shown at the start, as the trigger holds them): eat now, or for the home price; sleep.
+        var stickers = new GameObject("KennelStickers", typeof(RectTransform));
+        stickers.AddComponent<Canvas>();
+        foreach (var name in new[] { "Eat", "Sleep" })
+        {
+            var sticker = Child(stickers.transform, name);
+            home.Animators.Add(sticker.AddComponent<KennelSticker>());
+            Button(sticker.transform, name, home, "OnClick" + name);
+        }
         var dogBehaviour = Wire(dog.AddComponent<DogBehaviour>());
         dogBehaviour.DigSpeed = 1.5f;
         dogBehaviour.ClimbSpeed = 3f;
@@ -111,7 +128,10 @@ public static class Scenes
         game.GetComponentInChildren<ParamsDecreaser>(true).frequency = 4;
         // Falls of four cells and more hurt, more the deeper (capped at 14 cells).
         game.GetComponentInChildren<HealthController>(true).FallDamageForCells = Enumerable.Range(0, 15).Select(i => i < 4 ? 0 : i * 5).ToArray();
-        Wire(dog.AddComponent<PlayerController>());
+        var player = Wire(dog.AddComponent<PlayerController>());
+        // The home-eat button: a meal for the home price; the sticker's animator hides it once the bowl is full.
+        var eatSticker = stickers.transform.Find("Eat");
+        Button(eatSticker, "HomeEat", player, "HomeEat", eatSticker.gameObject.AddComponent<Animator>());
         foreach (var upgrader in game.GetComponentsInChildren<UpgradeWindowPanel>(true))
         {
             upgrader.ValuePerUpgrade = new[] { 100, 125, 150, 175, 200 };
@@ -131,6 +151,9 @@ public static class Scenes
             bar.transform.SetParent(hud.transform, false);
             bar.fill.type = Image.Type.Filled;
         }
+        var noGold = Child(hud.transform, "NoGoldCloud");
+        noGold.SetActive(false);
+        Wire(noGold.AddComponent<NoGoldCloudBehaviour>());
         // The depth meter: a scale of the map's depth that slides with the dog, hidden on the surface.
         var meter = Child(hud.transform, "DepthMeter");
         var depth = meter.AddComponent<DepthMeter>();
@@ -172,6 +195,10 @@ public static class Scenes
         stones.RoundStone = Stone(prefabs.transform, "RoundStone", true);
         stones.SquareStone = Stone(prefabs.transform, "SquareStone", false);
         game.GetComponentInChildren<ChestController>(true).boxPrefab = Box(prefabs.transform);
+        // The price the dog pays flies up from it.
+        var moneyAnimation = Child(prefabs.transform, "MoneyAnimation");
+        Child(moneyAnimation.transform, "Text").AddComponent<TextMesh>();
+        game.GetComponentInChildren<MoneyController>(true).moneyAnimation = moneyAnimation;
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = pause.gameObject.AddComponent<Animation>();
         foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);
@@ -197,7 +224,7 @@ public static class Scenes
         var awardWindow = Child(game.transform, "QuestAwardWindow");
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
-        Link(game, dog);
+        Link(game, dog, hud);
     }
 
     private static GameObject Stone(Transform parent, string name, bool round)
@@ -349,12 +376,12 @@ public static class Scenes
         return Wire(window);
     }
 
-    public static Button Button(Transform parent, string name, UnityEngine.Object target, string method)
+    public static Button Button(Transform parent, string name, UnityEngine.Object target, string method, object argument = null)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         var button = go.AddComponent<Button>();
-        button.onClick.AddPersistentListener(target, method);
+        button.onClick.AddPersistentListener(target, method, argument);
         var label = new GameObject("Label", typeof(RectTransform));
         label.transform.SetParent(go.transform, false);
         label.AddComponent<Text>().text = name;

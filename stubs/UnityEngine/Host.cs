@@ -32,6 +32,9 @@ namespace UnityEngine
         /// <summary>Whether Application.Quit was called.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        // While the player quits, objects go without the messages of the contacts they end.
+        internal static bool Quitting;
+
         /// <summary>The scenes loaded now, by name, in load order.</summary>
         public static readonly List<string> LoadedScenes = new List<string>();
 
@@ -65,8 +68,10 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, resource, pref cache and clock: a fresh start for a test.</summary>
         public static void Reset()
         {
-            // As the player quits: every live object is disabled and destroyed, then forgotten.
+            // As the player quits: every live object is disabled and destroyed (with no physics messages), then forgotten.
+            Quitting = true;
             foreach (var go in gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) DestroyNow(go);
+            Quitting = false;
             foreach (var go in gameObjects.ToArray()) go.destroyed = true;
             foreach (var b in behaviours) b.destroyed = true;
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();

@@ -488,7 +488,7 @@ namespace UnityEngine
         {
             var ending = contacts.Where(p => which(p.Value)).OrderBy(p => p.Key).ToList();
             foreach (var p in ending) contacts.Remove(p.Key);
-            foreach (var p in ending) Send(p.Value, "Exit");
+            if (!Host.Quitting) foreach (var p in ending) Send(p.Value, "Exit");
         }
 
         // ---- queries ------------------------------------------------------------------------------

@@ -6,15 +6,6 @@ public class DigTests : GameTest
 {
     private static DogBehaviour Dog { get { return DogBehaviour.instance; } }
 
-    /// <summary>Drags the joystick by (dx, dy) screen pixels and holds it for the given seconds, then lets go.</summary>
-    private static void Hold(float dx, float dy, float seconds)
-    {
-        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(dx, dy));
-        Host.Run(seconds);
-        Host.DragRelease();
-        Host.Run(1f);
-    }
-
     private static bool Dug(int x, int y) { return MapController.getBC(new Vector2(x, y)).IsEmpty; }
 
     [Fact]

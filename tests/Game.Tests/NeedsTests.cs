@@ -41,4 +41,33 @@ public class NeedsTests : GameTest
         Assert.InRange(Fill("Food"), 0.39f, 0.4f);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void AtTheKennelIdlingAndTheHomeEatButtonBuyFoodForGoldOrShowTheNoGoldCloud()
+    {
+        StartAndPlay();
+        var food = FoodController.Instance;
+        var money = MoneyController.Instance;
+        food.SetFood(20, true);
+        money.AddMoney(-money.Money);
+        // Standing still at home without gold: the no-gold cloud.
+        Hold(-200, 0, 1f);
+        Assert.True(AutoEatController.Instance.triggered);
+        Host.Run(2f);
+        Assert.True(InterfaceController.instance.noGoldCloud.gameObject.activeSelf);
+        Assert.InRange(food.Value, 19.5f, 20f);
+
+        // The home-eat button sells food at the home price, for what gold there is.
+        money.AddMoney(50);
+        Host.Click(Host.FindByPath("HomeEat"));
+        Assert.Equal(0, money.Money);
+        Assert.InRange(food.Value, 20f, 20.5f);
+
+        // With gold, the idle dog eats until its bowl is full.
+        money.AddMoney(500);
+        Host.Run(8f);
+        Assert.True(food.Value > 95);
+        Assert.Equal(200, money.Money);
+        Assert.Empty(Host.Errors);
+    }
 }

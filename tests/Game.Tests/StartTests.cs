@@ -44,6 +44,15 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
     }
 
+    /// <summary>Drags the dog's joystick by (dx, dy) screen pixels and holds it for the given seconds, then lets go.</summary>
+    protected static void Hold(float dx, float dy, float seconds)
+    {
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(dx, dy));
+        Host.Run(seconds);
+        Host.DragRelease();
+        Host.Run(1f);
+    }
+
     /// <summary>The app loses focus: the game saves, and its commit thread finishes.</summary>
     protected static void PauseAndSave()
     {
