@@ -199,6 +199,35 @@ public static class Scenes
         var moneyAnimation = Child(prefabs.transform, "MoneyAnimation");
         Child(moneyAnimation.transform, "Text").AddComponent<TextMesh>();
         game.GetComponentInChildren<MoneyController>(true).moneyAnimation = moneyAnimation;
+        // The sleep screen: the Zzz (standing, or in the kennel), the time until the energy is full, and the
+        // energy buttons: the free bonus, an ad, crystals (for the energy item's share).
+        var sleepScreen = new GameObject("SleepScreen", typeof(RectTransform));
+        sleepScreen.AddComponent<Canvas>();
+        var sleep = game.GetComponentInChildren<SleepController>(true);
+        sleep.sleepGO = Label(sleepScreen.transform, "Zzz");
+        sleep.houseSleepGO = Label(sleepScreen.transform, "KennelZzz");
+        var timer = Child(sleepScreen.transform, "SleepTimer");
+        timer.SetActive(false);
+        (game.GetComponentInChildren<EnergyController>(true).timer = timer.AddComponent<SleepTimer>()).timer = Child(timer.transform, "Time").AddComponent<Text>();
+        var energyItem = Item<EnergyBehaviour>(prefabs.transform, "EnergyDrink", "9a4e2f61-3c7d-4b5a-8e1f-6d2c7b9a0e14");
+        energyItem.EnergyRegenPercent = 0.5f;
+        sleep.energyButtons = new[] { "FreeEnergy", "AdEnergy", "CrystalEnergy" }.Select(name =>
+        {
+            var go = Child(sleepScreen.transform, name);
+            go.SetActive(false);
+            var buy = go.AddComponent<SleepEnergyBuyButton>();
+            buy.canBeFree = name == "FreeEnergy";
+            buy.canShowAD = name == "AdEnergy";
+            buy.item = energyItem;
+            buy.cristalCount = 5;
+            // The hide clip ends by switching the button off.
+            buy.animation = go.AddComponent<Animation>();
+            buy.animation.AddClip(Clip("universalShow", 0.3f, null), "universalShow");
+            buy.animation.AddClip(Clip("universalHide", 0.3f, "Disable"), "universalHide");
+            go.AddComponent<Disabler>().go = go;
+            Button(go.transform, name, buy, "OnClick");
+            return Wire(buy);
+        }).ToArray();
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = pause.gameObject.AddComponent<Animation>();
         foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);
@@ -374,6 +403,15 @@ public static class Scenes
         window.text = Child(menu.transform, "Text").AddComponent<Text>();
         window.flyingObjects = new GameObject[0];
         return Wire(window);
+    }
+
+    /// <summary>A hidden object that shows its name as a text when shown.</summary>
+    public static GameObject Label(Transform parent, string name)
+    {
+        var go = Child(parent, name);
+        go.SetActive(false);
+        go.AddComponent<Text>().text = name;
+        return go;
     }
 
     public static Button Button(Transform parent, string name, UnityEngine.Object target, string method, object argument = null)

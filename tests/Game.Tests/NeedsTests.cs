@@ -70,4 +70,50 @@ public class NeedsTests : GameTest
         Assert.Equal(200, money.Money);
         Assert.Empty(Host.Errors);
     }
+
+    private static string Text(string path) { return Host.FindByPath(path).GetComponent<Text>().text; }
+
+    [Fact]
+    public void AtNoEnergyTheDogSleepsItsEnergyComesBackAndTheSleepScreensButtonsWakeIt()
+    {
+        StartAndPlay();
+        var energy = EnergyController.Instance;
+        var sleep = SleepController.Instance;
+        energy.SetEnergy(0.5f, true);
+        Hold(200, 0, 0.3f);
+        Assert.True(sleep.IsSleeping && !sleep.IsSleepingHouse);
+        Assert.Contains("SleepScreen/Zzz", Scenes.Screen());
+        string left = Text("SleepScreen/SleepTimer/Time");
+        float before = energy.Value;
+        Host.Run(2f);
+        Assert.True(energy.Value > before);
+        Assert.NotEqual(left, Text("SleepScreen/SleepTimer/Time"));
+
+        // The free bonus, once: a full bar, and the dog wakes; a drag does not put it back to sleep.
+        Host.Click(Host.FindByPath("SleepScreen/FreeEnergy/FreeEnergy"));
+        Assert.False(sleep.IsSleeping);
+        Assert.True(energy.Value >= 99);
+        Assert.False(energy.CanGetBonus());
+
+        // In the kennel, from its sticker: the dog sleeps there; the ad refills the bar and wakes it.
+        Hold(-200, 0, 1f);
+        energy.SetEnergy(10, true);
+        Host.Click(Host.FindByPath("KennelStickers/Sleep/Sleep"));
+        Assert.True(sleep.IsSleepingHouse);
+        Assert.Contains("SleepScreen/KennelZzz", Scenes.Screen());
+        Host.Click(Host.FindByPath("SleepScreen/AdEnergy/AdEnergy"));
+        Host.Run(1f);
+        Assert.False(sleep.IsSleeping);
+        Assert.True(energy.Value >= 99);
+
+        // Crystals buy the energy item's share.
+        energy.SetEnergy(0.5f, true);
+        Hold(-200, 0, 0.1f);
+        Assert.True(sleep.IsSleeping);
+        Host.Click(Host.FindByPath("SleepScreen/CrystalEnergy/CrystalEnergy"));
+        Assert.Equal(1, CrystalController.Instance.Crystals);
+        Assert.InRange(energy.Value, 50f, 51f);
+        Assert.False(sleep.IsSleeping);
+        Assert.Empty(Host.Errors);
+    }
 }
