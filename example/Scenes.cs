@@ -85,7 +85,7 @@ public static class Scenes
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
-            typeof(DustSpawner), typeof(ParamsDecreaser),
+            typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController),
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
         var dog = new GameObject("Dog");
@@ -128,6 +128,21 @@ public static class Scenes
         game.GetComponentInChildren<ParamsDecreaser>(true).frequency = 4;
         // Falls of four cells and more hurt, more the deeper (capped at 14 cells).
         game.GetComponentInChildren<HealthController>(true).FallDamageForCells = Enumerable.Range(0, 15).Select(i => i < 4 ? 0 : i * 5).ToArray();
+        // Death's stickers at the kennel: revive now (its price, or free) and the time left until the dog revives;
+        // the heal screen plays over the kennel meanwhile.
+        var death = game.GetComponentInChildren<DeathContoller>(true);
+        death.RevivePrice = new[] { 2, 3, 4 };
+        death.Button = Sticker(stickers.transform, "Revive");
+        death.Button.animation.AddClip(Clip("RespButtonBlink", 0.5f, null), "RespButtonBlink");
+        Button(death.Button.transform, "Revive", death, "RestoreButtonClick");
+        death.respCost = Child(death.Button.transform, "Cost").AddComponent<Text>();
+        death.timerResp = Sticker(stickers.transform, "ReviveTimer");
+        death.TimeText = Child(death.timerResp.transform, "Time").AddComponent<Text>();
+        var healSkeleton = new Spine.Unity.SkeletonDataAsset();
+        foreach (var name in new[] { "in", "Idol", "Action", "Out" }) healSkeleton.AddAnimation(name, 1f);
+        var heal = game.GetComponentInChildren<HealScreenController>(true);
+        heal.anim.skeletonDataAsset = healSkeleton;
+        heal.gameObject.SetActive(false);
         var player = Wire(dog.AddComponent<PlayerController>());
         // The home-eat button: a meal for the home price; the sticker's animator hides it once the bowl is full.
         var eatSticker = stickers.transform.Find("Eat");
@@ -403,6 +418,18 @@ public static class Scenes
         window.text = Child(menu.transform, "Text").AddComponent<Text>();
         window.flyingObjects = new GameObject[0];
         return Wire(window);
+    }
+
+    // A kennel sticker that starts hidden, with its show and hide clips.
+    private static KennelSticker Sticker(Transform parent, string name)
+    {
+        var go = Child(parent, name);
+        go.SetActive(false);
+        var sticker = go.AddComponent<KennelSticker>();
+        sticker.animation = go.AddComponent<Animation>();
+        sticker.animation.AddClip(Clip("universalShow", 0.3f, null), "universalShow");
+        sticker.animation.AddClip(Clip("universalHide", 0.3f, null), "universalHide");
+        return sticker;
     }
 
     /// <summary>A hidden object that shows its name as a text when shown.</summary>

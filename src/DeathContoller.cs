@@ -267,6 +267,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
     public void RestoreButtonClick()
     {
+        InstantRessurect();
     }
     public void Revive()
     {

@@ -100,6 +100,9 @@ public class EnergyController : Singleton<EnergyController>
 
     public void OnClicBonusButton()
     {
+        AddEnergy(Upgrader.GetMaxValue() * 100f, false);
+        OnAddBonus();
+        Singleton<SleepController>.Instance.WakeUp();
     }
 
     public float GetSecondsForTimer()

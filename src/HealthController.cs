@@ -201,9 +201,13 @@ public class HealthController : Singleton<HealthController>, Healthable
         return Bar.Value <= 0.1f;
     }
 
-    [Obsolete("https://tracker.example/projects/1/todos/1")]
+    /// <summary>
+    /// A flight at full boost hits the ceiling: it hurts as the highest fall does, unless a buff spares the dog.
+    /// </summary>
     public void DamageForBoostFlyStop()
     {
+        if (FallDamageForCells.Length > 0 && Singleton<BuffController>.Instance.CanDamageByStopFly())
+            AddHealth(-FallDamageForCells[FallDamageForCells.Length - 1]);
     }
 
     public static float GetDamageForFearDig(int depth)

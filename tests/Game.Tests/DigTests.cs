@@ -104,6 +104,11 @@ public class DigTests : GameTest
         Assert.Equal(MovementState.Idle, Dog.state);
         Assert.True(HealthController.Instance._Value < health - 20);
 
+        // A flight at full boost into a ceiling hurts as the highest fall does.
+        HealthController.Instance.SetHealth(100, true);
+        HealthController.Instance.DamageForBoostFlyStop();
+        Assert.Equal(30, HealthController.Instance._Value, 3);
+
         // Back over the hole; down jumps in.
         float x = Dog.transform.position.x;
         Hold(-200, 0, (x - 10f) / Dog.moveSpeed);

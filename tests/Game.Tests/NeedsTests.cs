@@ -5,6 +5,8 @@ using Xunit;
 /// <summary>The dog's needs: the stats, their bars, their rules.</summary>
 public class NeedsTests : GameTest
 {
+    private static DogBehaviour Dog { get { return DogBehaviour.instance; } }
+
     private static float Fill(string bar) { return Host.FindByPath("HUD/" + bar + "/fill").GetComponent<Image>().fillAmount; }
 
     [Fact]
@@ -114,6 +116,34 @@ public class NeedsTests : GameTest
         Assert.Equal(1, CrystalController.Instance.Crystals);
         Assert.InRange(energy.Value, 50f, 51f);
         Assert.False(sleep.IsSleeping);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AtZeroHealthTheDogDiesToTheKennelAndRevivesForCrystalsFreeTheFirstTime()
+    {
+        StartAndPlay();
+        Hold(200, 0, 0.5f);
+        HealthController.Instance.AddHealth(-200);
+        Assert.False(DeathContoller.Instance.IsAlive);
+        Host.Run(6f);
+        Assert.Equal(8, Mathf.RoundToInt(Dog.transform.position.x));
+        string left = Text("KennelStickers/ReviveTimer/Time");
+        Host.Run(2f);
+        Assert.NotEqual(left, Text("KennelStickers/ReviveTimer/Time"));
+
+        Host.Click(Host.FindByPath("KennelStickers/Revive/Revive"));
+        Assert.True(DeathContoller.Instance.IsAlive);
+        Assert.Equal(6, CrystalController.Instance.Crystals);
+
+        // The next revive costs crystals, by the time left.
+        Host.Run(1f);
+        HealthController.Instance.AddHealth(-200);
+        Host.Run(6f);
+        Assert.Equal("2", Text("KennelStickers/Revive/Cost"));
+        Host.Click(Host.FindByPath("KennelStickers/Revive/Revive"));
+        Assert.True(DeathContoller.Instance.IsAlive);
+        Assert.Equal(4, CrystalController.Instance.Crystals);
         Assert.Empty(Host.Errors);
     }
 }
