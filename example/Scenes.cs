@@ -153,13 +153,13 @@ public static class Scenes
             upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
             upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
         }
-        // The HUD: gold, crystals and the round bars of food, energy and health.
+        // The HUD: gold, crystals and the round bars of food, energy, health and courage (the fear bar).
         var hud = new GameObject("HUD", typeof(RectTransform));
         hud.AddComponent<Canvas>();
         game.GetComponentInChildren<MoneyController>(true).MoneyText.Add(Child(hud.transform, "Gold").AddComponent<Text>());
         game.GetComponentInChildren<CrystalController>(true).CrystalText.Add(Child(hud.transform, "Crystals").AddComponent<Text>());
         var bars = new[] { ("Food", game.GetComponentInChildren<FoodController>(true).Bar), ("Energy", game.GetComponentInChildren<EnergyController>(true).Bar),
-            ("Health", game.GetComponentInChildren<HealthController>(true).Bar) };
+            ("Health", game.GetComponentInChildren<HealthController>(true).Bar), ("Fear", game.GetComponentInChildren<ScareController>(true).Bar) };
         foreach (var (name, bar) in bars)
         {
             bar.name = name;

@@ -146,4 +146,29 @@ public class NeedsTests : GameTest
         Assert.Equal(4, CrystalController.Instance.Crystals);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void ALowStatSlowsTheDogAndFearGrowsWithDepthAndFallsNearALight()
+    {
+        StartAndPlay();
+        FoodController.Instance.SetFood(0, true);
+        Hold(200, 0, 1f);
+        Assert.True(SlowDogController.IsSlowDog());
+        Assert.InRange(Dog.transform.position.x, 11f, 11.6f);
+        FoodController.Instance.SetFood(100, true);
+        Hold(200, 0, 1f);
+        Assert.InRange(Dog.transform.position.x, 12.8f, 13.6f);
+
+        Assert.Equal(1f, ScareController.Instance.GetScare());
+        Hold(0, -200, 1.4f);
+        Assert.Equal(-2, Mathf.RoundToInt(Dog.transform.position.y));
+        float scared = ScareController.Instance.GetScare();
+        Assert.True(scared < 1f);
+        Assert.True(Fill("Fear") < 1f);
+        var torch = new GameObject("Torch").AddComponent<LighterBehaviour>();
+        torch.transform.position = Dog.transform.position + Vector3.right;
+        Host.Run(1f);
+        Assert.True(ScareController.Instance.GetScare() > scared);
+        Assert.Empty(Host.Errors);
+    }
 }
