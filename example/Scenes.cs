@@ -50,6 +50,14 @@ public static class Scenes
         var layout = template.AddComponent<GenerateTemplate>();
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "RoundStone").AddComponent<DropStoneBehaviour>().gameObject, x = 14, depth = 0 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "Box").AddComponent<BoxBehaviour>().gameObject, x = 11, depth = 1 });
+        // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
+        var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
+        treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
+        treasure.icon = new Sprite("OldCoin");
+        treasure.price = 40;
+        Resources.Register("Items/0/OldCoin", treasure);
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 2 });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 3 });
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0, layout));
         levels.locations.Add(Location(Child(controllers.transform, "Location1"), 1));
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
@@ -149,17 +157,18 @@ public static class Scenes
         Button(eatSticker, "HomeEat", player, "HomeEat", eatSticker.gameObject.AddComponent<Animator>());
         foreach (var upgrader in game.GetComponentsInChildren<UpgradeWindowPanel>(true))
         {
-            upgrader.ValuePerUpgrade = new[] { 100, 125, 150, 175, 200 };
+            // The bag holds items; the other stats count in points.
+            upgrader.ValuePerUpgrade = upgrader.GetComponentInParent<BagController>() != null ? new[] { 10, 15, 20, 25, 30 } : new[] { 100, 125, 150, 175, 200 };
             upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
             upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
         }
-        // The HUD: gold, crystals and the round bars of food, energy, health and courage (the fear bar).
+        // The HUD: gold, crystals and the round bars of food, energy, health, courage (the fear bar) and the bag.
         var hud = new GameObject("HUD", typeof(RectTransform));
         hud.AddComponent<Canvas>();
         game.GetComponentInChildren<MoneyController>(true).MoneyText.Add(Child(hud.transform, "Gold").AddComponent<Text>());
         game.GetComponentInChildren<CrystalController>(true).CrystalText.Add(Child(hud.transform, "Crystals").AddComponent<Text>());
         var bars = new[] { ("Food", game.GetComponentInChildren<FoodController>(true).Bar), ("Energy", game.GetComponentInChildren<EnergyController>(true).Bar),
-            ("Health", game.GetComponentInChildren<HealthController>(true).Bar), ("Fear", game.GetComponentInChildren<ScareController>(true).Bar) };
+            ("Health", game.GetComponentInChildren<HealthController>(true).Bar), ("Fear", game.GetComponentInChildren<ScareController>(true).Bar), ("Bag", game.GetComponentInChildren<BagController>(true).BagBar) };
         foreach (var (name, bar) in bars)
         {
             bar.name = name;
@@ -209,7 +218,29 @@ public static class Scenes
         // A round stone falls once the cell under it is dug, a square one stays; both on the Stones layer.
         stones.RoundStone = Stone(prefabs.transform, "RoundStone", true);
         stones.SquareStone = Stone(prefabs.transform, "SquareStone", false);
+        // The full-bag sign that pops up over the bag bar.
+        var stats = game.GetComponentInChildren<StatsController>(true);
+        var bagSign = Child(stats.transform, "BagAnim");
+        bagSign.SetActive(false);
+        stats.BagAnimlist.Add(bagSign.AddComponent<Animator>());
         game.GetComponentInChildren<ChestController>(true).boxPrefab = Box(prefabs.transform);
+        // The item that a location's item data is shown as: picked up, it flies to the bag (the "Action" event in
+        // the middle of its sprite's clip starts the flight).
+        var items = game.GetComponentInChildren<ItemsController>(true);
+        items.ResourcesFolder = "Items/{0}";
+        // Items out of the light fade away, and back in.
+        items.hideByLightAnim = Clip("HideByLight", 0.3f, null);
+        items.showByLightAnim = Clip("ShowByLight", 0.3f, null);
+        items.UniversalItem = Item<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
+        items.UniversalItem.setItemLayerWhenDig = true;
+        items.UniversalItem.gameObject.AddComponent<Rigidbody2D>();
+        items.UniversalItem.gameObject.AddComponent<BoxCollider2D>();
+        var fly = items.UniversalItem.Animation = items.UniversalItem.SpriteRenderer.gameObject.AddComponent<Animation>();
+        var flyClip = Clip("GetItemAnim", 1f, null);
+        flyClip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "Action" });
+        fly.AddClip(flyClip, "GetItemAnim");
+        items.UniversalItem.PickupTrigger.AddComponent<BoxCollider2D>().isTrigger = true;
+        items.UniversalItem.PickupTrigger.AddComponent<ItemPickupTrigger>().Item = items.UniversalItem;
         // The price the dog pays flies up from it.
         var moneyAnimation = Child(prefabs.transform, "MoneyAnimation");
         Child(moneyAnimation.transform, "Text").AddComponent<TextMesh>();

@@ -81,8 +81,9 @@ public class ItemsController : Singleton<ItemsController>
         return Items;
     }
 
-    [ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
-    public void InitByLocation(ApplicationEvents.InitByLocation e)
+    // At OnLoad, so the bag, loaded then, finds its items by GUID.
+    [ExEventHandler(typeof(ApplicationEvents.OnLoad))]
+    public void InitByLocation(ApplicationEvents.OnLoad e)
     {
         items.AddRange(Resources.LoadAll<LocationItemData>(string.Format(ResourcesFolder, LevelController.currentMainLevel)));
     }
