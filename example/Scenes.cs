@@ -16,11 +16,15 @@ public static class Scenes
     /// <summary>Registers every scene and loads the first one, as the player does at launch.</summary>
     public static void Start()
     {
-        // The project's layers (its settings): the dog stands on Map, Stones and Spikes (the code's mask 18944).
+        // The project's layers (its settings): the dog (Player) stands on Map, Stones and Spikes (the code's mask 18944).
         LayerMask.SetLayerName(8, "Player");
         LayerMask.SetLayerName(9, "Map");
         LayerMask.SetLayerName(11, "Stones");
         LayerMask.SetLayerName(14, "Spikes");
+        // Items lying about or carried neither push the dog nor set off the triggers of the default layer.
+        LayerMask.SetLayerName(10, "Items");
+        Physics2D.IgnoreLayerCollision(8, 10);
+        Physics2D.IgnoreLayerCollision(0, 10);
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
         Host.RegisterScene("Loading", Loading);
@@ -97,6 +101,7 @@ public static class Scenes
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
         var dog = new GameObject("Dog");
+        dog.layer = 8;
         dog.AddComponent<Rigidbody2D>();
         var dogCollider = dog.AddComponent<BoxCollider2D>();
         dogCollider.size = new Vector2(0.8f, 0.9f);
@@ -178,6 +183,22 @@ public static class Scenes
         var noGold = Child(hud.transform, "NoGoldCloud");
         noGold.SetActive(false);
         Wire(noGold.AddComponent<NoGoldCloudBehaviour>());
+        // The seller on the surface: standing in front of him fills the sell bar, then the bag is sold for gold.
+        var seller = Child(game.transform, "Seller");
+        // Placed one cell right: the trigger's start moves it one cell left.
+        seller.transform.position = new Vector3(5, 1, 0);
+        seller.AddComponent<BoxCollider2D>().isTrigger = true;
+        var trash = seller.AddComponent<TrashTrigger>();
+        seller.AddComponent<TrashButtonTrigger>();
+        var sellBar = Child(hud.transform, "SellBar");
+        trash.progressBar = sellBar.AddComponent<ProgressBarController>();
+        trash.progressBar.progressBar = sellBar;
+        trash.progressBar.waitTime = 2f;
+        trash.progressBar.action = new UnityEngine.Events.UnityEvent();
+        trash.progressBar.action.AddPersistentListener(trash, "StartSell");
+        (trash.progressBar.progressBarImage = Child(sellBar.transform, "fill").AddComponent<Image>()).type = Image.Type.Filled;
+        Wire(trash.progressBar);
+        dog.GetComponent<AutoEatController>().progressBar = dog.GetComponentInChildren<ProgressBarController>(true);
         // The depth meter: a scale of the map's depth that slides with the dog, hidden on the surface.
         var meter = Child(hud.transform, "DepthMeter");
         var depth = meter.AddComponent<DepthMeter>();
@@ -233,6 +254,8 @@ public static class Scenes
         items.showByLightAnim = Clip("ShowByLight", 0.3f, null);
         items.UniversalItem = Item<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
         items.UniversalItem.setItemLayerWhenDig = true;
+        items.UniversalItem.gameObject.layer = 10;
+        Child(items.UniversalItem.SellAnimationCost.transform, "Text").AddComponent<TextMesh>();
         items.UniversalItem.gameObject.AddComponent<Rigidbody2D>();
         items.UniversalItem.gameObject.AddComponent<BoxCollider2D>();
         var fly = items.UniversalItem.Animation = items.UniversalItem.SpriteRenderer.gameObject.AddComponent<Animation>();
@@ -274,6 +297,11 @@ public static class Scenes
             Button(go.transform, name, buy, "OnClick");
             return Wire(buy);
         }).ToArray();
+        // The pooled world button (its types' settings come with the windows).
+        var worldButton = Child(prefabs.transform, "WorldButton").AddComponent<WorldButton>();
+        worldButton.animation = worldButton.gameObject.AddComponent<Animation>();
+        worldButton.animation.AddClip(Clip("WorldButtonShow", 0.3f, "OnEndTrigger"), "WorldButtonShow");
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = pause.gameObject.AddComponent<Animation>();
         foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);

@@ -34,4 +34,18 @@ public class ItemsTests : GameTest
         Assert.Equal(10, BagController.Instance._itemsInBag.Count);
         Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
     }
+
+    [Fact]
+    public void StandingAtTheSellerFillsTheSellBarThenSellsTheBagForGoldByPrice()
+    {
+        StartAndPlay();
+        for (int i = 0; i < 2; i++) BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
+        Hold(-200, 0, 3f);
+        Assert.True(Host.FindByPath("HUD/SellBar").activeSelf);
+        Assert.Equal(2, BagController.Instance._itemsInBag.Count);
+        Host.Run(8f);
+        Assert.Empty(BagController.Instance._itemsInBag);
+        Assert.Equal(500 + 2 * 40, MoneyController.Instance.Money);
+        Assert.Empty(Host.Errors);
+    }
 }
