@@ -48,4 +48,28 @@ public class ItemsTests : GameTest
         Assert.Equal(500 + 2 * 40, MoneyController.Instance.Money);
         Assert.Empty(Host.Errors);
     }
+
+    private static string Text(string path) { return Host.FindByPath(path).GetComponent<UnityEngine.UI.Text>().text; }
+
+    [Fact]
+    public void GoldAndCrystalsCountUpOnTheHudAndKeepTheirBalancesOverAReload()
+    {
+        StartAndPlay();
+        MoneyController.Instance.AddMoney(100);
+        CrystalController.Instance.AddCrystals(3);
+        Host.Frame();
+        int shown = int.Parse(Text("HUD/Gold"));
+        Assert.InRange(shown, 500, 599);
+        Host.Run(3f);
+        Assert.Equal("600", Text("HUD/Gold"));
+        Assert.Equal("9", Text("HUD/Crystals"));
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Equal(600, MoneyController.Instance.Money);
+        Assert.Equal(9, CrystalController.Instance.Crystals);
+        Assert.Equal("600", Text("HUD/Gold"));
+        Assert.Empty(Host.Errors);
+    }
 }
