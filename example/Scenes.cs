@@ -258,10 +258,9 @@ public static class Scenes
         Child(items.UniversalItem.SellAnimationCost.transform, "Text").AddComponent<TextMesh>();
         items.UniversalItem.gameObject.AddComponent<Rigidbody2D>();
         items.UniversalItem.gameObject.AddComponent<BoxCollider2D>();
-        var fly = items.UniversalItem.Animation = items.UniversalItem.SpriteRenderer.gameObject.AddComponent<Animation>();
         var flyClip = Clip("GetItemAnim", 1f, null);
         flyClip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "Action" });
-        fly.AddClip(flyClip, "GetItemAnim");
+        items.UniversalItem.Animation = Clips(items.UniversalItem.SpriteRenderer.gameObject, flyClip);
         items.UniversalItem.PickupTrigger.AddComponent<BoxCollider2D>().isTrigger = true;
         items.UniversalItem.PickupTrigger.AddComponent<ItemPickupTrigger>().Item = items.UniversalItem;
         // The price the dog pays flies up from it.
@@ -290,21 +289,17 @@ public static class Scenes
             buy.item = energyItem;
             buy.cristalCount = 5;
             // The hide clip ends by switching the button off.
-            buy.animation = go.AddComponent<Animation>();
-            buy.animation.AddClip(Clip("universalShow", 0.3f, null), "universalShow");
-            buy.animation.AddClip(Clip("universalHide", 0.3f, "Disable"), "universalHide");
+            buy.animation = Clips(go, Clip("universalShow", 0.3f, null), Clip("universalHide", 0.3f, "Disable"));
             go.AddComponent<Disabler>().go = go;
             Button(go.transform, name, buy, "OnClick");
             return Wire(buy);
         }).ToArray();
         // The pooled world button (its types' settings come with the windows).
         var worldButton = Child(prefabs.transform, "WorldButton").AddComponent<WorldButton>();
-        worldButton.animation = worldButton.gameObject.AddComponent<Animation>();
-        worldButton.animation.AddClip(Clip("WorldButtonShow", 0.3f, "OnEndTrigger"), "WorldButtonShow");
+        worldButton.animation = Clips(worldButton.gameObject, Clip("WorldButtonShow", 0.3f, "OnEndTrigger"));
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         var pause = game.GetComponentInChildren<PausePanel>(true);
-        pause.anim = pause.gameObject.AddComponent<Animation>();
-        foreach (var clip in new[] { "Show", "Hide", "InfoShow", "HideInfo" }) pause.anim.AddClip(Clip(clip, 0.3f, null), clip);
+        pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         var wears = game.GetComponentInChildren<WearController>(true);
         wears.wearsPrefabsArray = new[] { Item<WearBehaviour>(prefabs.transform, "ShareWear", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b01") };
         wears.wearsPrefabsArray[0].isShareItem = true;
@@ -401,11 +396,13 @@ public static class Scenes
     {
         AbstractLocationData data;
         if (template != null)
-            data = go.AddComponent<PreCreatedLocationData>();
+        {
+            var preCreated = go.AddComponent<PreCreatedLocationData>();
+            preCreated.template = template;
+            data = preCreated;
+        }
         else
             data = go.AddComponent<LocationData>();
-        if (template != null)
-            ((PreCreatedLocationData)data).template = template;
         data.SaveID = saveId;
         data.Width = 52;
         data.Height = 30;
@@ -428,11 +425,8 @@ public static class Scenes
         menu.AddComponent<Canvas>();
         var window = menu.AddComponent<MainMenuWindow>();
         window.enabled = false;
-        window.anim = menu.AddComponent<Animation>();
+        window.anim = Clips(menu, Clip("MainWindowShow", 1f, "Idle"), Clip("MainWindowIdle", 2f, null, true), Clip("MainWindowHide", 0.5f, "OnCloseAnimFinish"));
         window.anim.playAutomatically = false;
-        window.anim.AddClip(Clip("MainWindowShow", 1f, "Idle"), "MainWindowShow");
-        window.anim.AddClip(Clip("MainWindowIdle", 2f, null, true), "MainWindowIdle");
-        window.anim.AddClip(Clip("MainWindowHide", 0.5f, "OnCloseAnimFinish"), "MainWindowHide");
 
         var man = Child(menu.transform, "Man");
         window.manAnimation = man.AddComponent<Animator>();
@@ -485,9 +479,7 @@ public static class Scenes
         var go = Child(parent, name);
         go.SetActive(false);
         var sticker = go.AddComponent<KennelSticker>();
-        sticker.animation = go.AddComponent<Animation>();
-        sticker.animation.AddClip(Clip("universalShow", 0.3f, null), "universalShow");
-        sticker.animation.AddClip(Clip("universalHide", 0.3f, null), "universalHide");
+        sticker.animation = Clips(go, Clip("universalShow", 0.3f, null), Clip("universalHide", 0.3f, null));
         return sticker;
     }
 
@@ -518,6 +510,14 @@ public static class Scenes
         var clip = new AnimationClip { name = name, length = length, isLooping = loop };
         if (endEvent != null) clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
         return clip;
+    }
+
+    /// <summary>A legacy Animation on go that holds the clips, each under its own name.</summary>
+    public static Animation Clips(GameObject go, params AnimationClip[] clips)
+    {
+        var animation = go.AddComponent<Animation>();
+        foreach (var clip in clips) animation.AddClip(clip, clip.name);
+        return animation;
     }
 
     private static readonly AudioMixer mixer = new AudioMixer("Master", "inGameSnapshot", "inGameSlowSnapshot",

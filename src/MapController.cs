@@ -200,12 +200,14 @@ public class MapController : Singleton<MapController>
         {
             Vector2 cell = new Vector2(entry.x, -entry.depth);
             FilledBlockController block = getBC(cell) as FilledBlockController;
-            if (entry.prefab.GetComponent<DropStoneBehaviour>() != null || entry.prefab.GetComponent<SquareStoneBehaviour>() != null)
-                Singleton<StonesController>.Instance.SpawnStone(block, entry.prefab.GetComponent<DropStoneBehaviour>() != null, false, false, new DBDataStone());
+            bool round = entry.prefab.GetComponent<DropStoneBehaviour>() != null;
+            ICanBeInTemplate placed = entry.prefab.GetComponent<ICanBeInTemplate>();
+            if (round || entry.prefab.GetComponent<SquareStoneBehaviour>() != null)
+                Singleton<StonesController>.Instance.SpawnStone(block, round, false, false, new DBDataStone());
             else if (entry.prefab.GetComponent<BoxBehaviour>() != null)
                 Singleton<ChestController>.Instance.SpawnBox(cell);
-            else if (entry.prefab.GetComponent<ICanBeInTemplate>() != null)
-                entry.prefab.GetComponent<ICanBeInTemplate>().Spawn(cell.x, cell.y, entry.spawnParams);
+            else if (placed != null)
+                placed.Spawn(cell.x, cell.y, entry.spawnParams);
         }
     }
 

@@ -45,10 +45,7 @@ public class SleepEnergyBuyButton : MonoBehaviour
         }
         if (freeMode)
         {
-            Singleton<EnergyController>.Instance.AddEnergy(Singleton<EnergyController>.Instance.Upgrader.GetMaxValue() * 100f,
-                                                           false);
-            Singleton<EnergyController>.Instance.OnAddBonus();
-            Singleton<SleepController>.Instance.WakeUp();
+            Singleton<EnergyController>.Instance.OnClicBonusButton();
                 // Runs Init again so the button shows whether a further bonus is available.
                 Init();
             return;

@@ -4,8 +4,6 @@ using Xunit;
 /// <summary>The dog on the map, driven by the joystick as the player drives it.</summary>
 public class DigTests : GameTest
 {
-    private static DogBehaviour Dog { get { return DogBehaviour.instance; } }
-
     private static bool Dug(int x, int y) { return MapController.getBC(new Vector2(x, y)).IsEmpty; }
 
     [Fact]

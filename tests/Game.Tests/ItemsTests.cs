@@ -49,8 +49,6 @@ public class ItemsTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    private static string Text(string path) { return Host.FindByPath(path).GetComponent<UnityEngine.UI.Text>().text; }
-
     [Fact]
     public void GoldAndCrystalsCountUpOnTheHudAndKeepTheirBalancesOverAReload()
     {

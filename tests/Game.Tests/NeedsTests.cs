@@ -5,8 +5,6 @@ using Xunit;
 /// <summary>The dog's needs: the stats, their bars, their rules.</summary>
 public class NeedsTests : GameTest
 {
-    private static DogBehaviour Dog { get { return DogBehaviour.instance; } }
-
     private static float Fill(string bar) { return Host.FindByPath("HUD/" + bar + "/fill").GetComponent<Image>().fillAmount; }
 
     [Fact]
@@ -72,8 +70,6 @@ public class NeedsTests : GameTest
         Assert.Equal(200, money.Money);
         Assert.Empty(Host.Errors);
     }
-
-    private static string Text(string path) { return Host.FindByPath(path).GetComponent<Text>().text; }
 
     [Fact]
     public void AtNoEnergyTheDogSleepsItsEnergyComesBackAndTheSleepScreensButtonsWakeIt()

@@ -44,6 +44,11 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
     }
 
+    protected static DogBehaviour Dog { get { return DogBehaviour.instance; } }
+
+    /// <summary>The text shown by the UI object at path.</summary>
+    protected static string Text(string path) { return Host.FindByPath(path).GetComponent<UnityEngine.UI.Text>().text; }
+
     /// <summary>Drags the dog's joystick by (dx, dy) screen pixels and holds it for the given seconds, then lets go.</summary>
     protected static void Hold(float dx, float dy, float seconds)
     {
