@@ -31,7 +31,11 @@ public static class Program
         switch (cmd[0])
         {
             case "wait": Host.Run(Number(cmd[1])); return true;
-            case "click": Host.Click(Target(cmd[1])); Host.Frame(); return true;
+            case "click":
+                if (cmd.Length > 2) Host.Click(Target(cmd[1]), Camera.main.WorldToScreenPoint(Target(cmd[2]).transform.position));
+                else Host.Click(Target(cmd[1]));
+                Host.Frame();
+                return true;
             case "down": Host.PointerDown(Target(cmd[1])); Host.Frame(); return true;
             case "up": if (cmd.Length > 1) Host.PointerUp(Target(cmd[1])); else Host.DragRelease(); Host.Frame(); return true;
             case "drag":

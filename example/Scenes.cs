@@ -62,7 +62,30 @@ public static class Scenes
         Resources.Register("Items/0/OldCoin", treasure);
         layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 2 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 3 });
+        // The items of the inventory and the shop, in a Resources folder: potions of health, food and energy, a beacon,
+        // dynamite; each with its price. Location 0 starts with some in the inventory and the chest.
+        var catalogue = Child(controllers.transform, "Inventory");
+        catalogue.SetActive(false);
+        var health = Item<HPBehaviour>(catalogue.transform, "HealthPotion", "5d1f0c3a-7b2e-4c6d-9a8f-1e2d3c4b5a61");
+        health.HPRegen = 30;
+        var food = Item<FoodBehaviour>(catalogue.transform, "FoodPotion", "6e2a1d4b-8c3f-4d7e-0b9a-2f3e4d5c6b72");
+        food.HealthRegen = 30;
+        var energy = Item<EnergyBehaviour>(catalogue.transform, "EnergyDrink", "9a4e2f61-3c7d-4b5a-8e1f-6d2c7b9a0e14");
+        energy.EnergyRegenPercent = 0.5f;
+        var tnt = Item<TNTBehaviour>(catalogue.transform, "TNT", "7f3b2e5c-9d4a-4e8f-1c0b-3a4f5e6d7c83");
+        var beacon = Beacon(catalogue.transform);
+        foreach (var (item, cost, currency) in new (AbstractItem, int, BuyAbleItem.CurrencyType)[] { (health, 50, BuyAbleItem.CurrencyType.Gold),
+            (food, 40, BuyAbleItem.CurrencyType.Gold), (energy, 60, BuyAbleItem.CurrencyType.Gold), (tnt, 3, BuyAbleItem.CurrencyType.Crystal), (beacon, 100, BuyAbleItem.CurrencyType.Gold) })
+        {
+            var price = Wire(item.gameObject.AddComponent<BuyAbleItem>());
+            price.Cost = cost;
+            price.Currency = currency;
+            item.GetIcon().name = item.name;
+            Resources.Register("Inventory/" + item.name, item.gameObject);
+        }
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0, layout));
+        levels.locations[0].defaultItemsInventory = new[] { new ItemData(health, 1), new ItemData(tnt, 1), new ItemData(beacon, 1) };
+        levels.locations[0].defaultItemsChest = new[] { new ItemData(food, 1), new ItemData(energy, 1) };
         levels.locations.Add(Location(Child(controllers.transform, "Location1"), 1));
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
@@ -81,13 +104,18 @@ public static class Scenes
     {
         Wire(new GameObject("LoadingScreen").AddComponent<LoadingScreen>());
         var game = new GameObject("Game");
+        // The inventory reads its items' folder as it wakes.
+        var inventory = Child(game.transform, "InventoryItemsController");
+        inventory.SetActive(false);
+        Wire(inventory.AddComponent<InventoryItemsController>()).resourcePath = "Inventory";
+        inventory.SetActive(true);
         var map = Child(game.transform, "Map");
         Wire(map.AddComponent<Map>());
         Wire(game.AddComponent<MapController>());
         foreach (var type in new[]
         {
             typeof(CellPathfind), typeof(ItemsController), typeof(StonesController), typeof(EnemiesController),
-            typeof(ChestController), typeof(UseableItemController), typeof(BagController), typeof(InventoryItemsController),
+            typeof(ChestController), typeof(UseableItemController), typeof(BagController),
             typeof(MoneyController), typeof(CrystalController), typeof(EnergyController), typeof(FoodController),
             typeof(HealthController), typeof(SleepController), typeof(DeathContoller), typeof(BuffController),
             typeof(ScareController), typeof(SpecialActionsController), typeof(TaskLocationController), typeof(PortalController),
@@ -212,9 +240,30 @@ public static class Scenes
         camera.AddComponent<Camera>().orthographic = true;
         var follow = camera.AddComponent<FollowBehaviour>();
         follow.isPlayerFollowObject = true;
+        // The inventory ring, opened by a tap on the dog: a slot's button uses its item; its clips end by calling the panel.
         var panel = game.GetComponentInChildren<ItemPanelController>(true);
-        panel.elements = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY)
-            .Select(i => Wire(Child(panel.transform, "Slot" + i).AddComponent<InventoryElement>())).ToArray();
+        panel.transform.SetParent(hud.transform, false);
+        panel.mainUICanvas = hud.GetComponent<Canvas>();
+        panel.animator = panel.gameObject.AddComponent<Animator>();
+        panel.CircleLayoutGroup = panel.gameObject.AddComponent<CircleLayoutGroup>();
+        var ring = new RuntimeAnimatorController();
+        ring.AddState("Hidden", null);
+        ring.AddState("CommonUIShowAnimation", Clip("CommonUIShowAnimation", 0.3f, "EndOpenAnim"));
+        ring.AddState("Shown", null);
+        ring.AddState("CommonUIHideAnimation", Clip("CommonUIHideAnimation", 0.3f, "EndCloseAnim"));
+        ring.AddTransition(null, "Show", "CommonUIShowAnimation");
+        ring.AddTransition("CommonUIShowAnimation", null, "Shown");
+        panel.animator.runtimeAnimatorController = ring;
+        // The game slows down while the ring is open; the ring plays on in real time.
+        panel.animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+        panel.elements = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY).Select(i =>
+        {
+            var slot = Wire(Child(panel.transform, "Slot" + i).AddComponent<InventoryElement>());
+            slot.slotNumber = i;
+            slot.blockedObjects = new[] { Label(slot.transform, "Locked") };
+            Button(slot.transform, "Use", panel, "OnClick", slot);
+            return slot;
+        }).ToArray();
         var frameTutorial = Child(game.transform, "FrameTutorialWindow");
         frameTutorial.SetActive(false);
         Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
@@ -277,8 +326,7 @@ public static class Scenes
         var timer = Child(sleepScreen.transform, "SleepTimer");
         timer.SetActive(false);
         (game.GetComponentInChildren<EnergyController>(true).timer = timer.AddComponent<SleepTimer>()).timer = Child(timer.transform, "Time").AddComponent<Text>();
-        var energyItem = Item<EnergyBehaviour>(prefabs.transform, "EnergyDrink", "9a4e2f61-3c7d-4b5a-8e1f-6d2c7b9a0e14");
-        energyItem.EnergyRegenPercent = 0.5f;
+        var energyItem = Resources.Load<GameObject>("Inventory/EnergyDrink").GetComponent<EnergyBehaviour>();
         sleep.energyButtons = new[] { "FreeEnergy", "AdEnergy", "CrystalEnergy" }.Select(name =>
         {
             var go = Child(sleepScreen.transform, name);
@@ -323,6 +371,19 @@ public static class Scenes
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
         Link(game, dog, hud);
+    }
+
+    // A beacon: placed from the inventory it stands with its flag; by it, the dog sees the sign to take it back.
+    private static BeaconBehaviour Beacon(Transform parent)
+    {
+        var beacon = Item<BeaconBehaviour>(parent, "Beacon", "8a4c3f6d-0e5b-4f9a-2d1c-4b5a6f7e8d94");
+        beacon.flag.AddComponent<Image>();
+        Wire(beacon.flag.AddComponent<BeaconFlagBehaviour>()).Parent = beacon.gameObject;
+        beacon.button.gameObject.SetActive(false);
+        beacon.trigger.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        beacon.trigger.GetComponent<BoxCollider2D>().size = new Vector2(3, 1);
+        beacon.trigger.target = beacon;
+        return beacon;
     }
 
     private static GameObject Stone(Transform parent, string name, bool round)
@@ -549,7 +610,8 @@ public static class Scenes
     }
 
     // The game's own parts that a scene holds beside the scripts that point at them (HUD bars and panels).
-    private static readonly HashSet<Type> Widgets = new HashSet<Type> { typeof(CircleBarBehaviour), typeof(UpgradeWindowPanel) };
+    private static readonly HashSet<Type> Widgets = new HashSet<Type> { typeof(CircleBarBehaviour), typeof(UpgradeWindowPanel),
+        typeof(ReturnToBagButtonBehaviour), typeof(ReturnButtonTrigger) };
 
     private static object Make(Type type, string name, Transform parent)
     {
@@ -589,6 +651,10 @@ public static class Scenes
         }
         foreach (var stone in UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>())
             sb.AppendLine("Stone: " + Cell(stone.transform) + (stone.isDroppped ? ", fallen" : ", in the ground"));
+        foreach (var beacon in UnityEngine.Object.FindObjectsOfType<BeaconBehaviour>())
+            sb.AppendLine("Beacon: " + Cell(beacon.transform) + (beacon.button.gameObject.activeSelf ? ", its take-back sign shown" : ""));
+        foreach (var tnt in UnityEngine.Object.FindObjectsOfType<TNTBehaviour>())
+            sb.AppendLine("TNT: " + Cell(tnt.transform) + ", fuse burning");
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();
@@ -614,6 +680,7 @@ public static class Scenes
         var text = t.GetComponent<Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) sb.AppendLine(path + ": \"" + text.text + "\"");
         var image = t.GetComponent<Image>();
+        if (image != null && image.enabled && image.type != Image.Type.Filled && image.sprite != null) sb.AppendLine(path + ": image " + image.sprite.name);
         if (image != null && image.enabled && image.type == Image.Type.Filled) sb.AppendLine(path + ": fill " + image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null && toggle.enabled) sb.AppendLine(path + ": " + (toggle.isOn ? "on" : "off"));

@@ -428,6 +428,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
     public void SetItemToChestSlot(AbstractItem item, int slot)
     {
+        chestChanged = true;
         if (item == null)
         {
             if (chestItems.ContainsKey(slot))

@@ -86,6 +86,9 @@ namespace UnityEngine
 
         public float speed { get { return speedField; } set { speedField = value; } }
 
+        /// <summary>UnscaledTime: the Animator runs on real time, on while the game is slowed or stopped.</summary>
+        public AnimatorUpdateMode updateMode { get; set; }
+
         /// <summary>Plays a state; a state already current goes on from its time.</summary>
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 
@@ -138,7 +141,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            if (controller != null) Advance(Time.deltaTime * speedField);
+            if (controller != null) Advance((updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speedField);
         }
 
         private void Rebind()
@@ -191,6 +194,8 @@ namespace UnityEngine
             if (exit != null && stateTime >= length && controller.HasState(exit.to)) Enter(exit.to);
         }
     }
+
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {

@@ -70,4 +70,76 @@ public class ItemsTests : GameTest
         Assert.Equal("600", Text("HUD/Gold"));
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TappingTheDogOpensTheRingWhoseHealthPotionHealsUndergroundButNotAboveIt()
+    {
+        StartAndPlay();
+        var panel = InventoryItemsController.Instance.itemPanelController;
+        HealthController.Instance.SetHealth(50, true);
+        Tap(Dog.transform.position);
+        Assert.True(panel.IsOpened());
+        Assert.Equal("HealthPotion", Host.FindByPath("HUD/ItemPanelController/Slot0/icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        // Above ground the potion is refused and the ring stays open.
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot0/Use"));
+        Host.Run(1f);
+        Assert.InRange(HealthController.Instance._Value, 50, 55);
+        Tap(Dog.transform.position);
+        Assert.False(panel.IsOpened());
+
+        Hold(0, -200, 0.5f);
+        Tap(Dog.transform.position);
+        float before = HealthController.Instance._Value;
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot0/Use"));
+        Host.Run(1f);
+        Assert.InRange(HealthController.Instance._Value - before, 30, 35);
+        Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(0));
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ABeaconPlacedFromTheRingStaysOverAReloadAndATapTakesItBack()
+    {
+        StartAndPlay();
+        Hold(0, -200, 0.5f);
+        Tap(Dog.transform.position);
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot2/Use"));
+        Host.Run(1f);
+        Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(2));
+        var placed = Assert.Single(UseableItemController.Instance.GetBeaconsList()).transform.position;
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        var beacon = Assert.Single(UseableItemController.Instance.GetBeaconsList());
+        Assert.Equal(placed, beacon.transform.position);
+        // The dog digs a cell aside and stands by it: the take-back sign shows, and a tap on the beacon puts it in the
+        // first free slot.
+        Hold(-200, 0, 0.5f);
+        Assert.True(beacon.button.gameObject.activeSelf);
+        Tap(beacon.transform.position);
+        Assert.Empty(UseableItemController.Instance.GetBeaconsList());
+        Assert.IsType<BeaconBehaviour>(InventoryItemsController.Instance.inventoryItems[2].item);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DynamiteFromTheRingBlastsTheCellsAroundItAfterItsFuse()
+    {
+        StartAndPlay();
+        Hold(0, -200, 0.5f);
+        Tap(Dog.transform.position);
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot1/Use"));
+        Host.Run(0.5f);
+        var tnt = Object.FindObjectOfType<TNTBehaviour>();
+        int x = Mathf.RoundToInt(tnt.transform.position.x);
+        Assert.False(MapController.getBC(new Vector2(x - 1, -1)).IsEmpty);
+        Hold(0, 200, 1f);
+        Host.Run(3f);
+        Assert.Null(Object.FindObjectOfType<TNTBehaviour>());
+        for (int dx = -1; dx <= 1; dx++)
+            Assert.True(MapController.getBC(new Vector2(x + dx, -1)).IsEmpty);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -58,6 +58,13 @@ public abstract class GameTest : IDisposable
         Host.Run(1f);
     }
 
+    /// <summary>A tap on the screen over the world point (over the dog, it opens the inventory ring).</summary>
+    protected static void Tap(Vector3 world)
+    {
+        Host.Click(Host.FindByPath("TouchBehaviour"), Camera.main.WorldToScreenPoint(world));
+        Host.Run(0.5f);
+    }
+
     /// <summary>The app loses focus: the game saves, and its commit thread finishes.</summary>
     protected static void PauseAndSave()
     {
