@@ -14,6 +14,8 @@ public static class Program
             Console.Error.WriteLine("usage: dotnet run --project example -- SCRIPT");
             return 2;
         }
+        // One seed: a script plays out the same on every run.
+        UnityEngine.Random.InitState(1);
         Scenes.Start();
         foreach (string raw in File.ReadAllLines(args[0]))
         {
@@ -41,6 +43,12 @@ public static class Program
             case "drag":
                 Host.DragBegin(Target(cmd[1]), new Vector2(Number(cmd[2]), Number(cmd[3])));
                 if (cmd.Length < 5 || cmd[4] != "hold") Host.DragRelease();
+                Host.Frame();
+                return true;
+            case "drop":
+                Host.DropTarget = Target(cmd[2]);
+                Host.Drag(Target(cmd[1]), new Vector2(10, 10));
+                Host.DropTarget = null;
                 Host.Frame();
                 return true;
             case "pause": Host.ApplicationPause(true); return true;

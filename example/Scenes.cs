@@ -301,17 +301,19 @@ public static class Scenes
         // Items out of the light fade away, and back in.
         items.hideByLightAnim = Clip("HideByLight", 0.3f, null);
         items.showByLightAnim = Clip("ShowByLight", 0.3f, null);
-        items.UniversalItem = Item<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
-        items.UniversalItem.setItemLayerWhenDig = true;
-        items.UniversalItem.gameObject.layer = 10;
-        Child(items.UniversalItem.SellAnimationCost.transform, "Text").AddComponent<TextMesh>();
-        items.UniversalItem.gameObject.AddComponent<Rigidbody2D>();
-        items.UniversalItem.gameObject.AddComponent<BoxCollider2D>();
-        var flyClip = Clip("GetItemAnim", 1f, null);
-        flyClip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "Action" });
-        items.UniversalItem.Animation = Clips(items.UniversalItem.SpriteRenderer.gameObject, flyClip);
-        items.UniversalItem.PickupTrigger.AddComponent<BoxCollider2D>().isTrigger = true;
-        items.UniversalItem.PickupTrigger.AddComponent<ItemPickupTrigger>().Item = items.UniversalItem;
+        items.UniversalItem = Pickup(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
+        // The inventory's items lying loose, and the crystal and the roll ball that are picked up as such.
+        items.UseableItemBehaviour = Pickup(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
+        var crystals = Item<CrystalsAsGoods>(prefabs.transform, "Crystals", "4c8d2a7e-1f3b-4e9c-8a5d-6b0e2f4a1c95");
+        crystals.money = 1;
+        items.crystalPrefab = game.GetComponentInChildren<InventoryItemsController>(true).crystalAsGood = Pickup(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
+        items.crystalPrefab.isCrystalItem = true;
+        items.crystalPrefab.useableItem = crystals;
+        items.rollBallPrefab = Pickup(prefabs.transform, "RollBall", "2d7f5e3a-4b2c-4a9f-8e6d-7c3b1f9a2d27");
+        items.rollBallPrefab.isRollBallItem = true;
+        items.rollBallPrefab.useableItem = Item<BallAsGood>(prefabs.transform, "Ball", "5e9a6f4b-5c3d-4b0a-9f7e-8d4c2a0b3e38");
+        // An opened box throws out eight crystals.
+        game.GetComponentInChildren<UseableItemController>(true).boxLoots = new[] { new UseableItemController.BoxLoot { items = new AbstractItem[] { crystals }, minCount = 8, maxCount = 8 } };
         // The price the dog pays flies up from it.
         var moneyAnimation = Child(prefabs.transform, "MoneyAnimation");
         Child(moneyAnimation.transform, "Text").AddComponent<TextMesh>();
@@ -346,6 +348,8 @@ public static class Scenes
         var worldButton = Child(prefabs.transform, "WorldButton").AddComponent<WorldButton>();
         worldButton.animation = Clips(worldButton.gameObject, Clip("WorldButtonShow", 0.3f, "OnEndTrigger"));
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
+        worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
+        ChestWindow(game, prefabs.transform);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         var wears = game.GetComponentInChildren<WearController>(true);
@@ -354,6 +358,10 @@ public static class Scenes
         // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold; grandma and her award window.
         var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
+        // Gold lying loose, picked up as such.
+        var goldPile = game.GetComponentInChildren<InventoryItemsController>(true).GoldAsGood = Pickup(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
+        goldPile.isGoldItem = true;
+        goldPile.useableItem = gold;
         tasks.datas = new[] { 0, 1 }.Select(day =>
         {
             var task = Child(tasks.transform, "Task" + day).AddComponent<TaskLocationData>();
@@ -371,6 +379,57 @@ public static class Scenes
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
         Link(game, dog, hud);
+    }
+
+    // The chest left of the seller: its world button opens the chest window, where items are dragged between the
+    // chest's 15 slots and the inventory's 6 (the locked ones refuse them).
+    private static void ChestWindow(GameObject game, Transform prefabs)
+    {
+        var chest = Child(game.transform, "Chest");
+        chest.transform.position = new Vector3(2, 1, 0);
+        chest.AddComponent<BoxCollider2D>().isTrigger = true;
+        chest.AddComponent<TopChestTrigger>().type = WorldButtonsTypes.TOP_CHEST;
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.TOP_CHEST, text = "UI.WorldButtons.Chest", icon = new Sprite("Chest") });
+        var canvas = new GameObject("ChestWindow", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(false);
+        var window = go.AddComponent<ChestWindowController>();
+        window.animator = Animator(go, Clip("In", 0.3f, null), Clip("Out", 0.3f, "Disable"));
+        window.buttonAnimator = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(window.buttonAnimator.transform, "Close", window, "Hide");
+        // The item a slot shows, which a drag carries to another slot.
+        var item = Child(prefabs, "ChestItem").AddComponent<ChestWindowDraggableObject>();
+        item.canvasGroup = item.gameObject.AddComponent<CanvasGroup>();
+        item.parentForDrag = go.transform;
+        Wire(item);
+        AbstractChestDropSlot Slot<T>(Transform parent, int i) where T : AbstractChestDropSlot
+        {
+            var slot = Child(parent, "Slot" + i).AddComponent<T>();
+            slot.slotNumber = i;
+            slot.itemPrefab = item.gameObject;
+            slot.parentForItem = slot.transform;
+            slot.animator = Animator(slot.gameObject, Clip("In", 0.3f, null), Clip("Out", 0.3f, null), Clip("AddItem", 0.3f, null));
+            slot.lbl_count = Child(Child(slot.transform, "Count").transform, "Text").AddComponent<Text>();
+            slot.blockGO = new[] { Label(slot.transform, "Locked") };
+            return Wire(slot);
+        }
+        var content = Child(go.transform, "content");
+        window.content = content;
+        window.elements = Enumerable.Range(0, 15).Select(i => (ChestWindowElement)Slot<ChestWindowElement>(content.transform, i)).ToArray();
+        window.bagPanel = Child(go.transform, "Bag").AddComponent<BagPanel>();
+        window.bagPanel.slots = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY).Select(i => (SlotContainer)Slot<ChestWindowBagSlot>(window.bagPanel.transform, i)).ToList();
+        Wire(window);
+    }
+
+    // An Animator whose states play the clips, the first at the start.
+    private static Animator Animator(GameObject go, params AnimationClip[] clips)
+    {
+        var controller = new RuntimeAnimatorController();
+        foreach (var clip in clips) controller.AddState(clip.name, clip);
+        var animator = go.AddComponent<Animator>();
+        animator.runtimeAnimatorController = controller;
+        return animator;
     }
 
     // A beacon: placed from the inventory it stands with its flag; by it, the dog sees the sign to take it back.
@@ -417,6 +476,24 @@ public static class Scenes
         hint.AddComponent<BoxCollider2D>().isTrigger = true;
         (box.boxtrigger = hint.AddComponent<BoxTrigger>()).ChestBehaviour = box;
         return Wire(box);
+    }
+
+    // An item that lies in the world: it falls, and the dog picks it up; it then flies off (the "Action" event in the
+    // middle of its sprite's clip starts the flight).
+    private static ItemBehaviour Pickup(Transform parent, string name, string guid)
+    {
+        var item = Item<ItemBehaviour>(parent, name, guid);
+        item.setItemLayerWhenDig = true;
+        item.gameObject.layer = 10;
+        Child(item.SellAnimationCost.transform, "Text").AddComponent<TextMesh>();
+        item.gameObject.AddComponent<Rigidbody2D>();
+        item.gameObject.AddComponent<BoxCollider2D>();
+        var flyClip = Clip("GetItemAnim", 1f, null);
+        flyClip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "Action" });
+        item.Animation = Clips(item.SpriteRenderer.gameObject, flyClip);
+        item.PickupTrigger.AddComponent<BoxCollider2D>().isTrigger = true;
+        item.PickupTrigger.AddComponent<ItemPickupTrigger>().Item = item;
+        return item;
     }
 
     /// <summary>An item prefab: the script and the GUID the save knows it by.</summary>
@@ -655,6 +732,10 @@ public static class Scenes
             sb.AppendLine("Beacon: " + Cell(beacon.transform) + (beacon.button.gameObject.activeSelf ? ", its take-back sign shown" : ""));
         foreach (var tnt in UnityEngine.Object.FindObjectsOfType<TNTBehaviour>())
             sb.AppendLine("TNT: " + Cell(tnt.transform) + ", fuse burning");
+        foreach (var item in UnityEngine.Object.FindObjectsOfType<ItemBehaviour>().Where(i => i.state == ItemBehaviour.ItemState.Free))
+            sb.AppendLine(item.name + ": " + Cell(item.transform) + ", loose");
+        foreach (var button in UnityEngine.Object.FindObjectsOfType<WorldButton>())
+            sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();

@@ -26,6 +26,7 @@ public class DBDateItem : DBDataAbstract
         Guid = reader.GetString(4);
         ItemType = (ItemsTypes) reader.GetInt32(5);
         State = (ItemBehaviour.ItemState) reader.GetInt32(6);
+        Count = reader.GetInt32(7);
     }
 
     public override string ReadyToFillParamsStringQueryPart
@@ -33,7 +34,7 @@ public class DBDateItem : DBDataAbstract
         get
         {
             return base.ReadyToFillParamsStringQueryPart +
-                   "PositionX = {1}, PositionY = {2}, Guid = '{3}', ItemType = {4}, State = {5}";
+                   "PositionX = {1}, PositionY = {2}, Guid = '{3}', ItemType = {4}, State = {5}, Count = {6}";
         }
     }
 
@@ -47,7 +48,8 @@ public class DBDateItem : DBDataAbstract
                 PositionY,
                 EscapeSql(Guid),
                 (int) ItemType,
-                (int) State);
+                (int) State,
+                Count);
         }
     }
 
@@ -56,7 +58,7 @@ public class DBDateItem : DBDataAbstract
     {
         get
         {
-            return base.ParamsListStringQueryPart + " PositionX, PositionY, Guid, ItemType, State";
+            return base.ParamsListStringQueryPart + " PositionX, PositionY, Guid, ItemType, State, Count";
         }
     }
 
@@ -64,12 +66,13 @@ public class DBDateItem : DBDataAbstract
     {
         get
         {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}",
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, base.ParamsFillListStringQueryPart + "{0},{1},'{2}',{3}, {4}, {5}",
                 PositionX,
                 PositionY,
                 EscapeSql(Guid),
                 (int) ItemType,
-                (int) State);
+                (int) State,
+                Count);
         }
     }
 

@@ -616,13 +616,13 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             if (LevelController.ISTutorialStarted())
             {
                 availableSlot = new bool[]{ false, false, false, false, false, false};
-                for (int i = 0; i < availableSlot.Length; ++i)
-                    itemPanelController.elements[i].SetBlocked(availableSlot[i]);
             }
             else
             {
                 availableSlot = new bool[] { false, false, false, true, true, true };
             }
+            for (int i = 0; i < availableSlot.Length; ++i)
+                itemPanelController.elements[i].SetBlocked(availableSlot[i]);
             saveBlockData = true;
             blockData = new DBParametrData(1450);
             if (LevelController.currentLevelData.defaultItemsInventory != null && LevelController.currentLevelData.defaultItemsInventory.Any())

@@ -88,7 +88,8 @@ public class SQLiteQueryHelper : MonoBehaviour
         "[PositionY] FLOAT  NULL," +
         "[Guid] TEXT  NULL," +
         "[ItemType] INTEGER  NULL," +
-        "[State] INTEGER  NULL" +
+        "[State] INTEGER  NULL," +
+        "[Count] INTEGER DEFAULT '1' NOT NULL" +
         ");",
         "CREATE TABLE IF NOT EXISTS [DBDataKey] ([OID] INTEGER  NOT NULL PRIMARY KEY AUTOINCREMENT," +
         "[Level] INTEGER  NULL," +

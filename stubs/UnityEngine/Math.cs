@@ -628,6 +628,9 @@ namespace UnityEngine
     {
         private static System.Random s_rng = new System.Random();
 
+        /// <summary>Starts the sequence over from a seed: the same seed gives the same numbers.</summary>
+        public static void InitState(int seed) { s_rng = new System.Random(seed); }
+
         /// <summary>Float in [0, 1], both ends inclusive.</summary>
         private static double Next01Inclusive()
         {

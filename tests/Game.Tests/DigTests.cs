@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -188,6 +189,14 @@ public class DigTests : GameTest
         Hold(200, 0, 0.2f);
         Assert.Equal(-2, Mathf.RoundToInt(box.transform.position.y));
         Assert.False(box.closed);
+        // It threw out eight crystals: the dog picks up what falls on it, the rest lie loose, one each, over a reload.
+        Host.Run(4f);
+        int loose = Object.FindObjectsOfType<ItemBehaviour>().Count(i => i.isCrystalItem && i.state == ItemBehaviour.ItemState.Free);
+        Assert.Equal(8, loose + CrystalController.Instance.Crystals - 6);
+        PauseAndSave();
+        var saved = Singleton<DBController>.Instance.GetObjects<DBDateItem>(0).Where(i => i.State == ItemBehaviour.ItemState.Free).ToList();
+        Assert.Equal(loose, saved.Count);
+        Assert.All(saved, i => Assert.Equal(1, i.Count));
         Assert.Empty(Host.Errors);
     }
 }

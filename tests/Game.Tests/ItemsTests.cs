@@ -142,4 +142,44 @@ public class ItemsTests : GameTest
             Assert.True(MapController.getBC(new Vector2(x + dx, -1)).IsEmpty);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheChestWindowSwapsItemsBetweenChestAndInventoryRefusesLockedSlotsAndASlotUnlocksForTenCrystals()
+    {
+        StartAndPlay();
+        Hold(-200, 0, (Dog.transform.position.x - 2f) / Dog.moveSpeed);
+        Host.Click(Host.FindByPath("Game/Chest/WorldButton(Clone)"));
+        Host.Run(1f);
+        Assert.True(Host.FindByPath("ChestWindow/Window").activeSelf);
+        var inventory = InventoryItemsController.Instance;
+        void Drop(string from, string to)
+        {
+            Host.DropTarget = Host.FindByPath(to);
+            Host.Drag(Host.FindByPath(from), new Vector2(10, 10));
+            Host.Run(0.5f);
+        }
+        Drop("ChestWindow/Window/content/Slot0/ChestItem(Clone)", "ChestWindow/Window/Bag/Slot3");
+        Assert.IsType<FoodBehaviour>(inventory.chestItems[0].item);
+        Assert.False(inventory.inventoryItems.ContainsKey(3));
+        Drop("ChestWindow/Window/content/Slot0/ChestItem(Clone)", "ChestWindow/Window/Bag/Slot0");
+        Assert.IsType<FoodBehaviour>(inventory.inventoryItems[0].item);
+        Assert.IsType<HPBehaviour>(inventory.chestItems[0].item);
+        Host.Click(Host.FindByPath("ChestWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+        Assert.False(Host.FindByPath("ChestWindow/Window").activeSelf);
+
+        CrystalController.Instance.AddCrystals(4);
+        Tap(Dog.transform.position);
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot3/Use"));
+        Host.Run(1f);
+        Assert.Equal(0, CrystalController.Instance.Crystals);
+        Assert.False(inventory.IsBlocked(3));
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.False(InventoryItemsController.Instance.IsBlocked(3));
+        Assert.True(InventoryItemsController.Instance.IsBlocked(4));
+        Assert.IsType<HPBehaviour>(InventoryItemsController.Instance.chestItems[0].item);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
     protected static void NewProcess()
     {
         Host.Reset();
+        UnityEngine.Random.InitState(1);
         LevelController.currentLevel = LevelController.currentMainLevel = 0;
         LevelController.currentLevelData = null;
         LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = false;
