@@ -238,6 +238,10 @@ public static class Scenes
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>().orthographic = true;
+        // The HUD is drawn by the camera, in front of the world: what flies to it flies through the world.
+        hud.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+        hud.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
+        hud.GetComponent<Canvas>().planeDistance = 10;
         var follow = camera.AddComponent<FollowBehaviour>();
         follow.isPlayerFollowObject = true;
         // The inventory ring, opened by a tap on the dog: a slot's button uses its item; its clips end by calling the panel.
@@ -301,17 +305,26 @@ public static class Scenes
         // Items out of the light fade away, and back in.
         items.hideByLightAnim = Clip("HideByLight", 0.3f, null);
         items.showByLightAnim = Clip("ShowByLight", 0.3f, null);
-        items.UniversalItem = Pickup(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
+        items.UniversalItem = Pickup<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
         // The inventory's items lying loose, and the crystal and the roll ball that are picked up as such.
-        items.UseableItemBehaviour = Pickup(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
+        items.UseableItemBehaviour = Pickup<ItemBehaviour>(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
         var crystals = Item<CrystalsAsGoods>(prefabs.transform, "Crystals", "4c8d2a7e-1f3b-4e9c-8a5d-6b0e2f4a1c95");
         crystals.money = 1;
-        items.crystalPrefab = game.GetComponentInChildren<InventoryItemsController>(true).crystalAsGood = Pickup(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
+        items.crystalPrefab = game.GetComponentInChildren<InventoryItemsController>(true).crystalAsGood = Pickup<ItemBehaviour>(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
         items.crystalPrefab.isCrystalItem = true;
         items.crystalPrefab.useableItem = crystals;
-        items.rollBallPrefab = Pickup(prefabs.transform, "RollBall", "2d7f5e3a-4b2c-4a9f-8e6d-7c3b1f9a2d27");
+        items.rollBallPrefab = Pickup<ItemBehaviour>(prefabs.transform, "RollBall", "2d7f5e3a-4b2c-4a9f-8e6d-7c3b1f9a2d27");
         items.rollBallPrefab.isRollBallItem = true;
         items.rollBallPrefab.useableItem = Item<BallAsGood>(prefabs.transform, "Ball", "5e9a6f4b-5c3d-4b0a-9f7e-8d4c2a0b3e38");
+        // The key the first box holds; picked up, it flies to the keys sticker on the HUD.
+        var chests = game.GetComponentInChildren<ChestController>(true);
+        chests.keysPrefabs = new[] { Pickup<KeyBehaviour>(prefabs.transform, "Key", "1a5c3e7f-7e6d-4d2c-9b1a-0f8e6d4c2b50") };
+        chests.keysPrefabs[0].stickerSprite.name = "Key";
+        var keys = Child(hud.transform, "Keys");
+        keys.SetActive(false);
+        var keysSticker = game.GetComponentInChildren<InventoryItemsController>(true).keySticker = keys.AddComponent<KeysSticker>();
+        keysSticker.stickerAnimation = Clips(keys, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Wire(keysSticker).keyIconPrefab.gameObject.SetActive(false);
         // An opened box throws out eight crystals.
         game.GetComponentInChildren<UseableItemController>(true).boxLoots = new[] { new UseableItemController.BoxLoot { items = new AbstractItem[] { crystals }, minCount = 8, maxCount = 8 } };
         // The price the dog pays flies up from it.
@@ -359,7 +372,7 @@ public static class Scenes
         var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
         // Gold lying loose, picked up as such.
-        var goldPile = game.GetComponentInChildren<InventoryItemsController>(true).GoldAsGood = Pickup(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
+        var goldPile = game.GetComponentInChildren<InventoryItemsController>(true).GoldAsGood = Pickup<ItemBehaviour>(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
         goldPile.isGoldItem = true;
         goldPile.useableItem = gold;
         tasks.datas = new[] { 0, 1 }.Select(day =>
@@ -480,9 +493,9 @@ public static class Scenes
 
     // An item that lies in the world: it falls, and the dog picks it up; it then flies off (the "Action" event in the
     // middle of its sprite's clip starts the flight).
-    private static ItemBehaviour Pickup(Transform parent, string name, string guid)
+    private static T Pickup<T>(Transform parent, string name, string guid) where T : ItemBehaviour
     {
-        var item = Item<ItemBehaviour>(parent, name, guid);
+        var item = Item<T>(parent, name, guid);
         item.setItemLayerWhenDig = true;
         item.gameObject.layer = 10;
         Child(item.SellAnimationCost.transform, "Text").AddComponent<TextMesh>();

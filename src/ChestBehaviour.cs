@@ -97,7 +97,7 @@ public class ChestBehaviour : MonoBehaviour
         {
             Vector2 pos = transform.position;
             pos.y += 0.1f;
-            Singleton<ItemsController>.Instance.SpawnFreeItem(key.gameObject, pos, 1);
+            Singleton<ChestController>.Instance.SpawnKey(key, pos, new DBDataKey());
         }
 
         keyInside = null;

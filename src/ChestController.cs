@@ -70,24 +70,33 @@ public class ChestController : Singleton<ChestController>
                 continue;
             }
 
-            KeyBehaviour key = Instantiate(prefab, transform);
-            key.data = data;
-            key.Load(new Vector2(data.PositionX, data.PositionY));
-            key.gameObject.SetActive(true);
-            key.SetIsContainedFalse(true, false);
-            key.SetState(ItemBehaviour.ItemState.Free);
-            keys.Add(key);
+            SpawnKey(prefab, new Vector2(data.PositionX, data.PositionY), data);
         }
     }
 
     /// <summary>
-    /// A new box buried in the cell.
+    /// A key lying loose on the map, saved with the location until it is picked up.
+    /// </summary>
+    public void SpawnKey(KeyBehaviour prefab, Vector2 position, DBDataKey data)
+    {
+        KeyBehaviour key = Instantiate(prefab, transform);
+        key.data = data;
+        key.Load(position);
+        key.gameObject.SetActive(true);
+        key.SetIsContainedFalse(true, false);
+        key.SetState(ItemBehaviour.ItemState.Free);
+        keys.Add(key);
+    }
+
+    /// <summary>
+    /// A new box buried in the cell; it holds the next key, if one is left.
     /// </summary>
     public void SpawnBox(Vector2 cell)
     {
         BoxBehaviour box = Instantiate(boxPrefab, transform);
         box.gameObject.SetActive(true);
-        box.Load(cell.x, cell.y, null, new DBDataBox());
+        KeyBehaviour key = GetNextKey();
+        box.Load(cell.x, cell.y, key == null ? null : key.ItemGUIDString, new DBDataBox());
         boxes.Add(box);
     }
 
@@ -127,12 +136,13 @@ public class ChestController : Singleton<ChestController>
     }
 
     /// <summary>
-    /// The first key prefab that is neither in the bag nor lying on the map, or null.
+    /// The first key prefab that is neither in the bag, nor lying on the map, nor inside a box, or null.
     /// </summary>
     public KeyBehaviour GetNextKey()
     {
         return KeysPrefabs.FirstOrDefault(k => !Singleton<InventoryItemsController>.Instance.CheckKey(k)
-                                               && !keys.Any(w => w != null && w.ItemGUIDString == k.ItemGUIDString));
+                                               && !keys.Any(w => w != null && w.ItemGUIDString == k.ItemGUIDString)
+                                               && !boxes.Any(b => b != null && b.keyInside == k.ItemGUIDString));
     }
 
     public void Remove(KeyBehaviour key)

@@ -191,8 +191,9 @@ public class DigTests : GameTest
         Assert.False(box.closed);
         // It threw out eight crystals: the dog picks up what falls on it, the rest lie loose, one each, over a reload.
         Host.Run(4f);
-        int loose = Object.FindObjectsOfType<ItemBehaviour>().Count(i => i.isCrystalItem && i.state == ItemBehaviour.ItemState.Free);
-        Assert.Equal(8, loose + CrystalController.Instance.Crystals - 6);
+        var left = Object.FindObjectsOfType<ItemBehaviour>().Where(i => i.isCrystalItem).ToList();
+        Assert.Equal(8, left.Count + CrystalController.Instance.Crystals - 6);
+        int loose = left.Count(i => i.state == ItemBehaviour.ItemState.Free);
         PauseAndSave();
         var saved = Singleton<DBController>.Instance.GetObjects<DBDateItem>(0).Where(i => i.State == ItemBehaviour.ItemState.Free).ToList();
         Assert.Equal(loose, saved.Count);

@@ -182,4 +182,27 @@ public class ItemsTests : GameTest
         Assert.IsType<HPBehaviour>(InventoryItemsController.Instance.chestItems[0].item);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void AKeyThatTheDogTouchesFliesToTheKeysStickerAndIsKeptOverAReload()
+    {
+        StartAndPlay();
+        var prefab = ChestController.Instance.keysPrefabs[0];
+        // The first box of the location holds the only key.
+        Assert.Null(ChestController.Instance.GetNextKey());
+        Assert.Equal(prefab.ItemGUIDString, Object.FindObjectOfType<BoxBehaviour>().keyInside);
+        ChestController.Instance.SpawnKey(prefab, Dog.transform.position, new factoryFramework.database.DBDataKey());
+        Host.Run(4f);
+        Assert.True(InventoryItemsController.Instance.CheckKey(prefab));
+        Assert.Equal("Key", Host.FindByPath("HUD/Keys/content/keyIconPrefab(Clone)").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.True(Host.FindByPath("HUD/Keys/content/keyIconPrefab(Clone)").activeInHierarchy);
+        Assert.Null(Object.FindObjectOfType<KeyBehaviour>());
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.True(InventoryItemsController.Instance.CheckKey(ChestController.Instance.keysPrefabs[0]));
+        Assert.True(Host.FindByPath("HUD/Keys/content/keyIconPrefab(Clone)").activeInHierarchy);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -24,7 +24,8 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(1);
         LevelController.currentLevel = LevelController.currentMainLevel = 0;
         LevelController.currentLevelData = null;
-        LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = false;
+        LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = ItemPickupTrigger.isPicking = false;
+        ItemPanelController.CanClick = true;
         typeof(SQLiteController).GetField("transaction", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
