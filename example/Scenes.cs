@@ -208,6 +208,8 @@ public static class Scenes
             bar.transform.SetParent(hud.transform, false);
             bar.fill.type = Image.Type.Filled;
         }
+        // The sticker of the weekly special offer, shown on the offer's day.
+        game.GetComponentInChildren<SpecialActionsController>(true).weekActionSticker = Label(hud.transform, "WeekOffer");
         var noGold = Child(hud.transform, "NoGoldCloud");
         noGold.SetActive(false);
         Wire(noGold.AddComponent<NoGoldCloudBehaviour>());

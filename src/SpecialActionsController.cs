@@ -38,8 +38,6 @@ public class SpecialActionsController : Singleton<SpecialActionsController>
     [ExEvent.ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
     public void InitByLocation(ApplicationEvents.InitByLocation e)
     {
-        Singleton<SpecialActionsController>.Instance = null;
-        Destroy(gameObject);
         if (LevelController.ISTutorialStarted())
         {
             Singleton<SpecialActionsController>.Instance = null;
@@ -69,7 +67,7 @@ public class SpecialActionsController : Singleton<SpecialActionsController>
 
     public static void SaveStatic()
     {
-        // Does nothing when no controller exists, for example after InitByLocation destroyed it.
+        // Does nothing when no controller exists, for example after InitByLocation destroyed it in the tutorial.
         if (Singleton<SpecialActionsController>.Instance == null)
             return;
         Singleton<SpecialActionsController>.Instance.Save();

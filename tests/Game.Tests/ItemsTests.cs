@@ -205,4 +205,24 @@ public class ItemsTests : GameTest
         Assert.True(Host.FindByPath("HUD/Keys/content/keyIconPrefab(Clone)").activeInHierarchy);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheWeeklyOfferStartsAWeekAfterTheFirstPlayAtMidnightAndItsStickerShowsOnItsDay()
+    {
+        StartAndPlay();
+        Assert.False(Host.FindByPath("HUD/WeekOffer").activeSelf);
+        PauseAndSave();
+        var db = Singleton<DBController>.Instance;
+        var offer = db.GetParamData((int)ParametrType.SPECIAL_ACTION, (int)SpecialActionType.WEEK);
+        Assert.Equal(System.DateTime.Now.AddDays(7).Date, offer.DateTimeValue);
+        Assert.False(offer.BoolValue);
+
+        offer.DateTimeValue = System.DateTime.Now.Date;
+        db.AddObject(offer, false);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.True(Host.FindByPath("HUD/WeekOffer").activeSelf);
+        Assert.Empty(Host.Errors);
+    }
 }
