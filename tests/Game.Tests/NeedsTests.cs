@@ -120,8 +120,13 @@ public class NeedsTests : GameTest
     {
         StartAndPlay();
         Hold(200, 0, 0.5f);
+        BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
         HealthController.Instance.AddHealth(-200);
         Assert.False(DeathContoller.Instance.IsAlive);
+        // The bag's treasures drop where the dog died.
+        Assert.Empty(BagController.Instance._itemsInBag);
+        var dropped = Assert.Single(Object.FindObjectsOfType<ItemBehaviour>(), i => i.state == ItemBehaviour.ItemState.Free);
+        Assert.Equal(11, Mathf.RoundToInt(dropped.transform.position.x));
         Host.Run(6f);
         Assert.Equal(8, Mathf.RoundToInt(Dog.transform.position.x));
         string left = Text("KennelStickers/ReviveTimer/Time");
