@@ -52,7 +52,10 @@ public static class Scenes
         var template = Child(controllers.transform, "Location0Template");
         template.SetActive(false);
         var layout = template.AddComponent<GenerateTemplate>();
-        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "RoundStone").AddComponent<DropStoneBehaviour>().gameObject, x = 14, depth = 0 });
+        // The round stone is one that only dynamite breaks.
+        var roundStone = Child(template.transform, "RoundStone").AddComponent<DropStoneBehaviour>();
+        roundStone.IsUnDestroy = true;
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = roundStone.gameObject, x = 14, depth = 0 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "Box").AddComponent<BoxBehaviour>().gameObject, x = 11, depth = 1 });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();

@@ -200,10 +200,11 @@ public class MapController : Singleton<MapController>
         {
             Vector2 cell = new Vector2(entry.x, -entry.depth);
             FilledBlockController block = getBC(cell) as FilledBlockController;
-            bool round = entry.prefab.GetComponent<DropStoneBehaviour>() != null;
+            DropStoneBehaviour roundStone = entry.prefab.GetComponent<DropStoneBehaviour>();
+            bool round = roundStone != null;
             ICanBeInTemplate placed = entry.prefab.GetComponent<ICanBeInTemplate>();
             if (round || entry.prefab.GetComponent<SquareStoneBehaviour>() != null)
-                Singleton<StonesController>.Instance.SpawnStone(block, round, false, false, new DBDataStone());
+                Singleton<StonesController>.Instance.SpawnStone(block, round, false, false, new DBDataStone(), round && roundStone.IsUnDestroy);
             else if (entry.prefab.GetComponent<BoxBehaviour>() != null)
                 Singleton<ChestController>.Instance.SpawnBox(cell);
             else if (placed != null)

@@ -152,19 +152,14 @@ public class DigTests : GameTest
         Host.Run(2f);
         Assert.True(stone != null && HealthController.Instance._Value >= health);
         Host.Run(2f);
-        Assert.True(stone == null);
         Assert.True(HealthController.Instance._Value < health);
-
-        // An unbreakable stone lands in the shaft; dynamite beside it breaks it.
-        Singleton<StonesController>.Instance.SpawnCircleStoneFree(15, 0, new DBDataStone(), null, true);
-        Host.Run(1f);
-        var unbreakable = Object.FindObjectOfType<DropStoneBehaviour>();
-        Assert.Equal(-1, Mathf.RoundToInt(unbreakable.transform.position.y));
+        // It is a stone that only dynamite breaks: it stays where it fell, and dynamite beside it breaks it.
+        Assert.True(stone != null && stone.isDroppped);
         var tnt = new GameObject("TNT").AddComponent<TNTBehaviour>();
-        tnt.transform.position = new Vector3(15, -1, 0);
+        tnt.transform.position = new Vector3(15, Mathf.Round(stone.transform.position.y), 0);
         tnt.Explode();
         Host.Frame();
-        Assert.True(unbreakable == null);
+        Assert.True(stone == null);
     }
 
     [Fact]
