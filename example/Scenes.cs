@@ -110,7 +110,8 @@ public static class Scenes
         // The inventory reads its items' folder as it wakes.
         var inventory = Child(game.transform, "InventoryItemsController");
         inventory.SetActive(false);
-        Wire(inventory.AddComponent<InventoryItemsController>()).resourcePath = "Inventory";
+        var inventoryItems = Wire(inventory.AddComponent<InventoryItemsController>());
+        inventoryItems.resourcePath = "Inventory";
         inventory.SetActive(true);
         var map = Child(game.transform, "Map");
         Wire(map.AddComponent<Map>());
@@ -200,7 +201,7 @@ public static class Scenes
         }
         // The HUD: gold, crystals and the round bars of food, energy, health, courage (the fear bar) and the bag.
         var hud = new GameObject("HUD", typeof(RectTransform));
-        hud.AddComponent<Canvas>();
+        var hudCanvas = hud.AddComponent<Canvas>();
         game.GetComponentInChildren<MoneyController>(true).MoneyText.Add(Child(hud.transform, "Gold").AddComponent<Text>());
         game.GetComponentInChildren<CrystalController>(true).CrystalText.Add(Child(hud.transform, "Crystals").AddComponent<Text>());
         var bars = new[] { ("Food", game.GetComponentInChildren<FoodController>(true).Bar), ("Energy", game.GetComponentInChildren<EnergyController>(true).Bar),
@@ -244,25 +245,20 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>().orthographic = true;
         // The HUD is drawn by the camera, in front of the world: what flies to it flies through the world.
-        hud.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
-        hud.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
-        hud.GetComponent<Canvas>().planeDistance = 10;
+        hudCanvas.renderMode = RenderMode.ScreenSpaceCamera;
+        hudCanvas.worldCamera = camera.GetComponent<Camera>();
+        hudCanvas.planeDistance = 10;
         var follow = camera.AddComponent<FollowBehaviour>();
         follow.isPlayerFollowObject = true;
         // The inventory ring, opened by a tap on the dog: a slot's button uses its item; its clips end by calling the panel.
         var panel = game.GetComponentInChildren<ItemPanelController>(true);
         panel.transform.SetParent(hud.transform, false);
-        panel.mainUICanvas = hud.GetComponent<Canvas>();
-        panel.animator = panel.gameObject.AddComponent<Animator>();
+        panel.mainUICanvas = hudCanvas;
         panel.CircleLayoutGroup = panel.gameObject.AddComponent<CircleLayoutGroup>();
-        var ring = new RuntimeAnimatorController();
-        ring.AddState("Hidden", null);
-        ring.AddState("CommonUIShowAnimation", Clip("CommonUIShowAnimation", 0.3f, "EndOpenAnim"));
-        ring.AddState("Shown", null);
-        ring.AddState("CommonUIHideAnimation", Clip("CommonUIHideAnimation", 0.3f, "EndCloseAnim"));
-        ring.AddTransition(null, "Show", "CommonUIShowAnimation");
-        ring.AddTransition("CommonUIShowAnimation", null, "Shown");
-        panel.animator.runtimeAnimatorController = ring;
+        panel.animator = Animator(panel.gameObject, Clip("Hidden", 1f, null), Clip("CommonUIShowAnimation", 0.3f, "EndOpenAnim"),
+            Clip("Shown", 1f, null), Clip("CommonUIHideAnimation", 0.3f, "EndCloseAnim"));
+        panel.animator.runtimeAnimatorController.AddTransition(null, "Show", "CommonUIShowAnimation");
+        panel.animator.runtimeAnimatorController.AddTransition("CommonUIShowAnimation", null, "Shown");
         // The game slows down while the ring is open; the ring plays on in real time.
         panel.animator.updateMode = AnimatorUpdateMode.UnscaledTime;
         panel.elements = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY).Select(i =>
@@ -315,7 +311,7 @@ public static class Scenes
         items.UseableItemBehaviour = Pickup<ItemBehaviour>(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
         var crystals = Item<CrystalsAsGoods>(prefabs.transform, "Crystals", "4c8d2a7e-1f3b-4e9c-8a5d-6b0e2f4a1c95");
         crystals.money = 1;
-        items.crystalPrefab = game.GetComponentInChildren<InventoryItemsController>(true).crystalAsGood = Pickup<ItemBehaviour>(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
+        items.crystalPrefab = inventoryItems.crystalAsGood = Pickup<ItemBehaviour>(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
         items.crystalPrefab.isCrystalItem = true;
         items.crystalPrefab.useableItem = crystals;
         items.rollBallPrefab = Pickup<ItemBehaviour>(prefabs.transform, "RollBall", "2d7f5e3a-4b2c-4a9f-8e6d-7c3b1f9a2d27");
@@ -327,7 +323,7 @@ public static class Scenes
         chests.keysPrefabs[0].stickerSprite.name = "Key";
         var keys = Child(hud.transform, "Keys");
         keys.SetActive(false);
-        var keysSticker = game.GetComponentInChildren<InventoryItemsController>(true).keySticker = keys.AddComponent<KeysSticker>();
+        var keysSticker = inventoryItems.keySticker = keys.AddComponent<KeysSticker>();
         keysSticker.stickerAnimation = Clips(keys, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
         Wire(keysSticker).keyIconPrefab.gameObject.SetActive(false);
         // An opened box throws out eight crystals.
@@ -377,7 +373,7 @@ public static class Scenes
         var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
         // Gold lying loose, picked up as such.
-        var goldPile = game.GetComponentInChildren<InventoryItemsController>(true).GoldAsGood = Pickup<ItemBehaviour>(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
+        var goldPile = inventoryItems.GoldAsGood = Pickup<ItemBehaviour>(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
         goldPile.isGoldItem = true;
         goldPile.useableItem = gold;
         tasks.datas = new[] { 0, 1 }.Select(day =>
@@ -457,8 +453,9 @@ public static class Scenes
         beacon.flag.AddComponent<Image>();
         Wire(beacon.flag.AddComponent<BeaconFlagBehaviour>()).Parent = beacon.gameObject;
         beacon.button.gameObject.SetActive(false);
-        beacon.trigger.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-        beacon.trigger.GetComponent<BoxCollider2D>().size = new Vector2(3, 1);
+        var reach = beacon.trigger.gameObject.AddComponent<BoxCollider2D>();
+        reach.isTrigger = true;
+        reach.size = new Vector2(3, 1);
         beacon.trigger.target = beacon;
         return beacon;
     }

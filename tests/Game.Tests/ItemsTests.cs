@@ -81,8 +81,7 @@ public class ItemsTests : GameTest
         Assert.True(panel.IsOpened());
         Assert.Equal("HealthPotion", Host.FindByPath("HUD/ItemPanelController/Slot0/icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
         // Above ground the potion is refused and the ring stays open.
-        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot0/Use"));
-        Host.Run(1f);
+        UseSlot(0, 1f);
         Assert.InRange(HealthController.Instance._Value, 50, 55);
         Tap(Dog.transform.position);
         Assert.False(panel.IsOpened());
@@ -90,8 +89,7 @@ public class ItemsTests : GameTest
         Hold(0, -200, 0.5f);
         Tap(Dog.transform.position);
         float before = HealthController.Instance._Value;
-        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot0/Use"));
-        Host.Run(1f);
+        UseSlot(0, 1f);
         Assert.InRange(HealthController.Instance._Value - before, 30, 35);
         Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(0));
         Assert.False(panel.gameObject.activeSelf);
@@ -104,8 +102,7 @@ public class ItemsTests : GameTest
         StartAndPlay();
         Hold(0, -200, 0.5f);
         Tap(Dog.transform.position);
-        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot2/Use"));
-        Host.Run(1f);
+        UseSlot(2, 1f);
         Assert.False(InventoryItemsController.Instance.inventoryItems.ContainsKey(2));
         var placed = Assert.Single(UseableItemController.Instance.GetBeaconsList()).transform.position;
 
@@ -130,8 +127,7 @@ public class ItemsTests : GameTest
         StartAndPlay();
         Hold(0, -200, 0.5f);
         Tap(Dog.transform.position);
-        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot1/Use"));
-        Host.Run(0.5f);
+        UseSlot(1, 0.5f);
         var tnt = Object.FindObjectOfType<TNTBehaviour>();
         int x = Mathf.RoundToInt(tnt.transform.position.x);
         Assert.False(MapController.getBC(new Vector2(x - 1, -1)).IsEmpty);
@@ -170,8 +166,7 @@ public class ItemsTests : GameTest
 
         CrystalController.Instance.AddCrystals(4);
         Tap(Dog.transform.position);
-        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot3/Use"));
-        Host.Run(1f);
+        UseSlot(3, 1f);
         Assert.Equal(0, CrystalController.Instance.Crystals);
         Assert.False(inventory.IsBlocked(3));
         PauseAndSave();
@@ -224,5 +219,12 @@ public class ItemsTests : GameTest
         StartAndPlay();
         Assert.True(Host.FindByPath("HUD/WeekOffer").activeSelf);
         Assert.Empty(Host.Errors);
+    }
+
+    /// <summary>A tap on the ring's slot, then the given seconds.</summary>
+    private static void UseSlot(int slot, float seconds)
+    {
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot" + slot + "/Use"));
+        Host.Run(seconds);
     }
 }
