@@ -47,6 +47,13 @@ public static class Scenes
         controllers.AddComponent<SQLiteController>();
         controllers.AddComponent<DBController>();
         controllers.AddComponent<SaveController>();
+        controllers.AddComponent<LogOutputHandler>();
+        // The store's products and their prices, as its console lists them; the billing bridge sells them.
+        var store = new com.dataeye.apptutti.supersdk.TuttiApi();
+        foreach (var (id, price) in new[] { ("crystals_10", "0.99$"), ("crystals_50", "3.99$") })
+            store.billingProducts.Add(new com.dataeye.apptutti.supersdk.BillingProducts(id, price));
+        Singleton<com.dataeye.apptutti.supersdk.TuttiApi>.Instance = store;
+        controllers.AddComponent<BillingController>();
         var levels = controllers.AddComponent<LevelController>();
         // The first location is pre-created: its template buries a round stone and a box.
         var template = Child(controllers.transform, "Location0Template");
@@ -77,6 +84,25 @@ public static class Scenes
         energy.EnergyRegenPercent = 0.5f;
         var tnt = Item<TNTBehaviour>(catalogue.transform, "TNT", "7f3b2e5c-9d4a-4e8f-1c0b-3a4f5e6d7c83");
         var beacon = Beacon(catalogue.transform);
+        // The shop lists them under their titles; each has its name and description keys.
+        foreach (var (item, title) in new (AbstractItem, string)[] { (health, "UI.Shop.Potions"), (food, "UI.Shop.Potions"), (energy, "UI.Shop.Potions"),
+            (tnt, "UI.Shop.Tools"), (beacon, "UI.Shop.Tools") })
+        {
+            item.title = title;
+            item.Name = "Items.Name." + item.name;
+            item.sortingOrder = item.transform.GetSiblingIndex();
+        }
+        // Crystal packs, sold for real money by the store (the donate window).
+        foreach (var (money, guid) in new[] { (10, "a1c4e7b2-5d8f-4a3c-9e6b-1f2d3c4b5a10"), (50, "b2d5f8c3-6e9a-4b4d-8f7c-2a3e4d5c6b50") })
+        {
+            var pack = Item<CrystalsAsGoods>(catalogue.transform, "CrystalPack" + money, guid);
+            pack.money = money;
+            pack.Name = "Items.Name.CrystalPack" + money;
+            pack.storeIDTutti = "crystals_" + money;
+            pack.sprite.name = pack.name;
+            Wire(pack.gameObject.AddComponent<BuyAbleItem>()).Currency = BuyAbleItem.CurrencyType.Real;
+            Resources.Register("Inventory/" + pack.name, pack.gameObject);
+        }
         foreach (var (item, cost, currency) in new (AbstractItem, int, BuyAbleItem.CurrencyType)[] { (health, 50, BuyAbleItem.CurrencyType.Gold),
             (food, 40, BuyAbleItem.CurrencyType.Gold), (energy, 60, BuyAbleItem.CurrencyType.Gold), (tnt, 3, BuyAbleItem.CurrencyType.Crystal), (beacon, 100, BuyAbleItem.CurrencyType.Gold) })
         {
@@ -364,6 +390,8 @@ public static class Scenes
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
         ChestWindow(game, prefabs.transform);
+        Shop(game, prefabs.transform);
+        Donate(game);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         var wears = game.GetComponentInChildren<WearController>(true);
@@ -417,23 +445,155 @@ public static class Scenes
         item.canvasGroup = item.gameObject.AddComponent<CanvasGroup>();
         item.parentForDrag = go.transform;
         Wire(item);
-        AbstractChestDropSlot Slot<T>(Transform parent, int i) where T : AbstractChestDropSlot
-        {
-            var slot = Child(parent, "Slot" + i).AddComponent<T>();
-            slot.slotNumber = i;
-            slot.itemPrefab = item.gameObject;
-            slot.parentForItem = slot.transform;
-            slot.animator = Animator(slot.gameObject, Clip("In", 0.3f, null), Clip("Out", 0.3f, null), Clip("AddItem", 0.3f, null));
-            slot.lbl_count = Child(Child(slot.transform, "Count").transform, "Text").AddComponent<Text>();
-            slot.blockGO = new[] { Label(slot.transform, "Locked") };
-            return Wire(slot);
-        }
         var content = Child(go.transform, "content");
         window.content = content;
-        window.elements = Enumerable.Range(0, 15).Select(i => (ChestWindowElement)Slot<ChestWindowElement>(content.transform, i)).ToArray();
-        window.bagPanel = Child(go.transform, "Bag").AddComponent<BagPanel>();
-        window.bagPanel.slots = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY).Select(i => (SlotContainer)Slot<ChestWindowBagSlot>(window.bagPanel.transform, i)).ToList();
+        window.elements = Enumerable.Range(0, 15).Select(i => Slot<ChestWindowElement>(content.transform, i, item.gameObject)).ToArray();
+        window.bagPanel = BagPanel<ChestWindowBagSlot>(go.transform, item.gameObject);
         Wire(window);
+    }
+
+    // The shop left of the chest: its world button opens the shop window, the catalogue's items under their titles, a
+    // row opens its description, its button buys the item into the inventory shown below. Short of gold or of free
+    // slots, the alert window says so (it sells the gold short for crystals); short of crystals, the donate window opens.
+    private static void Shop(GameObject game, Transform prefabs)
+    {
+        var interfaceController = game.GetComponentInChildren<InterfaceController>(true);
+        var shop = Child(game.transform, "Shop");
+        shop.transform.position = new Vector3(0, 1, 0);
+        shop.AddComponent<BoxCollider2D>().isTrigger = true;
+        shop.AddComponent<WorldButtonTrigger>().type = WorldButtonsTypes.SHOP;
+        interfaceController.worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.SHOP, text = "UI.WorldButtons.Shop", icon = new Sprite("Shop") });
+        var canvas = new GameObject("ShopWindow", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(false);
+        var window = go.AddComponent<NewShopController>();
+        window.animator = Skeleton(go, ("In", 0.5f, new[] { ("EnableContent", 0.1f), ("ShowEnd", 0.5f) }), ("Idle", 1f, new (string, float)[0]),
+            ("Out", 0.5f, new[] { ("DisableContent", 0.1f), ("DisableWindow", 0.5f) }));
+        window.closeButton = window.closeButtonAnim = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(window.closeButton.transform, "Close", window, "Hide");
+        window.container = Child(go.transform, "content").AddComponent<VerticalLayoutGroup>();
+        window.titlePrefab = Child(prefabs, "ShopTitle");
+        Child(window.titlePrefab.transform, "Text").AddComponent<Text>();
+        window.sortedTitleList = new List<string> { "UI.Shop.Potions", "UI.Shop.Tools" };
+        // A row: the item's icon, name and price with its currency, the buy button; tapped, it opens its description.
+        var row = Child(prefabs, "ShopElement").AddComponent<ShopElement>();
+        Button(row.transform, "Row", row, "ClickPanel");
+        row.elementButtonOpened = Button(row.transform, "Description", row, "ClickPanel");
+        row.lbl_description = Child(row.elementButtonOpened.transform, "Text").AddComponent<Text>();
+        var buy = Button(row.transform, "Buy", row, "Buy");
+        row.buttonImage = buy.gameObject.AddComponent<Image>();
+        row.textButton = buy.GetComponentInChildren<Text>(true);
+        (row.currency = Child(row.transform, "currency").AddComponent<Image>()).sprite = new Sprite("Gold");
+        row.animator = Animator(row.gameObject, new[] { "BuyClose", "BuyOpen", "Open", "Close", "Closed" }.Select(clip => Clip(clip, 0.1f, null)).ToArray());
+        row.heightInCloseState = 100;
+        row.heightInOpenedState = 250;
+        Wire(row);
+        window.elementPrefab = row.gameObject;
+        window.scrollRectTransform = Child(go.transform, "Scroll").GetComponent<RectTransform>();
+        window.scrollRectTransform.sizeDelta = new Vector2(600, 1000);
+        window.bagPanel = BagPanel<BagSlot>(go.transform, null);
+        Wire(window);
+        interfaceController.UniversalAlertWindow = Alert();
+    }
+
+    // The alert over the windows: no free slot, or not enough gold (the rest of the gold for crystals).
+    private static UniversalAlertWindow Alert()
+    {
+        var canvas = new GameObject("AlertWindow", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        var alert = go.AddComponent<UniversalAlertWindow>();
+        go.AddComponent<BlurBG>();
+        alert.animation = Skeleton(go, ("In", 0.3f, new (string, float)[0]), ("Out", 0.3f, new[] { ("End", 0.3f) }));
+        alert.okButtonAnimation = Clips(Child(go.transform, "OkButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(alert.okButtonAnimation.transform, "Ok", alert, "Buy");
+        alert.closeButtonAnimation = Clips(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(alert.closeButtonAnimation.transform, "Close", alert, "Hide");
+        alert.alertText = Child(go.transform, "NoSlot").AddComponent<Text>();
+        alert.alertText.text = "UI.Alert.NoSlot";
+        var money = Child(go.transform, "NoGold");
+        alert.goods = Child(money.transform, "Gold").AddComponent<Text>();
+        alert.price = Child(money.transform, "Crystals").AddComponent<Text>();
+        alert.notMoneyObjects = new List<GameObject> { money };
+        return Wire(alert);
+    }
+
+    // The donate window: crystal packs for real money at the store's prices (the payment stand-in never takes a
+    // payment), a crystal for a rewarded video (or the time until the next one), the purchase-in-progress blocker.
+    private static void Donate(GameObject game)
+    {
+        var canvas = new GameObject("DonatWindow", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(false);
+        var popup = go.AddComponent<DonatPopup>();
+        popup.animation = Skeleton(go, ("In_big", 0.5f, new (string, float)[0]), ("Out_big", 0.5f, new (string, float)[0]));
+        popup.closeButton = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(popup.closeButton.transform, "Close", popup, "Hide");
+        popup.donatContent = Child(go.transform, "Packs");
+        popup.items = new[] { "CrystalPack10", "CrystalPack50" }.Select(name => Resources.Load<GameObject>("Inventory/" + name).GetComponent<AbstractItem>()).ToArray();
+        popup.elements = popup.items.Select(item =>
+        {
+            var element = Child(popup.donatContent.transform, item.name).AddComponent<DonatWindowElement>();
+            element.animator = Animator(element.gameObject, Clip("BuyClose", 0.1f, null), Clip("BuyOpen", 0.1f, null));
+            element.elementButtonOpened = Button(element.transform, "Buy", element, "Buy");
+            return Wire(element);
+        }).ToArray();
+        var available = Child(popup.donatContent.transform, "Video");
+        Button(available.transform, "Watch", popup, "ShowAd");
+        var wait = Child(popup.donatContent.transform, "NextVideo");
+        Wire(wait.AddComponent<DonatPopapTimer>());
+        popup.donatAvailable = new[] { available };
+        popup.donatNotAvailable = new[] { wait };
+        popup.donatNotEnabled = new[] { Label(popup.donatContent.transform, "NoVideo") };
+        popup.screenBlocker = Label(go.transform, "PurchaseBlocker");
+        popup.crystalSprite = new Sprite("Crystal");
+        Wire(popup);
+        // The award popup: what a video or a purchase gave.
+        var award = Child(canvas.transform, "Award");
+        award.SetActive(false);
+        var screen = award.AddComponent<RollAwardScreen>();
+        screen.anim = Clips(award, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(award.transform, "Close", screen, "CloseWindow", false);
+        game.GetComponentInChildren<InterfaceController>(true).awardScreen = Wire(screen);
+    }
+
+    // A Spine skeleton on go with the animations (name, length, events at their times).
+    private static Spine.Unity.SkeletonAnimation Skeleton(GameObject go, params (string name, float length, (string name, float time)[] events)[] animations)
+    {
+        var data = new Spine.Unity.SkeletonDataAsset();
+        foreach (var (name, length, events) in animations)
+        {
+            data.AddAnimation(name, length);
+            foreach (var (eventName, time) in events) data.AddEvent(name, eventName, time);
+        }
+        var skeleton = go.AddComponent<Spine.Unity.SkeletonAnimation>();
+        skeleton.skeletonDataAsset = data;
+        return skeleton;
+    }
+
+    // The inventory's slots shown in a window (the item a slot shows, if the window drags them).
+    private static BagPanel BagPanel<T>(Transform window, GameObject item) where T : SlotContainer
+    {
+        var panel = Child(window, "Bag").AddComponent<BagPanel>();
+        panel.slots = Enumerable.Range(0, InventoryItemsController.MAX_ITEMS_IN_INVENTORY).Select(i => (SlotContainer)Slot<T>(panel.transform, i, item)).ToList();
+        return panel;
+    }
+
+    private static T Slot<T>(Transform parent, int i, GameObject item) where T : SlotContainer
+    {
+        var slot = Child(parent, "Slot" + i).AddComponent<T>();
+        slot.slotNumber = i;
+        if (slot is AbstractChestDropSlot drop)
+        {
+            drop.itemPrefab = item;
+            drop.parentForItem = slot.transform;
+        }
+        slot.animator = Animator(slot.gameObject, Clip("In", 0.3f, null), Clip("Out", 0.3f, null), Clip("AddItem", 0.3f, null));
+        slot.lbl_count = Child(Child(slot.transform, "Count").transform, "Text").AddComponent<Text>();
+        slot.blockGO = new[] { Label(slot.transform, "Locked") };
+        return Wire(slot);
     }
 
     // An Animator whose states play the clips, the first at the start.

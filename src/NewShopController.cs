@@ -39,6 +39,7 @@ public class NewShopController :AbstractWindow<NewShopController> {
     private void Start() {
         animator.state.Event += StateOnEvent;
         slotsToDisable.ForEach(s=> { animator.skeleton.FindSlot(s).Attachment = null; });
+        Init();
     }
 
     void Update() {

@@ -7,7 +7,7 @@ using UnityEngine;
 /// off after its fuse, or at once when an enemy touches it. The blast clears the cells around it,
 /// breaks thickets and stones there and hurts the dog and the enemies in range.
 /// </summary>
-public class TNTBehaviour : AbstractItem
+public class TNTBehaviour : AbstractItem, IBuyAble
 {
     public Sprite UIIcon;
     public int explodeRadius = 1;
@@ -35,6 +35,20 @@ public class TNTBehaviour : AbstractItem
         if (IngameTutorial.instance != null)
             IngameTutorial.instance.OnTntUse(tnt);
         return true;
+    }
+
+    /// <summary>Bought in the shop, it goes to the inventory; with no free slot it drops by the dog.</summary>
+    public void OnBuy(bool b)
+    {
+        try
+        {
+            Singleton<InventoryItemsController>.Instance.SetItemToSlot(this, b, -1);
+        }
+        catch (NotEnoughEmptySlotsException)
+        {
+            Vector3 v = DogBehaviour.instance.rigidbody2D.position;
+            Singleton<ItemsController>.Instance.SpawnFreeUseableItems(ItemGUID.ToString(), v.x, v.y);
+        }
     }
 
     IEnumerator Fuse()

@@ -96,7 +96,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Not in the engine: an object, active or not, by its path from a root object ("Root/Child/Grandchild"), or by
-        /// its name alone when the path has no '/' and one object has that name. Null when there is none.
+        /// its name alone when the path has no '/' and one object has that name. Null when there is none. A step
+        /// "Name[i]" takes the i-th child (from 0) of that name, where several share it.
         /// </summary>
         public static GameObject FindByPath(string path)
         {
@@ -114,7 +115,19 @@ namespace UnityEngine
             foreach (var root in RootObjects)
             {
                 if (root.name != rootName) continue;
-                Transform found = root.transform.Find(rest);
+                Transform found = root.transform;
+                foreach (string step in rest.Split('/'))
+                {
+                    int bracket = step.EndsWith("]") ? step.LastIndexOf('[') : -1;
+                    if (bracket < 0) found = found.Find(step);
+                    else
+                    {
+                        string name = step.Substring(0, bracket);
+                        int index = int.Parse(step.Substring(bracket + 1, step.Length - bracket - 2));
+                        found = found.Cast<Transform>().Where(child => child.name == name).ElementAtOrDefault(index);
+                    }
+                    if (found == null) break;
+                }
                 if (found != null) return found.gameObject;
             }
             return null;
