@@ -50,7 +50,7 @@ public static class Scenes
         controllers.AddComponent<LogOutputHandler>();
         // The store's products and their prices, as its console lists them; the billing bridge sells them.
         var store = new com.dataeye.apptutti.supersdk.TuttiApi();
-        foreach (var (id, price) in new[] { ("crystals_10", "0.99$"), ("crystals_50", "3.99$") })
+        foreach (var (id, price) in new[] { ("crystals_10", "0.99$"), ("crystals_50", "3.99$"), ("week_offer", "1.99$") })
             store.billingProducts.Add(new com.dataeye.apptutti.supersdk.BillingProducts(id, price));
         Singleton<com.dataeye.apptutti.supersdk.TuttiApi>.Instance = store;
         controllers.AddComponent<BillingController>();
@@ -183,7 +183,7 @@ public static class Scenes
         // The kennel's stickers (shown at the start, as the trigger holds them): eat now, or for the home price; sleep.
         var stickers = new GameObject("KennelStickers", typeof(RectTransform));
         stickers.AddComponent<Canvas>();
-        foreach (var name in new[] { "Eat", "Sleep" })
+        foreach (var name in new[] { "Eat", "Sleep", "Upgrade" })
         {
             var sticker = Child(stickers.transform, name);
             home.Animators.Add(sticker.AddComponent<KennelSticker>());
@@ -222,9 +222,14 @@ public static class Scenes
         {
             // The bag holds items; the other stats count in points.
             upgrader.ValuePerUpgrade = upgrader.GetComponentInParent<BagController>() != null ? new[] { 10, 15, 20, 25, 30 } : new[] { 100, 125, 150, 175, 200 };
-            upgrader.CostPerUpgrade = new[] { 100, 200, 300, 400, 500 };
-            upgrader.CurrencyPerUpgrade = Enumerable.Repeat(BuyAbleItem.CurrencyType.Gold, 5).ToArray();
+            // The next level's price: gold, the last one crystals.
+            upgrader.CostPerUpgrade = new[] { 0, 100, 200, 300, 5 };
+            upgrader.CurrencyPerUpgrade = new[] { BuyAbleItem.CurrencyType.Gold, BuyAbleItem.CurrencyType.Gold, BuyAbleItem.CurrencyType.Gold,
+                BuyAbleItem.CurrencyType.Gold, BuyAbleItem.CurrencyType.Crystal };
         }
+        game.GetComponentInChildren<MoneyController>(true).Icon = new Sprite("Gold");
+        game.GetComponentInChildren<CrystalController>(true).Icon = new Sprite("Crystal");
+        Upgrades(game);
         // The HUD: gold, crystals and the round bars of food, energy, health, courage (the fear bar) and the bag.
         var hud = new GameObject("HUD", typeof(RectTransform));
         var hudCanvas = hud.AddComponent<Canvas>();
@@ -391,7 +396,7 @@ public static class Scenes
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
         ChestWindow(game, prefabs.transform);
         Shop(game, prefabs.transform);
-        Donate(game);
+        Donate(game, prefabs.transform);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         var wears = game.GetComponentInChildren<WearController>(true);
@@ -497,6 +502,38 @@ public static class Scenes
         interfaceController.UniversalAlertWindow = Alert();
     }
 
+    // The upgrades window, opened from the kennel: a panel for each of energy, food, health, courage, the bag and the
+    // light, with the next level's price and a pip for each level bought. Closing, the panels go out first; the first
+    // one's clip then lets the window go.
+    private static void Upgrades(GameObject game)
+    {
+        var canvas = new GameObject("UpgradeWindow", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(false);
+        var window = go.AddComponent<UpgradeWindow>();
+        window.windowAnimator = Clips(go, Clip("In", 0.3f, "Idle"), Clip("Idle", 1f, null, true), Clip("Out", 0.3f, "OnHideWindow"));
+        window.closeButtonAnimator = Clips(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(window.closeButtonAnimator.transform, "Close", window, "Hide");
+        window.panels = new List<UpgradeWindowPanel>();
+        foreach (var (name, panel) in new[] { ("Energy", game.GetComponentInChildren<EnergyController>(true).Upgrader),
+            ("Food", game.GetComponentInChildren<FoodController>(true).Upgrader), ("Health", game.GetComponentInChildren<HealthController>(true).Upgrader),
+            ("Fear", game.GetComponentInChildren<ScareController>(true).Upgrader), ("Bag", game.GetComponentInChildren<BagController>(true).Upgrader),
+            ("Light", game.GetComponentInChildren<LightController>(true).Upgrader) })
+        {
+            panel.name = name;
+            panel.transform.SetParent(go.transform, false);
+            panel.animation = Clips(panel.gameObject, Clip("In", 0.3f, null), Clip("Out", 0.3f, "OnEndHideAction"), Clip("Buy", 0.3f, null));
+            var hidden = panel.gameObject.AddComponent<UpgradeWindowHideTrigger>();
+            hidden.panel = panel;
+            hidden.Action = window.panels.Count == 0;
+            Button(panel.buyButton.transform, "Buy", panel, "Buy");
+            panel.progressAnimations = Enumerable.Range(1, panel.ValuePerUpgrade.Length - 1).Select(level => Clips(Label(panel.transform, "Level" + level), Clip("In", 0.2f, null))).ToList();
+            window.panels.Add(panel);
+        }
+        Wire(window);
+    }
+
     // The alert over the windows: no free slot, or not enough gold (the rest of the gold for crystals).
     private static UniversalAlertWindow Alert()
     {
@@ -521,7 +558,7 @@ public static class Scenes
 
     // The donate window: crystal packs for real money at the store's prices (the payment stand-in never takes a
     // payment), a crystal for a rewarded video (or the time until the next one), the purchase-in-progress blocker.
-    private static void Donate(GameObject game)
+    private static void Donate(GameObject game, Transform prefabs)
     {
         var canvas = new GameObject("DonatWindow", typeof(RectTransform));
         canvas.AddComponent<Canvas>();
@@ -548,6 +585,10 @@ public static class Scenes
         popup.donatNotAvailable = new[] { wait };
         popup.donatNotEnabled = new[] { Label(popup.donatContent.transform, "NoVideo") };
         popup.screenBlocker = Label(go.transform, "PurchaseBlocker");
+        popup.actionContent = Child(go.transform, "Offer");
+        Button(popup.actionContent.transform, "Buy", popup, "BuyAction");
+        // The crystals on the HUD open the window too.
+        Button(game.GetComponentInChildren<CrystalController>(true).CrystalText[0].transform, "More", popup, "Show");
         popup.crystalSprite = new Sprite("Crystal");
         Wire(popup);
         // The award popup: what a video or a purchase gave.
@@ -557,6 +598,14 @@ public static class Scenes
         screen.anim = Clips(award, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
         Button(award.transform, "Close", screen, "CloseWindow", false);
         game.GetComponentInChildren<InterfaceController>(true).awardScreen = Wire(screen);
+        // The weekly special offer, opened from its HUD sticker: 30 crystals and three days of unlimited energy.
+        var specials = game.GetComponentInChildren<SpecialActionsController>(true);
+        var offer = specials.weekActionBehaviour = Item<ActionBehaviour>(prefabs, "WeekOffer", "c3e6a9d4-7f0b-4c5e-9a8d-3b4f5e6d7c99");
+        offer.type = SPECIAL_ACTION_TYPES.UNLIM_ENERGY_CRYSTALS;
+        offer.crystalsCount = 30;
+        offer.energyDays = 3;
+        offer.storeIDTutti = "week_offer";
+        specials.weekActionSticker.AddComponent<Button>().onClick.AddPersistentListener(specials, "ShowWeekAction");
     }
 
     // A Spine skeleton on go with the animations (name, length, events at their times).

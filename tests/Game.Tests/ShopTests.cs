@@ -100,4 +100,148 @@ public class ShopTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheDonateWindowShowsTheStorePricesAndOnlyAPaymentTheStoreConfirmsGivesTheCrystals()
+    {
+        StartAndPlay();
+        Host.Click(Host.FindByPath("HUD/Crystals/More"));
+        Host.Run(1f);
+        Assert.Equal(DonatType.DONAT, DonatPopup.Instance.currentMode);
+        Assert.Equal("0.99$", Text("DonatWindow/Window/Packs/CrystalPack10/lbl_price"));
+        Assert.Equal("50", Text("DonatWindow/Window/Packs/CrystalPack50/lbl_descr"));
+        int crystals = CrystalController.Instance.Crystals;
+        // The store stand-in never takes the payment: nothing is given.
+        Host.Click(Host.FindByPath("DonatWindow/Window/Packs/CrystalPack10/Buy"));
+        Host.Run(1f);
+        Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        Assert.False(Host.FindByPath("DonatWindow/Award").activeSelf);
+        // Nor does it keep past purchases to restore.
+        PausePanel.Instance.StartRestorePurchases();
+        Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        // The store's confirmation of a payment, as the billing bridge hands it on.
+        DonatPopup.FinishBuy("crystals_10", true);
+        Host.Run(1f);
+        Assert.Equal(crystals + 10, CrystalController.Instance.Crystals);
+        Assert.Equal("10", Text("DonatWindow/Award/count"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ARewardedVideoGivesACrystalThreeACycleThenTheWindowCountsDownToTheNext()
+    {
+        StartAndPlay();
+        Host.Click(Host.FindByPath("HUD/Crystals/More"));
+        Host.Run(1f);
+        int crystals = CrystalController.Instance.Crystals;
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(Host.FindByPath("DonatWindow/Window/Packs/Video").activeSelf);
+            Host.Click(Host.FindByPath("DonatWindow/Window/Packs/Video/Watch"));
+            Host.Run(0.5f);
+            Assert.Equal("1", Text("DonatWindow/Award/count"));
+        }
+        Assert.Equal(crystals + 3, CrystalController.Instance.Crystals);
+        Assert.False(Host.FindByPath("DonatWindow/Window/Packs/Video").activeSelf);
+        Host.Run(1f);
+        Assert.Matches("^7:59:5[0-9]$", Text("DonatWindow/Window/Packs/NextVideo/timer"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheWeeklyOfferBlocksTheScreenWhileTheStoreIsAskedAndAPaidOneGivesCrystalsAndDaysOfUnlimitedEnergy()
+    {
+        StartAndPlay();
+        PauseAndSave();
+        var db = Singleton<DBController>.Instance;
+        var offer = db.GetParamData((int)ParametrType.SPECIAL_ACTION, (int)SpecialActionType.WEEK);
+        offer.DateTimeValue = System.DateTime.Now.Date;
+        db.AddObject(offer, false);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Host.Click(Host.FindByPath("HUD/WeekOffer"));
+        Host.Run(1f);
+        Assert.Equal(DonatType.ACTION, DonatPopup.Instance.currentMode);
+        Assert.Equal("30", DonatPopup.Instance.actionCrystalsCount.text);
+        Assert.Equal("1.99$", DonatPopup.Instance.actionPrice.text);
+
+        var blocker = new System.Collections.Generic.List<bool>();
+        System.Action<bool> record = asked => blocker.Add(DonatPopup.Instance.screenBlocker.activeSelf);
+        BillingController.OnChangePurchaisenowProperty += record;
+        int crystals = CrystalController.Instance.Crystals;
+        Host.Click(Host.FindByPath("DonatWindow/Window/Offer/Buy"));
+        Host.Run(0.5f);
+        BillingController.OnChangePurchaisenowProperty -= record;
+        Assert.Equal(new[] { true, false }, blocker);
+        Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        Assert.False(EnergyController.IsUnlimEnergyEnabled);
+
+        DonatPopup.FinishBuy("week_offer", true);
+        Host.Run(2f);
+        Assert.Equal(crystals + 30, CrystalController.Instance.Crystals);
+        Assert.True(EnergyController.IsUnlimEnergyEnabled);
+        Assert.False(Host.FindByPath("HUD/WeekOffer").activeSelf);
+        Assert.False(DonatPopup.Instance.gameObject.activeSelf);
+        // Digging costs no energy while it lasts.
+        float energy = EnergyController.Instance.Value;
+        Hold(0, -200, 2f);
+        Assert.Equal(energy, EnergyController.Instance.Value);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheUpgradesWindowBuysTheNextLevelForGoldThenCrystalsRaisesTheMaximumAndKeepsItOverAReload()
+    {
+        StartAndPlay();
+        Hold(-200, 0, 1f);
+        Host.Click(Host.FindByPath("KennelStickers/Upgrade/Upgrade"));
+        Host.Run(1f);
+        Assert.True(UpgradeWindow.Instance.gameObject.activeSelf);
+        Assert.Equal("100", Text("UpgradeWindow/Window/Energy/priceText"));
+        int gold = MoneyController.Instance.Money;
+        Host.Click(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton/Buy"));
+        Host.Run(0.5f);
+        Assert.Equal(gold - 100, MoneyController.Instance.Money);
+        Assert.Equal(125, EnergyController.Instance.Upgrader.GetMaxValue());
+        Assert.Equal(125, EnergyController.Instance.Value);
+        Assert.True(Host.FindByPath("UpgradeWindow/Window/Energy/Level1").activeSelf);
+        Assert.Equal("200", Text("UpgradeWindow/Window/Energy/priceText"));
+
+        // The last level costs crystals: without them the donate window opens; with them the panel shows its maximum.
+        MoneyController.Instance.AddMoney(500);
+        for (int level = 2; level < 4; level++) EnergyController.Instance.Upgrader.Buy();
+        CrystalController.Instance.AddCrystals(-CrystalController.Instance.Crystals);
+        Host.Click(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton/Buy"));
+        Host.Run(0.5f);
+        Assert.True(DonatPopup.Instance.gameObject.activeSelf);
+        Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
+        Host.Run(1.5f);
+        CrystalController.Instance.AddCrystals(5 - CrystalController.Instance.Crystals);
+        Host.Click(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton/Buy"));
+        Host.Run(0.5f);
+        Assert.Equal(0, CrystalController.Instance.Crystals);
+        Assert.Equal(200, EnergyController.Instance.Upgrader.GetMaxValue());
+        Assert.False(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton").activeSelf);
+        Assert.True(Host.FindByPath("UpgradeWindow/Window/Energy/maxTxt").activeSelf);
+
+        // Short of gold for the bag's next level: the alert sells the rest for crystals.
+        MoneyController.Instance.AddMoney(-MoneyController.Instance.Money);
+        Host.Click(Host.FindByPath("UpgradeWindow/Window/Bag/buyButton/Buy"));
+        Host.Run(0.5f);
+        Assert.Equal("100", InterfaceController.instance.UniversalAlertWindow.goods.text);
+        Host.Click(Host.FindByPath("AlertWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+
+        Host.Click(Host.FindByPath("UpgradeWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+        Assert.False(UpgradeWindow.Instance.gameObject.activeSelf);
+        Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Equal(4, EnergyController.Instance.Upgrader.GetUpgradeLevel());
+        Assert.Equal(200, EnergyController.Instance.Upgrader.GetMaxValue());
+        Assert.Empty(Host.Errors);
+    }
 }
