@@ -183,7 +183,7 @@ public static class Scenes
         // The kennel's stickers (shown at the start, as the trigger holds them): eat now, or for the home price; sleep.
         var stickers = new GameObject("KennelStickers", typeof(RectTransform));
         stickers.AddComponent<Canvas>();
-        foreach (var name in new[] { "Eat", "Sleep", "Upgrade" })
+        foreach (var name in new[] { "Eat", "Sleep", "Upgrade", "Wear" })
         {
             var sticker = Child(stickers.transform, name);
             home.Animators.Add(sticker.AddComponent<KennelSticker>());
@@ -399,9 +399,7 @@ public static class Scenes
         Donate(game, prefabs.transform);
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
-        var wears = game.GetComponentInChildren<WearController>(true);
-        wears.wearsPrefabsArray = new[] { Item<WearBehaviour>(prefabs.transform, "ShareWear", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b01") };
-        wears.wearsPrefabsArray[0].isShareItem = true;
+        WearShop(game, prefabs.transform);
         // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold; grandma and her award window.
         var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
@@ -532,6 +530,103 @@ public static class Scenes
             window.panels.Add(panel);
         }
         Wire(window);
+    }
+
+    // The wear shop, opened from the kennel: three slots (hats, bags, accessories), each with its wears on hangers; the one
+    // in the middle is tried on the dog shown, and the button below buys it (gold or crystals), puts it on or takes it
+    // off. The window's clip brings in the dog, the slots, the hangers and the button in turn.
+    private static void WearShop(GameObject game, Transform prefabs)
+    {
+        var canvas = new GameObject("WearShop", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(false);
+        var shop = go.AddComponent<WearShopController>();
+        var show = Clip("In", 1f, null);
+        foreach (var (time, step) in new[] { (0.1f, "ShowDog"), (0.2f, "ShowSlots"), (0.3f, "StartShowHangers"), (0.6f, "ShowBottomButton") })
+            show.AddEvent(new AnimationEvent { time = time, functionName = step });
+        shop.animator = Animator(go, show, Clip("Out", 0.3f, "Disabless"));
+        shop.closeButton = Clips(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(shop.closeButton.transform, "Close", shop, "Close");
+        // The dog in the window, with the slots the wears go in and its ears.
+        var looks = new Spine.Unity.SkeletonDataAsset();
+        looks.AddAnimation("Idle", 1f);
+        foreach (var (slot, setup) in new[] { ("HatTop", null), ("Thor_png/Bag", null), ("Accessory", null), ("Thor_png/rEar", "rEar"), ("Thor_png/lEar", "lEar") })
+            looks.AddSlot(slot, setup);
+        (shop.dog = Child(go.transform, "Dog").AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = looks;
+        var slots = Child(go.transform, "Slots");
+        shop.slotsAnimation = Clips(slots, new[] { "In", "Out", "1SlotPush", "2SlotPush", "3SlotPush" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
+        var wearSlots = new[] { ("Hats", "HatTop"), ("Bags", "Thor_png/Bag"), ("Accessories", "") }.Select(slot =>
+        {
+            var wearSlot = Child(slots.transform, slot.Item1).AddComponent<WearSlot>();
+            wearSlot.slot = slot.Item2;
+            Button(wearSlot.transform, "Open", shop, "SlotClick", wearSlot);
+            return wearSlot;
+        }).ToArray();
+        shop.firstSlot = wearSlots[0];
+        shop.slotsBg = wearSlots.Select(slot => Child(slot.transform, "Bg")).ToArray();
+        shop.slotsBgLights = wearSlots.Select(slot => Child(slot.transform, "Light")).ToArray();
+        foreach (var (name, wearSlot) in new[] { ("lslot", wearSlots[0]), ("mslot", wearSlots[1]), ("rslot", wearSlots[2]) })
+        {
+            var icon = Child(wearSlot.transform, "Worn");
+            icon.AddComponent<AspectRatioFitter>();
+            typeof(WearShopController).GetField(name).SetValue(shop, icon.AddComponent<Image>());
+        }
+        // The hangers scroll in a list that snaps to one at a time; a tap on one brings it to the middle.
+        var scroller = Child(go.transform, "Hangers").AddComponent<ScrollRect>();
+        scroller.vertical = true;
+        scroller.content = shop.content = Child(scroller.transform, "content").GetComponent<RectTransform>();
+        shop.scroller = scroller;
+        shop.spanner = scroller.gameObject.AddComponent<DragSnapperTwo>();
+        var hanger = Child(prefabs, "Hanger").AddComponent<HangerController>();
+        hanger.controller = shop;
+        hanger.ControllerTransform = scroller.transform;
+        hanger.AnimLeft = "Left"; hanger.AnimRight = "Right"; hanger.AnimLeftOut = "LeftOut"; hanger.AnimRightOut = "RightOut";
+        hanger.skeleton = Clips(hanger.gameObject, new[] { "Left", "Right", "LeftOut", "RightOut" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
+        hanger.hangersContentContainer = Child(go.transform, "HangersContent").transform;
+        Button(hanger.transform, "Tap", hanger, "Tap");
+        shop.hangerPrefab = Wire(hanger).gameObject;
+        shop.emptyHangerPrefab = Child(prefabs, "EmptyHanger");
+        // The button below: buy with its price, put on, or take off; its Change clip swaps what it shows.
+        var bottom = Child(go.transform, "BottomButton");
+        bottom.SetActive(false);
+        shop.bottomButton = Clips(bottom, Clip("In", 0.3f, "Change"), Clip("Out", 0.3f, "Disable"), Clip("Change", 0.3f, "Change"));
+        bottom.AddComponent<WearShopBottomButton>().wearShop = shop;
+        Button(bottom.transform, "Press", shop, "BottomButtonClick");
+        shop.BotBtnBuy = Label(bottom.transform, "Buy");
+        shop.BotBtnPut = Label(bottom.transform, "PutOn");
+        shop.BotBtnOut = Label(bottom.transform, "TakeOff");
+        shop.BotBtnMoneyAttach = Child(bottom.transform, "Currency");
+        shop.priceCurrency = shop.BotBtnMoneyAttach.AddComponent<SpriteRenderer>();
+        shop.buyPriceTextMesh = Child(bottom.transform, "Price").AddComponent<TextMesh>();
+        shop.onlyQuestPriceTextMesh = Label(bottom.transform, "QuestOnly");
+        Wire(shop);
+        // The wears: two hats, a bag, and the accessory given for sharing the game.
+        var wears = game.GetComponentInChildren<WearController>(true);
+        wears.wearsPrefabsArray = new[]
+        {
+            ("Cap", 0, "attachCap", 100, BuyAbleItem.CurrencyType.Gold, BuffType.RUN_SPEED, 0.2f, "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b02"),
+            ("Crown", 0, "attachCrown", 5, BuyAbleItem.CurrencyType.Crystal, BuffType.LIGHT, 1f, "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b03"),
+            ("Backpack", 1, "attachBackpack", 150, BuyAbleItem.CurrencyType.Gold, BuffType.BAG_MAX, 5f, "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b04"),
+            ("ShareWear", 2, "attachScarf", 0, BuyAbleItem.CurrencyType.Gold, BuffType.NONE, 0f, "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0b01"),
+        }.Select(entry =>
+        {
+            var (name, slot, attach, cost, currency, buff, value, guid) = entry;
+            var wear = Item<WearBehaviour>(prefabs, name, guid);
+            wear.slot = wearSlots[slot];
+            wear.attach = attach;
+            looks.AddAttachment("default", wear.RealSlot == "" ? "Accessory" : wear.RealSlot, attach);
+            wear.buff = new BuffEntry { buff = buff, value = value, description = "Wear.Buff." + buff };
+            wear.icon.name = name;
+            var price = Wire(wear.gameObject.AddComponent<BuyAbleItem>());
+            price.Cost = cost;
+            price.Currency = currency;
+            return wear;
+        }).ToArray();
+        wears.wearsPrefabsArray[1].disableEars = true;
+        wears.wearsPrefabsArray[3].isShareItem = wears.wearsPrefabsArray[3].onlyQuestAvailable = true;
+        wears.wearsPrefabsArray[3].overrideSlot = true;
+        wears.wearsPrefabsArray[3].overridedSlot = "Accessory";
     }
 
     // The alert over the windows: no free slot, or not enough gold (the rest of the gold for crystals).
@@ -987,6 +1082,12 @@ public static class Scenes
         var image = t.GetComponent<Image>();
         if (image != null && image.enabled && image.type != Image.Type.Filled && image.sprite != null) sb.AppendLine(path + ": image " + image.sprite.name);
         if (image != null && image.enabled && image.type == Image.Type.Filled) sb.AppendLine(path + ": fill " + image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+        var mesh = t.GetComponent<TextMesh>();
+        if (mesh != null && !string.IsNullOrEmpty(mesh.text)) sb.AppendLine(path + ": \"" + mesh.text + "\"");
+        // A skeleton on a canvas (the dog in the wear shop): what its slots show.
+        var skeleton = t.GetComponent<Spine.Unity.SkeletonAnimation>();
+        var shown = skeleton != null && skeleton.skeleton != null ? skeleton.skeleton.Slots.Where(slot => slot.Attachment != null).Select(slot => slot.Attachment.Name).ToList() : null;
+        if (shown != null && shown.Count > 0) sb.AppendLine(path + ": shows " + string.Join(", ", shown));
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null && toggle.enabled) sb.AppendLine(path + ": " + (toggle.isOn ? "on" : "off"));
         var button = t.GetComponent<Button>();

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -108,13 +110,31 @@ public class DogAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// Ears are shown or hidden by the worn hat; the wear window knows which.
+    /// Ears are shown or hidden by the worn hat: one that covers them empties the ear slots (not while
+    /// digging or eating, whose animations keep their own ears).
     /// </summary>
     public void FixEars(DogAnimations anim)
     {
-        WearShopController wear = Singleton<WearShopController>.Instance;
-        if (wear != null)
-            wear.FixEars(anim);
+        if (anim == DogAnimations.Dig || anim == DogAnimations.DigDown || anim == DogAnimations.EatIdle || skeletonAnimation == null || skeletonAnimation.skeleton == null)
+            return;
+        bool covered = Singleton<WearController>.Instance != null && Singleton<WearController>.Instance.GetUsedWears().Any(wear => wear.disableEars);
+        Skeleton skeleton = skeletonAnimation.skeleton;
+        foreach (string ear in new[] { "Thor_png/rEar", "Thor_png/lEar" })
+        {
+            Slot slot = skeleton.FindSlot(ear);
+            if (slot == null)
+                continue;
+            if (covered)
+            {
+                slot.Attachment = null;
+            }
+            else if (skeleton.skin != null)
+            {
+                var attachments = new List<Attachment>();
+                skeleton.skin.FindAttachmentsForSlot(skeleton.FindSlotIndex(ear), attachments);
+                slot.Attachment = attachments.FirstOrDefault();
+            }
+        }
     }
 
     void Play(string name, bool loop)

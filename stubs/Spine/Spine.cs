@@ -150,6 +150,9 @@ namespace Spine
 
         public bool FlipX { get { return flipX; } set { flipX = value; } }
 
+        /// <summary>The skeleton's slots, in their order.</summary>
+        public List<Slot> Slots { get { return slots; } }
+
         /// <summary>The skin set by SetSkin; null until then (the default skin still supplies attachments).</summary>
         public Skin skin { get; private set; }
 

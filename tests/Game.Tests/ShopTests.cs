@@ -17,6 +17,12 @@ public class ShopTests : GameTest
         Host.Run(1f);
     }
 
+    private static void CloseDonateWindow()
+    {
+        Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
+        Host.Run(1.5f);
+    }
+
     [Fact]
     public void TheShopListsTheItemsUnderTheirTitlesOpensADescriptionBuysIntoTheInventoryAndCloses()
     {
@@ -94,8 +100,7 @@ public class ShopTests : GameTest
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
         Assert.Equal(DonatType.DONAT, DonatPopup.Instance.currentMode);
         Assert.Equal(0f, Time.timeScale);
-        Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
-        Host.Run(1.5f);
+        CloseDonateWindow();
         Assert.False(DonatPopup.Instance.gameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Host.Errors);
@@ -215,8 +220,7 @@ public class ShopTests : GameTest
         Host.Click(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton/Buy"));
         Host.Run(0.5f);
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
-        Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
-        Host.Run(1.5f);
+        CloseDonateWindow();
         CrystalController.Instance.AddCrystals(5 - CrystalController.Instance.Crystals);
         Host.Click(Host.FindByPath("UpgradeWindow/Window/Energy/buyButton/Buy"));
         Host.Run(0.5f);
@@ -242,6 +246,59 @@ public class ShopTests : GameTest
         StartAndPlay();
         Assert.Equal(4, EnergyController.Instance.Upgrader.GetUpgradeLevel());
         Assert.Equal(200, EnergyController.Instance.Upgrader.GetMaxValue());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheWearShopTriesAHangersWearOnTheDogBuysPutsOnAndTakesOffAndTheWornStateSurvivesAReload()
+    {
+        StartAndPlay();
+        Hold(-200, 0, 1f);
+        Host.Click(Host.FindByPath("KennelStickers/Wear/Wear"));
+        Host.Run(2f);
+        var dog = WearShopController.Instance.dog.skeleton;
+        Assert.Equal("attachCap", dog.FindSlot("HatTop").Attachment.Name);
+        Assert.Equal("Cap", Text("WearShop/Window/itemName"));
+        // The crown is tried on: it covers the ears; it costs crystals the dog lacks.
+        Host.Click(Host.FindByPath("WearShop/Window/Hangers/content/Hanger(Clone)[1]/Tap"));
+        Host.Run(1f);
+        Assert.Equal("attachCrown", dog.FindSlot("HatTop").Attachment.Name);
+        Assert.Null(dog.FindSlot("Thor_png/rEar").Attachment);
+        Assert.Equal("5", Host.FindByPath("WearShop/Window/BottomButton/Price").GetComponent<TextMesh>().text);
+        CrystalController.Instance.AddCrystals(-CrystalController.Instance.Crystals);
+        Host.Click(Host.FindByPath("WearShop/Window/BottomButton/Press"));
+        Host.Run(1f);
+        Assert.True(DonatPopup.Instance.gameObject.activeSelf);
+        CloseDonateWindow();
+
+        float speed = BuffController.Instance.GetDogSpeed();
+        int gold = MoneyController.Instance.Money;
+        Host.Click(Host.FindByPath("WearShop/Window/Hangers/content/Hanger(Clone)[0]/Tap"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("WearShop/Window/BottomButton/Press"));
+        Host.Run(1f);
+        Assert.Equal(gold - 100, MoneyController.Instance.Money);
+        Assert.Equal(WearState.Used, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[0]));
+        Assert.Equal("Cap", WearShopController.Instance.lslot.sprite.name);
+        Assert.NotEqual(speed, BuffController.Instance.GetDogSpeed());
+        Assert.True(Host.FindByPath("WearShop/Window/BottomButton/TakeOff").activeSelf);
+        // Taken off it stays owned; put on again, and the window closed, the dog keeps it.
+        Host.Click(Host.FindByPath("WearShop/Window/BottomButton/Press"));
+        Host.Run(1f);
+        Assert.Equal(WearState.Sold, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[0]));
+        Assert.Equal(speed, BuffController.Instance.GetDogSpeed());
+        Host.Click(Host.FindByPath("WearShop/Window/BottomButton/Press"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("WearShop/Window/CloseButton/Close"));
+        Host.Run(1f);
+        Assert.False(WearShopController.Instance.gameObject.activeSelf);
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Equal(WearState.Used, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[0]));
+        Assert.Equal(WearState.NotSold, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[1]));
+        Assert.NotEqual(speed, BuffController.Instance.GetDogSpeed());
         Assert.Empty(Host.Errors);
     }
 }
