@@ -553,7 +553,7 @@ public static class Scenes
         looks.AddAnimation("Idle", 1f);
         foreach (var (slot, setup) in new[] { ("HatTop", null), ("Thor_png/Bag", null), ("Accessory", null), ("Thor_png/rEar", "rEar"), ("Thor_png/lEar", "lEar") })
             looks.AddSlot(slot, setup);
-        (shop.dog = Child(go.transform, "Dog").AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = looks;
+        (shop.dog = Child(go.transform, "DogModel").AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = looks;
         var slots = Child(go.transform, "Slots");
         shop.slotsAnimation = Clips(slots, new[] { "In", "Out", "1SlotPush", "2SlotPush", "3SlotPush" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         var wearSlots = new[] { ("Hats", "HatTop"), ("Bags", "Thor_png/Bag"), ("Accessories", "") }.Select(slot =>
