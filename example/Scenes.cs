@@ -435,10 +435,7 @@ public static class Scenes
         chest.AddComponent<BoxCollider2D>().isTrigger = true;
         chest.AddComponent<TopChestTrigger>().type = WorldButtonsTypes.TOP_CHEST;
         game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.TOP_CHEST, text = "UI.WorldButtons.Chest", icon = new Sprite("Chest") });
-        var canvas = new GameObject("ChestWindow", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
-        go.SetActive(false);
+        var go = Window("ChestWindow");
         var window = go.AddComponent<ChestWindowController>();
         window.animator = Animator(go, Clip("In", 0.3f, null), Clip("Out", 0.3f, "Disable"));
         window.buttonAnimator = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
@@ -466,10 +463,7 @@ public static class Scenes
         shop.AddComponent<BoxCollider2D>().isTrigger = true;
         shop.AddComponent<WorldButtonTrigger>().type = WorldButtonsTypes.SHOP;
         interfaceController.worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.SHOP, text = "UI.WorldButtons.Shop", icon = new Sprite("Shop") });
-        var canvas = new GameObject("ShopWindow", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
-        go.SetActive(false);
+        var go = Window("ShopWindow");
         var window = go.AddComponent<NewShopController>();
         window.animator = Skeleton(go, ("In", 0.5f, new[] { ("EnableContent", 0.1f), ("ShowEnd", 0.5f) }), ("Idle", 1f, new (string, float)[0]),
             ("Out", 0.5f, new[] { ("DisableContent", 0.1f), ("DisableWindow", 0.5f) }));
@@ -505,10 +499,7 @@ public static class Scenes
     // one's clip then lets the window go.
     private static void Upgrades(GameObject game)
     {
-        var canvas = new GameObject("UpgradeWindow", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
-        go.SetActive(false);
+        var go = Window("UpgradeWindow");
         var window = go.AddComponent<UpgradeWindow>();
         window.windowAnimator = Clips(go, Clip("In", 0.3f, "Idle"), Clip("Idle", 1f, null, true), Clip("Out", 0.3f, "OnHideWindow"));
         window.closeButtonAnimator = Clips(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
@@ -537,10 +528,7 @@ public static class Scenes
     // off. The window's clip brings in the dog, the slots, the hangers and the button in turn.
     private static void WearShop(GameObject game, Transform prefabs)
     {
-        var canvas = new GameObject("WearShop", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
-        go.SetActive(false);
+        var go = Window("WearShop");
         var shop = go.AddComponent<WearShopController>();
         var show = Clip("In", 1f, null);
         foreach (var (time, step) in new[] { (0.1f, "ShowDog"), (0.2f, "ShowSlots"), (0.3f, "StartShowHangers"), (0.6f, "ShowBottomButton") })
@@ -632,9 +620,7 @@ public static class Scenes
     // The alert over the windows: no free slot, or not enough gold (the rest of the gold for crystals).
     private static UniversalAlertWindow Alert()
     {
-        var canvas = new GameObject("AlertWindow", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
+        var go = Window("AlertWindow", true);
         var alert = go.AddComponent<UniversalAlertWindow>();
         go.AddComponent<BlurBG>();
         alert.animation = Skeleton(go, ("In", 0.3f, new (string, float)[0]), ("Out", 0.3f, new[] { ("End", 0.3f) }));
@@ -655,10 +641,7 @@ public static class Scenes
     // payment), a crystal for a rewarded video (or the time until the next one), the purchase-in-progress blocker.
     private static void Donate(GameObject game, Transform prefabs)
     {
-        var canvas = new GameObject("DonatWindow", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        var go = Child(canvas.transform, "Window");
-        go.SetActive(false);
+        var go = Window("DonatWindow");
         var popup = go.AddComponent<DonatPopup>();
         popup.animation = Skeleton(go, ("In_big", 0.5f, new (string, float)[0]), ("Out_big", 0.5f, new (string, float)[0]));
         popup.closeButton = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
@@ -687,7 +670,7 @@ public static class Scenes
         popup.crystalSprite = new Sprite("Crystal");
         Wire(popup);
         // The award popup: what a video or a purchase gave.
-        var award = Child(canvas.transform, "Award");
+        var award = Child(go.transform.parent, "Award");
         award.SetActive(false);
         var screen = award.AddComponent<RollAwardScreen>();
         screen.anim = Clips(award, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
@@ -738,6 +721,16 @@ public static class Scenes
         slot.lbl_count = Child(Child(slot.transform, "Count").transform, "Text").AddComponent<Text>();
         slot.blockGO = new[] { Label(slot.transform, "Locked") };
         return Wire(slot);
+    }
+
+    // A window on a canvas of its own: the canvas root is named, the window under it is "Window" (closed, unless active).
+    private static GameObject Window(string canvasName, bool active = false)
+    {
+        var canvas = new GameObject(canvasName, typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var go = Child(canvas.transform, "Window");
+        go.SetActive(active);
+        return go;
     }
 
     // An Animator whose states play the clips, the first at the start.

@@ -17,6 +17,14 @@ public class ShopTests : GameTest
         Host.Run(1f);
     }
 
+    /// <summary>Walks the dog to the kennel and taps the kennel sticker that opens a window.</summary>
+    private static void OpenFromKennel(string sticker, float seconds)
+    {
+        Hold(-200, 0, 1f);
+        Host.Click(Host.FindByPath("KennelStickers/" + sticker + "/" + sticker));
+        Host.Run(seconds);
+    }
+
     private static void CloseDonateWindow()
     {
         Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
@@ -199,9 +207,7 @@ public class ShopTests : GameTest
     public void TheUpgradesWindowBuysTheNextLevelForGoldThenCrystalsRaisesTheMaximumAndKeepsItOverAReload()
     {
         StartAndPlay();
-        Hold(-200, 0, 1f);
-        Host.Click(Host.FindByPath("KennelStickers/Upgrade/Upgrade"));
-        Host.Run(1f);
+        OpenFromKennel("Upgrade", 1f);
         Assert.True(UpgradeWindow.Instance.gameObject.activeSelf);
         Assert.Equal("100", Text("UpgradeWindow/Window/Energy/priceText"));
         int gold = MoneyController.Instance.Money;
@@ -253,9 +259,7 @@ public class ShopTests : GameTest
     public void TheWearShopTriesAHangersWearOnTheDogBuysPutsOnAndTakesOffAndTheWornStateSurvivesAReload()
     {
         StartAndPlay();
-        Hold(-200, 0, 1f);
-        Host.Click(Host.FindByPath("KennelStickers/Wear/Wear"));
-        Host.Run(2f);
+        OpenFromKennel("Wear", 2f);
         var dog = WearShopController.Instance.dog.skeleton;
         Assert.Equal("attachCap", dog.FindSlot("HatTop").Attachment.Name);
         Assert.Equal("Cap", Text("WearShop/Window/itemName"));
