@@ -50,7 +50,7 @@ public static class Scenes
         controllers.AddComponent<LogOutputHandler>();
         // The store's products and their prices, as its console lists them; the billing bridge sells them.
         var store = new com.dataeye.apptutti.supersdk.TuttiApi();
-        foreach (var (id, price) in new[] { ("crystals_10", "0.99$"), ("crystals_50", "3.99$"), ("week_offer", "1.99$") })
+        foreach (var (id, price) in new[] { ("crystals_10", "0.99$"), ("crystals_50", "3.99$"), ("week_offer", "1.99$"), ("scroll_offer", "2.99$"), ("help_dev", "0.99$") })
             store.billingProducts.Add(new com.dataeye.apptutti.supersdk.BillingProducts(id, price));
         Singleton<com.dataeye.apptutti.supersdk.TuttiApi>.Instance = store;
         controllers.AddComponent<BillingController>();
@@ -112,6 +112,17 @@ public static class Scenes
             item.GetIcon().name = item.name;
             Resources.Register("Inventory/" + item.name, item.gameObject);
         }
+        // An action scroll, which a new location buries in a random ground cell: picked up, it offers crystals and two days
+        // of unlimited energy for real money.
+        var scroll = Item<ActionScrollBehaviour>(catalogue.transform, "Scroll", "d4f7a0e5-8a1c-4d6f-0b9e-4c5f6e7d8a21");
+        scroll.type = ActionScrollBehaviour.ActionScrollTypes.CRYSTALS_ENERGY;
+        typeof(ActionScrollBehaviour).GetField("crystalsCountMin", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scroll, 20);
+        typeof(ActionScrollBehaviour).GetField("crystalsCountMax", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(scroll, 40);
+        scroll.energyDays = 2;
+        scroll.storeIDTutti = "scroll_offer";
+        Wire(scroll.gameObject.AddComponent<BuyAbleItem>()).Currency = BuyAbleItem.CurrencyType.Real;
+        scroll.icon.name = scroll.name;
+        Resources.Register("Inventory/" + scroll.name, scroll.gameObject);
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0, layout));
         levels.locations[0].defaultItemsInventory = new[] { new ItemData(health, 1), new ItemData(tnt, 1), new ItemData(beacon, 1) };
         levels.locations[0].defaultItemsChest = new[] { new ItemData(food, 1), new ItemData(energy, 1) };
@@ -141,7 +152,7 @@ public static class Scenes
         inventory.SetActive(true);
         var map = Child(game.transform, "Map");
         Wire(map.AddComponent<Map>());
-        Wire(game.AddComponent<MapController>());
+        Wire(game.AddComponent<MapController>()).scrolls = new[] { Resources.Load<GameObject>("Inventory/Scroll").GetComponent<AbstractItem>() };
         foreach (var type in new[]
         {
             typeof(CellPathfind), typeof(ItemsController), typeof(StonesController), typeof(EnemiesController),
@@ -340,11 +351,12 @@ public static class Scenes
         items.UniversalItem = Pickup<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
         // The inventory's items lying loose, and the crystal and the roll ball that are picked up as such.
         items.UseableItemBehaviour = Pickup<ItemBehaviour>(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
+        items.UseableItemBehaviour.IsUseableItem = true;
         var crystals = Item<CrystalsAsGoods>(prefabs.transform, "Crystals", "4c8d2a7e-1f3b-4e9c-8a5d-6b0e2f4a1c95");
         crystals.money = 1;
         items.crystalPrefab = inventoryItems.crystalAsGood = Pickup<ItemBehaviour>(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
         items.crystalPrefab.isCrystalItem = true;
-        items.crystalPrefab.useableItem = crystals;
+        items.crystalPrefab.useableItem = inventoryItems.crystalItem = crystals;
         items.rollBallPrefab = Pickup<ItemBehaviour>(prefabs.transform, "RollBall", "2d7f5e3a-4b2c-4a9f-8e6d-7c3b1f9a2d27");
         items.rollBallPrefab.isRollBallItem = true;
         items.rollBallPrefab.useableItem = Item<BallAsGood>(prefabs.transform, "Ball", "5e9a6f4b-5c3d-4b0a-9f7e-8d4c2a0b3e38");
@@ -423,6 +435,7 @@ public static class Scenes
         var awardWindow = Child(game.transform, "QuestAwardWindow");
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
+        DailyBonus(game, hud, prefabs.transform);
         Link(game, dog, hud);
     }
 
@@ -662,9 +675,16 @@ public static class Scenes
         popup.donatAvailable = new[] { available };
         popup.donatNotAvailable = new[] { wait };
         popup.donatNotEnabled = new[] { Label(popup.donatContent.transform, "NoVideo") };
+        // Asking for a review of the game, and a gift to its developer (a store product).
+        Button(popup.donatContent.transform, "Rate", popup, "RateUs");
+        var help = Child(popup.donatContent.transform, "HelpDev").AddComponent<MoneyHelpBehaviour>();
+        help.storeID = "help_dev";
+        Button(help.transform, "Buy", popup, "BuyHelpDev", help);
         popup.screenBlocker = Label(go.transform, "PurchaseBlocker");
         popup.actionContent = Child(go.transform, "Offer");
         Button(popup.actionContent.transform, "Buy", popup, "BuyAction");
+        popup.scrollActionContent = Child(go.transform, "Scroll");
+        Button(popup.scrollActionContent.transform, "Buy", popup, "BuyScrollAction");
         // The crystals on the HUD open the window too.
         Button(game.GetComponentInChildren<CrystalController>(true).CrystalText[0].transform, "More", popup, "Show");
         popup.crystalSprite = new Sprite("Crystal");
@@ -684,6 +704,44 @@ public static class Scenes
         offer.energyDays = 3;
         offer.storeIDTutti = "week_offer";
         specials.weekActionSticker.AddComponent<Button>().onClick.AddPersistentListener(specials, "ShowWeekAction");
+    }
+
+    // The daily bonus chest, on the surface in a ground package other than the dog's: its world button opens it, and
+    // its clip's end shows today's reward in the donate window (the days of the streak reached are lit); the reward is
+    // taken once a day. Each day in a row the streak grows (its reward with it); a missed day starts it over.
+    private static void DailyBonus(GameObject game, GameObject hud, Transform prefabs)
+    {
+        var bonus = game.GetComponentInChildren<DailyBonusController>(true);
+        bonus.name = "DailyChest";
+        bonus.transform.position = new Vector3(0, 1, 0);
+        bonus.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        var trigger = bonus.trigger = bonus.gameObject.AddComponent<DailyBonusTrigger>();
+        trigger.type = WorldButtonsTypes.DAILY;
+        trigger.controller = bonus;
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.DAILY, text = "UI.WorldButtons.Daily", icon = new Sprite("DailyChest") });
+        bonus.animator = Clips(bonus.gameObject, Clip("ChestOpen", 0.5f, "ChangeIcon"));
+        bonus.animator.clip = bonus.animator.GetClip("ChestOpen");
+        bonus.animator.playAutomatically = false;
+        bonus.sticker = Label(hud.transform, "DailyBonus");
+        bonus.AwardScreen = game.GetComponentInChildren<InterfaceController>(true).awardScreen;
+        var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
+        var gold = inventory.GoldAsGood.useableItem;
+        ((GoldAsGoods)gold).sprite.name = "Gold";
+        var food = Resources.Load<GameObject>("Inventory/FoodPotion").GetComponent<AbstractItem>();
+        // Gold, a food potion and crystals by turns, the gold and crystals growing with the streak; after day 11, gold.
+        bonus.Award = Enumerable.Range(0, DailyBonusController.MAX_DAY).Select(day => day % 3 == 0 ? new DailyBonusAwrdEntry { item = gold, count = 50 + day * 10 }
+            : day % 3 == 1 ? new DailyBonusAwrdEntry { item = food, count = 1 } : new DailyBonusAwrdEntry { item = inventory.crystalItem, count = 1 + day / 3 }).ToArray();
+        bonus.goldCountAfterMAXDAY = 200;
+        var popup = DonatPopup.Instance;
+        popup.bonusContent = Child(popup.transform, "Bonus");
+        popup.dailyBonusItem = Child(popup.bonusContent.transform, "item").AddComponent<Image>();
+        popup.dailyBonusItem.gameObject.AddComponent<AspectRatioFitter>();
+        popup.dailyBonusCountGO = Child(popup.bonusContent.transform, "count");
+        popup.dailyBonusItemCount = popup.dailyBonusCountGO.AddComponent<Text>();
+        popup.pbElements = Enumerable.Range(0, DailyBonusController.MAX_DAY).Select(day => Child(popup.bonusContent.transform, "Day" + (day + 1)).AddComponent<Image>()).ToArray();
+        foreach (var day in popup.pbElements) day.sprite = new Sprite("DayAhead");
+        popup.BonusPBACtiveSprite = new Sprite("DayReached");
+        Button(popup.bonusContent.transform, "Take", popup, "GetDailyBonus");
     }
 
     // A Spine skeleton on go with the animations (name, length, events at their times).
@@ -861,7 +919,7 @@ public static class Scenes
         data.layers = new[] { "Sand", "Clay", "Rock" }
             .Select(n => new GroundLayer { type = Wire(Child(go.transform, n).AddComponent<GroundType>()) }).ToArray();
         data.bgData = Child(go.transform, "Background").AddComponent<LocationBGData>();
-        data.bgData.packagePositions = new[] { new Vector2(5, 0), new Vector2(20, 0), new Vector2(40, 0) };
+        data.bgData.packagePositions = new[] { new Vector2(12, 18), new Vector2(20, 28) };
         data.startPosition = new Vector2(10, 1);
         data.positionInKennel = new Vector2(8, 1);
         data.levelRange = new Vector4(0, 10, data.Width, -data.Height);
@@ -1038,6 +1096,10 @@ public static class Scenes
             var current = animation != null && animation.state != null ? animation.state.GetCurrent(0) : null;
             sb.AppendLine("Dog: " + Cell(dog.transform) + ", " + (current != null ? current.Animation.Name : "no animation"));
         }
+        var review = NPBinding.Utility.RateMyApp;
+        if (review.Prompt != null) sb.AppendLine("Review prompt: " + string.Join(" | ", review.Prompt));
+        // The player answers it.
+        review.Prompt = null;
         foreach (var stone in UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>())
             sb.AppendLine("Stone: " + Cell(stone.transform) + (stone.isDroppped ? ", fallen" : ", in the ground"));
         foreach (var beacon in UnityEngine.Object.FindObjectsOfType<BeaconBehaviour>())

@@ -1,6 +1,6 @@
 // Stand-in for VoxelBusters Native Plugins: the entry point to the native features the game uses
 // (only the "rate my app" prompt of the utility feature). There is no store to open here:
-// asking for a review shows nothing and changes nothing.
+// asking for a review keeps the prompt's texts where the start shows them, and changes nothing.
 using VoxelBusters.NativePlugins;
 
 public static class NPBinding
@@ -30,9 +30,13 @@ namespace VoxelBusters.NativePlugins
         /// <summary>The texts of the prompt (the game passes them through its localization).</summary>
         public RateMyAppSettings m_rateMyAppSettings = new RateMyAppSettings();
 
-        /// <summary>Would show the review prompt with these texts; here nothing is shown.</summary>
+        /// <summary>The texts of the prompt asked for last (title, message, then its three buttons); null before.</summary>
+        public string[] Prompt;
+
+        /// <summary>Would show the review prompt with these texts; here they are kept in Prompt.</summary>
         public void AskForReviewNow(string rateItButtonText, string remindMeLaterButtonText, string dontAskButtonText, string title, string message)
         {
+            Prompt = new[] { title, message, rateItButtonText, remindMeLaterButtonText, dontAskButtonText };
         }
     }
 

@@ -132,6 +132,17 @@ public class ShopTests : GameTest
         // Nor does it keep past purchases to restore.
         PausePanel.Instance.StartRestorePurchases();
         Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        // A gift to the developer is asked of the store too, which takes nothing.
+        var asked = new System.Collections.Generic.List<bool>();
+        System.Action<bool> record = asked.Add;
+        BillingController.OnChangePurchaisenowProperty += record;
+        Host.Click(Host.FindByPath("DonatWindow/Window/Packs/HelpDev/Buy"));
+        BillingController.OnChangePurchaisenowProperty -= record;
+        Assert.Equal(new[] { true, false }, asked);
+        Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        // The review prompt, with its texts through the localization.
+        Host.Click(Host.FindByPath("DonatWindow/Window/Packs/Rate"));
+        Assert.Equal("Rate this app", NPBinding.Utility.RateMyApp.Prompt[0]);
         // The store's confirmation of a payment, as the billing bridge hands it on.
         DonatPopup.FinishBuy("crystals_10", true);
         Host.Run(1f);
@@ -200,6 +211,35 @@ public class ShopTests : GameTest
         float energy = EnergyController.Instance.Value;
         Hold(0, -200, 2f);
         Assert.Equal(energy, EnergyController.Instance.Value);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AScrollDugUpOffersCrystalsAndDaysOfUnlimitedEnergyAtTheStorePriceAndAPaidOneGivesThem()
+    {
+        StartAndPlay();
+        var scroll = ItemsController.Instance.useableItemsBehaviour.Single(item => item.useableItem is ActionScrollBehaviour);
+        // The dog runs over the scroll's column and digs down to it.
+        RunTo(scroll.transform.position.x);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        for (int i = 0; i < 3000 && !DonatPopup.Instance.gameObject.activeSelf; i++) Host.Frame();
+        Host.DragRelease();
+        Host.Run(1f);
+        Assert.Equal(DonatType.SCROll_ACTION, DonatPopup.Instance.currentMode);
+        Assert.Equal("2.99$", DonatPopup.Instance.sa_doublePrice.text);
+        int offered = int.Parse(DonatPopup.Instance.sa_doubleCrystalsText.text);
+        Assert.InRange(offered, 20, 39);
+        Assert.DoesNotContain(ItemsController.Instance.useableItemsBehaviour, item => item != null && item.useableItem is ActionScrollBehaviour);
+
+        int crystals = CrystalController.Instance.Crystals;
+        Host.Click(Host.FindByPath("DonatWindow/Window/Scroll/Buy"));
+        Host.Run(0.5f);
+        Assert.Equal(crystals, CrystalController.Instance.Crystals);
+        DonatPopup.FinishBuy("scroll_offer", true);
+        Host.Run(2f);
+        Assert.Equal(crystals + offered, CrystalController.Instance.Crystals);
+        Assert.True(EnergyController.IsUnlimEnergyEnabled);
+        Assert.False(DonatPopup.Instance.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
 

@@ -60,6 +60,16 @@ public abstract class GameTest : IDisposable
         Host.Run(1f);
     }
 
+    /// <summary>Runs the dog along the surface until it stands over the column of world x, then lets go.</summary>
+    protected static void RunTo(float x)
+    {
+        float direction = Mathf.Sign(x - Dog.transform.position.x);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(200 * direction, 0));
+        for (int i = 0; i < 3000 && (x - Dog.transform.position.x) * direction > 0.3f; i++) Host.Frame();
+        Host.DragRelease();
+        Host.Run(1f);
+    }
+
     /// <summary>A tap on the screen over the world point (over the dog, it opens the inventory ring).</summary>
     protected static void Tap(Vector3 world)
     {
