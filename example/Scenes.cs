@@ -354,6 +354,7 @@ public static class Scenes
         items.UseableItemBehaviour.IsUseableItem = true;
         var crystals = Item<CrystalsAsGoods>(prefabs.transform, "Crystals", "4c8d2a7e-1f3b-4e9c-8a5d-6b0e2f4a1c95");
         crystals.money = 1;
+        crystals.sprite.name = "Crystal";
         items.crystalPrefab = inventoryItems.crystalAsGood = Pickup<ItemBehaviour>(prefabs.transform, "Crystal", "0b6e4d2f-3a1c-4f8e-9d7b-5c2a0e8f6b16");
         items.crystalPrefab.isCrystalItem = true;
         items.crystalPrefab.useableItem = inventoryItems.crystalItem = crystals;
@@ -415,6 +416,7 @@ public static class Scenes
         // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold; grandma and her award window.
         var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
+        gold.sprite.name = gold.spriteUnder600.name = "Gold";
         // Gold lying loose, picked up as such.
         var goldPile = inventoryItems.GoldAsGood = Pickup<ItemBehaviour>(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
         goldPile.isGoldItem = true;
@@ -436,6 +438,7 @@ public static class Scenes
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
         DailyBonus(game, hud, prefabs.transform);
+        Achievements(game, prefabs.transform);
         Link(game, dog, hud);
     }
 
@@ -443,11 +446,7 @@ public static class Scenes
     // chest's 15 slots and the inventory's 6 (the locked ones refuse them).
     private static void ChestWindow(GameObject game, Transform prefabs)
     {
-        var chest = Child(game.transform, "Chest");
-        chest.transform.position = new Vector3(2, 1, 0);
-        chest.AddComponent<BoxCollider2D>().isTrigger = true;
-        chest.AddComponent<TopChestTrigger>().type = WorldButtonsTypes.TOP_CHEST;
-        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.TOP_CHEST, text = "UI.WorldButtons.Chest", icon = new Sprite("Chest") });
+        Place<TopChestTrigger>(game, Child(game.transform, "Chest"), 2, WorldButtonsTypes.TOP_CHEST, "Chest");
         var go = Window("ChestWindow");
         var window = go.AddComponent<ChestWindowController>();
         window.animator = Animator(go, Clip("In", 0.3f, null), Clip("Out", 0.3f, "Disable"));
@@ -471,11 +470,7 @@ public static class Scenes
     private static void Shop(GameObject game, Transform prefabs)
     {
         var interfaceController = game.GetComponentInChildren<InterfaceController>(true);
-        var shop = Child(game.transform, "Shop");
-        shop.transform.position = new Vector3(0, 1, 0);
-        shop.AddComponent<BoxCollider2D>().isTrigger = true;
-        shop.AddComponent<WorldButtonTrigger>().type = WorldButtonsTypes.SHOP;
-        interfaceController.worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.SHOP, text = "UI.WorldButtons.Shop", icon = new Sprite("Shop") });
+        Place<WorldButtonTrigger>(game, Child(game.transform, "Shop"), 0, WorldButtonsTypes.SHOP, "Shop");
         var go = Window("ShopWindow");
         var window = go.AddComponent<NewShopController>();
         window.animator = Skeleton(go, ("In", 0.5f, new[] { ("EnableContent", 0.1f), ("ShowEnd", 0.5f) }), ("Idle", 1f, new (string, float)[0]),
@@ -713,12 +708,7 @@ public static class Scenes
     {
         var bonus = game.GetComponentInChildren<DailyBonusController>(true);
         bonus.name = "DailyChest";
-        bonus.transform.position = new Vector3(0, 1, 0);
-        bonus.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-        var trigger = bonus.trigger = bonus.gameObject.AddComponent<DailyBonusTrigger>();
-        trigger.type = WorldButtonsTypes.DAILY;
-        trigger.controller = bonus;
-        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.DAILY, text = "UI.WorldButtons.Daily", icon = new Sprite("DailyChest") });
+        (bonus.trigger = Place<DailyBonusTrigger>(game, bonus.gameObject, 0, WorldButtonsTypes.DAILY, "Daily")).controller = bonus;
         bonus.animator = Clips(bonus.gameObject, Clip("ChestOpen", 0.5f, "ChangeIcon"));
         bonus.animator.clip = bonus.animator.GetClip("ChestOpen");
         bonus.animator.playAutomatically = false;
@@ -726,7 +716,6 @@ public static class Scenes
         bonus.AwardScreen = game.GetComponentInChildren<InterfaceController>(true).awardScreen;
         var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
         var gold = inventory.GoldAsGood.useableItem;
-        ((GoldAsGoods)gold).sprite.name = "Gold";
         var food = Resources.Load<GameObject>("Inventory/FoodPotion").GetComponent<AbstractItem>();
         // Gold, a food potion and crystals by turns, the gold and crystals growing with the streak; after day 11, gold.
         bonus.Award = Enumerable.Range(0, DailyBonusController.MAX_DAY).Select(day => day % 3 == 0 ? new DailyBonusAwrdEntry { item = gold, count = 50 + day * 10 }
@@ -742,6 +731,58 @@ public static class Scenes
         foreach (var day in popup.pbElements) day.sprite = new Sprite("DayAhead");
         popup.BonusPBACtiveSprite = new Sprite("DayReached");
         Button(popup.bonusContent.transform, "Take", popup, "GetDailyBonus");
+    }
+
+    // The achievements board on the surface right of the daily chest's ground: its world button opens the achievements
+    // window, a panel per achievement with its current stage's task, progress and award; a completed stage's award is
+    // taken from its panel, and the next stage begins. Dug cells and shop purchases count.
+    private static void Achievements(GameObject game, Transform prefabs)
+    {
+        Place<WorldButtonTrigger>(game, Child(game.transform, "AchievementsBoard"), 34, WorldButtonsTypes.ACHIEVEMENTS, "Achievements");
+        var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
+        var countField = typeof(AchivementAwardEntry).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance);
+        AchievementCondition Stage(AchievementConditionTypes type, int goal, AbstractItem item, int count)
+        {
+            var award = new AchivementAwardEntry { item = item };
+            countField.SetValue(award, count);
+            return new AchievementCondition { type = type, maxProgress = goal, award = new[] { award } };
+        }
+        var digger = Child(prefabs, "Digger").AddComponent<AchievementData>();
+        digger.Guid = "e5a8b1f6-9b2d-4e7a-8c0f-5d6e7f8a9b31";
+        digger.numberInGameCenter = 1;
+        digger.conditions = new[] { Stage(AchievementConditionTypes.DIG_CELL, 10, inventory.GoldAsGood.useableItem, 50),
+            Stage(AchievementConditionTypes.DIG_CELL, 100, inventory.crystalItem, 2) };
+        var buyer = Child(prefabs, "Buyer").AddComponent<AchievementData>();
+        buyer.Guid = "f6b9c2a7-0c3e-4f8b-9d1a-6e7f8a9b0c42";
+        buyer.numberInGameCenter = 2;
+        buyer.conditions = new[] { Stage(AchievementConditionTypes.BUY_ITEM_SHOP, 3, inventory.crystalItem, 1) };
+        game.GetComponentInChildren<AchievementsController>(true).achievements = new[] { digger, buyer };
+        var go = Window("AchievementWindow");
+        var window = go.AddComponent<AchievementWindow>();
+        window.buttonAnimator = Clips(Child(go.transform, "CloseButton"), Clip("Out", 0.3f, null));
+        Button(window.buttonAnimator.transform, "Close", window, "Close");
+        window.ScrollRect = Child(go.transform, "Scroll").AddComponent<ScrollRect>();
+        window.panelsParent = window.ScrollRect.content = Child(window.ScrollRect.transform, "content").GetComponent<RectTransform>();
+        var panel = Child(prefabs, "AchievementPanel").AddComponent<AchievementWindowPanel>();
+        panel.awardIcons = new[] { Child(panel.transform, "award").AddComponent<Image>() };
+        panel.awardCounts = new[] { Child(panel.transform, "awardCount").AddComponent<Text>() };
+        panel.getAwardButton = Button(panel.transform, "Take", panel, "GetAward").gameObject;
+        panel.completedMark = Label(panel.transform, "Done");
+        window.panelPrefab = Wire(panel);
+        panel.progressFill.type = Image.Type.Filled;
+        Wire(window);
+    }
+
+    // A place on the surface at x whose trigger shows the world button of the type (its text key ends in text; its icon is
+    // named after the place).
+    private static T Place<T>(GameObject game, GameObject place, float x, WorldButtonsTypes type, string text) where T : WorldButtonTrigger
+    {
+        place.transform.position = new Vector3(x, 1, 0);
+        place.AddComponent<BoxCollider2D>().isTrigger = true;
+        var trigger = place.AddComponent<T>();
+        trigger.type = type;
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = type, text = "UI.WorldButtons." + text, icon = new Sprite(place.name) });
+        return trigger;
     }
 
     // A Spine skeleton on go with the animations (name, length, events at their times).

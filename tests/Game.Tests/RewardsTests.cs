@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,36 @@ public class RewardsTests : GameTest
         StartAndPlay();
         DaysLater(WorldEntityType.DailyBonusDate, 2);
         Assert.Equal(0, DailyBonusController.instance.GetDayCombo());
+        Assert.Empty(Host.Errors);
+    }
+
+    private static AchievementStage Stage(string achievement)
+    {
+        return AchievementsController.instance.GetStages().Single(stage => stage.achievementData.name == achievement);
+    }
+
+    [Fact]
+    public void AnAchievementCountsDugCellsItsCompletedStageKeepsOverAReloadAndItsAwardTakenFromTheWindowBeginsTheNextStage()
+    {
+        StartAndPlay();
+        Hold(0, -200, 10f);
+        Assert.Equal(AchievementStageStatus.COMPLETED, Stage("Digger").status);
+        Assert.Equal(AchievementStageStatus.RUNNING, Stage("Buyer").status);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Equal(AchievementStageStatus.COMPLETED, Stage("Digger").status);
+
+        AchievementWindow.Instance.Open();
+        Host.Run(2f);
+        const string panel = "AchievementWindow/Window/Scroll/content/AchievementPanel(Clone)[0]/";
+        Assert.Equal("10/10", Text(panel + "progressText"));
+        int gold = MoneyController.Instance.Money;
+        Host.Click(Host.FindByPath(panel + "Take"));
+        Host.Run(1f);
+        Assert.Equal(gold + 50, MoneyController.Instance.Money);
+        Assert.Equal("0/100", Text(panel + "progressText"));
+        Assert.Equal(AchievementStageStatus.RUNNING, Stage("Digger").status);
         Assert.Empty(Host.Errors);
     }
 }
