@@ -425,8 +425,7 @@ public static class Scenes
         {
             var task = Child(tasks.transform, "Task" + day).AddComponent<TaskLocationData>();
             task.day = day;
-            task.award = new[] { new AchivementAwardEntry { item = gold } };
-            typeof(AchivementAwardEntry).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(task.award[0], 50);
+            task.award = new[] { Award(gold, 50) };
             return task;
         }).ToArray();
         var grandmaSkeleton = new Spine.Unity.SkeletonDataAsset();
@@ -437,7 +436,7 @@ public static class Scenes
         var awardWindow = Child(game.transform, "QuestAwardWindow");
         awardWindow.SetActive(false);
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
-        DailyBonus(game, hud, prefabs.transform);
+        DailyBonus(game, hud);
         Achievements(game, prefabs.transform);
         Link(game, dog, hud);
     }
@@ -704,7 +703,7 @@ public static class Scenes
     // The daily bonus chest, on the surface in a ground package other than the dog's: its world button opens it, and
     // its clip's end shows today's reward in the donate window (the days of the streak reached are lit); the reward is
     // taken once a day. Each day in a row the streak grows (its reward with it); a missed day starts it over.
-    private static void DailyBonus(GameObject game, GameObject hud, Transform prefabs)
+    private static void DailyBonus(GameObject game, GameObject hud)
     {
         var bonus = game.GetComponentInChildren<DailyBonusController>(true);
         bonus.name = "DailyChest";
@@ -740,12 +739,9 @@ public static class Scenes
     {
         Place<WorldButtonTrigger>(game, Child(game.transform, "AchievementsBoard"), 34, WorldButtonsTypes.ACHIEVEMENTS, "Achievements");
         var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
-        var countField = typeof(AchivementAwardEntry).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance);
         AchievementCondition Stage(AchievementConditionTypes type, int goal, AbstractItem item, int count)
         {
-            var award = new AchivementAwardEntry { item = item };
-            countField.SetValue(award, count);
-            return new AchievementCondition { type = type, maxProgress = goal, award = new[] { award } };
+            return new AchievementCondition { type = type, maxProgress = goal, award = new[] { Award(item, count) } };
         }
         var digger = Child(prefabs, "Digger").AddComponent<AchievementData>();
         digger.Guid = "e5a8b1f6-9b2d-4e7a-8c0f-5d6e7f8a9b31";
@@ -771,6 +767,14 @@ public static class Scenes
         window.panelPrefab = Wire(panel);
         panel.progressFill.type = Image.Type.Filled;
         Wire(window);
+    }
+
+    // An award of count of the item (the count is the entry's serialized field).
+    private static AchivementAwardEntry Award(AbstractItem item, int count)
+    {
+        var award = new AchivementAwardEntry { item = item };
+        typeof(AchivementAwardEntry).GetField("count", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(award, count);
+        return award;
     }
 
     // A place on the surface at x whose trigger shows the world button of the type (its text key ends in text; its icon is
