@@ -72,6 +72,17 @@ public static class Scenes
         Resources.Register("Items/0/OldCoin", treasure);
         layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 2 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = treasure.gameObject, x = 9, depth = 3 });
+        // The old coin belongs to the location's collection of coins, with a silver coin buried in cell (30, 2).
+        var coins = Child(template.transform, "Coins").AddComponent<Collection>();
+        coins.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "a7c2e9f4-3b6d-4e1a-8f5c-9d0b2a4c6e83";
+        coins.Name = "Collections.Name.Coins";
+        var silver = Child(template.transform, "SilverCoin").AddComponent<LocationItemData>();
+        silver.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "b8d3f0a5-4c7e-4f2b-9a6d-0e1c3b5d7f94";
+        silver.icon = new Sprite("SilverCoin");
+        silver.price = 60;
+        treasure.collection = silver.collection = coins;
+        Resources.Register("Items/0/SilverCoin", silver);
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = silver.gameObject, x = 30, depth = 2 });
         // The items of the inventory and the shop, in a Resources folder: potions of health, food and energy, a beacon,
         // dynamite; each with its price. Location 0 starts with some in the inventory and the chest.
         var catalogue = Child(controllers.transform, "Inventory");
@@ -163,7 +174,7 @@ public static class Scenes
             typeof(WearController), typeof(CollectionController), typeof(AchievementsController), typeof(RollController),
             typeof(DailyBonusController), typeof(FrameTutorialController), typeof(GateManager), typeof(NorbeLor.Tunnel.TunnelsController),
             typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
-            typeof(BackgroundController), typeof(LightController), typeof(LanguageController), typeof(CollectionsWindow),
+            typeof(BackgroundController), typeof(LightController), typeof(LanguageController),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
             typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController),
@@ -315,7 +326,6 @@ public static class Scenes
         frameTutorial.SetActive(false);
         Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
         game.GetComponentInChildren<SlowDogController>(true).fadeGO.AddComponent<Image>();
-        game.GetComponentInChildren<CollectionsWindow>(true).gameObject.SetActive(false);
         var light = game.GetComponentInChildren<LightController>(true);
         light.gameObject.AddComponent<Image>();
         light.uilightGO.AddComponent<Image>();
@@ -349,6 +359,8 @@ public static class Scenes
         items.hideByLightAnim = Clip("HideByLight", 0.3f, null);
         items.showByLightAnim = Clip("ShowByLight", 0.3f, null);
         items.UniversalItem = Pickup<ItemBehaviour>(prefabs.transform, "UniversalItem", "00000000-0000-0000-0000-000000000000");
+        // A collection's item: once in the bag, it is collected.
+        items.AchievementUniversalItem = Pickup<AchivementItemBehaviour>(prefabs.transform, "CollectionItem", "00000000-0000-0000-0000-000000000002");
         // The inventory's items lying loose, and the crystal and the roll ball that are picked up as such.
         items.UseableItemBehaviour = Pickup<ItemBehaviour>(prefabs.transform, "UseableItem", "00000000-0000-0000-0000-000000000001");
         items.UseableItemBehaviour.IsUseableItem = true;
@@ -438,6 +450,8 @@ public static class Scenes
         Wire(awardWindow.AddComponent<QuestAwardWindow>());
         DailyBonus(game, hud);
         Achievements(game, prefabs.transform);
+        Collections(game, prefabs.transform, hud, dog);
+        Comics(game, prefabs.transform);
         Link(game, dog, hud);
     }
 
@@ -767,6 +781,116 @@ public static class Scenes
         window.panelPrefab = Wire(panel);
         panel.progressFill.type = Image.Type.Filled;
         Wire(window);
+    }
+
+    // The collections room on the surface right of the board: its world button opens the collections window, a shelf per
+    // collection of the location's treasures, the found ones lit. A full shelf's award button (the HUD's sticker tells of
+    // it) opens the award window, which gives the collection's wear (or its crystals, or gold). The music plays near the room.
+    private static void Collections(GameObject game, Transform prefabs, GameObject hud, GameObject dog)
+    {
+        var room = Child(game.transform, "CollectionsRoom");
+        Place<WorldButtonTrigger>(game, room, 38, WorldButtonsTypes.COLLECTIONS, "Collections");
+        var music = room.AddComponent<CollectionWindowMusic>();
+        music.dogTransform = dog.transform;
+        music.maxDistance = 10;
+        music.source = room.AddComponent<AudioSource>();
+        music.source.clip = new AudioClip("CollectionsMusic", 60f);
+        music.source.loop = true;
+        var controller = game.GetComponentInChildren<CollectionController>(true);
+        controller.ResourcesFolder = "Items/{0}";
+        controller.sticker = Label(hud.transform, "CollectionAward");
+        Clips(controller.sticker, Clip("Sticker", 1f, null, true));
+        // The backpack is the coins' award.
+        Resources.Load<LocationItemData>("Items/0/OldCoin").collection.wear = game.GetComponentInChildren<WearController>(true).wearsPrefabsArray[2];
+        var go = Window("CollectionsWindow");
+        var window = go.AddComponent<CollectionsWindow>();
+        window.animator = Clips(go, Clip("Out", 0.3f, null));
+        Button(Child(go.transform, "CloseButton").transform, "Close", window, "Close");
+        window.ScrollRect = Child(go.transform, "Scroll").AddComponent<ScrollRect>();
+        window.shelfsParent = window.ScrollRect.content = Child(window.ScrollRect.transform, "content").GetComponent<RectTransform>();
+        window.group = window.shelfsParent.gameObject.AddComponent<VerticalLayoutGroup>();
+        window.screenRect = window.ScrollRect.GetComponent<RectTransform>();
+        window.emptryDecor = Child(prefabs, "Decor");
+        // A shelf: the collection's name (lit once awarded), a place for each of its two items, the award button.
+        var shelf = Child(prefabs, "Shelf").AddComponent<CollectionsShelf>();
+        shelf.items = Enumerable.Range(0, 2).Select(i => Wire(Child(shelf.transform, "Item" + i).AddComponent<CollectionShelfItem>())).ToArray();
+        shelf.nameNotCompletedText = Child((shelf.nameNotCompleted = Child(shelf.transform, "Name")).transform, "Text").AddComponent<Text>();
+        shelf.nameCompletedText = Child((shelf.nameCompleted = Child(shelf.transform, "NameAwarded")).transform, "Text").AddComponent<Text>();
+        shelf.nameButton = Child(shelf.transform, "Award");
+        shelf.nameButton.SetActive(false);
+        Button(shelf.nameButton.transform, "TakeAward", shelf, "TakeAward");
+        window.prefab = Wire(shelf);
+        Wire(window);
+        var award = Child(go.transform.parent, "CollectionAward").AddComponent<CollectionAwardWindow>();
+        award.gameObject.SetActive(false);
+        award.animation = Skeleton(award.gameObject, ("In", 0.5f, new (string, float)[0]), ("Idol", 1f, new (string, float)[0]), ("Out", 0.5f, new (string, float)[0]));
+        award.animator = Animator(award.gameObject, Clip("CloseTurnQuestWindow", 0.3f, null));
+        (award.goldImage = Child(award.transform, "Gold")).AddComponent<Image>().sprite = new Sprite("Gold");
+        (award.crystalImage = Child(award.transform, "Crystals")).AddComponent<Image>().sprite = new Sprite("Crystal");
+        award.ItemRewardImage = Child((award.ItemRewardGo = Child(award.transform, "Wear")).transform, "Icon").AddComponent<Image>();
+        award.ItemRewardImage.gameObject.AddComponent<AspectRatioFitter>();
+        Button(award.transform, "Take", award, "TakeAward");
+        controller.awardWindow = Wire(award);
+    }
+
+    // The comics, on a canvas over the game: the first start's, the collection's (the first full shelf) and the one of all
+    // collections full; the game stops while one plays, a frame per voice clip, and the skip button ends it. The comics
+    // board on the surface opens the gallery, where a comic seen replays.
+    private static void Comics(GameObject game, Transform prefabs)
+    {
+        var canvas = new GameObject("Comics", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var comics = canvas.AddComponent<ComicsController>();
+        comics.comicsesParent = canvas.transform;
+        Wire(comics);
+        var start = Comic<StartGameComics>(prefabs, "StartComics", 6, 1);
+        start.subText = start.GetComponentInChildren<Text>(true);
+        Comic<CollectionComics>(prefabs, "CollectionComics", 3, 2);
+        var all = Comic<UniversalComics>(prefabs, "AllCollectionsComics", 2, 4);
+        all.saveCode = "comics_4";
+        all.frames = all.images.Select((image, i) => new ComicsEntry { sprite = image, voiceSound = all.clips[i], subtitles = "Comics.4." + (i + 1) }).ToArray();
+        Place<WorldButtonTrigger>(game, Child(game.transform, "ComicsBoard"), 42, WorldButtonsTypes.COMICSES, "Comicses");
+        var go = Window("ComicsGallery");
+        var gallery = go.AddComponent<LevelChangeWindow>();
+        gallery.animation = Clips(go, Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(Child(go.transform, "CloseButton").transform, "Close", gallery, "Hide");
+        // A comic's place: locked until it has been seen, then its button replays it.
+        gallery.elements = new[] { 0, 1, 3 }.Select(index =>
+        {
+            var element = Child(go.transform, "Comic" + (index + 1)).AddComponent<ComicsWindowsElement>();
+            element.comicsIndex = index;
+            var play = Button(element.transform, "Play", element, "ClickButton").gameObject;
+            play.SetActive(false);
+            element.enableOnEnable = new[] { play };
+            element.disableOnEnable = new[] { Label(element.transform, "Locked") };
+            element.disableOnEnable[0].SetActive(true);
+            return element;
+        }).ToArray();
+        Wire(gallery);
+    }
+
+    // The comic of the Resources folder Comicses/number: its black back, its frames (hidden until faded in), a voice clip a
+    // frame, the subtitles, the skip button.
+    private static T Comic<T>(Transform prefabs, string name, int frames, int number) where T : AbstractComics
+    {
+        var go = Child(prefabs, name);
+        go.AddComponent<Image>();
+        var comic = go.AddComponent<T>();
+        comic.fadeSpeed = 2;
+        comic.indexInMetrica = number;
+        comic.images = Enumerable.Range(1, frames).Select(i =>
+        {
+            var image = Child(go.transform, "Frame" + i).AddComponent<Image>();
+            image.sprite = new Sprite(name + i);
+            image.color = new Color(1, 1, 1, 0);
+            return image;
+        }).ToArray();
+        comic.clips = Enumerable.Range(1, frames).Select(i => new AudioClip(name + i, 1.5f)).ToArray();
+        comic.subText = Label(go.transform, "Subtitles").GetComponent<Text>();
+        comic.skipButton = Clips(Child(go.transform, "Skip"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(comic.skipButton.transform, "Skip", comic, "FinishComics");
+        Resources.Register("Comicses/" + number + "/ComicsPrefab", go);
+        return comic;
     }
 
     // An award of count of the item (the count is the entry's serialized field).

@@ -69,14 +69,15 @@ public class CollectionController : Singleton<CollectionController>
         Singleton<CollectionController>.Instance = this;
     }
 
-    [ExEventHandler(typeof (ApplicationEvents.OnLoad))]
-    public void OnLoad(ApplicationEvents.OnLoad e)
+    // The loader raises OnLoad before InitByLocation: the shelves are built at the first, the saved progress read at the second.
+    [ExEventHandler(typeof (ApplicationEvents.InitByLocation))]
+    public void OnLoad(ApplicationEvents.InitByLocation e)
     {
         Load();
     }
 
-    [ExEventHandler(typeof (ApplicationEvents.InitByLocation))]
-    public void InitByLocation(ApplicationEvents.InitByLocation e)
+    [ExEventHandler(typeof (ApplicationEvents.OnLoad))]
+    public void InitByLocation(ApplicationEvents.OnLoad e)
     {
         collections = new Dictionary<Collection, List<LocationItemData>>();
         collectedGuids = new HashSet<string>();

@@ -87,4 +87,82 @@ public class RewardsTests : GameTest
         Assert.Equal(AchievementStageStatus.RUNNING, Stage("Digger").status);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void CoinsInTheBagFillTheirShelfWhoseAwardGivesTheBackpackAndTheShelfKeepsOverAReload()
+    {
+        StartAndPlay();
+        var oldCoin = Resources.Load<LocationItemData>("Items/0/OldCoin");
+        // Both coins lie loose by the dog, which picks them up.
+        foreach (var coin in new[] { oldCoin, Resources.Load<LocationItemData>("Items/0/SilverCoin") })
+            ItemsController.Instance.SpawnFreeItem(coin.GuidForObject.ItemGUIDString, Dog.transform.position, 1);
+        Host.Run(3f);
+        Assert.Equal(ShelfStates.Completed, CollectionController.Instance.GetCollectionState(oldCoin.collection));
+        Assert.True(Host.FindByPath("HUD/CollectionAward").activeSelf);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.True(Host.FindByPath("HUD/CollectionAward").activeSelf);
+
+        // The room's button: the collection's comic, then the one of all collections full, then the window.
+        RunTo(38);
+        Host.Click(Host.FindByPath("Game/CollectionsRoom/WorldButton(Clone)"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("Comics/CollectionComics(Clone)/Skip/Skip"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("Comics/AllCollectionsComics(Clone)/Skip/Skip"));
+        Host.Run(2f);
+        Assert.False(ComicsController.IsComicsActive());
+        Host.Click(Host.FindByPath("CollectionsWindow/Window/Scroll/content/Shelf(Clone)/TakeAward"));
+        Host.Run(1.5f);
+        Host.Click(Host.FindByPath("CollectionsWindow/CollectionAward/Take"));
+        Host.Run(1.5f);
+        var coins = Resources.Load<LocationItemData>("Items/0/OldCoin").collection;
+        Assert.Equal(WearState.Used, WearController.Instance.GetStateOfWear(coins.wear));
+        Assert.Equal(ShelfStates.Awarded, CollectionController.Instance.GetCollectionState(coins));
+        Assert.False(Host.FindByPath("HUD/CollectionAward").activeSelf);
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        oldCoin = Resources.Load<LocationItemData>("Items/0/OldCoin");
+        Assert.Equal(ShelfStates.Awarded, CollectionController.Instance.GetCollectionState(oldCoin.collection));
+        Assert.True(CollectionController.Instance.IsItemCollected(oldCoin.GuidForObject.ItemGUIDString));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheFirstStartsComicPlaysUntilSkippedAndShowsOnlyOnce()
+    {
+        StartAndPlay(false);
+        Assert.True(ComicsController.IsComicsActive());
+        Host.Click(Host.FindByPath("Comics/StartComics(Clone)/Skip/Skip"));
+        Host.Run(0.5f);
+        Assert.False(ComicsController.IsComicsActive());
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay(false);
+        Assert.False(ComicsController.IsComicsActive());
+    }
+
+    [Fact]
+    public void TheGalleryReplaysOnlyTheComicsSeenAndAComicPlaysFrameByFrameToItsEnd()
+    {
+        StartAndPlay();
+        RunTo(42);
+        Host.Click(Host.FindByPath("Game/ComicsBoard/WorldButton(Clone)"));
+        Host.Run(1f);
+        Assert.True(Host.FindByPath("ComicsGallery/Window/Comic1/Play").activeSelf);
+        Assert.False(Host.FindByPath("ComicsGallery/Window/Comic2/Play").activeSelf);
+        Assert.True(Host.FindByPath("ComicsGallery/Window/Comic2/Locked").activeSelf);
+        Host.Click(Host.FindByPath("ComicsGallery/Window/Comic1/Play"));
+        Host.Run(1.5f);
+        Assert.Equal("Comics.1.1", Text("Comics/StartComics(Clone)/Subtitles"));
+        Host.Run(2.5f);
+        Assert.Equal("Comics.1.2", Text("Comics/StartComics(Clone)/Subtitles"));
+        Host.Run(20f);
+        Assert.False(ComicsController.IsComicsActive());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -35,10 +35,11 @@ public abstract class GameTest : IDisposable
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
     }
 
-    /// <summary>Starts the game as the player does, presses Play on the menu and waits for the location.</summary>
-    protected static void StartAndPlay()
+    /// <summary>Starts the game as the player does, presses Play on the menu and waits for the location (the first start's comic seen, unless told).</summary>
+    protected static void StartAndPlay(bool firstComicSeen = true)
     {
         PlayerPrefs.SetString("SkipTutorial", "true");
+        if (firstComicSeen) PlayerPrefs.SetInt("comics_1", 1);
         Scenes.Start();
         Host.Run(3f);
         Host.Click(Host.FindByPath("Play"));
@@ -77,9 +78,10 @@ public abstract class GameTest : IDisposable
         Host.Run(0.5f);
     }
 
-    /// <summary>The app loses focus: the game saves, and its commit thread finishes.</summary>
+    /// <summary>The app loses focus (once an autosave under way has finished, which a pause would skip): the game saves, and its commit thread finishes.</summary>
     protected static void PauseAndSave()
     {
+        for (int i = 0; i < 300 && Singleton<DBController>.Instance.autoSavingNow; i++) Host.Frame();
         Host.ApplicationPause(true);
         Assert.True(System.Threading.SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
     }
