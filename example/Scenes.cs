@@ -452,6 +452,7 @@ public static class Scenes
         Achievements(game, prefabs.transform);
         Collections(game, prefabs.transform, hud, dog);
         Comics(game, prefabs.transform);
+        Roll(game, hud);
         Link(game, dog, hud);
     }
 
@@ -765,7 +766,7 @@ public static class Scenes
         var buyer = Child(prefabs, "Buyer").AddComponent<AchievementData>();
         buyer.Guid = "f6b9c2a7-0c3e-4f8b-9d1a-6e7f8a9b0c42";
         buyer.numberInGameCenter = 2;
-        buyer.conditions = new[] { Stage(AchievementConditionTypes.BUY_ITEM_SHOP, 3, inventory.crystalItem, 1) };
+        buyer.conditions = new[] { Stage(AchievementConditionTypes.BUY_ITEM_SHOP, 3, game.GetComponentInChildren<ItemsController>(true).rollBallPrefab.useableItem, 1) };
         game.GetComponentInChildren<AchievementsController>(true).achievements = new[] { digger, buyer };
         var go = Window("AchievementWindow");
         var window = go.AddComponent<AchievementWindow>();
@@ -831,6 +832,50 @@ public static class Scenes
         award.ItemRewardImage.gameObject.AddComponent<AspectRatioFitter>();
         Button(award.transform, "Take", award, "TakeAward");
         controller.awardWindow = Wire(award);
+    }
+
+    // The roll wheel, far right on the surface: its world button shows once a ball has been had (the HUD's sticker counts
+    // them). A swipe over the wheel spends a ball and spins it to the prize, which the award popup shows; with no ball
+    // left, a rewarded video (or 2 crystals, while the video waits) gives one. The in-game tutorial hears of the spin.
+    private static void Roll(GameObject game, GameObject hud)
+    {
+        var tutorial = Child(hud.transform, "Tutorial").AddComponent<IngameTutorial>();
+        (tutorial.text = Label(hud.transform, "TutorialText").AddComponent<TutorialText>()).text = tutorial.text.GetComponent<Text>();
+        Wire(tutorial);
+        Place<RollTrigger>(game, Child(game.transform, "RollWheel"), 46, WorldButtonsTypes.ROLL, "Roll");
+        var roll = game.GetComponentInChildren<RollController>(true);
+        // Prizes the inventory has no room for are left by the wheel.
+        roll.transform.position = new Vector3(46, 1, 0);
+        roll.sticker = Label(hud.transform, "RollBalls");
+        var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
+        var gold = inventory.GoldAsGood.useableItem;
+        AbstractItem Potion(string name) => Resources.Load<GameObject>("Inventory/" + name).GetComponent<AbstractItem>();
+        // Eight slots, one of them empty: each prize with its count and its share of the spins.
+        roll.slotsContent = new (AbstractItem, int, float, float)[] { (gold, 50, 0f, 0.3f), (inventory.crystalItem, 1, 0.3f, 0.4f),
+            (Potion("FoodPotion"), 1, 0.4f, 0.55f), (Potion("EnergyDrink"), 1, 0.55f, 0.7f), (gold, 100, 0.7f, 0.8f), (inventory.crystalItem, 2, 0.8f, 0.85f),
+            (Potion("HealthPotion"), 1, 0.85f, 1f), (null, 0, 0f, 0f) }.Select(slot => new SlotAllContentEntry { itemsByLevel = slot.Item1 == null ? new AbstractItem[0] : new[] { slot.Item1 },
+            countByLevel = new[] { slot.Item2 }, winProbabilityMinBorder = slot.Item3, winProbabilityMaxBorder = slot.Item4 }).ToArray();
+        var go = Window("RollWindow");
+        var window = go.AddComponent<RollWindowController>();
+        window.animator = Animator(go, Clip("Show", 0.3f, null), Clip("Hide", 0.3f, "OnClose"));
+        window.closeButton = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(window.closeButton.transform, "Close", window, "Close");
+        // The wheel: its slots around its centre, 300 pixels out, where a swipe from one to another turns it.
+        window.circle = Child(go.transform, "Wheel").GetComponent<RectTransform>();
+        window.slots = Enumerable.Range(0, 8).Select(i =>
+        {
+            var slot = Child(window.circle, "Slot" + i).AddComponent<Image>();
+            ((RectTransform)slot.transform).anchoredPosition = new Vector2(300 * Mathf.Sin(i * Mathf.PI / 4), 300 * Mathf.Cos(i * Mathf.PI / 4));
+            slot.gameObject.AddComponent<AspectRatioFitter>();
+            return slot;
+        }).ToArray();
+        window.slotTexts = window.slots.Select(slot => Child(slot.transform, "count").AddComponent<Text>()).ToArray();
+        window.SlotsAspectRatioFitters = new AspectRatioFitter[8];
+        (window.AwardScreen = game.GetComponentInChildren<InterfaceController>(true).awardScreen).ballSprite.name = "Ball";
+        Button((window.panelBuy = Child(go.transform, "Buy")).transform, "Buy", window, "BuyRollBall");
+        Button((window.panelAd = Child(go.transform, "Video")).transform, "Watch", window, "ShowAd");
+        window.ballCount = Child((window.panelCount = Child(go.transform, "Balls")).transform, "count").AddComponent<Text>();
+        Wire(window);
     }
 
     // The comics, on a canvas over the game: the first start's, the collection's (the first full shelf) and the one of all

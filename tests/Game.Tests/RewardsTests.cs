@@ -165,4 +165,49 @@ public class RewardsTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Host.Errors);
     }
+
+    /// <summary>A swipe over the open roll wheel, from its top slot to its bottom one; the spin is waited out.</summary>
+    private static void Spin()
+    {
+        Host.PointerDown(Host.FindByPath("RollWindow/Window/Wheel/Slot0"));
+        Host.Run(0.1f);
+        Host.PointerUp(Host.FindByPath("RollWindow/Window/Wheel/Slot4"));
+        Host.Run(10f);
+    }
+
+    [Fact]
+    public void AFoundBallOpensTheRollWheelASwipeSpendsItOnThePrizeChosenAndABallComesFromAVideoOrCrystals()
+    {
+        StartAndPlay();
+        ItemsController.Instance.SpawnFreeItem(ItemsController.Instance.rollBallPrefab.gameObject, Dog.transform.position, 1);
+        Host.Run(3f);
+        Assert.Equal(1, RollController.instance.GetBallsCount());
+        RunTo(46);
+        Host.Click(Host.FindByPath("Game/RollWheel/WorldButton(Clone)"));
+        Host.Run(1f);
+        var window = Singleton<RollWindowController>.Instance;
+        var prize = window.content[window.winSlot];
+        Spin();
+        Assert.Equal(0, RollController.instance.GetBallsCount());
+        Assert.Equal(prize.item.GetIcon(), Host.FindByPath("DonatWindow/Award/icon").GetComponent<UnityEngine.UI.Image>().sprite);
+        Host.Click(Host.FindByPath("DonatWindow/Award/Close"));
+        Host.Run(1f);
+
+        // No ball: a video gives one; spent, the next waits for the video's cooldown, and costs 2 crystals.
+        Host.Click(Host.FindByPath("RollWindow/Window/Video/Watch"));
+        Host.Run(1f);
+        Assert.Equal(1, RollController.instance.GetBallsCount());
+        Host.Click(Host.FindByPath("DonatWindow/Award/Close"));
+        Host.Run(1f);
+        Spin();
+        Host.Click(Host.FindByPath("DonatWindow/Award/Close"));
+        Host.Run(1f);
+        Assert.False(Host.FindByPath("RollWindow/Window/Video").activeSelf);
+        int crystals = CrystalController.Instance.Crystals;
+        Host.Click(Host.FindByPath("RollWindow/Window/Buy/Buy"));
+        Host.Run(1f);
+        Assert.Equal(1, RollController.instance.GetBallsCount());
+        Assert.Equal(crystals - 2, CrystalController.Instance.Crystals);
+        Assert.Empty(Host.Errors);
+    }
 }
