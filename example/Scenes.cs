@@ -83,6 +83,14 @@ public static class Scenes
         treasure.collection = silver.collection = coins;
         Resources.Register("Items/0/SilverCoin", silver);
         layout.entries.Add(new GenerateTemplate.Entry { prefab = silver.gameObject, x = 30, depth = 2 });
+        // The two parts of the location's portal, buried in cells (20, 1) and (20, 2).
+        var parts = new[] { "e1f4a7b0-5c8d-4e2f-9a3b-6c7d8e9f0a15", "f2a5b8c1-6d9e-4f3a-0b4c-7d8e9f0a1b26" }.Select((guid, i) =>
+        {
+            var part = Pickup<PortalPartItem>(template.transform, "PortalPart" + (i + 1), guid);
+            part.isPortalItem = true;
+            layout.entries.Add(new GenerateTemplate.Entry { prefab = part.gameObject, x = 20, depth = i + 1 });
+            return (ItemBehaviour)part;
+        }).ToList();
         // The items of the inventory and the shop, in a Resources folder: potions of health, food and energy, a beacon,
         // dynamite; each with its price. Location 0 starts with some in the inventory and the chest.
         var catalogue = Child(controllers.transform, "Inventory");
@@ -137,7 +145,8 @@ public static class Scenes
         levels.locations.Add(Location(Child(controllers.transform, "Location0"), 0, layout));
         levels.locations[0].defaultItemsInventory = new[] { new ItemData(health, 1), new ItemData(tnt, 1), new ItemData(beacon, 1) };
         levels.locations[0].defaultItemsChest = new[] { new ItemData(food, 1), new ItemData(energy, 1) };
-        levels.locations.Add(Location(Child(controllers.transform, "Location1"), 1));
+        levels.locations[0].partsPrefabs = parts;
+        levels.locations.Add(levels.locations[0].nextLocation = Location(Child(controllers.transform, "Location1"), 1));
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
         new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
@@ -453,6 +462,7 @@ public static class Scenes
         Collections(game, prefabs.transform, hud, dog);
         Comics(game, prefabs.transform);
         Roll(game, hud);
+        Portal(game, hud);
         Link(game, dog, hud);
     }
 
@@ -878,6 +888,35 @@ public static class Scenes
         Wire(window);
     }
 
+    // The portal at the surface's right end: its world button sets the parts carried (the HUD's sticker tells of them) into it,
+    // one sign a part set; full, it leads to the next location. Its hint cloud, as the dog comes by, asks for a first part,
+    // or tells that parts are still missing.
+    private static void Portal(GameObject game, GameObject hud)
+    {
+        var place = Child(game.transform, "Portal");
+        Place<WorldButtonTrigger>(game, place, 50, WorldButtonsTypes.PORTAL_SETPART, "Portal");
+        game.GetComponentInChildren<PortalController>(true).sticker = Label(hud.transform, "PortalParts");
+        var signs = Child(place.transform, "Signs");
+        signs.AddComponent<Canvas>();
+        var portal = place.AddComponent<LevelPortalBehaviour>();
+        portal.notFullPortalPlace = Child(signs.transform, "NotFull");
+        portal.PartsOnGround = new[] { Label(signs.transform, "Part1"), Label(signs.transform, "Part2") };
+        portal.fullPortalSprite = Label(signs.transform, "Full");
+        portal.fullPortalEffects = new GameObject[0];
+        var cloud = place.AddComponent<PortalCloudBehaviour>();
+        var clouds = Child(signs.transform, "Cloud");
+        clouds.SetActive(false);
+        Animator Cloud(string name)
+        {
+            var go = Label(clouds.transform, name);
+            go.AddComponent<Disabler>().go = go;
+            return Animator(go, Clip("CloudAnim", 0.3f, null), Clip("CloudAnimReverse", 0.3f, "Disable"));
+        }
+        cloud.animQuestion = Cloud("NoPartYet");
+        cloud.animNotFull = Cloud("PartsMissing");
+        cloud.animFull = Cloud("Full");
+    }
+
     // The comics, on a canvas over the game: the first start's, the collection's (the first full shelf) and the one of all
     // collections full; the game stops while one plays, a frame per voice clip, and the skip button ends it. The comics
     // board on the surface opens the gallery, where a comic seen replays.
@@ -1126,6 +1165,7 @@ public static class Scenes
         else
             data = go.AddComponent<LocationData>();
         data.SaveID = saveId;
+        data.partsPrefabs = new List<ItemBehaviour>();
         data.Width = 52;
         data.Height = 30;
         data.graphicPack = Wire(Child(go.transform, "GraphicPack").AddComponent<LocationGraphicPack>());

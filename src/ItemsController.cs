@@ -625,6 +625,8 @@ public class ItemsController : Singleton<ItemsController>
         {
             if(rollBallPrefab.ItemGUIDString == guid) return rollBallPrefab.gameObject;
             if(crystalPrefab.ItemGUIDString == guid) return crystalPrefab.gameObject;
+            var part = LevelController.currentLevelData.partsPrefabs.FirstOrDefault(p => p != null && p.ItemGUIDString == guid);
+            if (part != null) return part.gameObject;
         }
         return g;
     }

@@ -209,6 +209,8 @@ public class MapController : Singleton<MapController>
                 Singleton<ChestController>.Instance.SpawnBox(cell);
             else if (placed != null)
                 placed.Spawn(cell.x, cell.y, entry.spawnParams);
+            else if (entry.prefab.GetComponent<ItemBehaviour>() != null)
+                Singleton<ItemsController>.Instance.SpawnItem(block, entry.prefab);
         }
     }
 

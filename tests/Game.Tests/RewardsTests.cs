@@ -210,4 +210,33 @@ public class RewardsTests : GameTest
         Assert.Equal(crystals - 2, CrystalController.Instance.Crystals);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void ThePortalsPartsDugAreCarriedOverAReloadSetIntoItTheCloudTellsOfMissingOnesAndTheFullPortalLeadsToLocation1()
+    {
+        StartAndPlay();
+        RunTo(20);
+        Hold(0, -200, 2.5f);
+        Hold(0, 200, 2f);
+        Assert.True(Host.FindByPath("HUD/PortalParts").activeSelf);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.True(Host.FindByPath("HUD/PortalParts").activeSelf);
+        Assert.False(PortalController.Instance.AllPartsCollected());
+
+        RunTo(50);
+        Assert.True(Host.FindByPath("Game/Portal/Signs/Cloud/PartsMissing").activeInHierarchy);
+        Host.Click(Host.FindByPath("Game/Portal/WorldButton(Clone)"));
+        Host.Run(1f);
+        Assert.True(PortalController.Instance.AllPartsCollected());
+        Assert.True(Host.FindByPath("Game/Portal/Signs/Full").activeSelf);
+        Assert.False(Host.FindByPath("HUD/PortalParts").activeSelf);
+        RunTo(47);
+        RunTo(50);
+        Host.Click(Host.FindByPath("Game/Portal/WorldButton(Clone)"));
+        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        Assert.Equal(1, LevelController.currentLevel);
+        Assert.Empty(Host.Errors);
+    }
 }
