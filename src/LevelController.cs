@@ -205,20 +205,11 @@ public class LevelController : Singleton<LevelController>
         }
     }
 
+    // The location's scene loads afresh: the objects of the one left go with the old scene.
     private void OpenLoader()
     {
-        if (!ReferenceEquals(SceneChanger.instance, null))
-        {
-            SceneChanger.instance.GoToLoadinScene();
-            return;
-        }
         LoadingScreen.ToTutorial = toTutorial;
-        if (LoadingScreen.instance == null)
-        {
-            SceneManager.LoadScene("Loading");
-            return;
-        }
-        LoadingScreen.instance.Start();
+        SceneManager.LoadScene("Loading");
     }
 
     public void Save()

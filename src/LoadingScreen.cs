@@ -23,9 +23,10 @@ public class LoadingScreen : MonoBehaviour
     public Image progressBar;
 
     private bool loading;
-    // Once per session: this object lives as long as the game, SceneChanger reuses it for each location.
+    // Read once a scene: each location loads its scene afresh.
     private bool sessionLoaded;
-    private DBController autoSaveStartedOn;
+    // The save lives across scenes: its autosave is started once.
+    private static DBController autoSaveStartedOn;
 
     public LoadingScreen()
     {

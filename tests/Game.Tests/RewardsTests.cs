@@ -237,6 +237,8 @@ public class RewardsTests : GameTest
         Host.Click(Host.FindByPath("Game/Portal/WorldButton(Clone)"));
         for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
         Assert.Equal(1, LevelController.currentLevel);
+        // Location 0's round stone stayed behind.
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>());
         Assert.Empty(Host.Errors);
     }
 }
