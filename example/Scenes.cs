@@ -759,7 +759,7 @@ public static class Scenes
 
     // The achievements board on the surface right of the daily chest's ground: its world button opens the achievements
     // window, a panel per achievement with its current stage's task, progress and award; a completed stage's award is
-    // taken from its panel, and the next stage begins. Dug cells and shop purchases count.
+    // taken from its panel, and the next stage begins. Dug cells, shop purchases and a health potion used count.
     private static void Achievements(GameObject game, Transform prefabs)
     {
         Place<WorldButtonTrigger>(game, Child(game.transform, "AchievementsBoard"), 34, WorldButtonsTypes.ACHIEVEMENTS, "Achievements");
@@ -777,7 +777,13 @@ public static class Scenes
         buyer.Guid = "f6b9c2a7-0c3e-4f8b-9d1a-6e7f8a9b0c42";
         buyer.numberInGameCenter = 2;
         buyer.conditions = new[] { Stage(AchievementConditionTypes.BUY_ITEM_SHOP, 3, game.GetComponentInChildren<ItemsController>(true).rollBallPrefab.useableItem, 1) };
-        game.GetComponentInChildren<AchievementsController>(true).achievements = new[] { digger, buyer };
+        // The healer: a health potion used from the inventory, for 20 gold.
+        var healer = Child(prefabs, "Healer").AddComponent<AchievementData>();
+        healer.Guid = "a7c0d3b8-1d4f-4a9c-8e2b-7f8a9b0c1d53";
+        healer.numberInGameCenter = 3;
+        healer.conditions = new[] { Stage(AchievementConditionTypes.USE_ITEM, 1, inventory.GoldAsGood.useableItem, 20) };
+        healer.conditions[0].item = Resources.Load<GameObject>("Inventory/HealthPotion").GetComponent<AbstractItem>();
+        game.GetComponentInChildren<AchievementsController>(true).achievements = new[] { digger, buyer, healer };
         var go = Window("AchievementWindow");
         var window = go.AddComponent<AchievementWindow>();
         window.buttonAnimator = Clips(Child(go.transform, "CloseButton"), Clip("Out", 0.3f, null));

@@ -188,6 +188,7 @@ public class ItemPanelController : MonoBehaviour
 		{
 			return;
 		}
+		AchievementEvents.OnProgressAddWithItem.Call(AchievementConditionTypes.USE_ITEM, this.controller.inventoryItems[slot].item);
 		// Adds -1 to the slot. A slot left at zero or below is cleared, and then the panel closes
 		// and redraws.
 		this.controller.AddToSlot(true, slot, -1);

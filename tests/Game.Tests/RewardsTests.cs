@@ -89,6 +89,18 @@ public class RewardsTests : GameTest
     }
 
     [Fact]
+    public void AHealthPotionUsedFromTheInventoryCompletesTheHealersStage()
+    {
+        StartAndPlay();
+        Hold(0, -200, 1f);
+        Assert.Equal(AchievementStageStatus.RUNNING, Stage("Healer").status);
+        Tap(Dog.transform.position);
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot0/Use"));
+        Host.Run(1f);
+        Assert.Equal(AchievementStageStatus.COMPLETED, Stage("Healer").status);
+    }
+
+    [Fact]
     public void CoinsInTheBagFillTheirShelfWhoseAwardGivesTheBackpackAndTheShelfKeepsOverAReload()
     {
         StartAndPlay();
