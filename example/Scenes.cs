@@ -172,7 +172,7 @@ public static class Scenes
         inventory.SetActive(true);
         var map = Child(game.transform, "Map");
         Wire(map.AddComponent<Map>());
-        Wire(game.AddComponent<MapController>()).scrolls = new[] { Resources.Load<GameObject>("Inventory/Scroll").GetComponent<AbstractItem>() };
+        Wire(game.AddComponent<MapController>()).scrolls = new[] { InventoryItem("Scroll") };
         foreach (var type in new[]
         {
             typeof(CellPathfind), typeof(ItemsController), typeof(StonesController), typeof(EnemiesController),
@@ -679,7 +679,7 @@ public static class Scenes
         popup.closeButton = Animator(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
         Button(popup.closeButton.transform, "Close", popup, "Hide");
         popup.donatContent = Child(go.transform, "Packs");
-        popup.items = new[] { "CrystalPack10", "CrystalPack50" }.Select(name => Resources.Load<GameObject>("Inventory/" + name).GetComponent<AbstractItem>()).ToArray();
+        popup.items = new[] { "CrystalPack10", "CrystalPack50" }.Select(InventoryItem).ToArray();
         popup.elements = popup.items.Select(item =>
         {
             var element = Child(popup.donatContent.transform, item.name).AddComponent<DonatWindowElement>();
@@ -740,7 +740,7 @@ public static class Scenes
         bonus.AwardScreen = game.GetComponentInChildren<InterfaceController>(true).awardScreen;
         var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
         var gold = inventory.GoldAsGood.useableItem;
-        var food = Resources.Load<GameObject>("Inventory/FoodPotion").GetComponent<AbstractItem>();
+        var food = InventoryItem("FoodPotion");
         // Gold, a food potion and crystals by turns, the gold and crystals growing with the streak; after day 11, gold.
         bonus.Award = Enumerable.Range(0, DailyBonusController.MAX_DAY).Select(day => day % 3 == 0 ? new DailyBonusAwrdEntry { item = gold, count = 50 + day * 10 }
             : day % 3 == 1 ? new DailyBonusAwrdEntry { item = food, count = 1 } : new DailyBonusAwrdEntry { item = inventory.crystalItem, count = 1 + day / 3 }).ToArray();
@@ -782,7 +782,7 @@ public static class Scenes
         healer.Guid = "a7c0d3b8-1d4f-4a9c-8e2b-7f8a9b0c1d53";
         healer.numberInGameCenter = 3;
         healer.conditions = new[] { Stage(AchievementConditionTypes.USE_ITEM, 1, inventory.GoldAsGood.useableItem, 20) };
-        healer.conditions[0].item = Resources.Load<GameObject>("Inventory/HealthPotion").GetComponent<AbstractItem>();
+        healer.conditions[0].item = InventoryItem("HealthPotion");
         game.GetComponentInChildren<AchievementsController>(true).achievements = new[] { digger, buyer, healer };
         var go = Window("AchievementWindow");
         var window = go.AddComponent<AchievementWindow>();
@@ -865,11 +865,10 @@ public static class Scenes
         roll.sticker = Label(hud.transform, "RollBalls");
         var inventory = game.GetComponentInChildren<InventoryItemsController>(true);
         var gold = inventory.GoldAsGood.useableItem;
-        AbstractItem Potion(string name) => Resources.Load<GameObject>("Inventory/" + name).GetComponent<AbstractItem>();
         // Eight slots, one of them empty: each prize with its count and its share of the spins.
         roll.slotsContent = new (AbstractItem, int, float, float)[] { (gold, 50, 0f, 0.3f), (inventory.crystalItem, 1, 0.3f, 0.4f),
-            (Potion("FoodPotion"), 1, 0.4f, 0.55f), (Potion("EnergyDrink"), 1, 0.55f, 0.7f), (gold, 100, 0.7f, 0.8f), (inventory.crystalItem, 2, 0.8f, 0.85f),
-            (Potion("HealthPotion"), 1, 0.85f, 1f), (null, 0, 0f, 0f) }.Select(slot => new SlotAllContentEntry { itemsByLevel = slot.Item1 == null ? new AbstractItem[0] : new[] { slot.Item1 },
+            (InventoryItem("FoodPotion"), 1, 0.4f, 0.55f), (InventoryItem("EnergyDrink"), 1, 0.55f, 0.7f), (gold, 100, 0.7f, 0.8f), (inventory.crystalItem, 2, 0.8f, 0.85f),
+            (InventoryItem("HealthPotion"), 1, 0.85f, 1f), (null, 0, 0f, 0f) }.Select(slot => new SlotAllContentEntry { itemsByLevel = slot.Item1 == null ? new AbstractItem[0] : new[] { slot.Item1 },
             countByLevel = new[] { slot.Item2 }, winProbabilityMinBorder = slot.Item3, winProbabilityMaxBorder = slot.Item4 }).ToArray();
         var go = Window("RollWindow");
         var window = go.AddComponent<RollWindowController>();
@@ -933,8 +932,9 @@ public static class Scenes
         var comics = canvas.AddComponent<ComicsController>();
         comics.comicsesParent = canvas.transform;
         Wire(comics);
+        // The first start's comic declares its subtitles again: it shows them through its own field.
         var start = Comic<StartGameComics>(prefabs, "StartComics", 6, 1);
-        start.subText = start.GetComponentInChildren<Text>(true);
+        start.subText = ((AbstractComics)start).subText;
         Comic<CollectionComics>(prefabs, "CollectionComics", 3, 2);
         var all = Comic<UniversalComics>(prefabs, "AllCollectionsComics", 2, 4);
         all.saveCode = "comics_4";
@@ -981,6 +981,12 @@ public static class Scenes
         Button(comic.skipButton.transform, "Skip", comic, "FinishComics");
         Resources.Register("Comicses/" + number + "/ComicsPrefab", go);
         return comic;
+    }
+
+    // An item of the inventory's Resources folder.
+    private static AbstractItem InventoryItem(string name)
+    {
+        return Resources.Load<GameObject>("Inventory/" + name).GetComponent<AbstractItem>();
     }
 
     // An award of count of the item (the count is the entry's serialized field).
