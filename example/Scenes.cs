@@ -147,6 +147,21 @@ public static class Scenes
         levels.locations[0].defaultItemsChest = new[] { new ItemData(food, 1), new ItemData(energy, 1) };
         levels.locations[0].partsPrefabs = parts;
         levels.locations.Add(levels.locations[0].nextLocation = Location(Child(controllers.transform, "Location1"), 1));
+        // Grandma's task location, off location 1 and back to it: its template buries her lost ring, an item of location 1,
+        // in cell (10, 1) below the start.
+        var taskTemplate = Child(controllers.transform, "TaskLocationTemplate");
+        taskTemplate.SetActive(false);
+        var taskLayout = taskTemplate.AddComponent<GenerateTemplate>();
+        var ring = Child(taskTemplate.transform, "GrandmasRing").AddComponent<LocationItemData>();
+        ring.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "c9e4a1d6-2f5b-4c8e-9b7a-1d3e5f7a9c62";
+        ring.icon = new Sprite("GrandmasRing");
+        ring.isTaskItem = true;
+        Resources.Register("Items/1/GrandmasRing", ring);
+        taskLayout.entries.Add(new GenerateTemplate.Entry { prefab = ring.gameObject, x = 10, depth = 1 });
+        var taskLocation = Location(Child(controllers.transform, "TaskLocation"), 20, taskLayout);
+        taskLocation.IsAdditiveLocation = true;
+        taskLocation.nextLocation = levels.locations[1];
+        levels.locations.Add(taskLocation);
         levels.locations.Add(Location(Child(controllers.transform, "Tutorial"), LevelController.TUTORIAL_LEVEL));
         Sounds(controllers.transform);
         new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
@@ -434,29 +449,13 @@ public static class Scenes
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         WearShop(game, prefabs.transform);
-        // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold; grandma and her award window.
-        var tasks = game.GetComponentInChildren<TaskLocationController>(true);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
         gold.sprite.name = gold.spriteUnder600.name = "Gold";
         // Gold lying loose, picked up as such.
         var goldPile = inventoryItems.GoldAsGood = Pickup<ItemBehaviour>(prefabs.transform, "GoldPile", "6f0b7a5c-6d4e-4c1b-8a8f-9e5d3b1c4f49");
         goldPile.isGoldItem = true;
         goldPile.useableItem = gold;
-        tasks.datas = new[] { 0, 1 }.Select(day =>
-        {
-            var task = Child(tasks.transform, "Task" + day).AddComponent<TaskLocationData>();
-            task.day = day;
-            task.award = new[] { Award(gold, 50) };
-            return task;
-        }).ToArray();
-        var grandmaSkeleton = new Spine.Unity.SkeletonDataAsset();
-        foreach (var name in new[] { "Idle", "Talk", "Jump" }) grandmaSkeleton.AddAnimation(name, 1f);
-        var grandma = Child(game.transform, "Grandma").AddComponent<GrandmaCharacterController>();
-        (grandma.anim = Child(grandma.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = grandmaSkeleton;
-        grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
-        var awardWindow = Child(game.transform, "QuestAwardWindow");
-        awardWindow.SetActive(false);
-        Wire(awardWindow.AddComponent<QuestAwardWindow>());
+        Tasks(game, hud, gold);
         DailyBonus(game, hud);
         Achievements(game, prefabs.transform);
         Collections(game, prefabs.transform, hud, dog);
@@ -464,6 +463,37 @@ public static class Scenes
         Roll(game, hud);
         Portal(game, hud);
         Link(game, dog, hud);
+    }
+
+    // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold in her award window. The HUD's stickers
+    // tell of the task (to take, under way, found); on location 1 grandma by the achievements board gives it, and while it is under way
+    // the hole left of the board leads to its location. Grandma and the hole are on location 1 alone.
+    private static void Tasks(GameObject game, GameObject hud, AbstractItem gold)
+    {
+        var tasks = game.GetComponentInChildren<TaskLocationController>(true);
+        tasks.datas = new[] { 0, 1 }.Select(day =>
+        {
+            var task = Child(tasks.transform, "Task" + day).AddComponent<TaskLocationData>();
+            task.day = day;
+            task.location = Singleton<LevelController>.Instance.FindLocation(20);
+            task.award = new[] { Award(gold, 50) };
+            return task;
+        }).ToArray();
+        tasks.stickerAvailable = Label(hud.transform, "TaskAvailable");
+        tasks.stickerinProgress = Label(hud.transform, "TaskInProgress");
+        tasks.stickerCompleted = Label(hud.transform, "TaskFound");
+        var go = Window("QuestAwardWindow");
+        var window = tasks.windowAward = go.AddComponent<QuestAwardWindow>();
+        window.awardIcons = new[] { Child(go.transform, "award").AddComponent<Image>() };
+        window.awardCounts = new[] { Child(go.transform, "awardCount").AddComponent<Text>() };
+        Button(go.transform, "Take", window, "TakeAward");
+        if (LevelController.currentLevel != 1)
+            return;
+        var grandma = Child(game.transform, "Grandma").AddComponent<GrandmaCharacterController>();
+        grandma.transform.position = new Vector3(35, 1, 0);
+        grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), new[] { "Idle", "Talk", "Jump" }.Select(name => (name, 1f, new (string, float)[0])).ToArray());
+        grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
+        Place<LocationTaskTrigger>(game, Child(game.transform, "TaskHole"), 30, WorldButtonsTypes.LOCATION_TASK_HOLE, "TaskHole").stateForEnable = TaskLocationState.STARTED;
     }
 
     // The chest left of the seller: its world button opens the chest window, where items are dragged between the
@@ -1376,6 +1406,8 @@ public static class Scenes
             sb.AppendLine(item.name + ": " + Cell(item.transform) + ", loose");
         foreach (var button in UnityEngine.Object.FindObjectsOfType<WorldButton>())
             sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
+        var grandma = GrandmaCharacterController.Instance;
+        if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform));
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();

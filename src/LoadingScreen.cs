@@ -3,7 +3,7 @@
  * when ToTutorial is set): it opens the save, raises OnLoad, has MapController load or generate the
  * map, raises InitByLocation, brings back the saved objects, fills a new map from its template and
  * writes it in full, raises OnFinishLoad and OnLevelLoad, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
- * Start runs again, in place, for every change of location.
+ * Each change of location loads the scene afresh, and this loader with it.
  */
 using System;
 using System.Collections;

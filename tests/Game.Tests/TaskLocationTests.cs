@@ -24,20 +24,36 @@ public class TaskLocationTests : GameTest
         Assert.Equal(TaskLocationState.NOT_STARTED, tasks.GetStateOfCurrentTask());
         Assert.True(grandma.activeSelf && tasks.stickerAvailable.activeSelf);
 
-        tasks.ShowTask();
+        // Grandma's board gives the task; the hole left of it leads to the task location, her ring buried below its start.
+        RunTo(34);
+        Host.Click(Host.FindByPath("Game/AchievementsBoard/WorldButton(Clone)"));
         Assert.Equal(TaskLocationState.STARTED, tasks.GetStateOfCurrentTask());
         Assert.False(grandma.activeSelf);
-        tasks.OnGetTaskItem();
+        RunTo(30);
+        Host.Click(Host.FindByPath("Game/TaskHole/WorldButton(Clone)"));
+        for (int i = 0; i < 1200 && (LevelController.currentLevel != 20 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        Assert.Equal(1, LevelController.currentMainLevel);
+        tasks = Singleton<TaskLocationController>.Instance;
+        Hold(0, -200, 1f);
+        Host.Run(2f);
         Assert.Equal(TaskLocationState.WAIT_AWARD, tasks.GetStateOfCurrentTask());
-        Assert.True(grandma.activeSelf);
-        tasks.ShowTask();
+        Assert.True(tasks.stickerCompleted.activeSelf);
+
+        // Death is the way out of the task location: back at location 1's kennel, grandma waits with the award.
+        HealthController.Instance.AddHealth(-200);
+        for (int i = 0; i < 1200 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        Host.Click(Host.FindByPath("KennelStickers/Revive/Revive"));
+        tasks = Singleton<TaskLocationController>.Instance;
+        Assert.True(GrandmaCharacterController.Instance.gameObject.activeSelf);
+        RunTo(34);
+        Host.Click(Host.FindByPath("Game/AchievementsBoard/WorldButton(Clone)"));
         Assert.True(tasks.windowAward.gameObject.activeSelf);
         int money = MoneyController.Instance.Money;
-        tasks.windowAward.TakeAward();
+        Host.Click(Host.FindByPath("QuestAwardWindow/Window/Take"));
         Assert.Equal(money + 50, MoneyController.Instance.Money);
         // Day 1's task waits for tomorrow.
         Assert.Equal(TaskLocationState.WAIT_AVAILABLE, tasks.GetStateOfCurrentTask());
-        Assert.False(grandma.activeSelf);
+        Assert.False(GrandmaCharacterController.Instance.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
 
         PauseAndSave();
