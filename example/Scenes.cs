@@ -449,6 +449,7 @@ public static class Scenes
         var pause = game.GetComponentInChildren<PausePanel>(true);
         pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
         WearShop(game, prefabs.transform);
+        OldShop(game, hud);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
         gold.sprite.name = gold.spriteUnder600.name = "Gold";
         // Gold lying loose, picked up as such.
@@ -677,6 +678,41 @@ public static class Scenes
         wears.wearsPrefabsArray[3].isShareItem = wears.wearsPrefabsArray[3].onlyQuestAvailable = true;
         wears.wearsPrefabsArray[3].overrideSlot = true;
         wears.wearsPrefabsArray[3].overridedSlot = "Accessory";
+    }
+
+    // The older shop window, opened by the HUD's button: a tab for each of its lists (the inventory's items, the wears,
+    // crystals), a row for each good with its price; a tapped row opens, and its button buys the good for its currency
+    // (an item goes into the inventory). The close button lets the window go.
+    private static void OldShop(GameObject game, GameObject hud)
+    {
+        var go = Window("OldShopWindow");
+        var shop = go.AddComponent<ShopController>();
+        shop.Animator = Animator(go, Clip("Show", 0.3f, null), Clip("Hide", 0.3f, null));
+        Button(hud.transform, "OldShop", shop, "Show");
+        Button(go.transform, "Close", shop, "Hide");
+        var row = Child(go.transform, "Row").AddComponent<ShopItemBehaviour>();
+        row.gameObject.SetActive(false);
+        row.Animator = Animator(row.gameObject, Clip("Constrict", 0.1f, null), Clip("Expand", 0.1f, null));
+        Button(row.transform, "Open", row, "Click");
+        row.BuyButton = Button(row.transform, "Buy", row, "Buy");
+        row.CostPanel = Child(row.transform, "CostPanel").AddComponent<CostPanelBehaviour>();
+        row.CostPanel.Transform = row.CostPanel.GetComponent<RectTransform>();
+        Wire(row.CostPanel);
+        shop.ItemSample = Wire(row);
+        var tabs = new[] { "Inventory", "Wear", "Crystal" }.Select(name =>
+        {
+            var scroll = Child(go.transform, name + "Scroll").AddComponent<ScrollRect>();
+            scroll.gameObject.SetActive(false);
+            var tab = Child(go.transform, name + "Tab").AddComponent<Switch>();
+            Button(tab.transform, name, tab, "Click");
+            return (scroll, list: Child(scroll.transform, "List"), tab);
+        }).ToArray();
+        foreach (var entry in tabs) entry.tab.group = tabs.Select(other => other.tab).ToArray();
+        (shop.InventoryScroll, shop.InventoryList, shop.InvSwitch) = tabs[0];
+        (shop.WearScroll, shop.WearList, shop.WearSwitch) = tabs[1];
+        (shop.CrystalScroll, shop.CrystalList, shop.CrystalSwitch) = tabs[2];
+        shop.ItemPrefabs = new[] { "HealthPotion", "FoodPotion", "EnergyDrink", "TNT", "Beacon" }.Select(name => InventoryItem(name).GetComponent<BuyAbleItem>()).ToArray();
+        shop.WearPrefabs = game.GetComponentInChildren<WearController>(true).wearsPrefabsArray.Select(wear => wear.GetComponent<BuyAbleItem>()).ToArray();
     }
 
     // The alert over the windows: no free slot, or not enough gold (the rest of the gold for crystals).

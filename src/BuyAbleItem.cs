@@ -62,6 +62,7 @@ public class BuyAbleItem : MonoBehaviour, IGuidObject
             var buyAble = comp as IBuyAble;
             if (buyAble != null)
             {
+                buyAble.OnBuy();
                 return;
             }
         }

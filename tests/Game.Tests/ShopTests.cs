@@ -68,6 +68,35 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void TheOldShopWindowBuildsItsRowsBuysAnItemThroughItsBuyAbleAndSwitchesItsLists()
+    {
+        StartAndPlay();
+        Host.Click(Host.FindByPath("HUD/OldShop"));
+        Host.Run(1f);
+        var shop = ShopController.Instance;
+        var rows = shop.InventoryList.GetComponentsInChildren<ShopItemBehaviour>();
+        Assert.Equal(new[] { "HealthPotion", "FoodPotion", "EnergyDrink", "TNT", "Beacon" }, rows.Select(row => row.Title.text.Split(' ')[0]));
+        Assert.Equal("3", rows[3].CostPanel.Cost.text);
+        Assert.Equal(4, shop.WearList.transform.childCount);
+
+        InventoryItemsController.Instance.ClearSlot(true, 0);
+        int gold = MoneyController.Instance.Money;
+        Host.Click(rows[1].transform.Find("Buy").gameObject);
+        Host.Run(0.5f);
+        Assert.Equal(gold - 40, MoneyController.Instance.Money);
+        Assert.Equal("FoodPotion", InventoryItemsController.Instance.inventoryItems[0].item.name);
+
+        Host.Click(Host.FindByPath("OldShopWindow/Window/WearTab/Wear"));
+        Host.Run(0.5f);
+        Assert.True(shop.WearScroll.gameObject.activeSelf);
+        Assert.False(shop.InventoryScroll.gameObject.activeSelf);
+        Host.Click(Host.FindByPath("OldShopWindow/Window/Close"));
+        Host.Run(1f);
+        Assert.False(shop.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void TheShopRefusesWithoutAFreeSlotSellsTheGoldShortForCrystalsAndOpensTheDonateWindowWhenCrystalsAreShort()
     {
         StartAndPlay();
