@@ -25,6 +25,8 @@ public static class Scenes
         LayerMask.SetLayerName(10, "Items");
         Physics2D.IgnoreLayerCollision(8, 10);
         Physics2D.IgnoreLayerCollision(0, 10);
+        // Enemies (layer 12) go through the dog; their bite is a trigger of the default layer.
+        Physics2D.IgnoreLayerCollision(8, 12);
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
         Host.RegisterScene("Loading", Loading);
@@ -64,6 +66,8 @@ public static class Scenes
         roundStone.IsUnDestroy = true;
         layout.entries.Add(new GenerateTemplate.Entry { prefab = roundStone.gameObject, x = 14, depth = 0 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "Box").AddComponent<BoxBehaviour>().gameObject, x = 11, depth = 1 });
+        // An in-cell enemy asleep in cell (25, 2).
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "InCellEnemy").AddComponent<IncellEnemyBehaviour>().gameObject, x = 25, depth = 2 });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
         treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
@@ -201,7 +205,7 @@ public static class Scenes
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
-            typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController),
+            typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController), typeof(PushNotifyController),
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
         var dog = new GameObject("Dog");
@@ -443,6 +447,7 @@ public static class Scenes
         worldButton.animation = Clips(worldButton.gameObject, Clip("WorldButtonShow", 0.3f, "OnEndTrigger"));
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
+        Enemies(game, prefabs.transform);
         ChestWindow(game, prefabs.transform);
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
@@ -495,6 +500,31 @@ public static class Scenes
         grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), new[] { "Idle", "Talk", "Jump" }.Select(name => (name, 1f, new (string, float)[0])).ToArray());
         grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
         Place<LocationTaskTrigger>(game, Child(game.transform, "TaskHole"), 30, WorldButtonsTypes.LOCATION_TASK_HOLE, "TaskHole").stateForEnable = TaskLocationState.STARTED;
+    }
+
+    // The in-cell enemy, which location 0's template puts to sleep in a block: dug out, it wakes, chases the dog along
+    // the tunnels and bites it; when the dog gets away, or it comes near a light, it goes back and digs itself into a cell.
+    private static void Enemies(GameObject game, Transform prefabs)
+    {
+        var enemy = Child(prefabs, "InCellEnemy");
+        enemy.tag = "Enemy";
+        enemy.layer = 12;
+        enemy.AddComponent<Rigidbody2D>();
+        enemy.AddComponent<CircleCollider2D>().radius = 0.3f;
+        var behaviour = enemy.AddComponent<IncellEnemyBehaviour>();
+        behaviour.speed = 1.5f;
+        var reach = Child(enemy.transform, "AttackTrigger").AddComponent<CircleCollider2D>();
+        reach.radius = 0.6f;
+        reach.isTrigger = true;
+        (behaviour.attackTrigger = reach.gameObject.AddComponent<EnemyTrigger>()).enemy = behaviour;
+        var animator = Child(enemy.transform, "Skeleton").AddComponent<AbstractEnemyAnimator>();
+        animator.skeletonAnimation = Skeleton(animator.gameObject, new[] { "idle", "fly", "bite", "dig", "dig_down", "dig_up", "sleep", "wake_up",
+            "head_agressive", "head_passive", "head_alternative" }.Select(name => (name, 0.5f, new (string, float)[0])).ToArray());
+        behaviour.animator = Wire(animator);
+        game.GetComponentInChildren<EnemiesController>(true).inCellEnemyPrefab = enemy;
+        // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
+        if (LevelController.currentLevel == 0)
+            Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
     }
 
     // The chest left of the seller: its world button opens the chest window, where items are dragged between the
@@ -1444,6 +1474,8 @@ public static class Scenes
             sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
         var grandma = GrandmaCharacterController.Instance;
         if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform));
+        foreach (var enemy in UnityEngine.Object.FindObjectsOfType<AbstractEnemyBehaviour>())
+            sb.AppendLine("Enemy: " + Cell(enemy.transform) + ", " + enemy.state);
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();

@@ -1,0 +1,76 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Enemies and hazards on location 0's map.</summary>
+public class EnemyTests : GameTest
+{
+    private static readonly Vector2 EnemyCell = new Vector2(25, -2);
+
+    private static IncellEnemyBehaviour Enemy { get { return Object.FindObjectsOfType<IncellEnemyBehaviour>().SingleOrDefault(); } }
+
+    /// <summary>Runs the dog over the enemy's column and digs down into its cell, which wakes it.</summary>
+    private static void DigToEnemy()
+    {
+        RunTo(EnemyCell.x);
+        Hold(0, -200, 0.9f);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Run(0.5f);
+        Host.DragRelease();
+        Host.Run(0.3f);
+    }
+
+    /// <summary>The errors logged are only the pathfinder's own debug lines (a cell type each).</summary>
+    private static void AssertNoOtherErrors()
+    {
+        Assert.All(Host.Errors, error => Assert.True(int.TryParse(error, out _), error));
+    }
+
+    [Fact]
+    public void AnInCellEnemyWakesWhenDugBitesChasesTurnsBackAtALightAndSleepsInACellThatIsSaved()
+    {
+        StartAndPlay();
+        Assert.True(EnemiesController.Instance.IsEnemyBlock(EnemyCell));
+        Assert.Null(Enemy);
+        float health = HealthController.Instance._Value;
+        DigToEnemy();
+        Assert.NotNull(Enemy);
+        Assert.False(EnemiesController.Instance.IsEnemyBlock(EnemyCell));
+        Assert.True(HealthController.Instance._Value < health - 5);
+
+        // The dog digs on to the right: the enemy chases it until the torch's light turns it back.
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(200, 0));
+        Host.Run(1f);
+        Assert.Equal(EnemyState.Follow, Enemy.state);
+        float x = Enemy.transform.position.x;
+        Host.Run(1f);
+        Assert.True(Enemy.transform.position.x > x);
+        Assert.Equal(EnemyState.GoOut, Enemy.state);
+        Assert.True(LightController.Instance.IsNearEnemyLight(Enemy.transform.position));
+        Host.Run(1f);
+        Host.DragRelease();
+        Host.Run(2f);
+        Assert.Null(Enemy);
+        Assert.True(EnemiesController.Instance.IsEnemyBlock(new Vector2(24, -2)));
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Null(Enemy);
+        Assert.True(EnemiesController.Instance.IsEnemyBlock(new Vector2(24, -2)));
+        AssertNoOtherErrors();
+    }
+
+    [Fact]
+    public void AnEnemySavedAwakeComesBackAwake()
+    {
+        StartAndPlay();
+        DigToEnemy();
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.NotNull(Enemy);
+        Assert.NotEqual(EnemyState.Sleep, Enemy.state);
+        AssertNoOtherErrors();
+    }
+}
