@@ -106,6 +106,11 @@ public static class Scenes
         var energy = Item<EnergyBehaviour>(catalogue.transform, "EnergyDrink", "9a4e2f61-3c7d-4b5a-8e1f-6d2c7b9a0e14");
         energy.EnergyRegenPercent = 0.5f;
         var tnt = Item<TNTBehaviour>(catalogue.transform, "TNT", "7f3b2e5c-9d4a-4e8f-1c0b-3a4f5e6d7c83");
+        // Placed, an enemy that touches it sets it off.
+        var fuse = Child(tnt.transform, "EnemyTrigger").AddComponent<CircleCollider2D>();
+        fuse.radius = 0.4f;
+        fuse.isTrigger = true;
+        fuse.gameObject.AddComponent<TntEnemyTrigger>().tnt = tnt;
         var beacon = Beacon(catalogue.transform);
         // The shop lists them under their titles; each has its name and description keys.
         foreach (var (item, title) in new (AbstractItem, string)[] { (health, "UI.Shop.Potions"), (food, "UI.Shop.Potions"), (energy, "UI.Shop.Potions"),

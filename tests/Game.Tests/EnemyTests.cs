@@ -62,6 +62,23 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void DynamiteLaidByTheDogIsSetOffByTheEnemyThatComesAtIt()
+    {
+        StartAndPlay();
+        DigToEnemy();
+        Host.Run(1f);
+        Tap(Dog.transform.position);
+        Host.Click(Host.FindByPath("HUD/ItemPanelController/Slot1/Use"));
+        // Long before its fuse burns down.
+        Host.Run(1f);
+        Assert.DoesNotContain(InventoryItemsController.Instance.inventoryItems.Values, data => data.item is TNTBehaviour);
+        Assert.Null(Object.FindObjectOfType<TNTBehaviour>());
+        Assert.Null(Enemy);
+        Assert.True(MapController.getBC(new Vector2(24, -1)).IsEmpty);
+        AssertNoOtherErrors();
+    }
+
+    [Fact]
     public void AnEnemySavedAwakeComesBackAwake()
     {
         StartAndPlay();
