@@ -453,6 +453,7 @@ public static class Scenes
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
         Enemies(game, prefabs.transform);
+        Birds(game, prefabs.transform);
         ChestWindow(game, prefabs.transform);
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
@@ -530,6 +531,26 @@ public static class Scenes
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
         if (LevelController.currentLevel == 0)
             Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
+    }
+
+    // On location 1, birds fly by over the surface now and then, on a wave, near or far; leaves blow by too. A real bird
+    // watched for 10 seconds from the surface counts for the achievement.
+    private static void Birds(GameObject game, Transform prefabs)
+    {
+        if (LevelController.currentLevel != 1)
+            return;
+        var bird = Child(prefabs, "Bird").AddComponent<GameBird>();
+        bird.yOfsset = 4;
+        (bird.SpriteRenderer = bird.gameObject.AddComponent<SpriteRenderer>()).sprite = new Sprite("Bird");
+        var kinds = new[] { "Bird", "SmallBird", "Leaf", "SmallLeaf" };
+        bird.animator = Animator(bird.gameObject, kinds.Select(kind => Clip(kind, 1f, null, true)).ToArray());
+        var go = Child(game.transform, "Birds");
+        go.SetActive(false);
+        var spawner = go.AddComponent<GameBirdsSpawner>();
+        spawner.birdPrefab = bird;
+        spawner.birdsAnim = kinds;
+        spawner.birdsBool = new[] { true, true, false, false };
+        go.SetActive(true);
     }
 
     // The chest left of the seller: its world button opens the chest window, where items are dragged between the
@@ -1479,6 +1500,8 @@ public static class Scenes
             sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
         var grandma = GrandmaCharacterController.Instance;
         if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform));
+        foreach (var bird in UnityEngine.Object.FindObjectsOfType<GameBird>())
+            sb.AppendLine((bird.isBird ? "Bird" : "Leaf") + " flying by: x " + Mathf.RoundToInt(bird.transform.position.x));
         foreach (var enemy in UnityEngine.Object.FindObjectsOfType<AbstractEnemyBehaviour>())
             sb.AppendLine("Enemy: " + Cell(enemy.transform) + ", " + enemy.state);
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())

@@ -90,4 +90,19 @@ public class EnemyTests : GameTest
         Assert.NotEqual(EnemyState.Sleep, Enemy.state);
         AssertNoOtherErrors();
     }
+
+    [Fact]
+    public void OnLocation1BirdsFlyByFromAnEndOfTheLocationOnAWave()
+    {
+        StartAndPlay();
+        Singleton<LevelController>.Instance.GoToLocation(1);
+        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        var bird = Object.FindObjectsOfType<GameBird>().Single();
+        float start = bird.transform.position.x;
+        Assert.True(start < 10 || start > 50, start.ToString());
+        Host.Run(2f);
+        Assert.InRange(Mathf.Abs(bird.transform.position.x - start), 1.8f, 2.2f);
+        Assert.Equal(start < 10, bird.transform.position.x > start);
+        Assert.InRange(bird.transform.position.y, 3.5f, 4.5f);
+    }
 }
