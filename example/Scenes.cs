@@ -25,8 +25,11 @@ public static class Scenes
         LayerMask.SetLayerName(10, "Items");
         Physics2D.IgnoreLayerCollision(8, 10);
         Physics2D.IgnoreLayerCollision(0, 10);
-        // Enemies (layer 12) go through the dog; their bite is a trigger of the default layer.
+        // Enemies (layer 12) go through the dog; their bite is a trigger of the default layer. A shell's waking area
+        // (layer 13) meets the dog alone.
         Physics2D.IgnoreLayerCollision(8, 12);
+        Physics2D.IgnoreLayerCollision(13, 12);
+        Physics2D.IgnoreLayerCollision(13, 0);
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
         Host.RegisterScene("Loading", Loading);
@@ -66,8 +69,9 @@ public static class Scenes
         roundStone.IsUnDestroy = true;
         layout.entries.Add(new GenerateTemplate.Entry { prefab = roundStone.gameObject, x = 14, depth = 0 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "Box").AddComponent<BoxBehaviour>().gameObject, x = 11, depth = 1 });
-        // An in-cell enemy asleep in cell (25, 2).
+        // An in-cell enemy asleep in cell (25, 2), a shell enemy asleep in its shell in cell (47, 3).
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "InCellEnemy").AddComponent<IncellEnemyBehaviour>().gameObject, x = 25, depth = 2 });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "ShellEnemy").AddComponent<ShellEnemyBehaviour>().gameObject, x = 47, depth = 3 });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
         treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
@@ -510,27 +514,59 @@ public static class Scenes
 
     // The in-cell enemy, which location 0's template puts to sleep in a block: dug out, it wakes, chases the dog along
     // the tunnels and bites it; when the dog gets away, or it comes near a light, it goes back and digs itself into a cell.
+    // The shell enemy sleeps in its shell in a hollow: the dog coming near wakes it, and it chases the dog, digging
+    // through the ground between them, and goes back into its shell when the dog gets away.
     private static void Enemies(GameObject game, Transform prefabs)
     {
-        var enemy = Child(prefabs, "InCellEnemy");
-        enemy.tag = "Enemy";
-        enemy.layer = 12;
-        enemy.AddComponent<Rigidbody2D>();
-        enemy.AddComponent<CircleCollider2D>().radius = 0.3f;
-        var behaviour = enemy.AddComponent<IncellEnemyBehaviour>();
+        var controller = game.GetComponentInChildren<EnemiesController>(true);
+        var behaviour = Enemy<IncellEnemyBehaviour, AbstractEnemyAnimator>(prefabs, "InCellEnemy");
         behaviour.speed = 1.5f;
-        var reach = Child(enemy.transform, "AttackTrigger").AddComponent<CircleCollider2D>();
-        reach.radius = 0.6f;
-        reach.isTrigger = true;
-        (behaviour.attackTrigger = reach.gameObject.AddComponent<EnemyTrigger>()).enemy = behaviour;
-        var animator = Child(enemy.transform, "Skeleton").AddComponent<AbstractEnemyAnimator>();
-        animator.skeletonAnimation = Skeleton(animator.gameObject, new[] { "idle", "fly", "bite", "dig", "dig_down", "dig_up", "sleep", "wake_up",
-            "head_agressive", "head_passive", "head_alternative" }.Select(name => (name, 0.5f, new (string, float)[0])).ToArray());
-        behaviour.animator = Wire(animator);
-        game.GetComponentInChildren<EnemiesController>(true).inCellEnemyPrefab = enemy;
+        behaviour.attackTrigger = EnemyTrigger(behaviour, "AttackTrigger", 0.6f, true);
+        Wire(behaviour.animator);
+        controller.inCellEnemyPrefab = behaviour.gameObject;
+        var shellEnemy = Enemy<ShellEnemyBehaviour, ShellEnemyAnimator>(prefabs, "ShellEnemy");
+        shellEnemy.AttackTrigger = EnemyTrigger(shellEnemy, "AttackTrigger", 0.6f, true);
+        shellEnemy.awakeTrigger = EnemyTrigger(shellEnemy, "AwakeTrigger", 2.2f, false);
+        var shell = (ShellEnemyAnimator)shellEnemy.animator;
+        shell.shellAnimation = Skeleton(Child(shellEnemy.transform, "Shell"), ("open", 0.5f, new (string, float)[0]), ("close", 0.5f, new (string, float)[0]));
+        var near = shell.shellAnimation.gameObject.AddComponent<CircleCollider2D>();
+        near.radius = 2.2f;
+        near.isTrigger = true;
+        near.gameObject.layer = 13;
+        near.gameObject.AddComponent<ShellBehaviour>().enemy = shellEnemy;
+        Wire(shell);
+        controller.shellEnemyPrefab = shellEnemy.gameObject;
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
         if (LevelController.currentLevel == 0)
             Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
+    }
+
+    // An enemy's body (it goes through the dog, layer 12) with its animator, to be wired: the Spine animations its code names.
+    private static T Enemy<T, TAnimator>(Transform prefabs, string name) where T : AbstractEnemyBehaviour where TAnimator : AbstractEnemyAnimator
+    {
+        var enemy = Child(prefabs, name);
+        enemy.tag = "Enemy";
+        enemy.layer = 12;
+        enemy.AddComponent<Rigidbody2D>();
+        enemy.AddComponent<CircleCollider2D>().radius = 0.25f;
+        var behaviour = enemy.AddComponent<T>();
+        var animator = Child(enemy.transform, "Skeleton").AddComponent<TAnimator>();
+        animator.skeletonAnimation = Skeleton(animator.gameObject, new[] { "idle", "fly", "bite", "dig", "dig_down", "dig_up", "sleep", "wake_up",
+            "head_agressive", "head_passive", "head_alternative" }.Select(clip => (clip, 0.5f, new (string, float)[0])).ToArray());
+        behaviour.animator = animator;
+        return behaviour;
+    }
+
+    // A trigger round the enemy that tracks the dog; an attack trigger bites when the dog comes in.
+    private static EnemyTrigger EnemyTrigger(AbstractEnemyBehaviour enemy, string name, float radius, bool attack)
+    {
+        var area = Child(enemy.transform, name).AddComponent<CircleCollider2D>();
+        area.radius = radius;
+        area.isTrigger = true;
+        var trigger = area.gameObject.AddComponent<EnemyTrigger>();
+        if (attack)
+            trigger.enemy = enemy;
+        return trigger;
     }
 
     // On location 1, birds fly by over the surface now and then, on a wave, near or far; leaves blow by too. A real bird

@@ -847,9 +847,10 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		if ((bool)_digObject && _digObject.IsDigable)
 		{
 			Dig_Common(Direction.Down);
+			float pos = Mathf.Round(base.transform.position.y - 1f);
 			opacityAction = delegate
 			{
-				AutoMove_DigOpacity(1f, base.transform.position.y - 1f, base.transform.position.x, 1f);
+				AutoMove_DigOpacity(1f, pos, base.transform.position.y, 1f);
 			};
 		}
 	}

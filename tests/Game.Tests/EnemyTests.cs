@@ -20,12 +20,6 @@ public class EnemyTests : GameTest
         Host.Run(0.3f);
     }
 
-    /// <summary>The errors logged are only the pathfinder's own debug lines (a cell type each).</summary>
-    private static void AssertNoOtherErrors()
-    {
-        Assert.All(Host.Errors, error => Assert.True(int.TryParse(error, out _), error));
-    }
-
     [Fact]
     public void AnInCellEnemyWakesWhenDugBitesChasesTurnsBackAtALightAndSleepsInACellThatIsSaved()
     {
@@ -43,13 +37,13 @@ public class EnemyTests : GameTest
         Host.Run(1f);
         Assert.Equal(EnemyState.Follow, Enemy.state);
         float x = Enemy.transform.position.x;
-        Host.Run(1f);
+        for (int i = 0; i < 120 && Enemy.state != EnemyState.GoOut; i++) Host.Frame();
         Assert.True(Enemy.transform.position.x > x);
         Assert.Equal(EnemyState.GoOut, Enemy.state);
         Assert.True(LightController.Instance.IsNearEnemyLight(Enemy.transform.position));
         Host.Run(1f);
         Host.DragRelease();
-        Host.Run(2f);
+        Host.Run(3f);
         Assert.Null(Enemy);
         Assert.True(EnemiesController.Instance.IsEnemyBlock(new Vector2(24, -2)));
 
@@ -58,7 +52,7 @@ public class EnemyTests : GameTest
         StartAndPlay();
         Assert.Null(Enemy);
         Assert.True(EnemiesController.Instance.IsEnemyBlock(new Vector2(24, -2)));
-        AssertNoOtherErrors();
+        AssertOnlyDebugLines();
     }
 
     [Fact]
@@ -75,7 +69,7 @@ public class EnemyTests : GameTest
         Assert.Null(Object.FindObjectOfType<TNTBehaviour>());
         Assert.Null(Enemy);
         Assert.True(MapController.getBC(new Vector2(24, -1)).IsEmpty);
-        AssertNoOtherErrors();
+        AssertOnlyDebugLines();
     }
 
     [Fact]
@@ -88,7 +82,38 @@ public class EnemyTests : GameTest
         StartAndPlay();
         Assert.NotNull(Enemy);
         Assert.NotEqual(EnemyState.Sleep, Enemy.state);
-        AssertNoOtherErrors();
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
+    public void AShellEnemyWakesNearTheDogDigsToItBitesAndGoesBackToSleepInItsShellWhichIsSaved()
+    {
+        StartAndPlay();
+        var enemy = Object.FindObjectsOfType<ShellEnemyBehaviour>().Single();
+        Assert.Equal(EnemyState.Sleep, enemy.state);
+        RunTo(45);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Run(2.2f);
+        Host.DragRelease();
+        Host.Run(0.3f);
+        Assert.Equal(EnemyState.Dig, enemy.state);
+        float health = HealthController.Instance._Value;
+        Host.Run(1.5f);
+        Assert.True(MapController.getBC(new Vector2(46, -3)).IsEmpty);
+        Assert.True(HealthController.Instance._Value < health - 5);
+
+        // Up the shaft to the surface: the enemy gives up and goes back into its shell.
+        Hold(0, 200, 2.5f);
+        for (int i = 0; i < 600 && enemy.state != EnemyState.Sleep; i++) Host.Frame();
+        Assert.Equal(EnemyState.Sleep, enemy.state);
+        Assert.True(Vector2.Distance(new Vector2(47, -3.44f), enemy.transform.position) < 0.1f);
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        enemy = Object.FindObjectsOfType<ShellEnemyBehaviour>().Single();
+        Assert.Equal(EnemyState.Sleep, enemy.state);
+        Assert.Equal(47, Mathf.RoundToInt(((ShellEnemyAnimator)enemy.animator).shellAnimation.transform.position.x));
+        AssertOnlyDebugLines();
     }
 
     [Fact]

@@ -112,7 +112,7 @@ public class NeedsTests : GameTest
         Assert.Equal(1, CrystalController.Instance.Crystals);
         Assert.InRange(energy.Value, 50f, 51f);
         Assert.False(sleep.IsSleeping);
-        Assert.Empty(Host.Errors);
+        AssertOnlyDebugLines();
     }
 
     [Fact]

@@ -240,7 +240,7 @@ public class ShopTests : GameTest
         float energy = EnergyController.Instance.Value;
         Hold(0, -200, 2f);
         Assert.Equal(energy, EnergyController.Instance.Value);
-        Assert.Empty(Host.Errors);
+        AssertOnlyDebugLines();
     }
 
     [Fact]

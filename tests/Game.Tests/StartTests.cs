@@ -47,6 +47,12 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
     }
 
+    /// <summary>The errors logged are only the code's own debug lines: the pathfinder's (a cell type each) and the shell enemy's trigger's.</summary>
+    protected static void AssertOnlyDebugLines()
+    {
+        Assert.All(Host.Errors, error => Assert.True(int.TryParse(error, out _) || error == "OnTriggered" || error == "OffTriggered" || error == "WakeUp", error));
+    }
+
     protected static DogBehaviour Dog { get { return DogBehaviour.instance; } }
 
     /// <summary>The text shown by the UI object at path.</summary>
