@@ -119,9 +119,7 @@ public class EnemyTests : GameTest
     [Fact]
     public void OnLocation1BirdsFlyByFromAnEndOfTheLocationOnAWave()
     {
-        StartAndPlay();
-        Singleton<LevelController>.Instance.GoToLocation(1);
-        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        PlayOnLocation1();
         var bird = Object.FindObjectsOfType<GameBird>().Single();
         float start = bird.transform.position.x;
         Assert.True(start < 10 || start > 50, start.ToString());

@@ -47,6 +47,15 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
     }
 
+    /// <summary>Starts and plays, then goes on to location 1 (grandma's) unless the save is already there.</summary>
+    protected static void PlayOnLocation1()
+    {
+        StartAndPlay();
+        if (LevelController.currentLevel != 1) Singleton<LevelController>.Instance.GoToLocation(1);
+        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
+        Assert.Equal(1, LevelController.currentMainLevel);
+    }
+
     /// <summary>The errors logged are only the code's own debug lines: the pathfinder's (a cell type each) and the shell enemy's trigger's.</summary>
     protected static void AssertOnlyDebugLines()
     {

@@ -7,14 +7,6 @@ using Xunit;
 
 public class TaskLocationTests : GameTest
 {
-    private static void PlayOnLocation1()
-    {
-        StartAndPlay();
-        if (LevelController.currentLevel != 1) Singleton<LevelController>.Instance.GoToLocation(1);
-        for (int i = 0; i < 600 && (LevelController.currentLevel != 1 || LoadingScreen.IS_LOADING_NOW); i++) Host.Frame();
-        Assert.Equal(1, LevelController.currentMainLevel);
-    }
-
     [Fact]
     public void GrandmasDailyTaskIsDoneAwardedAndTheNextDaysTaskUnlocksAfterARestart()
     {
