@@ -30,6 +30,9 @@ public static class Scenes
         Physics2D.IgnoreLayerCollision(8, 12);
         Physics2D.IgnoreLayerCollision(13, 12);
         Physics2D.IgnoreLayerCollision(13, 0);
+        Physics2D.IgnoreLayerCollision(15, 0);
+        Physics2D.IgnoreLayerCollision(15, 12);
+        Physics2D.IgnoreLayerCollision(15, 13);
         Host.RegisterScene("Boot", Boot);
         Host.RegisterScene("_Begin", Begin);
         Host.RegisterScene("Loading", Loading);
@@ -72,6 +75,11 @@ public static class Scenes
         // An in-cell enemy asleep in cell (25, 2), a shell enemy asleep in its shell in cell (47, 3).
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "InCellEnemy").AddComponent<IncellEnemyBehaviour>().gameObject, x = 25, depth = 2 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "ShellEnemy").AddComponent<ShellEnemyBehaviour>().gameObject, x = 47, depth = 3 });
+        // A line enemy patrolling a hollow of 4 cells right of the torch, and a shooter at the left end of a hollow of 3 cells.
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "LineEnemy").AddComponent<LineEnemyBehaviour>().gameObject, x = 33, depth = 1,
+            spawnParams = { new KeyValuePairSer { key = "size", value = "4" } } });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "ShooterEnemy").AddComponent<StayShooterEnemyBehaviour>().gameObject, x = 41, depth = 1,
+            spawnParams = { new KeyValuePairSer { key = "size", value = "3" } } });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
         treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
@@ -536,6 +544,57 @@ public static class Scenes
         near.gameObject.AddComponent<ShellBehaviour>().enemy = shellEnemy;
         Wire(shell);
         controller.shellEnemyPrefab = shellEnemy.gameObject;
+
+        // The line enemy walks to and fro along its line of cells, on a curve that dips in the middle; fires burn at both ends,
+        // and it turns back as it comes near one.
+        var line = Child(prefabs, "LineOfLineEnemy").AddComponent<LineOfLineEnemy>();
+        line.cells = Enumerable.Range(0, 8).Select(i => Child(line.transform, "Cell" + i)).ToArray();
+        foreach (var cell in line.cells.Append(line.leftChild = Child(line.transform, "LeftEnd")))
+        {
+            cell.transform.localPosition = new Vector3(cell == line.leftChild ? -1 : Array.IndexOf(line.cells, cell), 0, 0);
+            cell.AddComponent<SpriteRenderer>().sprite = new Sprite("LineCell");
+            var fire = Child(cell.transform, "Fire");
+            fire.SetActive(false);
+            fire.AddComponent<LighterBehaviour>().maxRange = 0.9f;
+        }
+        line.cellMargin = 0;
+        line.curve = new AnimationCurve(new Keyframe(0, -0.25f), new Keyframe(1, 0));
+        line.angleCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        line.enemy = Enemy<LineEnemyBehaviour, LineEnemyAnimator>(line.transform, "LineEnemy");
+        line.enemy.line = line;
+        line.enemy.GetComponent<Rigidbody2D>().isKinematic = true;
+        EnemyTrigger(line.enemy, "AttackTrigger", 0.6f, true);
+        Wire(line.enemy.animator);
+        // Its area goes through everything but the dog.
+        Wire(line).collider.isTrigger = true;
+        line.collider.gameObject.layer = 13;
+        controller.lineEnemyPrefab = line.gameObject;
+
+        // The shooter stands still and, when it sees the dog near, shoots a poisoned bullet at it every 2 seconds: the poison
+        // hurts the dog for 3 seconds. Bullets (layer 15) fly through enemies and the areas of the default layer, and stop at the
+        // first other thing they meet.
+        var shooter = Enemy<StayShooterEnemyBehaviour, AbstractEnemyAnimator>(prefabs, "ShooterEnemy");
+        shooter.GetComponent<Rigidbody2D>().isKinematic = true;
+        shooter.state = EnemyState.Follow;
+        shooter.timeShoot = 2;
+        var sight = Child(shooter.transform, "PlayerChecker").AddComponent<CircleCollider2D>();
+        sight.radius = 3;
+        sight.isTrigger = true;
+        sight.gameObject.layer = 13;
+        shooter.playerChecker = sight.gameObject.AddComponent<TriggerHelper>();
+        Wire(shooter.animator);
+        var bullet = Child(prefabs, "PoisonBullet").AddComponent<PoisonBullet>();
+        bullet.gameObject.layer = 15;
+        (bullet.rb = bullet.gameObject.AddComponent<Rigidbody2D>()).gravityScale = 0;
+        var body = bullet.gameObject.AddComponent<CircleCollider2D>();
+        body.radius = 0.1f;
+        body.isTrigger = true;
+        bullet.speedMove = 4;
+        bullet.timeActive = 3;
+        bullet.timeDeltaDamage = 1;
+        bullet.damageValue = 2;
+        shooter.bulletPrefab = bullet.gameObject;
+        controller.shooterEnemyPrefab = shooter.gameObject;
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
         if (LevelController.currentLevel == 0)
             Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);

@@ -122,14 +122,10 @@ public abstract class AbstractEnemyBehaviour : ICanBeInTemplate, Healthable
     }
 
     /// <summary>
-    /// Places a copy of this enemy at the cell, in the state the prefab holds.
+    /// Places this enemy at the cell through EnemiesController, which keeps and saves it.
     /// </summary>
     public override void Spawn(float i, float j, List<KeyValuePairSer> spawnParam = null)
     {
-        Singleton<MapController>.Instance.ExplodeZone(0, new Vector2(i, j), false, false, null, false, false, false, true);
-
-        GameObject o = Instantiate(gameObject, new Vector3(i, j, 0), Quaternion.identity);
-        o.transform.SetParent(Map.Instance.transform);
-        o.SetActive(true);
+        Singleton<EnemiesController>.Instance.SpawnEnemy(this, new Vector2(i, j), spawnParam);
     }
 }

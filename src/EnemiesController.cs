@@ -17,6 +17,8 @@ public class EnemiesController : Singleton<EnemiesController>
 {
     public GameObject inCellEnemyPrefab;
     public GameObject shellEnemyPrefab;
+    public GameObject lineEnemyPrefab;
+    public GameObject shooterEnemyPrefab;
 
     readonly List<DBDataEnemy> monstersInCells = new List<DBDataEnemy>();
     readonly Dictionary<DBDataEnemy, IncellEnemyBehaviour> sleepingInCells = new Dictionary<DBDataEnemy, IncellEnemyBehaviour>();
@@ -75,6 +77,12 @@ public class EnemiesController : Singleton<EnemiesController>
                 case EnemiesTypes.SHELL:
                     SpawnShellEnemy(new Vector2(data.StartPositionX, data.StartPositionY), new Vector2(data.PositionX, data.PositionY), data.state, data, true);
                     break;
+                case EnemiesTypes.LINE:
+                    SpawnLineEnemy((int)data.FloatValue, new Vector2(data.PositionX, data.PositionY), data);
+                    break;
+                case EnemiesTypes.SHOOTER:
+                    SpawnShooterEnemy(new Vector2(data.PositionX, data.PositionY), data);
+                    break;
             }
         }
 
@@ -104,12 +112,17 @@ public class EnemiesController : Singleton<EnemiesController>
         return monstersInCells.FirstOrDefault(d => SameCell(new Vector2(d.PositionX, d.PositionY), pos));
     }
 
-    IncellEnemyBehaviour CreateInCellEnemy(Vector2 pos)
+    static GameObject Create(GameObject prefab, Vector2 pos)
     {
-        GameObject o = Instantiate(inCellEnemyPrefab, new Vector3(pos.x, pos.y, 0), Quaternion.identity);
+        GameObject o = Instantiate(prefab, new Vector3(pos.x, pos.y, 0), Quaternion.identity);
         o.transform.SetParent(Map.Instance.transform);
         o.SetActive(true);
-        return o.GetComponent<IncellEnemyBehaviour>();
+        return o;
+    }
+
+    IncellEnemyBehaviour CreateInCellEnemy(Vector2 pos)
+    {
+        return Create(inCellEnemyPrefab, pos).GetComponent<IncellEnemyBehaviour>();
     }
 
     /// <summary>
@@ -188,11 +201,7 @@ public class EnemiesController : Singleton<EnemiesController>
     /// </summary>
     public ShellEnemyBehaviour SpawnShellEnemy(Vector2 shellPos, Vector2 enemyPos, EnemyState state, DBDataEnemy data, bool load)
     {
-        GameObject o = Instantiate(shellEnemyPrefab, new Vector3(shellPos.x, shellPos.y, 0), Quaternion.identity);
-        o.transform.SetParent(Map.Instance.transform);
-        o.SetActive(true);
-
-        var enemy = o.GetComponentInChildren<ShellEnemyBehaviour>();
+        var enemy = Create(shellEnemyPrefab, shellPos).GetComponentInChildren<ShellEnemyBehaviour>();
         var shellAnimator = enemy.animator as ShellEnemyAnimator;
         if (shellAnimator != null && shellAnimator.shellAnimation != null)
             shellAnimator.shellAnimation.transform.position = new Vector3(shellPos.x, shellPos.y, shellAnimator.shellAnimation.transform.position.z);
@@ -217,6 +226,41 @@ public class EnemiesController : Singleton<EnemiesController>
             enemy.SetStateForce(canChase ? EnemyState.Follow : EnemyState.GoOut);
         }
         return enemy;
+    }
+
+    /// <summary>
+    /// A template's enemy: its hollow is "size" cells (one by default) rightwards from the cell; a line enemy patrols
+    /// it, a shooter stands at its left end.
+    /// </summary>
+    public void SpawnEnemy(AbstractEnemyBehaviour template, Vector2 cell, List<KeyValuePairSer> spawnParam)
+    {
+        var sizeParam = spawnParam == null ? null : spawnParam.FirstOrDefault(p => p.key == "size");
+        int size = sizeParam != null ? int.Parse(sizeParam.value) : 1;
+        for (int x = 0; x < size; x++)
+            Singleton<MapController>.Instance.ExplodeZone(0, cell + new Vector2(x, 0), false, false, null, false, false, false, true);
+
+        if (template is LineEnemyBehaviour)
+            SpawnLineEnemy(size, cell, new DBDataEnemy());
+        else
+            SpawnShooterEnemy(cell, new DBDataEnemy());
+    }
+
+    void SpawnLineEnemy(int size, Vector2 start, DBDataEnemy data)
+    {
+        var line = Create(lineEnemyPrefab, start).GetComponent<LineOfLineEnemy>();
+        data.Type = EnemiesTypes.LINE;
+        line.Init(size, start, data);
+        line.enemy.data = data;
+        enemies.Add(line.enemy);
+        line.enemy.WakeUp();
+    }
+
+    void SpawnShooterEnemy(Vector2 cell, DBDataEnemy data)
+    {
+        var enemy = Create(shooterEnemyPrefab, cell).GetComponent<StayShooterEnemyBehaviour>();
+        data.Type = EnemiesTypes.SHOOTER;
+        enemy.data = data;
+        enemies.Add(enemy);
     }
 
     public void OnKillEnemy(AbstractEnemyBehaviour enemy)
@@ -302,7 +346,11 @@ public class EnemiesController : Singleton<EnemiesController>
                 enemies.Remove(enemy);
                 continue;
             }
-            enemy.Save(full);
+            var lineEnemy = enemy as LineEnemyBehaviour;
+            if (lineEnemy != null)
+                lineEnemy.line.Save();
+            else
+                enemy.Save(full);
         }
 
         foreach (var record in monstersInCells)

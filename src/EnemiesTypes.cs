@@ -1,5 +1,7 @@
 public enum EnemiesTypes
 {
     INCELLDIACTIVE = 0,
-    SHELL
+    SHELL,
+    LINE,
+    SHOOTER
 }

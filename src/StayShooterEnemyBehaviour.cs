@@ -77,7 +77,7 @@ public class StayShooterEnemyBehaviour : AbstractEnemyBehaviour
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
 
-            var hit = Physics2D.Raycast(transform.position, PlayerController.Instance.transform.position - transform.position,3f, LayerMask.NameToLayer("Player"));
+            var hit = Physics2D.Raycast(transform.position, PlayerController.Instance.transform.position - transform.position,3f, 1 << LayerMask.NameToLayer("Player"));
             if (hit.collider != null && hit.collider.GetComponent<PlayerController>() != null)
             {
                 isShowPlayer = true;

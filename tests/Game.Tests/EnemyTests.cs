@@ -117,6 +117,56 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void ALineEnemyPatrolsItsHollowTurningBeforeTheFiresAtItsEndsBitesTheDogAndIsSaved()
+    {
+        StartAndPlay();
+        var enemy = Object.FindObjectsOfType<LineEnemyBehaviour>().Single();
+        float min = float.MaxValue, max = float.MinValue;
+        for (int i = 0; i < 360; i++)
+        {
+            Host.Frame();
+            min = Mathf.Min(min, enemy.transform.position.x);
+            max = Mathf.Max(max, enemy.transform.position.x);
+        }
+        // The line's cells are 33 to 36; the fires burn in the cells beyond its ends.
+        Assert.InRange(min, 32.8f, 33.2f);
+        Assert.InRange(max, 35.8f, 36.2f);
+
+        float health = HealthController.Instance._Value;
+        RunTo(35);
+        Hold(0, -200, 0.9f);
+        Host.Run(2f);
+        Assert.True(HealthController.Instance._Value < health - 5);
+        float x = enemy.transform.position.x;
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        enemy = Object.FindObjectsOfType<LineEnemyBehaviour>().Single();
+        Assert.Equal(33, Mathf.RoundToInt(enemy.line.transform.position.x));
+        Assert.Equal(41, Mathf.RoundToInt(Object.FindObjectsOfType<StayShooterEnemyBehaviour>().Single().transform.position.x));
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
+    public void TheShooterShootsAtTheDogInSightAndItsBulletPoisonsTheDogForSeconds()
+    {
+        StartAndPlay();
+        RunTo(43);
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
+        Host.Run(0.9f);
+        Host.DragRelease();
+        float health = HealthController.Instance._Value;
+        for (int i = 0; i < 120 && HealthController.Instance._Value >= health; i++) Host.Frame();
+        Assert.True(HealthController.Instance._Value < health);
+        Assert.Empty(Object.FindObjectsOfType<PoisonBullet>());
+        // No other bullet comes within the next second and a half, and the poison still hurts.
+        health = HealthController.Instance._Value;
+        Host.Run(1.5f);
+        Assert.True(HealthController.Instance._Value < health);
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
     public void OnLocation1BirdsFlyByFromAnEndOfTheLocationOnAWave()
     {
         PlayOnLocation1();

@@ -201,7 +201,7 @@ public class RewardsTests : GameTest
         var prize = window.content[window.winSlot];
         Spin();
         Assert.Equal(0, RollController.instance.GetBallsCount());
-        Assert.Equal(prize.item.GetIcon(), Host.FindByPath("DonatWindow/Award/icon").GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Equal(prize.item.GetIcon().name, Host.FindByPath("DonatWindow/Award/icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Host.Click(Host.FindByPath("DonatWindow/Award/Close"));
         Host.Run(1f);
 

@@ -269,7 +269,7 @@ public class ShopTests : GameTest
         Assert.Equal(crystals + offered, CrystalController.Instance.Crystals);
         Assert.True(EnergyController.IsUnlimEnergyEnabled);
         Assert.False(DonatPopup.Instance.gameObject.activeSelf);
-        Assert.Empty(Host.Errors);
+        AssertOnlyDebugLines();
     }
 
     [Fact]
