@@ -80,6 +80,14 @@ public static class Scenes
             spawnParams = { new KeyValuePairSer { key = "size", value = "4" } } });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "ShooterEnemy").AddComponent<StayShooterEnemyBehaviour>().gameObject, x = 41, depth = 1,
             spawnParams = { new KeyValuePairSer { key = "size", value = "3" } } });
+        // A tunnel from the surface at x 16 down to a hollow at depth 5, where gates of number 1 stand either side of its end.
+        var tunnel = Tunnel(template.transform);
+        var gate = Gate(template.transform);
+        var one = new KeyValuePairSer { key = "number", value = "1" };
+        foreach (var (prefab, x, depth) in new[] { (tunnel.gameObject, 16, -1), (tunnel.gameObject, 17, 5), (gate.gameObject, 16, 5), (gate.gameObject, 18, 5) })
+            layout.entries.Add(new GenerateTemplate.Entry { prefab = prefab, x = x, depth = depth, spawnParams = { one } });
+        // Further right in the ground a generator rolls stones from x 24 leftwards to x 20, once the dog digs them a way.
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = BlockGenerator(template.transform).gameObject, x = 24, depth = 5 });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
         treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
@@ -595,9 +603,54 @@ public static class Scenes
         bullet.damageValue = 2;
         shooter.bulletPrefab = bullet.gameObject;
         controller.shooterEnemyPrefab = shooter.gameObject;
+        game.GetComponentInChildren<GateManager>(true).gatePrefab = Gate(prefabs).gameObject;
+        game.GetComponentInChildren<NorbeLor.Tunnel.TunnelsController>(true).tunnelPrefab = Tunnel(prefabs).gameObject;
+        foreach (var (type, text) in new[] { (WorldButtonsTypes.GATE, "Gate"), (WorldButtonsTypes.TUNNEL, "Tunnel") })
+            game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = type, text = "UI.WorldButtons." + text, icon = new Sprite(text) });
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
         if (LevelController.currentLevel == 0)
             Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
+    }
+
+    // A tunnel's end in a cell: the dog in it sees its world button, which takes it to the other end of the same number.
+    private static NorbeLor.Tunnel.TunnelBehaviour Tunnel(Transform parent)
+    {
+        var go = Child(parent, "Tunnel");
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        var tunnel = go.AddComponent<NorbeLor.Tunnel.TunnelBehaviour>();
+        go.AddComponent<TunnelButtonTrigger>().type = WorldButtonsTypes.TUNNEL;
+        return tunnel;
+    }
+
+    // A gate in a cell: the dog in it sees its world button, which makes it ready (its light goes out); gates of one number
+    // open (their bars go) once all of them are ready.
+    private static NorbeLor.Gates.GateBehaviour Gate(Transform parent)
+    {
+        var go = Child(parent, "Gate");
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        Clips(go, Clip("GateOpen", 0.5f, null), Clip("GateReady", 0.5f, null));
+        var gate = Wire(go.AddComponent<NorbeLor.Gates.GateBehaviour>());
+        go.AddComponent<GateButtonTrigger>().type = WorldButtonsTypes.GATE;
+        return gate;
+    }
+
+    // A stone generator: its stone rolls from the start to the end, hurting the dog it hits, and comes back to the start.
+    private static NorbeLor.EnemyObject.BlockGenerator.BlockGenerator BlockGenerator(Transform parent)
+    {
+        var generator = Child(parent, "BlockGenerator").AddComponent<NorbeLor.EnemyObject.BlockGenerator.BlockGenerator>();
+        generator.startBlock = Child(generator.transform, "Start").transform;
+        (generator.endBlock = Child(generator.transform, "End").transform).localPosition = new Vector3(-4, 0, 0);
+        var stone = Child(generator.transform, "RollStone").AddComponent<NorbeLor.EnemyObject.BlockGenerator.MoveBlock>();
+        generator.rollStone = stone.transform;
+        stone.rb = stone.gameObject.AddComponent<Rigidbody2D>();
+        stone.gameObject.AddComponent<CircleCollider2D>().radius = 0.45f;
+        (stone.graphicObject = Child(stone.transform, "Graphic")).AddComponent<SpriteRenderer>().sprite = new Sprite("RollStone");
+        stone.startPoint = generator.startBlock;
+        stone.endPoint = generator.endBlock;
+        stone.speedMove = 5;
+        stone.torqueSpeed = -1;
+        stone.damageValue = 10;
+        return generator;
     }
 
     // An enemy's body (it goes through the dog, layer 12) with its animator, to be wired: the Spine animations its code names.
@@ -1599,6 +1652,10 @@ public static class Scenes
             sb.AppendLine((bird.isBird ? "Bird" : "Leaf") + " flying by: x " + Mathf.RoundToInt(bird.transform.position.x));
         foreach (var enemy in UnityEngine.Object.FindObjectsOfType<AbstractEnemyBehaviour>())
             sb.AppendLine("Enemy: " + Cell(enemy.transform) + ", " + enemy.state);
+        foreach (var gate in UnityEngine.Object.FindObjectsOfType<NorbeLor.Gates.GateBehaviour>())
+            sb.AppendLine("Gate " + gate.gateNum + ": " + Cell(gate.transform) + (gate.isOpen ? ", open" : gate.gateIndicatorClose.color.a == 0 ? ", ready" : ", closed"));
+        foreach (var stone in UnityEngine.Object.FindObjectsOfType<NorbeLor.EnemyObject.BlockGenerator.MoveBlock>())
+            sb.AppendLine("Rolling stone: " + Cell(stone.transform));
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
         return sb.ToString();

@@ -22,15 +22,17 @@ public class GateManager : Singleton<GateManager>
         Singleton<GateManager>.Instance = this;
     }
 
-    [ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
-    public void InitByLocation(ApplicationEvents.InitByLocation e)
+    // A location starts loading: the previous location's gates go.
+    [ExEventHandler(typeof(ApplicationEvents.OnLoad))]
+    public void OnLoad(ApplicationEvents.OnLoad e)
     {
         gates.Clear();
         readyGates.Clear();
     }
 
-    [ExEventHandler(typeof(ApplicationEvents.OnLoad))]
-    public void OnLoad(ApplicationEvents.OnLoad e)
+    // The map is there: the saved gates come back on it.
+    [ExEventHandler(typeof(ApplicationEvents.InitByLocation))]
+    public void InitByLocation(ApplicationEvents.InitByLocation e)
     {
         var records = Singleton<DBController>.Instance.GetObjects<DBDataGate>(LevelController.currentLevel).ToList();
 

@@ -167,6 +167,58 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void ASavedTunnelLeadsDownToSavedGatesThatOpenTogetherOnceEachOfTheirNumberIsMadeReady()
+    {
+        StartAndPlay();
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        RunTo(16);
+        Host.Click(Host.FindByPath("Game/Map/Tunnel(Clone)[0]/WorldButton(Clone)"));
+        Host.Run(1f);
+        Assert.True(Vector2.Distance(new Vector2(17, -5), Dog.transform.position) < 0.6f);
+        var gates = Object.FindObjectsOfType<NorbeLor.Gates.GateBehaviour>().OrderBy(g => g.transform.position.x).ToArray();
+        Assert.Equal(2, gates.Length);
+        Hold(-200, 0, 0.25f);
+        Host.Click(gates[0].GetComponentInChildren<WorldButton>().gameObject);
+        Host.Run(1f);
+        Assert.Equal(0, gates[0].gateIndicatorClose.color.a);
+        Assert.False(gates[0].isOpen);
+        Hold(200, 0, 0.6f);
+        Host.Click(gates[1].GetComponentInChildren<WorldButton>().gameObject);
+        Host.Run(1f);
+        Assert.True(gates[0].isOpen && gates[1].isOpen);
+
+        Host.Click(Host.FindByPath("Game/Map/Tunnel(Clone)[1]/WorldButton(Clone)"));
+        Host.Run(1f);
+        Assert.True(Vector2.Distance(new Vector2(16, 1), Dog.transform.position) < 0.6f);
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
+    public void AGeneratorRollsItsStoneAlongTheWayTheDogDigsItHurtingTheDogAndRollsItAgainFromTheStart()
+    {
+        StartAndPlay();
+        RunTo(16);
+        Host.Click(Host.FindByPath("Game/Map/Tunnel(Clone)[0]/WorldButton(Clone)"));
+        Host.Run(1f);
+        var stone = Object.FindObjectsOfType<NorbeLor.EnemyObject.BlockGenerator.MoveBlock>().Single();
+        float health = HealthController.Instance._Value;
+        Hold(200, 0, 3.5f);
+        Assert.True(HealthController.Instance._Value < health - 5);
+        Hold(-200, 0, 2.5f);
+        float min = float.MaxValue;
+        for (int i = 0; i < 300 && !(min < 21 && stone.transform.position.x > 23.5f); i++)
+        {
+            Host.Frame();
+            min = Mathf.Min(min, stone.transform.position.x);
+        }
+        Assert.InRange(min, 20f, 21f);
+        Assert.True(stone.transform.position.x > 23.5f);
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
     public void OnLocation1BirdsFlyByFromAnEndOfTheLocationOnAWave()
     {
         PlayOnLocation1();

@@ -1,12 +1,13 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace NorbeLor.Tunnel
 {
     /// <summary>
     /// One end of a tunnel: when the world button's progress completes, the dog comes out at the
-    /// other end with the same number.
+    /// other end with the same number. A level template places an end with its "number".
     /// </summary>
-    public class TunnelBehaviour : MonoBehaviour
+    public class TunnelBehaviour : ICanBeInTemplate
     {
         public int number;
         public Transform exitPoint;
@@ -23,6 +24,16 @@ namespace NorbeLor.Tunnel
         {
             if (TunnelsController.Instance != null)
                 TunnelsController.Instance.RemoveTunnel(this);
+        }
+
+        public override void Spawn(float posX, float posY, List<KeyValuePairSer> spawnParam = null)
+        {
+            MapController.Instance.ExplodeZone(0, new Vector2(posX, posY), false, false, null, false, false, false, true);
+
+            GameObject o = Instantiate(gameObject, new Vector3(posX, posY, 0), Quaternion.identity);
+            o.transform.SetParent(Map.Instance.transform);
+            o.GetComponent<TunnelBehaviour>().number = int.Parse(spawnParam.Find(p => p.key == "number").value);
+            o.SetActive(true);
         }
 
         public void OnProgressComplited()
