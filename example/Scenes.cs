@@ -6,6 +6,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using NorbeLor.EnemyObject.Idol;
+using NorbeLor.EnemyObject.Thicket;
+using NorbeLor.Spikes;
 using UnityEngine.Audio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -72,6 +75,11 @@ public static class Scenes
         // An in-cell enemy asleep in cell (25, 2), a shell enemy asleep in its shell in cell (47, 3).
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "InCellEnemy").AddComponent<IncellEnemyBehaviour>().gameObject, x = 25, depth = 2 });
         layout.entries.Add(new GenerateTemplate.Entry { prefab = Child(template.transform, "ShellEnemy").AddComponent<ShellEnemyBehaviour>().gameObject, x = 47, depth = 3 });
+        // A thicket in cell (6, 5), spikes on the floor of cell (6, 6) below it, and an idol in cell (4, 6) that shoots poison
+        // arrows to its right.
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Thicket(template.transform).gameObject, x = 6, depth = 5 });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Spikes(template.transform).gameObject, x = 6, depth = 6, spawnParams = Params(("position", "down")) });
+        layout.entries.Add(new GenerateTemplate.Entry { prefab = Idol(template.transform).gameObject, x = 4, depth = 6, spawnParams = Params(("position", "down"), ("side", "right")) });
         // A treasure of the location's item data (a Resources asset of location 0), buried in cells (9, 2) and (9, 3).
         var treasure = Child(template.transform, "OldCoin").AddComponent<LocationItemData>();
         treasure.gameObject.AddComponent<GuidForObject>().ItemGUIDString = "2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b";
@@ -457,6 +465,7 @@ public static class Scenes
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
         Enemies(game, prefabs.transform);
+        Hazards(game, prefabs.transform);
         Birds(game, prefabs.transform);
         ChestWindow(game, prefabs.transform);
         Shop(game, prefabs.transform);
@@ -567,6 +576,82 @@ public static class Scenes
         if (attack)
             trigger.enemy = enemy;
         return trigger;
+    }
+
+    // The level's hazards that a template places or a saved location brings back (from the prefab library): a thicket,
+    // which the dog breaks by running into it and stands on; spikes on a side of a cell, which hurt while touched; an idol
+    // that shoots poison arrows while the dog is in front of it.
+    private static void Hazards(GameObject game, Transform prefabs)
+    {
+        game.GetComponentInChildren<PrefabLibrary>(true).prefabList = new List<PrefabLibrary.PrefabData>
+        {
+            new PrefabLibrary.PrefabData { type = PrefabLibrary.PrefabType.thicket, prefab = Thicket(prefabs).gameObject },
+            new PrefabLibrary.PrefabData { type = PrefabLibrary.PrefabType.spike, prefab = Spikes(prefabs).gameObject },
+            new PrefabLibrary.PrefabData { type = PrefabLibrary.PrefabType.idolPoisoner, prefab = Idol(prefabs).gameObject },
+        };
+    }
+
+    // A thicket fills its cell, solid on the Map layer: the dog stands on it, and breaks it (in a puff of dust) by running into it.
+    private static ThicketBehaviour Thicket(Transform parent)
+    {
+        var go = Child(parent, "Thicket");
+        go.layer = 9;
+        go.AddComponent<BoxCollider2D>();
+        Wire(go.AddComponent<AudioDistanceSource>());
+        var thicket = go.AddComponent<ThicketBehaviour>();
+        thicket.DropDustAnimation = Child(go.transform, "Dust");
+        thicket.DropDustAnimation.SetActive(false);
+        return Wire(thicket);
+    }
+
+    // Spikes: a thin trigger along a side of their cell (their type fits it), on the Spikes layer.
+    private static SpikesBehaviour Spikes(Transform parent)
+    {
+        var go = Child(parent, "Spikes");
+        go.layer = 14;
+        var spikes = go.AddComponent<SpikesBehaviour>();
+        (spikes.bc = go.AddComponent<BoxCollider2D>()).isTrigger = true;
+        spikes.graphicObject = Child(go.transform, "Graphic").transform;
+        spikes.graphicObject.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite("Spikes");
+        return Wire(spikes);
+    }
+
+    // A poison idol: the dog in the cell in front of it (its checker meets the dog alone) sets it shooting a poison arrow every
+    // 3 seconds from its middle; the arrow flies on until it hits something, and poisons the dog it hits.
+    private static PoisonArrowIdol Idol(Transform parent)
+    {
+        var go = Child(parent, "PoisonIdol");
+        var idol = go.AddComponent<PoisonArrowIdol>();
+        idol.idolType = IdolType.poisoner;
+        idol.timeWait = 3;
+        (idol.body = Child(go.transform, "Body")).AddComponent<SpriteRenderer>().sprite = new Sprite("Idol");
+        var checker = Child(go.transform, "PlayerChecker");
+        checker.layer = 13;
+        var area = checker.AddComponent<BoxCollider2D>();
+        area.isTrigger = true;
+        area.offset = new Vector2(1, 0);
+        area.size = new Vector2(1, 0.6f);
+        idol.playerChecker = checker.AddComponent<TriggerHelper>();
+        idol.shootPoint = Child(go.transform, "ShootPoint").transform;
+        var arrow = Child(go.transform, "PoisonArrow");
+        arrow.SetActive(false);
+        arrow.AddComponent<SpriteRenderer>().sprite = new Sprite("PoisonArrow");
+        var bullet = arrow.AddComponent<PoisonBullet>();
+        (bullet.rb = arrow.AddComponent<Rigidbody2D>()).bodyType = RigidbodyType2D.Kinematic;
+        var tip = arrow.AddComponent<CircleCollider2D>();
+        tip.radius = 0.15f;
+        tip.isTrigger = true;
+        bullet.speedMove = 4;
+        bullet.timeActive = 3;
+        bullet.timeDeltaDamage = 1;
+        bullet.damageValue = 3;
+        idol.prefab = arrow;
+        return Wire(idol);
+    }
+
+    private static List<KeyValuePairSer> Params(params (string key, string value)[] pairs)
+    {
+        return pairs.Select(pair => new KeyValuePairSer { key = pair.key, value = pair.value }).ToList();
     }
 
     // On location 1, birds fly by over the surface now and then, on a wave, near or far; leaves blow by too. A real bird
@@ -1542,6 +1627,14 @@ public static class Scenes
             sb.AppendLine("Enemy: " + Cell(enemy.transform) + ", " + enemy.state);
         foreach (var box in UnityEngine.Object.FindObjectsOfType<BoxBehaviour>())
             sb.AppendLine("Box: " + Cell(box.transform) + (box.closed ? ", closed" : ", open"));
+        foreach (var thicket in UnityEngine.Object.FindObjectsOfType<ThicketBehaviour>())
+            sb.AppendLine("Thicket: " + Cell(thicket.transform));
+        foreach (var spikes in UnityEngine.Object.FindObjectsOfType<SpikesBehaviour>())
+            sb.AppendLine("Spikes: " + Cell(spikes.transform) + ", " + spikes.spikeType);
+        foreach (var idol in UnityEngine.Object.FindObjectsOfType<IdolBehaviour>())
+            sb.AppendLine("Idol: " + Cell(idol.transform) + ", " + idol.idolType);
+        foreach (var arrow in UnityEngine.Object.FindObjectsOfType<PoisonBullet>())
+            sb.AppendLine("Poison arrow: " + Cell(arrow.transform));
         return sb.ToString();
     }
 
