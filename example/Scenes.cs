@@ -597,16 +597,8 @@ public static class Scenes
         sight.gameObject.layer = 13;
         shooter.playerChecker = sight.gameObject.AddComponent<TriggerHelper>();
         Wire(shooter.animator);
-        var bullet = Child(prefabs, "PoisonBullet").AddComponent<PoisonBullet>();
+        var bullet = PoisonBullet(Child(prefabs, "PoisonBullet"), 0.1f, 2);
         bullet.gameObject.layer = 15;
-        (bullet.rb = bullet.gameObject.AddComponent<Rigidbody2D>()).gravityScale = 0;
-        var body = bullet.gameObject.AddComponent<CircleCollider2D>();
-        body.radius = 0.1f;
-        body.isTrigger = true;
-        bullet.speedMove = 4;
-        bullet.timeActive = 3;
-        bullet.timeDeltaDamage = 1;
-        bullet.damageValue = 2;
         shooter.bulletPrefab = bullet.gameObject;
         controller.shooterEnemyPrefab = shooter.gameObject;
         game.GetComponentInChildren<GateManager>(true).gatePrefab = Gate(prefabs).gameObject;
@@ -745,17 +737,24 @@ public static class Scenes
         var arrow = Child(go.transform, "PoisonArrow");
         arrow.SetActive(false);
         arrow.AddComponent<SpriteRenderer>().sprite = new Sprite("PoisonArrow");
-        var bullet = arrow.AddComponent<PoisonBullet>();
-        (bullet.rb = arrow.AddComponent<Rigidbody2D>()).bodyType = RigidbodyType2D.Kinematic;
-        var tip = arrow.AddComponent<CircleCollider2D>();
-        tip.radius = 0.15f;
-        tip.isTrigger = true;
+        PoisonBullet(arrow, 0.15f, 3);
+        idol.prefab = arrow;
+        return Wire(idol);
+    }
+
+    // A poisoned bullet that flies at 4 a second until it meets something: the dog it hits loses damage a second for 3 seconds.
+    private static PoisonBullet PoisonBullet(GameObject go, float radius, float damage)
+    {
+        var bullet = go.AddComponent<PoisonBullet>();
+        (bullet.rb = go.AddComponent<Rigidbody2D>()).bodyType = RigidbodyType2D.Kinematic;
+        var body = go.AddComponent<CircleCollider2D>();
+        body.radius = radius;
+        body.isTrigger = true;
         bullet.speedMove = 4;
         bullet.timeActive = 3;
         bullet.timeDeltaDamage = 1;
-        bullet.damageValue = 3;
-        idol.prefab = arrow;
-        return Wire(idol);
+        bullet.damageValue = damage;
+        return bullet;
     }
 
     private static List<KeyValuePairSer> Params(params (string key, string value)[] pairs)
