@@ -234,7 +234,7 @@ public static class Scenes
             typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
             typeof(BackgroundController), typeof(LightController), typeof(LanguageController),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
-            typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(PauseButtonController), typeof(SlowDogController),
+            typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(SlowDogController),
             typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController), typeof(PushNotifyController),
         })
             Wire(Child(game.transform, type.Name).AddComponent(type));
@@ -483,8 +483,7 @@ public static class Scenes
         ChestWindow(game, prefabs.transform);
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
-        var pause = game.GetComponentInChildren<PausePanel>(true);
-        pause.anim = Clips(pause.gameObject, new[] { "Show", "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null)).ToArray());
+        Pause(game, hud);
         WearShop(game, prefabs.transform);
         OldShop(game, hud);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
@@ -780,6 +779,40 @@ public static class Scenes
         spawner.birdsAnim = kinds;
         spawner.birdsBool = new[] { true, true, false, false };
         go.SetActive(true);
+    }
+
+    // The pause: the pause button over the HUD stops the game and shows the pause panel (the HUD goes): sound, vibration, the
+    // info page, restore purchases, clear the save and, for the developers, a jump to location 0. Halfway through its
+    // Click clip the button gives its place to the unpause button, which resumes; the panel's Show clip played backwards
+    // lets the panel go at its start. The panel's clips run on unscaled time while the game stands still.
+    private static void Pause(GameObject game, GameObject hud)
+    {
+        var pause = game.GetComponentInChildren<PausePanel>(true);
+        pause.gameObject.AddComponent<Canvas>();
+        var show = Clip("Show", 0.3f, null);
+        show.AddEvent(new AnimationEvent { time = 0, functionName = "DisablePause" });
+        pause.anim = Clips(pause.gameObject, new[] { show }.Concat(new[] { "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null))).ToArray());
+        var unscaled = pause.gameObject.AddComponent<UnscaleAnimation>();
+        unscaled.animation = pause.anim;
+        unscaled.pausePanel = pause;
+        pause.ui = hud.AddComponent<CanvasGroup>();
+        pause.lPanel = Wire(Child(pause.pauseGO.transform, "Language").AddComponent<LanguageChoisePanel>());
+        foreach (var (name, method) in new[] { ("Sound", "ClickSoundButton"), ("Vibro", "SetActiveVibro"), ("Info", "Info"), ("Restore", "StartRestorePurchases"),
+            ("ClearSave", "ClearDB"), ("FirstLocation", "GoToFirstLocation") })
+            Button(pause.pauseGO.transform, name, pause, method);
+        var canvas = new GameObject("PauseButtons", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        var buttons = new[] { "Pause", "Unpause" }.Select(name => Child(canvas.transform, name).AddComponent<PauseButtonController>()).ToArray();
+        foreach (var button in buttons)
+        {
+            Button(button.transform, button.name, button, "OnClick");
+            button.animation = Clips(button.gameObject, Clip("Click", 0.3f, null), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
+            button.animation.clip = button.animation["Click"].clip;
+            button.panel = pause;
+            button.secondButton = buttons.Single(other => other != button);
+        }
+        buttons[1].gameObject.SetActive(false);
+        (pause.pauseButton, pause.unpauseButton, pause.buttonPause, pause.ButtonUnpause) = (buttons[0], buttons[1], buttons[0].gameObject, buttons[1].gameObject);
     }
 
     // The chest left of the seller: its world button opens the chest window, where items are dragged between the
