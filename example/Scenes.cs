@@ -484,6 +484,7 @@ public static class Scenes
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
         Pause(game, hud);
+        DevTools();
         WearShop(game, prefabs.transform);
         OldShop(game, hud);
         var gold = Item<GoldAsGoods>(prefabs.transform, "Gold", "3e9b1c52-6d0a-4f7e-8a41-2c5d9e7b1a03");
@@ -813,6 +814,21 @@ public static class Scenes
         }
         buttons[1].gameObject.SetActive(false);
         (pause.pauseButton, pause.unpauseButton, pause.buttonPause, pause.ButtonUnpause) = (buttons[0], buttons[1], buttons[0].gameObject, buttons[1].gameObject);
+    }
+
+    // On a development build a canvas over the game shows the frame rate, the debug panel's rows (one for each distinct message
+    // logged: how often, from where, of which type) and a test button that jumps to the task location while the task is under way.
+    private static void DevTools()
+    {
+        var canvas = new GameObject("DevCanvas", typeof(RectTransform));
+        canvas.AddComponent<Canvas>();
+        Child(canvas.transform, "Fps").AddComponent<Text>().text = "{0:0} FPS";
+        canvas.transform.Find("Fps").gameObject.AddComponent<FpsController>();
+        var panel = Child(canvas.transform, "DebugPanel").AddComponent<DebugPanel>();
+        Child(panel.transform, "Rows").AddComponent<DebugPanelViewport>();
+        var tests = Child(canvas.transform, "TestButtons").AddComponent<TestButtonsPanel>();
+        Button(tests.transform, "TaskLocation", tests, "GoToTaskLocation", 0);
+        canvas.AddComponent<ShowOnDevBuild>();
     }
 
     // The chest left of the seller: its world button opens the chest window, where items are dragged between the

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's platform services: Application, Debug, PlayerPrefs (kept in a file under
-// Application.persistentDataPath, which the PERSISTENT_DATA_PATH environment variable sets), Resources (a
+// Application.persistentDataPath, which the PERSISTENT_DATA_PATH environment variable sets), Debug (a development
+// build when the DEVELOPMENT_BUILD environment variable is 1), Resources (a
 // registry the host fills), Handheld, and the inspector attributes. Written from the game's calls.
 using System;
 using System.Collections.Generic;
@@ -60,7 +61,7 @@ namespace UnityEngine
         /// <summary>Plain logs go to standard error only when UNITY_LOG is set; errors always do.</summary>
         private static readonly bool verbose = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_LOG"));
 
-        public static bool isDebugBuild { get { return false; } }
+        public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("DEVELOPMENT_BUILD") == "1"; } }
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The pause button over the HUD and the pause panel.</summary>
+/// <summary>The pause button over the HUD and the pause panel; the developers' aids of a development build.</summary>
 public class PauseTests : GameTest
 {
     [Fact]
@@ -39,5 +39,31 @@ public class PauseTests : GameTest
         Assert.Equal(1, Time.timeScale);
         Assert.NotSame(enemy, Object.FindObjectsOfType<LineEnemyBehaviour>().Single());
         AssertOnlyDebugLines();
+    }
+
+    [Fact]
+    public void ADevelopmentBuildShowsTheFrameRateARowForEachMessageLoggedAndATaskJumpThatWaitsForTheTask()
+    {
+        StartAndPlay();
+        Assert.False(Host.FindByPath("DevCanvas").activeSelf);
+
+        System.Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", "1");
+        NewProcess();
+        StartAndPlay();
+        Host.Run(1f);
+        Assert.Matches("^[0-9]+ FPS$", Text("DevCanvas/Fps"));
+        Debug.LogWarning("Dug too deep");
+        Debug.LogWarning("Dug too deep");
+        Host.Run(0.5f);
+        Assert.Equal("x2  Warning", Text("DevCanvas/DebugPanel/Rows/Dug too deep/Value"));
+        DebugPanel.Instance.categories[LogType.Warning] = false;
+        Host.Run(0.5f);
+        Assert.Null(GameObject.Find("Dug too deep"));
+
+        // No task under way: the jump to the task location stays put.
+        Host.Click(Host.FindByPath("DevCanvas/TestButtons/TaskLocation"));
+        Host.Run(2f);
+        Assert.Equal(0, LevelController.currentLevel);
+        Assert.False(LoadingScreen.IS_LOADING_NOW);
     }
 }

@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+        Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", null);
         NewProcess();
     }
 
