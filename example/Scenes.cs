@@ -201,6 +201,7 @@ public static class Scenes
         new GameObject("SceneChanger").AddComponent<SceneChanger>().objectsToDelete = new GameObject[0];
 
         var window = MainMenu();
+        Settings(window.delayableStartObject.transform, controllers.GetComponentInChildren<SoundsController>(true));
         var splash = new GameObject("Splash");
         var logo = splash.AddComponent<LogoVideoController>();
         logo.splash = Wire(splash.AddComponent<SplashController>());
@@ -1596,6 +1597,21 @@ public static class Scenes
         window.text = Child(menu.transform, "Text").AddComponent<Text>();
         window.flyingObjects = new GameObject[0];
         return Wire(window);
+    }
+
+    // The menu's music, which loops, and the settings sticker beside the menu's buttons, opened and closed
+    // by its own button: its sound and music buttons turn them off and on, a crossed icon on each showing it off.
+    private static void Settings(Transform buttons, SoundsController sounds)
+    {
+        sounds.mainMenuSource.clip = new AudioClip("MainMenuMusic", 60f);
+        sounds.mainMenuSource.loop = true;
+        var go = Child(buttons, "SettingsSticker");
+        var panel = go.AddComponent<SettingPanel>();
+        panel.animation = Clips(go, Clip("ShowSticker", 0.3f, null), Clip("HideSticker", 0.3f, null));
+        Button(buttons, "Settings", panel, "OnButtonClick");
+        panel.soundEnabled = Child(Button(go.transform, "Sound", panel, "SoundClick").transform, "SoundOff");
+        panel.musicEnabled = Child(Button(go.transform, "Music", panel, "MusicClick").transform, "MusicOff");
+        foreach (var off in new[] { panel.soundEnabled, panel.musicEnabled }) off.AddComponent<Image>().sprite = new Sprite(off.name);
     }
 
     // A kennel sticker that starts hidden, with its show and hide clips.

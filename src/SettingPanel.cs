@@ -30,9 +30,10 @@ public class SettingPanel : MonoBehaviour
 	    Hide();
 
         soundOn = SoundsController.instance.isMuted;
-        musicEnabled.SetActive(soundOn);
+        soundEnabled.SetActive(soundOn);
         soundOn = !soundOn;
-        soundEnabled.SetActive(musicOn);
+        musicOn = SoundsController.instance.isMutedMusic;
+        musicEnabled.SetActive(musicOn);
         musicOn = !musicOn;
 
 	}

@@ -49,6 +49,7 @@ public class SoundsController : MonoBehaviour
     public AudioMixerSnapshot comicsSnapshot;
     public AudioSource needAnySource;
     public bool isMuted;
+    public bool isMutedMusic;
     public AudioClip loaderSound;
     public AudioSource mainMenuSource;
     private Queue<AudioClip> comicsClips = new Queue<AudioClip>();
@@ -243,6 +244,12 @@ public class SoundsController : MonoBehaviour
             SetMuted(isMuted);
         }
 
+        if (PlayerPrefs.HasKey("MusicMuted"))
+        {
+            isMutedMusic = PlayerPrefs.GetString("MusicMuted").Equals("True");
+            SetMutedMusic(isMutedMusic);
+        }
+
         comicsSnapshot.audioMixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
     }
 
@@ -279,6 +286,11 @@ public class SoundsController : MonoBehaviour
 
     public void SetMutedMusic(bool muted)
     {
+        isMutedMusic = muted;
+        loaderSource.mute = isMutedMusic;
+        mainMenuSource.mute = isMutedMusic;
+
+        PlayerPrefs.SetString("MusicMuted", isMutedMusic.ToString());
     }
 
     private AudioSource GetSource()
