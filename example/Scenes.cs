@@ -335,7 +335,9 @@ public static class Scenes
         seller.transform.position = new Vector3(5, 1, 0);
         seller.AddComponent<BoxCollider2D>().isTrigger = true;
         var trash = seller.AddComponent<TrashTrigger>();
-        seller.AddComponent<TrashButtonTrigger>();
+        // With something in the bag, the seller's world button sells it at once.
+        seller.AddComponent<TrashButtonTrigger>().type = WorldButtonsTypes.SELL;
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.SELL, text = "UI.WorldButtons.Sell", icon = new Sprite("Sell") });
         var sellBar = Child(hud.transform, "SellBar");
         trash.progressBar = sellBar.AddComponent<ProgressBarController>();
         trash.progressBar.progressBar = sellBar;

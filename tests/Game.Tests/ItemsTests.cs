@@ -50,6 +50,29 @@ public class ItemsTests : GameTest
     }
 
     [Fact]
+    public void WithSomethingInTheBagTheSellersWorldButtonShowsGoesWhenTheDogLeavesAndSellsTheBag()
+    {
+        StartAndPlay();
+        Hold(-200, 0, 3f);
+        Assert.Null(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>());
+        Hold(200, 0, 1f);
+        BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
+        Hold(-200, 0, 1f);
+        var button = Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>();
+        Assert.Equal("UI.WorldButtons.Sell", button.text.localizedKey);
+        Hold(200, 0, 1f);
+        Assert.Null(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>());
+        // The sell bar would sell too: here it takes a minute, so the button alone sells.
+        TrashTrigger.instance.progressBar.waitTime = 60f;
+        Hold(-200, 0, 1f);
+        Host.Click(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>().gameObject);
+        Host.Run(3f);
+        Assert.Empty(BagController.Instance._itemsInBag);
+        Assert.Equal(540, MoneyController.Instance.Money);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void GoldAndCrystalsCountUpOnTheHudAndKeepTheirBalancesOverAReload()
     {
         StartAndPlay();
