@@ -337,7 +337,7 @@ public static class Scenes
         var trash = seller.AddComponent<TrashTrigger>();
         // With something in the bag, the seller's world button sells it at once.
         seller.AddComponent<TrashButtonTrigger>().type = WorldButtonsTypes.SELL;
-        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = WorldButtonsTypes.SELL, text = "UI.WorldButtons.Sell", icon = new Sprite("Sell") });
+        ButtonSettings(game, WorldButtonsTypes.SELL, "Sell", "Sell");
         var sellBar = Child(hud.transform, "SellBar");
         trash.progressBar = sellBar.AddComponent<ProgressBarController>();
         trash.progressBar.progressBar = sellBar;
@@ -607,7 +607,7 @@ public static class Scenes
         game.GetComponentInChildren<GateManager>(true).gatePrefab = Gate(prefabs).gameObject;
         game.GetComponentInChildren<NorbeLor.Tunnel.TunnelsController>(true).tunnelPrefab = Tunnel(prefabs).gameObject;
         foreach (var (type, text) in new[] { (WorldButtonsTypes.GATE, "Gate"), (WorldButtonsTypes.TUNNEL, "Tunnel") })
-            game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = type, text = "UI.WorldButtons." + text, icon = new Sprite(text) });
+            ButtonSettings(game, type, text, text);
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
         if (LevelController.currentLevel == 0)
             Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
@@ -825,8 +825,9 @@ public static class Scenes
     {
         var canvas = new GameObject("DevCanvas", typeof(RectTransform));
         canvas.AddComponent<Canvas>();
-        Child(canvas.transform, "Fps").AddComponent<Text>().text = "{0:0} FPS";
-        canvas.transform.Find("Fps").gameObject.AddComponent<FpsController>();
+        var fps = Child(canvas.transform, "Fps");
+        fps.AddComponent<Text>().text = "{0:0} FPS";
+        fps.AddComponent<FpsController>();
         var panel = Child(canvas.transform, "DebugPanel").AddComponent<DebugPanel>();
         Child(panel.transform, "Rows").AddComponent<DebugPanelViewport>();
         var tests = Child(canvas.transform, "TestButtons").AddComponent<TestButtonsPanel>();
@@ -1408,8 +1409,14 @@ public static class Scenes
         place.AddComponent<BoxCollider2D>().isTrigger = true;
         var trigger = place.AddComponent<T>();
         trigger.type = type;
-        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = type, text = "UI.WorldButtons." + text, icon = new Sprite(place.name) });
+        ButtonSettings(game, type, text, place.name);
         return trigger;
+    }
+
+    // What a world button of the type shows: the text key ending in text, the icon of that name.
+    private static void ButtonSettings(GameObject game, WorldButtonsTypes type, string text, string icon)
+    {
+        game.GetComponentInChildren<InterfaceController>(true).worldButtonSettings.Add(new WorldButtonSettings { type = type, text = "UI.WorldButtons." + text, icon = new Sprite(icon) });
     }
 
     // A Spine skeleton on go with the animations (name, length, events at their times).

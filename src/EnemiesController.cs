@@ -346,11 +346,7 @@ public class EnemiesController : Singleton<EnemiesController>
                 enemies.Remove(enemy);
                 continue;
             }
-            var lineEnemy = enemy as LineEnemyBehaviour;
-            if (lineEnemy != null)
-                lineEnemy.line.Save();
-            else
-                enemy.Save(full);
+            enemy.Save(full);
         }
 
         foreach (var record in monstersInCells)

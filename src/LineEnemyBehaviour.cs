@@ -115,6 +115,12 @@ public class LineEnemyBehaviour : AbstractEnemyBehaviour
         animator.PlayAudioMove();
     }
 
+    // The line keeps the record: where it starts, its size and where the enemy is on it.
+    public override void Save(bool full)
+    {
+        line.Save();
+    }
+
     public override void ShowStats()
     {
     }
