@@ -487,6 +487,7 @@ public static class Scenes
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
         Pause(game, hud);
+        Social(game, hud);
         DevTools();
         WearShop(game, prefabs.transform);
         OldShop(game, hud);
@@ -817,6 +818,31 @@ public static class Scenes
         }
         buttons[1].gameObject.SetActive(false);
         (pause.pauseButton, pause.unpauseButton, pause.buttonPause, pause.ButtonUnpause) = (buttons[0], buttons[1], buttons[0].gameObject, buttons[1].gameObject);
+    }
+
+    // The social prompts: the HUD's sticker, which a finished timer shows and whose label counts it down, opens the prompt at the
+    // head of the queue in the prompt's window (rate the game or allow pushes); the game services' achievements button shows once
+    // the player is signed in.
+    private static void Social(GameObject game, GameObject hud)
+    {
+        var controller = game.GetComponentInChildren<SocialWindowsController>(true);
+        controller.sticker = Button(hud.transform, "SocialSticker", controller, "OnStickerClick").gameObject;
+        controller.sticker.SetActive(false);
+        Clips(controller.sticker, Clip("ShowButton", 0.3f, null));
+        var go = Window("SocialWindow");
+        var window = controller.window = go.AddComponent<UniversalSocialWindow>();
+        window.anim = Clips(go, Clip("UniversalSocialWindowShow", 0.3f, null), Clip("UniversalSocialWindowHide", 0.3f, "DisableGameObject"));
+        window.animations = new[] { window.anim };
+        window.closeButton = Clips(Child(go.transform, "CloseButton"), Clip("Click", 0.3f, null), Clip("Out", 0.3f, null));
+        Button(window.closeButton.transform, "Close", window, "HideByButton");
+        window.rateObjects = new[] { Label(go.transform, "RateUs"), Button(go.transform, "Good", window, "RaitGood").gameObject,
+            Button(go.transform, "Bad", window, "RaitBad").gameObject };
+        window.pushObjects = new[] { Label(go.transform, "AllowPushes"), Button(go.transform, "Yes", window, "PushAnswer", true).gameObject,
+            Button(go.transform, "No", window, "PushAnswer", false).gameObject };
+        window.shareObjects = new GameObject[0];
+        Wire(window);
+        var services = Child(hud.transform, "GameServices").AddComponent<GameCenterController>();
+        services.buttonSocial = Button(services.transform, "Achievements", services, "ShowAchievementsPanel").gameObject;
     }
 
     // On a development build a canvas over the game shows the frame rate, the debug panel's rows (one for each distinct message
@@ -1776,6 +1802,9 @@ public static class Scenes
     }
 
     /// <summary>What a player would see: each active UI element that shows something, and each active window.</summary>
+    // The analytics' events that a screen has shown.
+    private static int reportedEvents;
+
     public static string Screen()
     {
         var sb = new StringBuilder();
@@ -1791,6 +1820,9 @@ public static class Scenes
         if (review.Prompt != null) sb.AppendLine("Review prompt: " + string.Join(" | ", review.Prompt));
         // The player answers it.
         review.Prompt = null;
+        var events = AppMetrica.Instance.ReportedEvents;
+        for (; reportedEvents < events.Count; reportedEvents++)
+            sb.AppendLine("Analytics: " + events[reportedEvents].Name + " (" + string.Join(", ", events[reportedEvents].Parameters.Select(p => p.Key + " " + p.Value)) + ")");
         foreach (var stone in UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>())
             sb.AppendLine("Stone: " + Cell(stone.transform) + (stone.isDroppped ? ", fallen" : ", in the ground"));
         foreach (var beacon in UnityEngine.Object.FindObjectsOfType<BeaconBehaviour>())

@@ -19,6 +19,7 @@ public class GameCenterController : MonoBehaviour {
 	}
 
 	void Start() {
+		StartCoroutine(LoginCoroutine());
 	}
 
 	void OnApplicationPause(bool value) {
@@ -35,9 +36,14 @@ public class GameCenterController : MonoBehaviour {
 	}
 
 	private void SetupGameCenter() {
+		Social.localUser.Authenticate(success => {
+			socialInited = success;
+			CheckAndSetButtonEnabled();
+		});
 	}
 
 	private void CheckAndSetButtonEnabled() {
+		buttonSocial.SetActive(socialInited);
 	}
 
 	public static void ReportAchievement(AchievementStage stage, Action<bool> callback) {
@@ -57,7 +63,7 @@ public class GameCenterController : MonoBehaviour {
 		foreach (var key in hash.Keys) {
 			dict.Add(key.ToString(), hash[key]);
 		}
-		AppMetrica.Instance.ReportEvent(code, hash);
+		AppMetrica.Instance.ReportEvent(code, dict);
 	}
 
 	public GameObject buttonSocial;

@@ -84,6 +84,8 @@ public class SocialWindowsController : MonoBehaviour
                 break;
 
             case '2':
+                tenMinutesTimer = true;
+                StartCoroutine(PushTenMinutesTimer(tenMinutes ? PlayerPrefs.GetFloat("tenMinutes") : 10.0f, window.ShowAsRateWindow));
                 break;
 
             case '3':
@@ -187,6 +189,7 @@ public class SocialWindowsController : MonoBehaviour
             sec1 = "0" + sec1;
         if (min1.Length < 2)
             min1 = "0" + minutes;
+        sticker.GetComponentInChildren<UnityEngine.UI.Text>(true).text = min1 + ":" + sec1;
     }
 
     IEnumerator PushTenMinutesTimer(float minutes, System.Action action)

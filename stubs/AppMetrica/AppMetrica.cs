@@ -1,6 +1,5 @@
 // Stand-in for the Yandex AppMetrica analytics SDK. Nothing is sent anywhere: reported events
 // are only recorded, in order, in ReportedEvents.
-using System.Collections;
 using System.Collections.Generic;
 
 public class AppMetrica
@@ -34,15 +33,10 @@ public class AppMetrica
         get { return reportedEvents.AsReadOnly(); }
     }
 
-    /// <summary>Records an event with its parameters (keys are turned into strings).</summary>
-    public void ReportEvent(string message, IDictionary parameters)
+    /// <summary>Records an event with a copy of its parameters.</summary>
+    public void ReportEvent(string message, Dictionary<string, object> parameters)
     {
-        var copy = new Dictionary<string, object>();
-        if (parameters != null)
-        {
-            foreach (DictionaryEntry entry in parameters)
-                copy[entry.Key.ToString()] = entry.Value;
-        }
+        var copy = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
         lock (reportedEvents) reportedEvents.Add(new ReportedEvent(message, copy));
     }
 }
