@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The social prompts: the rate prompt's sticker after ten minutes of play, its window, the analytics' events.</summary>
+/// <summary>The social prompts: the rate prompt's sticker after ten minutes of play, its window, the share queue, the analytics' events.</summary>
 public class SocialTests : GameTest
 {
     /// <summary>A player who played once and left the game three seconds short of the ten minutes (as a pause saves them).</summary>
@@ -20,7 +20,7 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void AfterTenMinutesTheStickerOpensTheRatePromptWhoseGoodMarkAsksTheStoreForAReview()
+    public void AfterTenMinutesTheStickerOpensTheRatePromptWhoseGoodMarkAsksTheStoreForAReviewAndLeavesTheShareNext()
     {
         StartThreeSecondsShortOfTheRatePrompt();
         Assert.False(Host.FindByPath("HUD/GameServices/Achievements").activeSelf);
@@ -34,6 +34,12 @@ public class SocialTests : GameTest
         Assert.False(Host.FindByPath("SocialSticker").activeSelf || Host.FindByPath("SocialWindow/Window").activeSelf);
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Host.Errors);
+
+        // The next run finds the share at the head of the queue: it is dropped, and the share's award (a wear) is given.
+        NewProcess();
+        StartAndPlay();
+        Assert.Equal("", PlayerPrefs.GetString("SocialQueue"));
+        Assert.True(Singleton<WearController>.Instance.IsShareWearSolded());
     }
 
     [Fact]
