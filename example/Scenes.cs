@@ -796,7 +796,16 @@ public static class Scenes
         pause.gameObject.AddComponent<Canvas>();
         var show = Clip("Show", 0.3f, null);
         show.AddEvent(new AnimationEvent { time = 0, functionName = "DisablePause" });
-        pause.anim = Clips(pause.gameObject, new[] { show }.Concat(new[] { "Hide", "InfoShow", "HideInfo" }.Select(clip => Clip(clip, 0.3f, null))).ToArray());
+        // The info page and the studio's site button show through their clips' curves.
+        var (infoShow, hideInfo) = (Clip("InfoShow", 0.3f, null), Clip("HideInfo", 0.3f, null));
+        foreach (var path in new[] { "infoGo", "visiteSiteButton" })
+        {
+            infoShow.SetCurve(path, typeof(GameObject), "m_IsActive", AnimationCurve.Linear(0f, 1f, 0.3f, 1f));
+            hideInfo.SetCurve(path, typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.3f, 0f)));
+        }
+        Button(pause.infoGo.transform, "Back", pause, "HideInfo");
+        pause.visiteSiteButton.AddComponent<Button>().onClick.AddPersistentListener(pause, "VisitSite");
+        pause.anim = Clips(pause.gameObject, show, Clip("Hide", 0.3f, null), infoShow, hideInfo);
         var unscaled = pause.gameObject.AddComponent<UnscaleAnimation>();
         unscaled.animation = pause.anim;
         unscaled.pausePanel = pause;
@@ -1802,8 +1811,8 @@ public static class Scenes
     }
 
     /// <summary>What a player would see: each active UI element that shows something, and each active window.</summary>
-    // The analytics' events that a screen has shown.
-    private static int reportedEvents;
+    // The analytics' events and the links opened that a screen has shown.
+    private static int reportedEvents, openedUrls;
 
     public static string Screen()
     {
@@ -1823,6 +1832,7 @@ public static class Scenes
         var events = AppMetrica.Instance.ReportedEvents;
         for (; reportedEvents < events.Count; reportedEvents++)
             sb.AppendLine("Analytics: " + events[reportedEvents].Name + " (" + string.Join(", ", events[reportedEvents].Parameters.Select(p => p.Key + " " + p.Value)) + ")");
+        for (; openedUrls < Application.OpenedUrls.Count; openedUrls++) sb.AppendLine("Browser: " + Application.OpenedUrls[openedUrls]);
         foreach (var stone in UnityEngine.Object.FindObjectsOfType<DropStoneBehaviour>())
             sb.AppendLine("Stone: " + Cell(stone.transform) + (stone.isDroppped ? ", fallen" : ", in the ground"));
         foreach (var beacon in UnityEngine.Object.FindObjectsOfType<BeaconBehaviour>())

@@ -66,6 +66,7 @@ public class PauseButtonController : MonoBehaviour
         if (!panel.anim.isPlaying)
         {
             change = true;
+            animation.clip = animation["Click"].clip;
             animation["Click"].time = 0f;
             animation.Play("Click");
             if (panel.pauseGO.activeSelf)

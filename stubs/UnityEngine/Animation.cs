@@ -49,6 +49,25 @@ namespace UnityEngine
 
         internal List<AnimationEvent> EventList { get { return eventList; } }
 
+        private readonly List<(string path, string property, AnimationCurve curve)> curves = new List<(string, string, AnimationCurve)>();
+
+        /// <summary>Animates a property of the object at relativePath; here only a GameObject's m_IsActive (shown while above 0.5).</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            if (type != typeof(GameObject) || propertyName != "m_IsActive") throw new NotSupportedException(propertyName);
+            curves.Add((relativePath, propertyName, curve));
+        }
+
+        // Sets the animated properties of go's objects to their values at the clip's time.
+        internal void ApplyCurves(GameObject go, float time)
+        {
+            foreach (var (path, _, curve) in curves)
+            {
+                var target = string.IsNullOrEmpty(path) ? go.transform : go.transform.Find(path);
+                if (target != null) target.gameObject.SetActive(curve.Evaluate(time) > 0.5f);
+            }
+        }
+
         internal float[] EventTimes { get { return eventList.Select(e => e.time).ToArray(); } }
 
         // Sends the events passed while the clip's time moved from 'from' to 'to' to the scripts of go.
@@ -305,8 +324,12 @@ namespace UnityEngine
             s.time = 0f;
         }
 
-        /// <summary>Applies the states at their current times. Clips have no curves here, so nothing changes; no events.</summary>
-        public void Sample() { }
+        /// <summary>Applies the playing states at their current times (the curves the host gave the clips); no events.</summary>
+        public void Sample()
+        {
+            foreach (var s in States)
+                if (s.playing && s.clip != null) s.clip.ApplyCurves(gameObject, s.time);
+        }
 
         private void OnEnable()
         {
@@ -339,6 +362,7 @@ namespace UnityEngine
                     else StopState(s);
                 }
                 else s.time = to;
+                s.clip.ApplyCurves(gameObject, ended ? (backwards ? 0f : length) : s.time);
                 s.clip.FireEvents(gameObject, from, to, loop);
                 if (destroyed) return;
             }

@@ -6,7 +6,7 @@ using Xunit;
 public class PauseTests : GameTest
 {
     [Fact]
-    public void ThePauseButtonStopsTheGameUnderThePanelWhoseButtonsWorkTheUnpauseButtonResumesAndTheJumpReloadsTheLocation()
+    public void ThePauseButtonStopsTheGameUnderThePanelWhoseButtonsAndInfoPageWorkTheUnpauseButtonResumesAndTheJumpReloadsTheLocation()
     {
         StartAndPlay();
         var enemy = Object.FindObjectsOfType<LineEnemyBehaviour>().Single();
@@ -21,6 +21,15 @@ public class PauseTests : GameTest
         Assert.Equal(x, enemy.transform.position.x);
         Host.Click(Host.FindByPath("Game/PausePanel/pauseGO/Sound"));
         Assert.True(SoundsController.instance.isMuted);
+        // The info page, whose site button opens the studio's site; back from it, the unpause button still gives way.
+        Host.Click(Host.FindByPath("Game/PausePanel/pauseGO/Info"));
+        Host.Run(1f);
+        Assert.True(PausePanel.Instance.infoGo.activeSelf);
+        Host.Click(Host.FindByPath("Game/PausePanel/visiteSiteButton"));
+        Assert.Equal("http://www.gamestudio.example", Application.OpenedUrls.Last());
+        Host.Click(Host.FindByPath("Game/PausePanel/infoGo/Back"));
+        Host.Run(1f);
+        Assert.False(PausePanel.Instance.infoGo.activeSelf || PausePanel.Instance.visiteSiteButton.activeSelf);
 
         Host.Click(Host.FindByPath("PauseButtons/Unpause/Unpause"));
         Host.Run(1f);
