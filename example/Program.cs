@@ -3,6 +3,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Program
@@ -22,7 +24,8 @@ public static class Program
             string line = raw.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
-            if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries))) break;
+            // A path with spaces goes in double quotes.
+            if (!Run(Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray())) break;
             if (Host.QuitRequested) break;
         }
         return 0;

@@ -202,6 +202,7 @@ public static class Scenes
 
         var window = MainMenu();
         Settings(window.delayableStartObject.transform, controllers.GetComponentInChildren<SoundsController>(true));
+        Languages(controllers, window.delayableStartObject.transform.Find("SettingsSticker"));
         var splash = new GameObject("Splash");
         var logo = splash.AddComponent<LogoVideoController>();
         logo.splash = Wire(splash.AddComponent<SplashController>());
@@ -233,7 +234,7 @@ public static class Scenes
             typeof(WearController), typeof(CollectionController), typeof(AchievementsController), typeof(RollController),
             typeof(DailyBonusController), typeof(FrameTutorialController), typeof(GateManager), typeof(NorbeLor.Tunnel.TunnelsController),
             typeof(InterfaceController), typeof(StatsController), typeof(PrefabLibrary), typeof(TopObjectRegistrator),
-            typeof(BackgroundController), typeof(LightController), typeof(LanguageController),
+            typeof(BackgroundController), typeof(LightController),
             typeof(SocialWindowsController), typeof(TouchBehaviour), typeof(PausePanel), typeof(BowlSpawner),
             typeof(ItemPanelController), typeof(VegetableAutoSleepController), typeof(SlowDogController),
             typeof(DustSpawner), typeof(ParamsDecreaser), typeof(HealScreenController), typeof(PushNotifyController),
@@ -487,6 +488,7 @@ public static class Scenes
         Shop(game, prefabs.transform);
         Donate(game, prefabs.transform);
         Pause(game, hud);
+        LanguageChoice(game.GetComponentInChildren<PausePanel>(true).lPanel);
         DevTools();
         WearShop(game, prefabs.transform);
         OldShop(game, hud);
@@ -1670,6 +1672,39 @@ public static class Scenes
         panel.soundEnabled = Child(Button(go.transform, "Sound", panel, "SoundClick").transform, "SoundOff");
         panel.musicEnabled = Child(Button(go.transform, "Music", panel, "MusicClick").transform, "MusicOff");
         foreach (var off in new[] { panel.soundEnabled, panel.musicEnabled }) off.AddComponent<Image>().sprite = new Sprite(off.name);
+    }
+
+    // The game's language: its controller lives across scenes, with a flag for each language named by its English name. The
+    // menu's settings sticker shows the flags, a button each, that switch the game to their language.
+    private static void Languages(GameObject controllers, Transform sticker)
+    {
+        controllers.AddComponent<LanguageController>().flags = new[] { new Sprite("English"), new Sprite("Russian") };
+        var panel = Child(sticker, "Languages").AddComponent<LanguagePanel>();
+        var flag = Child(panel.transform, "FlagButton");
+        flag.SetActive(false);
+        panel.prefab = flag.AddComponent<Button>();
+        Child(flag.transform, "Flag").AddComponent<Image>();
+    }
+
+    // The pause panel's language dropdown, hidden as the panel first shows: its button beside the panel's others shows it
+    // and opens its list, an item for each language with its name, its flag and a mark on the current one. A pick switches
+    // the language; the dropdown shows the current one's name and flag.
+    private static void LanguageChoice(LanguageChoisePanel panel)
+    {
+        var open = Button(panel.transform.parent, "LanguageButton", panel.gameObject, "SetActive", true);
+        open.onClick.AddPersistentListener(panel, "ClickFromButton");
+        var template = Child(panel.transform, "Template");
+        template.SetActive(false);
+        template.AddComponent<Canvas>();
+        var item = Child(template.transform, "Item");
+        item.AddComponent<Toggle>();
+        var element = item.AddComponent<LanguageChoisePanelElement>();
+        element.panel = panel;
+        element.choisedIndicator = Child(item.transform, "Selected");
+        element.choisedIndicator.AddComponent<Image>().sprite = new Sprite("Selected");
+        panel.itemText = Child(item.transform, "Name").AddComponent<Text>();
+        panel.itemImage = Child(item.transform, "Flag").AddComponent<Image>();
+        panel.template = template.GetComponent<RectTransform>();
     }
 
     // A kennel sticker that starts hidden, with its show and hide clips.

@@ -79,8 +79,10 @@ public class LanguageChoisePanel : Dropdown
     /// </summary>
     protected override void Awake()
     {
+        base.Awake();
         if (!Application.isPlaying)
             return;
+        onValueChanged.AddListener(Call);
         gameObject.SetActive(false);
     }
     #endregion
@@ -101,6 +103,10 @@ public class LanguageChoisePanel : Dropdown
         {
             options.Add(new OptionData(languages[i], LanguageController.instance.GetFlag(languages[i])));
         }
+
+        // The value follows the current language without switching to it, so any other one picked is a change.
+        skipNextValue = value != index;
+        value = index;
 
         SetSettedLanguage();
     }
@@ -131,6 +137,11 @@ public class LanguageChoisePanel : Dropdown
 
     void Call(int arg0)
     {
+        if (skipNextValue)
+        {
+            skipNextValue = false;
+            return;
+        }
         LanguageController.SetLanguage(LanguageController.GetLanguageIndex(arg0));
         SetSettedLanguage();
         _hided = true;

@@ -1,28 +1,47 @@
 // Stand-in for the Smart Localization package: the language manager.
-// Texts live in per-language tables that the host fills with SetLanguageTable(culture, texts);
-// GetTextValue looks the key up in the table of the current language and gives the key back
-// when the key is missing. Until the host loads anything, English is current and its table is empty.
+// The game ships its texts as plain files, one a language, in src/Resources/Localization/ (the build copies
+// them to Localization/ beside the program): Language.<code>.txt, one key=value line each (# starts a comment).
+// The keys Language.EnglishName and Language.NativeName name the language itself. The languages are those
+// files, in the order of their codes; English is current until ChangeLanguage. GetTextValue looks the key up
+// in the table of the current language and gives the key back when it is missing. Made on first use on a
+// GameObject of its own that outlives scene loads, as the package's manager does.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace SmartLocalization
 {
     public class LanguageManager : MonoBehaviour
     {
-        // Shared by every instance, so texts loaded before the instance exists are kept.
+        private const string DEFAULT_LANGUAGE = "en";
+
+        // Read once from the shipped files.
         private static readonly List<SmartCultureInfo> supportedLanguages = new List<SmartCultureInfo>();
         private static readonly Dictionary<string, Dictionary<string, string>> tables =
             new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-        private static SmartCultureInfo currentCulture;
         private static LanguageManager instance;
+
+        private SmartCultureInfo currentCulture = supportedLanguages.Find(c => c.languageCode == DEFAULT_LANGUAGE);
 
         static LanguageManager()
         {
-            var english = new SmartCultureInfo("en", "English", "English");
-            supportedLanguages.Add(english);
-            tables[english.languageCode] = new Dictionary<string, string>();
-            currentCulture = english;
+            string folder = Path.Combine(AppContext.BaseDirectory, "Localization");
+            var files = Directory.GetFiles(folder, "Language.*.txt");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                string code = Path.GetFileNameWithoutExtension(file).Substring("Language.".Length);
+                var table = new Dictionary<string, string>();
+                foreach (string line in File.ReadAllLines(file))
+                {
+                    int equals = line.IndexOf('=');
+                    if (line.TrimStart().StartsWith("#") || equals < 0) continue;
+                    table[line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
+                }
+                tables[code] = table;
+                supportedLanguages.Add(new SmartCultureInfo(code, table["Language.EnglishName"], table["Language.NativeName"]));
+            }
         }
 
         /// <summary>The manager; made on first use (on its own GameObject) when none exists.</summary>
@@ -33,6 +52,7 @@ namespace SmartLocalization
                 if (instance == null)
                 {
                     var holder = new GameObject("LanguageManager");
+                    DontDestroyOnLoad(holder);
                     instance = holder.AddComponent<LanguageManager>();
                 }
                 return instance;
@@ -56,22 +76,6 @@ namespace SmartLocalization
         private void OnDestroy()
         {
             if (ReferenceEquals(instance, this)) instance = null;
-        }
-
-        /// <summary>
-        /// Host entry: sets the texts (key -> text) of a language and adds the language to the
-        /// supported ones. A language with the same code is replaced.
-        /// </summary>
-        public void SetLanguageTable(SmartCultureInfo culture, IDictionary<string, string> texts)
-        {
-            if (culture == null) throw new ArgumentNullException(nameof(culture));
-            if (culture.languageCode == null) throw new ArgumentException("The culture has no language code.", nameof(culture));
-            int index = supportedLanguages.FindIndex(c => string.Equals(c.languageCode, culture.languageCode, StringComparison.OrdinalIgnoreCase));
-            if (index >= 0) supportedLanguages[index] = culture;
-            else supportedLanguages.Add(culture);
-            if (currentCulture != null && string.Equals(currentCulture.languageCode, culture.languageCode, StringComparison.OrdinalIgnoreCase))
-                currentCulture = culture;
-            tables[culture.languageCode] = texts == null ? new Dictionary<string, string>() : new Dictionary<string, string>(texts);
         }
 
         /// <summary>The text of the key in the current language, or the key itself when there is none.</summary>
