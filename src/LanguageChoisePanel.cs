@@ -75,7 +75,7 @@ public class LanguageChoisePanel : Dropdown
     }
 
     /// <summary>
-    /// In play mode the panel starts inactive; in edit mode it is left as it is.
+    /// In play mode the panel takes its own picks and starts inactive; in edit mode it is left as it is.
     /// </summary>
     protected override void Awake()
     {

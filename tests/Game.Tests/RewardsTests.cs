@@ -169,9 +169,9 @@ public class RewardsTests : GameTest
         Assert.True(Host.FindByPath("ComicsGallery/Window/Comic2/Locked").activeSelf);
         Host.Click(Host.FindByPath("ComicsGallery/Window/Comic1/Play"));
         Host.Run(1.5f);
-        Assert.Equal("Comics.1.1", Text("Comics/StartComics(Clone)/Subtitles"));
+        Assert.Equal("Every morning the dog and its master play with the ball.", Text("Comics/StartComics(Clone)/Subtitles"));
         Host.Run(2.5f);
-        Assert.Equal("Comics.1.2", Text("Comics/StartComics(Clone)/Subtitles"));
+        Assert.Equal("One day the ball rolls far away, into a hole in the ground.", Text("Comics/StartComics(Clone)/Subtitles"));
         Host.Run(20f);
         Assert.False(ComicsController.IsComicsActive());
         Assert.Equal(1f, Time.timeScale);

@@ -39,7 +39,7 @@ public class ShopTests : GameTest
         Assert.True(NewShopController.Instance.gameObject.activeSelf);
         var content = Enumerable.Range(0, NewShopController.Instance.container.transform.childCount).Select(i => NewShopController.Instance.container.transform.GetChild(i))
             .Select(t => t.GetComponent<ShopElement>() != null ? t.GetComponent<ShopElement>().item.name : t.GetComponentInChildren<UnityEngine.UI.Text>().text);
-        Assert.Equal(new[] { "UI.Shop.Potions", "HealthPotion", "FoodPotion", "EnergyDrink", "UI.Shop.Tools", "TNT", "Beacon" }, content);
+        Assert.Equal(new[] { "Potions", "HealthPotion", "FoodPotion", "EnergyDrink", "Tools", "TNT", "Beacon" }, content);
 
         Host.Click(Row("TNT").transform.Find("Row").gameObject);
         Host.Run(0.3f);
@@ -104,7 +104,7 @@ public class ShopTests : GameTest
         var alert = InterfaceController.instance.UniversalAlertWindow;
         int gold = MoneyController.Instance.Money;
         // The beacon in the inventory is owned: its button says so, and buys nothing.
-        Assert.Equal("UI.Shop.BoughtButton", Row("Beacon").textButton.text);
+        Assert.Equal("Bought", Row("Beacon").textButton.text);
         Host.Click(Row("Beacon").transform.Find("Buy").gameObject);
         Assert.False(alert.gameObject.activeSelf);
         // Every open slot is taken.
