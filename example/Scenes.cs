@@ -1573,6 +1573,15 @@ public static class Scenes
             sounds.sounds.Add(new AudioEntry { code = code, sound = new AudioClip(code.ToString(), 1f) });
         sounds.source.Add(Child(sounds.transform, "source").AddComponent<AudioSource>());
         sounds.sourceUI.Add(Child(sounds.transform, "sourceUI").AddComponent<AudioSource>());
+        // The loader's and the comics' music play to their end, the ambience loops; the falling ramp is the table's falling sound.
+        sounds.loaderSound = new AudioClip("LoaderMusic", 30f);
+        sounds.comicsBGSound = new AudioClip("ComicsMusic", 10f);
+        sounds.ambUnderGroundSource.clip = new AudioClip("AmbUnderground", 30f);
+        sounds.ambUnderGroundSource.playOnAwake = false;
+        sounds.ambOnGroundSource.loop = sounds.ambUnderGroundSource.loop = true;
+        sounds.FallingAudioClip = sounds.sounds.First(entry => entry.code == AudioTypes.FALLING).sound;
+        // The voice lines heard after the first start's comic closes.
+        sounds.comics1 = new[] { new AudioClip("Comics1Voice1", 1.5f), new AudioClip("Comics1Voice2", 1.5f) };
     }
 
     public static AbstractLocationData Location(GameObject go, int saveId, GenerateTemplate template = null)
@@ -1821,7 +1830,16 @@ public static class Scenes
             sb.AppendLine("Idol: " + Cell(idol.transform) + ", " + idol.idolType);
         foreach (var arrow in UnityEngine.Object.FindObjectsOfType<PoisonBullet>())
             sb.AppendLine("Poison arrow: " + Cell(arrow.transform));
+        Heard(sb);
         return sb.ToString();
+    }
+
+    // What is heard: each source playing and not muted, and the mixer's snapshot when it is not the plain game's.
+    private static void Heard(StringBuilder sb)
+    {
+        foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying && !s.mute && s.volume > 0))
+            sb.AppendLine("Sound: " + source.clip.name + (source.loop ? " (loop)" : ""));
+        if (mixer.currentSnapshot.name != "inGameSnapshot") sb.AppendLine("Sound mix: " + mixer.currentSnapshot.name);
     }
 
     private static string Cell(Transform t)

@@ -25,11 +25,6 @@ public class KeyBehaviour : ItemBehaviour
 
     #region MONO
 
-    private void Awake()
-    {
-        
-    }
-
     #region PRIVATE
 
     private bool CheckPlayer(Collider2D other)
@@ -73,8 +68,4 @@ public class KeyBehaviour : ItemBehaviour
     #endregion
 
     #endregion
-
-    private void OnDestroy()
-    {
-    }
 }

@@ -165,16 +165,17 @@ public class LoadingScreen : MonoBehaviour
             autoSaveStartedOn = db;
         }
 
+        if (screen != null)
+            screen.SetActive(false);
+        IS_LOADING_NOW = false;
+        loading = false;
+
+        // The game's mix comes back only once the load is over.
         if (SoundsController.instance != null)
         {
             Try(() => SoundsController.instance.StartAmbient(Singleton<PlayerController>.Instance.transform));
             Try(SoundsController.instance.StopLoaderMusic);
         }
-
-        if (screen != null)
-            screen.SetActive(false);
-        IS_LOADING_NOW = false;
-        loading = false;
     }
 
     /// <summary>

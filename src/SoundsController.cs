@@ -141,6 +141,12 @@ public class SoundsController : MonoBehaviour
 
                 checkComicsSound = false;
                 comicsSnapshot.TransitionTo(0f);
+                if (ComicsController.IsComicsActive())
+                {
+                    // The comic's own voice lines, comics1 for the first comic and so on, played once it closes.
+                    var voice = new[] {comics1, comics2, comics3}.ElementAtOrDefault(ComicsController.instance.comics.indexInMetrica - 1);
+                    comicsClips = new Queue<AudioClip>(voice ?? new AudioClip[0]);
+                }
                 if (loaderSource.clip == comicsBGSound)
                 {
                     return;
@@ -326,6 +332,7 @@ public class SoundsController : MonoBehaviour
 
         aS.volume = code == AudioTypes.DOG__LANDED ? 0.6f : 1f;
         aS.clip = entry.sound;
+        aS.loop = loop;
         aS.Play();
     }
 

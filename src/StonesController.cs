@@ -327,7 +327,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 
 	public void Load()
 	{
-		Load();
+		StartCoroutine(LoadIfPossible());
 	}
 
 }
