@@ -1834,10 +1834,10 @@ public static class Scenes
         return sb.ToString();
     }
 
-    // What is heard: each source playing and not muted, and the mixer's snapshot when it is not the plain game's.
+    // What is heard: each source playing, not muted and not all but silent, and the mixer's snapshot when it is not the plain game's.
     private static void Heard(StringBuilder sb)
     {
-        foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying && !s.mute && s.volume > 0))
+        foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying && !s.mute && s.volume >= 0.1f))
             sb.AppendLine("Sound: " + source.clip.name + (source.loop ? " (loop)" : ""));
         if (mixer.currentSnapshot.name != "inGameSnapshot") sb.AppendLine("Sound mix: " + mixer.currentSnapshot.name);
     }
