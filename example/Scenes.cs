@@ -503,7 +503,45 @@ public static class Scenes
         Comics(game, prefabs.transform);
         Roll(game, hud);
         Portal(game, hud);
+        Scenery(game, dog, camera);
         Link(game, dog, hud);
+    }
+
+    // The scenery: two background layers that the camera's moves shift, the far one nearly with the camera; the dog's
+    // shadow on the surface and the arrow over it; the light's death time and its upgrade (a cell deeper seen as well
+    // a level); on location 0 a flower on the surface that plays its idle clip back to back while on screen.
+    private static void Scenery(GameObject game, GameObject dog, GameObject camera)
+    {
+        var background = Child(game.transform, "Parallax").AddComponent<ParallaxBackground>();
+        background.parallaxCamera = camera.AddComponent<ParallaxCamera>();
+        foreach (var (name, factor, y) in new[] { ("Far", 0.8f, 5f), ("Near", 0.4f, 3f) })
+        {
+            var layer = Child(background.transform, name);
+            layer.transform.position = new Vector3(0, y, 0);
+            layer.AddComponent<SpriteRenderer>().sprite = new Sprite(name);
+            layer.AddComponent<ParallaxLayer>().parallaxFactor = factor;
+        }
+        var shadow = Child(dog.transform, "Shadow").AddComponent<DogShadowController>();
+        shadow._cachedTransform = dog.transform;
+        shadow.shadowGO = Child(shadow.transform, "Sprite");
+        shadow.shadowGO.AddComponent<SpriteRenderer>().sprite = new Sprite("DogShadow");
+        var arrow = Child(game.transform, "DogArrow").AddComponent<DogArrow>();
+        arrow.dog = dog.transform;
+        arrow.offset = new Vector3(0, 1.5f, 0);
+        arrow.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite("Arrow");
+        var light = game.GetComponentInChildren<LightController>(true);
+        light.deathTime = 1f;
+        light.Upgrader.ValuePerUpgrade = new[] { 0, 1, 2, 3, 4 };
+        if (LevelController.currentLevel != 0)
+            return;
+        var flowerSkeleton = new Spine.Unity.SkeletonDataAsset();
+        flowerSkeleton.AddAnimation("Idol_Calm", 2f);
+        var flower = Child(game.transform, "Flower");
+        flower.transform.position = new Vector3(12, 1, 0);
+        var ground = flower.AddComponent<AnimatedGroundObject>();
+        (ground.animation = flower.AddComponent<Spine.Unity.SkeletonAnimation>()).skeletonDataAsset = flowerSkeleton;
+        // Back to back: no random waits.
+        ground.min = ground.max = 0;
     }
 
     // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold in her award window. The HUD's stickers
@@ -1787,6 +1825,23 @@ public static class Scenes
             var current = animation != null && animation.state != null ? animation.state.GetCurrent(0) : null;
             sb.AppendLine("Dog: " + Cell(dog.transform) + ", " + (current != null ? current.Animation.Name : "no animation"));
         }
+        var light = LightController.Instance;
+        if (light != null && light.isActiveAndEnabled)
+        {
+            sb.AppendLine("Light around the dog: radius " + Number(light.LightMaterial.GetVector("_Point").w));
+            if (light.uilightGO.activeSelf) sb.AppendLine("Iris: radius " + Number(light.LightMaterialUI.GetVector("_Point").w));
+        }
+        foreach (var item in UnityEngine.Object.FindObjectsOfType<ItemBehaviour>().Where(i => i.state == ItemBehaviour.ItemState.Underground && i.SpriteRenderer.isVisible))
+            sb.AppendLine(item.name + ": " + Cell(item.transform) + ", buried, " + (item.Showed ? "lit" : "in the dark"));
+        var layers = UnityEngine.Object.FindObjectsOfType<ParallaxLayer>();
+        if (layers.Length > 0)
+            sb.AppendLine("Parallax layers: " + string.Join(", ", layers.Select(l => l.name + " at x " + Number(l.transform.position.x))) + " (camera at x " + Number(Camera.main.transform.position.x) + ")");
+        foreach (var shadow in UnityEngine.Object.FindObjectsOfType<DogShadowController>().Where(s => s.shadowGO.activeInHierarchy))
+            sb.AppendLine("Dog's shadow: x " + Number(shadow.shadowGO.transform.position.x) + ", y " + Number(shadow.shadowGO.transform.position.y));
+        foreach (var arrow in UnityEngine.Object.FindObjectsOfType<DogArrow>())
+            sb.AppendLine("Arrow over the dog: x " + Number(arrow.transform.position.x) + ", y " + Number(arrow.transform.position.y));
+        foreach (var ground in UnityEngine.Object.FindObjectsOfType<AnimatedGroundObject>())
+            sb.AppendLine(ground.name + ": " + Cell(ground.transform) + ", " + (ground.animation.state.GetCurrent(0) != null ? ground.animation.state.GetCurrent(0).Animation.Name : "still"));
         var review = NPBinding.Utility.RateMyApp;
         if (review.Prompt != null) sb.AppendLine("Review prompt: " + string.Join(" | ", review.Prompt));
         // The player answers it.
@@ -1822,6 +1877,11 @@ public static class Scenes
         foreach (var arrow in UnityEngine.Object.FindObjectsOfType<PoisonBullet>())
             sb.AppendLine("Poison arrow: " + Cell(arrow.transform));
         return sb.ToString();
+    }
+
+    private static string Number(float f)
+    {
+        return f.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private static string Cell(Transform t)

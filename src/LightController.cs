@@ -99,7 +99,7 @@ public class LightController : Singleton<LightController>
             }
             DeathContoller.Instance.StartDeathCoroutine();
             t = 0f;
-            this.lastRad = maxUIRange;
+            lastRad = maxUIRange;
             while (t < 1f)
             {
 

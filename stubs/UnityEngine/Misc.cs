@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's WWW (local files only: no network), AndroidJavaObject (no Java here: calls do
-// nothing) and Social (a sign-in service where the user is never signed in), written from the game's calls.
+// Stand-in for the Unity engine's WWW (local files only: no network), AndroidJavaObject (no Java here: it keeps
+// its class and the calls made on it) and Social (a sign-in service where the user is never signed in), written
+// from the game's calls.
 // Also clears this area's static state (screen size, cameras, sorting layers, shaders) on Host.Reset.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine.SocialPlatforms;
@@ -70,12 +72,17 @@ namespace UnityEngine
 
     public class AndroidJavaObject : IDisposable
     {
+        private readonly List<KeyValuePair<string, object[]>> callsField = new List<KeyValuePair<string, object[]>>();
+
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
         /// <summary>Not in the engine: the Java class it stands for.</summary>
         public string className { get; private set; }
 
-        public void Call(string methodName, params object[] args) { }
+        /// <summary>Not in the engine: the calls made on it, in order (the method's name and its arguments).</summary>
+        public IList<KeyValuePair<string, object[]>> calls { get { return callsField.AsReadOnly(); } }
+
+        public void Call(string methodName, params object[] args) { callsField.Add(new KeyValuePair<string, object[]>(methodName, args)); }
 
         public void Dispose() { }
     }
