@@ -1828,7 +1828,8 @@ public static class Scenes
         var light = LightController.Instance;
         if (light != null && light.isActiveAndEnabled)
         {
-            sb.AppendLine("Light around the dog: radius " + Number(light.LightMaterial.GetVector("_Point").w));
+            int torches = light.LightMaterial.GetInt("_LightsSize");
+            sb.AppendLine("Light around the dog: radius " + Number(light.LightMaterial.GetVector("_Point").w) + (torches > 0 ? "; torches lit around the screen: " + torches : ""));
             if (light.uilightGO.activeSelf) sb.AppendLine("Iris: radius " + Number(light.LightMaterialUI.GetVector("_Point").w));
         }
         foreach (var item in UnityEngine.Object.FindObjectsOfType<ItemBehaviour>().Where(i => i.state == ItemBehaviour.ItemState.Underground && i.SpriteRenderer.isVisible))

@@ -24,12 +24,15 @@ public class SceneryTests : GameTest
     {
         StartAndPlay();
         Assert.InRange(Radius, 14f, 14.4f);
-        Assert.Contains("CollectionItem(Clone): cell (9, 2), buried, lit", Scenes.Screen());
+        string screen = Scenes.Screen();
+        Assert.Contains("CollectionItem(Clone): cell (9, 2), buried, lit", screen);
+        // The torch at x 29 lights its area too.
+        Assert.Contains("torches lit around the screen: 1", screen);
 
         DigTo(4);
         Assert.Equal((10, -4), (Mathf.RoundToInt(Dog.transform.position.x), Mathf.RoundToInt(Dog.transform.position.y)));
         Assert.InRange(Radius, 1.35f, 1.45f);
-        string screen = Scenes.Screen();
+        screen = Scenes.Screen();
         Assert.Contains("CollectionItem(Clone): cell (9, 2), buried, in the dark", screen);
         Assert.Contains("CollectionItem(Clone): cell (9, 3), buried, lit", screen);
 
