@@ -1837,7 +1837,8 @@ public static class Scenes
         var layers = UnityEngine.Object.FindObjectsOfType<ParallaxLayer>();
         if (layers.Length > 0)
             sb.AppendLine("Parallax layers: " + string.Join(", ", layers.Select(l => l.name + " at x " + Number(l.transform.position.x))) + " (camera at x " + Number(Camera.main.transform.position.x) + ")");
-        foreach (var shadow in UnityEngine.Object.FindObjectsOfType<DogShadowController>().Where(s => s.shadowGO.activeInHierarchy))
+        // A shadow shrunk away with the dog hidden in the kennel is not seen.
+        foreach (var shadow in UnityEngine.Object.FindObjectsOfType<DogShadowController>().Where(s => s.shadowGO.activeInHierarchy && s.shadowGO.transform.lossyScale.y != 0))
             sb.AppendLine("Dog's shadow: x " + Number(shadow.shadowGO.transform.position.x) + ", y " + Number(shadow.shadowGO.transform.position.y));
         foreach (var arrow in UnityEngine.Object.FindObjectsOfType<DogArrow>())
             sb.AppendLine("Arrow over the dog: x " + Number(arrow.transform.position.x) + ", y " + Number(arrow.transform.position.y));
