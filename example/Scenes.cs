@@ -383,9 +383,6 @@ public static class Scenes
             Button(slot.transform, "Use", panel, "OnClick", slot);
             return slot;
         }).ToArray();
-        var frameTutorial = Child(game.transform, "FrameTutorialWindow");
-        frameTutorial.SetActive(false);
-        Wire(frameTutorial.AddComponent<FrameTutorialWindow>());
         game.GetComponentInChildren<SlowDogController>(true).fadeGO.AddComponent<Image>();
         var light = game.GetComponentInChildren<LightController>(true);
         light.gameObject.AddComponent<Image>();
@@ -503,7 +500,126 @@ public static class Scenes
         Comics(game, prefabs.transform);
         Roll(game, hud);
         Portal(game, hud);
+        Tutorials(game, prefabs.transform, hud, dog);
         Link(game, dog, hud);
+    }
+
+    // The tutorials. The in-game hints (the HUD's hint text, an arrow in the world and its twin at the screen's edge): how
+    // to move, finished by going into the ground; the full bag, by going to the seller; low food and low energy, whose
+    // arrows point at the kennel and then at its eat or sleep sticker, finished by eating or sleeping there; fear, by
+    // coming back up to the surface. The "how to play" pages from the pause panel's button, a page at a time, and the
+    // chest's page the first time the dog comes to the chest (the chest window opens after it). The daily bonus
+    // sticker's first-sticker arrow, and its click's arrow over the daily chest. A sign that the tutorial location alone keeps.
+    private static void Tutorials(GameObject game, Transform prefabs, GameObject hud, GameObject dog)
+    {
+        dog.tag = "Player";
+        var ui = game.GetComponentInChildren<InterfaceController>(true);
+        ui.mainUiCanvas = hud.GetComponent<Canvas>();
+        ui.uiArrowsParent = Child(hud.transform, "Arrows").transform;
+        var hints = hud.GetComponentInChildren<IngameTutorial>(true);
+        hints._localizedText = hints.text.text.gameObject.AddComponent<SmartLocalization.Editor.LocalizedText>();
+        hints.tutorialArrowForScreen = ScreenArrow(hud.transform, "HintEdgeArrow", null);
+        hints.inventoryArrow = Child(hud.transform, "InventoryArrow").AddComponent<InventoryTutorialArrow>();
+        hints.inventoryArrow.gameObject.SetActive(false);
+        var stickers = game.GetComponentInChildren<MultipleTrigger>(true).Animators;
+        GameObject sticker(string name) => TutorialArrow(stickers.Single(s => s.name == name).transform, name + "StickerArrow", 0, 0, false);
+        hints.tutorial = new[]
+        {
+            new IngameTutorailEntry { type = IngameTutorialTypes.MOVE, text = "Tutorial.Message.Move", arrow = TutorialArrow(game.transform, "MoveArrow", 11, 0) },
+            new IngameTutorailEntry { type = IngameTutorialTypes.BAG, text = "Tutorial.Message.Bag", arrow = TutorialArrow(game.transform, "BagArrow", 4, 2) },
+            new IngameTutorailEntry { type = IngameTutorialTypes.FOOD, text = "Tutorial.Message.Food", isKennelTutorial = true,
+                arrow = TutorialArrow(game.transform, "FoodArrow", 8, 2), secondArrow = sticker("Eat") },
+            new IngameTutorailEntry { type = IngameTutorialTypes.SLEEP, text = "Tutorial.Message.Sleep", isKennelTutorial = true,
+                arrow = TutorialArrow(game.transform, "SleepArrow", 8, 2), secondArrow = sticker("Sleep") },
+            new IngameTutorailEntry { type = IngameTutorialTypes.FEAR, text = "Tutorial.Message.Fear" },
+        };
+        int width = LevelController.currentLevelData != null ? LevelController.currentLevelData.Width : 52;
+        Zone(game.transform, "MoveHintZone", width / 2f, 0, width, 0.5f).AddComponent<IngameTutorialTrigger>().type = IngameTutorialTypes.MOVE;
+        Zone(game.transform, "BagHintZone", 4, 1, 1.5f, 1).AddComponent<IngameTutorialTrigger>().type = IngameTutorialTypes.BAG;
+        Zone(game.transform, "FearHintZone", width / 2f, 1, width, 0.5f).AddComponent<IngameTutorialTrigger>().type = IngameTutorialTypes.FEAR;
+
+        var go = Window("FrameTutorial");
+        var window = go.AddComponent<FrameTutorialWindow>();
+        window.CanvasGroup = go.AddComponent<CanvasGroup>();
+        window.scrollRect = Child(go.transform, "Scroll").AddComponent<ScrollRect>();
+        window.elementsParent = window.scrollRect.content = Child(window.scrollRect.transform, "Pages").GetComponent<RectTransform>();
+        window.layout = window.elementsParent.gameObject.AddComponent<HorizontalLayoutGroup>();
+        var snap = window.scrollRect.gameObject.AddComponent<HorizontalScrollSnap>();
+        (snap.scrollRect, snap.scrollParent, snap.speed) = (window.scrollRect, (RectTransform)window.elementsParent, 2f);
+        window.disabledElementsParent = Child(go.transform, "UsedPages").transform;
+        window.disabledElementsParent.gameObject.SetActive(false);
+        var page = Child(prefabs, "FramePage").AddComponent<FrameTutorialWindowElement>();
+        page.image = Child(page.transform, "Image").AddComponent<Image>();
+        page.name = Child(page.transform, "Name").AddComponent<Text>();
+        page.text = Child(page.transform, "Text").AddComponent<Text>();
+        window.prefab = page.gameObject;
+        // A dot per page, lit on the page in view.
+        window.counterPrefab = Child(Child(go.transform, "Counters").transform, "Counter");
+        var dot = Child(window.counterPrefab.transform, "Dot");
+        dot.AddComponent<Image>();
+        Child(dot.transform, "Lit").AddComponent<Image>().sprite = new Sprite("PageDotLit");
+        window.nextButton = Button(go.transform, "Next", window, "OnNextFrameButtonClick").gameObject;
+        foreach (FrameTutorialTypes type in Enum.GetValues(typeof(FrameTutorialTypes)))
+            Resources.Register("FrameTutorial/FrameSprites/" + type, new Sprite("Frame" + type));
+        var frames = game.GetComponentInChildren<FrameTutorialController>(true);
+        frames.window = Wire(window);
+        Button(game.GetComponentInChildren<PausePanel>(true).pauseGO.transform, "HowToPlay", frames, "ShowFullTutorial");
+        Zone(game.transform, "ChestFrameTutorial", 2, 1, 1, 1).AddComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.CHEST;
+        game.GetComponentInChildren<ChestController>(true).chestWindow = Singleton<ChestWindowController>.Instance;
+
+        var daily = game.GetComponentInChildren<DailyBonusController>(true);
+        daily.gameObject.AddComponent<TutorialArrowMagnet>().type = TutorialArrowMagnetTypes.DAILY_BONUS;
+        var first = daily.sticker.AddComponent<StickerTutorial>();
+        first.type = TutorialArrowMagnetTypes.DAILY_BONUS;
+        first.arrow = TutorialArrow(game.transform, "DailyBonusArrow", 0, 2);
+        first.uiArrow = ScreenArrow(hud.transform, "DailyBonusEdgeArrow", first.arrow);
+        first.arrowColors = new Color(1, 0.9f, 0.2f, 1);
+        daily.sticker.AddComponent<DailyBonusSticker>().stickerTutorial = first;
+        daily.sticker.AddComponent<Button>().onClick.AddPersistentListener(daily.sticker.GetComponent<DailyBonusSticker>(), "Click");
+        // The first-sticker arrow stands by the sticker: its screen-edge part is switched off.
+        ui.stickerTutorialArrow = ScreenArrow(daily.sticker.transform, "FirstStickerArrow", null);
+        ui.stickerTutorialArrow.enabled = false;
+
+        // A sign on the tutorial location alone.
+        var sign = Child(game.transform, "TutorialSign");
+        sign.transform.position = new Vector3(12, 2, 0);
+        var depend = sign.AddComponent<TutorialDependObject>();
+        depend.disableIfNotTutorial = depend.destroyInsteadOfDisable = true;
+    }
+
+    // A tutorial arrow at (x, y), hidden until a tutorial shows it: its sprite, tinted and bouncing, is its first child.
+    private static GameObject TutorialArrow(Transform parent, string name, float x, float y, bool world = true)
+    {
+        var arrow = Child(parent, name);
+        if (world) arrow.transform.position = new Vector3(x, y, 0);
+        arrow.AddComponent<IngameTutorialArrow>();
+        var sprite = Child(arrow.transform, "Sprite");
+        sprite.AddComponent<Image>().sprite = new Sprite("TutorialArrow");
+        Animator(sprite, Clip("Bounce", 1f, null, true));
+        arrow.SetActive(false);
+        return arrow;
+    }
+
+    // An arrow at the screen's edge that points the way to its target while the target is out of view.
+    private static BeaconFlagBehaviour ScreenArrow(Transform parent, string name, GameObject target)
+    {
+        var go = Child(parent, name);
+        go.SetActive(false);
+        Child(go.transform, "Sprite").AddComponent<Image>().sprite = new Sprite("EdgeArrow");
+        var arrow = go.AddComponent<BeaconFlagBehaviour>();
+        arrow.Parent = target;
+        return arrow;
+    }
+
+    // A trigger area of the default layer centred at (x, y).
+    private static GameObject Zone(Transform parent, string name, float x, float y, float width, float height)
+    {
+        var zone = Child(parent, name);
+        zone.transform.position = new Vector3(x, y, 0);
+        var box = zone.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(width, height);
+        return zone;
     }
 
     // Grandma's daily tasks (main location 1): day 0 and day 1, each paying 50 gold in her award window. The HUD's stickers
@@ -1801,6 +1917,8 @@ public static class Scenes
             sb.AppendLine(item.name + ": " + Cell(item.transform) + ", loose");
         foreach (var button in UnityEngine.Object.FindObjectsOfType<WorldButton>())
             sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
+        foreach (var arrow in UnityEngine.Object.FindObjectsOfType<IngameTutorialArrow>().Where(a => a.GetComponentInParent<Canvas>() == null))
+            sb.AppendLine("Tutorial arrow " + arrow.name + ": over " + Cell(arrow.transform));
         var grandma = GrandmaCharacterController.Instance;
         if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform));
         foreach (var bird in UnityEngine.Object.FindObjectsOfType<GameBird>())
@@ -1857,7 +1975,15 @@ public static class Scenes
         var button = t.GetComponent<Button>();
         if (button != null && button.enabled && button.interactable) sb.AppendLine(path + ": [button]");
         if (t.GetComponents<MonoBehaviour>().Any(IsWindow)) sb.AppendLine(path + ": [window]");
-        foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);
+        foreach (Transform child in t) if (InView(child)) Describe(child, path + "/" + child.name, sb);
+    }
+
+    // Of the pages in a paging snap's content only the one scrolled to is in view.
+    private static bool InView(Transform child)
+    {
+        var snap = child.parent.GetComponentInParent<HorizontalScrollSnap>();
+        if (snap == null || snap.scrollParent != child.parent) return true;
+        return child.GetSiblingIndex() == Mathf.RoundToInt(snap.scrollRect.horizontalNormalizedPosition * Mathf.Max(1, child.parent.childCount - 1));
     }
 
     private static bool IsWindow(MonoBehaviour b)

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class FrameTutorialController : Singleton<FrameTutorialController> {
@@ -8,6 +9,22 @@ public class FrameTutorialController : Singleton<FrameTutorialController> {
 
 	private bool canShowSticker = false;
 	private bool save = false;
+
+	private DBParametrData availableData;
+	private AvailableFrameTutorialsContainer available;
+
+	private AvailableFrameTutorialsContainer Available {
+		get {
+			if (available == null) {
+				availableData = Singleton<DBController>.Instance.GetParamData (SaveController.FRAME_TUTORIAL_SHOWED, 0);
+				if (availableData != null)
+					available = availableData.ObjectValue as AvailableFrameTutorialsContainer;
+				if (available == null)
+					available = new AvailableFrameTutorialsContainer { at = System.Enum.GetValues (typeof(FrameTutorialTypes)).Cast<FrameTutorialTypes> ().Where (t => t != FrameTutorialTypes.NONE).ToList () };
+			}
+			return available;
+		}
+	}
 
 	public void ShowFullTutorial() {
 		if (PausePanel.Instance.pauseGO.activeSelf)
@@ -40,6 +57,23 @@ public class FrameTutorialController : Singleton<FrameTutorialController> {
 	}
 
 	public void Save() {
+		if (!save)
+			return;
+		save = false;
+		if (availableData == null)
+			availableData = new DBParametrData (SaveController.FRAME_TUTORIAL_SHOWED, 0);
+		availableData.SetObjectContinedObject (available, typeof(AvailableFrameTutorialsContainer).ToString ());
+		Singleton<DBController>.Instance.AddObject (availableData);
+	}
+
+	/// <summary>
+	/// Shows the page of a place the first time the dog comes there; once shown it is no longer available.
+	/// </summary>
+	public void ShowAtPlace(FrameTutorialTypes type) {
+		if (!Available.at.Remove (type))
+			return;
+		save = true;
+		window.Show (type);
 	}
 
 	public Sprite LoadTutorialFromResources(FrameTutorialTypes frame) {
@@ -61,5 +95,7 @@ public class FrameTutorialController : Singleton<FrameTutorialController> {
 	}
 
 	public void OnHideFirstGameTutorial() {
+		if (IngameTutorial.instance != null)
+			IngameTutorial.instance.CheckOtherTutorials ();
 	}
 }

@@ -83,12 +83,22 @@ public class IngameTutorial : EventBehaviour
 
     private IngameTutorialState GetKeyNonStatic(IngameTutorialTypes key)
     {
-        return IngameTutorialState.FINISHED;
+        IngameTutorialState state;
+        if (keys.TryGetValue(key, out state))
+            return state;
+        return GetSavedKey(key);
     }
 
     public static IngameTutorialState GetKey(IngameTutorialTypes key)
     {
-        return IngameTutorialState.FINISHED;
+        if (instance == null)
+            return GetSavedKey(key);
+        return instance.GetKeyNonStatic(key);
+    }
+
+    private static IngameTutorialState GetSavedKey(IngameTutorialTypes key)
+    {
+        return PlayerPrefs.GetInt(key.ToString(), 0) == 1 ? IngameTutorialState.FINISHED : IngameTutorialState.NOT_STARTED;
     }
 
     public static void StartTutorial(IngameTutorialTypes key)
@@ -259,10 +269,22 @@ public class IngameTutorial : EventBehaviour
 
     public void OnKennel()
     {
+        if (currentTutorial == null || !currentTutorial.isKennelTutorial || GetKeyNonStatic(currentTutorial.type) != IngameTutorialState.STARTED)
+            return;
+        currentTutorial.arrow.SetActive(false);
+        currentTutorial.secondArrow.SetActive(true);
+        currentTutorial.secondArrow.transform.GetChild(0).GetComponent<Animator>().Update(0);
+        SetKey(currentTutorial.type, IngameTutorialState.SECOND_STAGE);
     }
 
     public void OffKennel()
     {
+        if (currentTutorial == null || !currentTutorial.isKennelTutorial || GetKeyNonStatic(currentTutorial.type) != IngameTutorialState.SECOND_STAGE)
+            return;
+        currentTutorial.secondArrow.SetActive(false);
+        currentTutorial.arrow.SetActive(true);
+        currentTutorial.arrow.transform.GetChild(0).GetComponent<Animator>().Update(0);
+        SetKey(currentTutorial.type, IngameTutorialState.STARTED);
     }
 
     public void OnSleepByButton()

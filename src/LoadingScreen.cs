@@ -2,7 +2,7 @@
  * The loader of the "Loading" scene. Start loads the location LevelController holds (the tutorial
  * when ToTutorial is set): it opens the save, raises OnLoad, has MapController load or generate the
  * map, raises InitByLocation, brings back the saved objects, fills a new map from its template and
- * writes it in full, raises OnFinishLoad and OnLevelLoad, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
+ * writes it in full, raises OnFinishLoad and OnLevelLoad, lets the in-game hints begin, then starts the autosave. IS_LOADING_NOW stays set meanwhile.
  * Each change of location loads the scene afresh, and this loader with it.
  */
 using System;
@@ -158,6 +158,8 @@ public class LoadingScreen : MonoBehaviour
         ApplicationEvents.OnFinishLoad.Call();
         if (OnLevelLoad != null)
             Try(OnLevelLoad);
+        if (!tutorial && IngameTutorial.instance != null)
+            Try(IngameTutorial.instance.OnLoadFinish);
 
         if (!tutorial && autoSaveStartedOn != db)
         {

@@ -321,13 +321,18 @@ namespace UnityEngine
             return ticks;
         }
 
+        // A behaviour that another's Start switches on starts too before the frame's updates.
         private static void RunStarts()
         {
-            foreach (var b in LiveBehaviours())
+            for (bool any = true; any;)
             {
-                if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
-                b.started = true;
-                Call(b, "Start");
+                any = false;
+                foreach (var b in LiveBehaviours())
+                {
+                    if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
+                    b.started = any = true;
+                    Call(b, "Start");
+                }
             }
         }
 

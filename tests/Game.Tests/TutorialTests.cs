@@ -1,0 +1,162 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The tutorials: the in-game hints, the frame tutorial's pages, the first-sticker arrow, the tutorial-only objects.</summary>
+public class TutorialTests : GameTest
+{
+    private static string Hint()
+    {
+        var text = Host.FindByPath("HUD/TutorialText");
+        return text.activeInHierarchy ? text.GetComponent<UnityEngine.UI.Text>().text : null;
+    }
+
+    private static bool Shown(string path) { return Host.FindByPath(path).activeInHierarchy; }
+
+    [Fact]
+    public void ANewGameHintsHowToMoveUntilTheDogDigsInAndTheHintStaysFinishedAfterARestart()
+    {
+        StartAndPlay();
+        Assert.Equal("Tutorial.Message.Move", Hint());
+        Assert.Contains("Tutorial arrow MoveArrow: over cell (11, 0)", Scenes.Screen());
+        Hold(0, -200, 1f);
+        Assert.Null(Hint());
+        Assert.False(Shown("Game/MoveArrow"));
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.MOVE));
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.Null(Hint());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AFullBagsHintWaitsForTheMoveHintToFinishThenShowsAndTheSellerFinishesIt()
+    {
+        StartAndPlay();
+        for (int i = 1; i < BagController.Instance.Total; i++) BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
+        // The treasure in cell (9, 2) fills the bag as the dog digs in, which finishes the move hint.
+        Hold(-200, 0, 0.5f);
+        Hold(0, -200, 1.4f);
+        Host.Run(2f);
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.MOVE));
+        Assert.Equal("Tutorial.Message.Bag", Hint());
+        Assert.True(Shown("Game/BagArrow"));
+
+        Hold(0, 200, 1.4f);
+        RunTo(4);
+        Assert.Null(Hint());
+        Assert.False(Shown("Game/BagArrow"));
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.BAG));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void LowFoodsHintPointsAtTheKennelOrItsOpenEatStickerAndEatingThereFinishesIt()
+    {
+        PlayerPrefs.SetInt("MOVE", 1);
+        StartAndPlay();
+        FoodController.Instance.SetFood(10, true);
+        Host.Run(1f);
+        Assert.Equal("Tutorial.Message.Food", Hint());
+        // The kennel's stickers are open at the start: the arrow is at the eat sticker.
+        Assert.True(Shown("KennelStickers/Eat/EatStickerArrow"));
+        Assert.False(Shown("Game/FoodArrow"));
+
+        RunTo(8);
+        RunTo(12);
+        Assert.True(Shown("Game/FoodArrow"));
+        Assert.False(Shown("KennelStickers/Eat/EatStickerArrow"));
+        RunTo(8);
+        Assert.True(Shown("KennelStickers/Eat/EatStickerArrow"));
+        Assert.False(Shown("Game/FoodArrow"));
+
+        // Standing still at home the dog eats for gold.
+        Host.Run(4f);
+        Assert.Null(Hint());
+        Assert.False(Shown("KennelStickers/Eat/EatStickerArrow"));
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.FOOD));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void HowToPlayPagesThroughItsFramesAndTheChestsPageShowsOnceThenOpensTheChest()
+    {
+        StartAndPlay();
+        Host.Click(Host.FindByPath("PauseButtons/Pause/Pause"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("HowToPlay"));
+        Host.Run(1f);
+        Assert.Equal(0f, Time.timeScale);
+        string screen = Scenes.Screen();
+        Assert.Contains("UI.FrameTutorial.Name.MOVE", screen);
+        Assert.Contains("image FrameMOVE", screen);
+        Assert.DoesNotContain("UI.FrameTutorial.Name.DIG", screen);
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.MOVE));
+        Host.Click(Host.FindByPath("FrameTutorial/Window/Next"));
+        Host.Run(1f);
+        Assert.Contains("UI.FrameTutorial.Name.DIG", Scenes.Screen());
+        for (int i = 1; i < 14; i++)
+        {
+            Host.Click(Host.FindByPath("FrameTutorial/Window/Next"));
+            Host.Run(1f);
+        }
+        Assert.False(Shown("FrameTutorial/Window"));
+        Assert.Equal(1f, Time.timeScale);
+
+        RunTo(2);
+        Assert.Contains("UI.FrameTutorial.Name.CHEST", Scenes.Screen());
+        Host.Click(Host.FindByPath("FrameTutorial/Window/Next"));
+        Host.Run(1f);
+        Assert.False(Shown("FrameTutorial/Window"));
+        Assert.True(Shown("ChestWindow/Window"));
+        Host.Click(Host.FindByPath("ChestWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        RunTo(2);
+        Assert.False(Shown("FrameTutorial/Window"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheFirstStickerArrowPointsAtTheDailyStickerWhoseClickPointsAtTheChestOnce()
+    {
+        StartAndPlay();
+        var first = InterfaceController.instance.stickerTutorialArrow;
+        var sticker = Host.FindByPath("HUD/DailyBonus");
+        Assert.True(first.gameObject.activeSelf);
+        Assert.Same(sticker, first.Parent);
+
+        Host.Click(sticker);
+        Host.Run(0.5f);
+        Assert.False(first.gameObject.activeSelf);
+        Assert.True(Shown("Game/DailyBonusArrow"));
+        Assert.Equal(DailyBonusController.instance.transform.position.x, Host.FindByPath("Game/DailyBonusArrow").transform.position.x);
+        Assert.Equal(IngameTutorialState.FINISHED, IngameTutorial.GetKey(IngameTutorialTypes.FIRST_STICKER));
+
+        PauseAndSave();
+        NewProcess();
+        StartAndPlay();
+        Assert.False(InterfaceController.instance.stickerTutorialArrow.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TutorialOnlyObjectsStayOnTheTutorialLocationAlone()
+    {
+        StartAndPlay();
+        Assert.Null(Host.FindByPath("Game/TutorialSign"));
+
+        NewProcess();
+        Scenes.Start();
+        Host.Run(3f);
+        Host.Click(Host.FindByPath("MainMenu/Buttons/Tutorial"));
+        Host.Run(1f);
+        for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
+        Assert.True(LevelController.ISTutorialStarted());
+        Assert.True(Shown("Game/TutorialSign"));
+    }
+}
