@@ -32,7 +32,8 @@ public class StickerTutorial : MonoBehaviour
 
     void OnDisable()
     {
-        if (currentFirstTutorialSticker == this)
+        // On leaving the scene the interface may be gone first, and its arrow with it.
+        if (currentFirstTutorialSticker == this && InterfaceController.instance != null)
         {
             InterfaceController.instance.stickerTutorialArrow.gameObject.SetActive(false);
         }

@@ -167,7 +167,8 @@ public class ItemsTests : GameTest
     {
         StartAndPlay();
         Hold(-200, 0, (Dog.transform.position.x - 2f) / Dog.moveSpeed);
-        Host.Click(Host.FindByPath("Game/Chest/WorldButton(Clone)"));
+        // The chest's page shows the first time the dog comes; the chest window opens after it.
+        Host.Click(Host.FindByPath("FrameTutorial/Window/Next"));
         Host.Run(1f);
         Assert.True(Host.FindByPath("ChestWindow/Window").activeSelf);
         var inventory = InventoryItemsController.Instance;
