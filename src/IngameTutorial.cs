@@ -269,22 +269,22 @@ public class IngameTutorial : EventBehaviour
 
     public void OnKennel()
     {
-        if (currentTutorial == null || !currentTutorial.isKennelTutorial || GetKeyNonStatic(currentTutorial.type) != IngameTutorialState.STARTED)
-            return;
-        currentTutorial.arrow.SetActive(false);
-        currentTutorial.secondArrow.SetActive(true);
-        currentTutorial.secondArrow.transform.GetChild(0).GetComponent<Animator>().Update(0);
-        SetKey(currentTutorial.type, IngameTutorialState.SECOND_STAGE);
+        if (currentTutorial != null && currentTutorial.isKennelTutorial && GetKeyNonStatic(currentTutorial.type) == IngameTutorialState.STARTED)
+            ChangeKennelStage(currentTutorial.arrow, currentTutorial.secondArrow, IngameTutorialState.SECOND_STAGE);
     }
 
     public void OffKennel()
     {
-        if (currentTutorial == null || !currentTutorial.isKennelTutorial || GetKeyNonStatic(currentTutorial.type) != IngameTutorialState.SECOND_STAGE)
-            return;
-        currentTutorial.secondArrow.SetActive(false);
-        currentTutorial.arrow.SetActive(true);
-        currentTutorial.arrow.transform.GetChild(0).GetComponent<Animator>().Update(0);
-        SetKey(currentTutorial.type, IngameTutorialState.STARTED);
+        if (currentTutorial != null && currentTutorial.isKennelTutorial && GetKeyNonStatic(currentTutorial.type) == IngameTutorialState.SECOND_STAGE)
+            ChangeKennelStage(currentTutorial.secondArrow, currentTutorial.arrow, IngameTutorialState.STARTED);
+    }
+
+    private void ChangeKennelStage(GameObject from, GameObject to, IngameTutorialState stage)
+    {
+        from.SetActive(false);
+        to.SetActive(true);
+        to.transform.GetChild(0).GetComponent<Animator>().Update(0);
+        SetKey(currentTutorial.type, stage);
     }
 
     public void OnSleepByButton()
