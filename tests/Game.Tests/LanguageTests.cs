@@ -39,7 +39,7 @@ public class LanguageTests : GameTest
         Assert.Equal("English", Text(Dropdown + "settedLanguageText"));
         Host.Click(Host.FindByPath("PauseButtons/Unpause/Unpause"));
         Host.Run(1f);
-        Hold(-200, 0, 4.6f);
+        RunToShop();
         Host.Click(Host.FindByPath("Game/Shop/WorldButton(Clone)"));
         Host.Run(1f);
         Assert.Equal("Potions", NewShopController.Instance.container.GetComponentInChildren<UnityEngine.UI.Text>().text);

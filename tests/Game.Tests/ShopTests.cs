@@ -12,7 +12,7 @@ public class ShopTests : GameTest
     /// <summary>Walks the dog to the shop left of the chest and taps its world button.</summary>
     private static void OpenShop()
     {
-        Hold(-200, 0, 4.6f);
+        RunToShop();
         Host.Click(Host.FindByPath("Game/Shop/WorldButton(Clone)"));
         Host.Run(1f);
     }

@@ -77,6 +77,18 @@ public abstract class GameTest : IDisposable
         Host.Run(1f);
     }
 
+    /// <summary>Runs the dog left to the shop; on a new game the chest's page stops it by the chest, and the chest window that follows is closed.</summary>
+    protected static void RunToShop()
+    {
+        Hold(-200, 0, 4.6f);
+        if (!Host.FindByPath("FrameTutorial/Window").activeSelf) return;
+        Host.Click(Host.FindByPath("FrameTutorial/Window/Next"));
+        Host.Run(1f);
+        Host.Click(Host.FindByPath("ChestWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+        Hold(-200, 0, (Dog.transform.position.x - 0.2f) / Dog.moveSpeed);
+    }
+
     /// <summary>Runs the dog along the surface until it stands over the column of world x, then lets go.</summary>
     protected static void RunTo(float x)
     {
