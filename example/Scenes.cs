@@ -253,13 +253,19 @@ public static class Scenes
         foreach (var name in Enum.GetNames(typeof(DogAnimations)).Concat(new[] { "Run" })) dogSkeleton.AddAnimation(name, 1f);
         var dogAnimation = Child(dog.transform, "Skeleton").AddComponent<Spine.Unity.SkeletonAnimation>();
         dogAnimation.skeletonDataAsset = dogSkeleton;
+        // The dog stands in its idle from the load on.
+        dogAnimation.loop = true;
+        dogAnimation.AnimationName = "Idle";
         dog.AddComponent<DogAnimator>().skeletonAnimation = dogAnimation;
         // At home the dog eats for gold once it stands still: its eating script meets the kennel's trigger.
         Wire(dog.AddComponent<AutoEatController>());
         Wire(Child(dog.transform, "EatProgress").AddComponent<ProgressBarController>());
         var kennel = Child(game.transform, "Kennel");
         kennel.transform.position = new Vector3(8, 1, 0);
-        kennel.AddComponent<BoxCollider2D>().isTrigger = true;
+        // The trigger takes in the dog's start place: the dog starts at home, as the trigger holds it.
+        var kennelTrigger = kennel.AddComponent<BoxCollider2D>();
+        kennelTrigger.isTrigger = true;
+        kennelTrigger.size = new Vector2(5, 1);
         kennel.AddComponent<ComeHomeLowEnergyTrigger>();
         var home = Wire(kennel.AddComponent<MultipleTrigger>());
         // The kennel's stickers (shown at the start, as the trigger holds them): eat now, or for the home price; sleep.
@@ -336,6 +342,10 @@ public static class Scenes
         seller.transform.position = new Vector3(5, 1, 0);
         seller.AddComponent<BoxCollider2D>().isTrigger = true;
         var trash = seller.AddComponent<TrashTrigger>();
+        // A line of the seller's each time the dog comes to him.
+        var voice = seller.AddComponent<ManAudioController>();
+        voice.source = seller.AddComponent<AudioSource>();
+        voice.sounds = new[] { AudioTypes.ANTIQUES_SELLER_1, AudioTypes.ANTIQUES_SELLER_2, AudioTypes.ANTIQUES_SELLER_3 };
         // With something in the bag, the seller's world button sells it at once.
         seller.AddComponent<TrashButtonTrigger>().type = WorldButtonsTypes.SELL;
         ButtonSettings(game, WorldButtonsTypes.SELL, "Sell", "Sell");
@@ -404,6 +414,18 @@ public static class Scenes
         // A round stone falls once the cell under it is dug, a square one stays; both on the Stones layer.
         stones.RoundStone = Stone(prefabs.transform, "RoundStone", true);
         stones.SquareStone = Stone(prefabs.transform, "SquareStone", false);
+        // The dust where the ground breaks: its animation is the ground's of that depth, a controller each ten cells.
+        var mapController = game.GetComponent<MapController>();
+        mapController.digAnimations = new[] { "DigSand", "DigClay", "DigRock" }.Select(name =>
+        {
+            var controller = new RuntimeAnimatorController { name = name };
+            controller.AddState(name, Clip(name, 0.5f, null));
+            return controller;
+        }).ToArray();
+        mapController.dustPrefab = Child(prefabs.transform, "Dust");
+        var dustAnimation = Child(mapController.dustPrefab.transform, "Animation");
+        dustAnimation.SetActive(false);
+        mapController.dustPrefab.AddComponent<DigAnimationController>().animator = dustAnimation.AddComponent<Animator>();
         // The full-bag sign that pops up over the bag bar.
         var stats = game.GetComponentInChildren<StatsController>(true);
         var bagSign = Child(stats.transform, "BagAnim");
@@ -454,6 +476,12 @@ public static class Scenes
         var sleep = game.GetComponentInChildren<SleepController>(true);
         sleep.sleepGO = Label(sleepScreen.transform, "Zzz");
         sleep.houseSleepGO = Label(sleepScreen.transform, "KennelZzz");
+        foreach (var zzz in new[] { sleep.sleepGO, sleep.houseSleepGO })
+        {
+            var frames = zzz.AddComponent<DogSleepAnim>();
+            frames.sprites = Enumerable.Range(1, 3).Select(i => new Sprite("Zzz" + i)).ToArray();
+            frames.spriteRenderer = zzz.AddComponent<SpriteRenderer>();
+        }
         var timer = Child(sleepScreen.transform, "SleepTimer");
         timer.SetActive(false);
         (game.GetComponentInChildren<EnergyController>(true).timer = timer.AddComponent<SleepTimer>()).timer = Child(timer.transform, "Time").AddComponent<Text>();
@@ -477,6 +505,7 @@ public static class Scenes
         var worldButton = Child(prefabs.transform, "WorldButton").AddComponent<WorldButton>();
         worldButton.animation = Clips(worldButton.gameObject, Clip("WorldButtonShow", 0.3f, "OnEndTrigger"));
         game.GetComponentInChildren<InterfaceController>(true).worldButtonPrefab = Wire(worldButton);
+        worldButton.text.gameObject.AddComponent<Text>();
         worldButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(worldButton, "OnClick");
         Enemies(game, prefabs.transform);
         Hazards(game, prefabs.transform);
@@ -689,8 +718,15 @@ public static class Scenes
             return;
         var grandma = Child(game.transform, "Grandma").AddComponent<GrandmaCharacterController>();
         grandma.transform.position = new Vector3(35, 1, 0);
-        grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), new[] { "Idle", "Talk", "Jump" }.Select(name => (name, 1f, new (string, float)[0])).ToArray());
+        grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), new[] { ("Idle", 1f), ("Talk", 3f), ("Jump", 1f) }.Select(a => (a.Item1, a.Item2, new (string, float)[0])).ToArray());
+        grandma.anim.loop = true;
+        grandma.anim.AnimationName = "Idle";
         grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
+        // She talks when the dog comes, goes idle when it leaves, jumps while an achievement's award waits.
+        var grandmaTrigger = grandma.gameObject.AddComponent<BoxCollider2D>();
+        grandmaTrigger.isTrigger = true;
+        grandmaTrigger.size = new Vector2(3, 1);
+        grandma.gameObject.AddComponent<GrandmaAnimatorTrigger>();
         Place<LocationTaskTrigger>(game, Child(game.transform, "TaskHole"), 30, WorldButtonsTypes.LOCATION_TASK_HOLE, "TaskHole").stateForEnable = TaskLocationState.STARTED;
     }
 
@@ -766,8 +802,15 @@ public static class Scenes
         foreach (var (type, text) in new[] { (WorldButtonsTypes.GATE, "Gate"), (WorldButtonsTypes.TUNNEL, "Tunnel") })
             ButtonSettings(game, type, text, text);
         // On location 0, a torch on the surface right of the enemy's cell: an enemy that chases the dog into its light turns back.
+        // Its flames flicker.
         if (LevelController.currentLevel == 0)
-            Child(game.transform, "Torch").AddComponent<LighterBehaviour>().transform.position = new Vector3(29, 1, 0);
+        {
+            var torch = Child(game.transform, "Torch").AddComponent<LighterBehaviour>();
+            torch.transform.position = new Vector3(29, 1, 0);
+            torch.gameObject.AddComponent<LightFault>();
+            foreach (var name in new[] { "Flame1", "Flame2" })
+                torch.fireEffect.Add(Child(torch.transform, name).AddComponent<SpriteRenderer>().gameObject);
+        }
     }
 
     // A tunnel's end in a cell: the dog in it sees its world button, which takes it to the other end of the same number.
@@ -949,7 +992,10 @@ public static class Scenes
     private static void Pause(GameObject game, GameObject hud)
     {
         var pause = game.GetComponentInChildren<PausePanel>(true);
-        pause.gameObject.AddComponent<Canvas>();
+        // Seen by the game's camera, as the HUD is: a drag on the panel's touch tells the dog's joystick where it is.
+        var panelCanvas = pause.gameObject.AddComponent<Canvas>();
+        panelCanvas.renderMode = RenderMode.ScreenSpaceCamera;
+        panelCanvas.worldCamera = hud.GetComponent<Canvas>().worldCamera;
         var show = Clip("Show", 0.3f, null);
         show.AddEvent(new AnimationEvent { time = 0, functionName = "DisablePause" });
         // The info page and the studio's site button show through their clips' curves.
@@ -978,10 +1024,14 @@ public static class Scenes
             Button(button.transform, button.name, button, "OnClick");
             button.animation = Clips(button.gameObject, Clip("Click", 0.3f, null), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
             button.animation.clip = button.animation["Click"].clip;
+            // Shown again, a button waits for its click: its clip does not start by itself.
+            button.animation.playAutomatically = false;
             button.panel = pause;
             button.secondButton = buttons.Single(other => other != button);
         }
         buttons[1].gameObject.SetActive(false);
+        // While paused, a drag anywhere resumes the game and moves the dog; the unpause button gives its place back.
+        pause.touch.AddComponent<PauseTouchBehaviour>().button = buttons[1];
         (pause.pauseButton, pause.unpauseButton, pause.buttonPause, pause.ButtonUnpause) = (buttons[0], buttons[1], buttons[0].gameObject, buttons[1].gameObject);
     }
 
@@ -1054,7 +1104,8 @@ public static class Scenes
     private static void Shop(GameObject game, Transform prefabs)
     {
         var interfaceController = game.GetComponentInChildren<InterfaceController>(true);
-        Place<WorldButtonTrigger>(game, Child(game.transform, "Shop"), 0, WorldButtonsTypes.SHOP, "Shop");
+        // At the map's left end, where the dog stops.
+        Place<WorldButtonTrigger>(game, Child(game.transform, "Shop"), 1, WorldButtonsTypes.SHOP, "Shop");
         var go = Window("ShopWindow");
         var window = go.AddComponent<NewShopController>();
         window.animator = Skeleton(go, ("In", 0.5f, new[] { ("EnableContent", 0.1f), ("ShowEnd", 0.5f) }), ("Idle", 1f, new (string, float)[0]),
@@ -1256,7 +1307,7 @@ public static class Scenes
         alert.closeButtonAnimation = Clips(Child(go.transform, "CloseButton"), Clip("In", 0.3f, null), Clip("Out", 0.3f, null));
         Button(alert.closeButtonAnimation.transform, "Close", alert, "Hide");
         alert.alertText = Child(go.transform, "NoSlot").AddComponent<Text>();
-        alert.alertText.text = "UI.Alert.NoSlot";
+        alert.alertText.gameObject.AddComponent<SmartLocalization.Editor.LocalizedText>().localizedKey = "UI.Alert.NoSlot";
         var money = Child(go.transform, "NoGold");
         alert.goods = Child(money.transform, "Gold").AddComponent<Text>();
         alert.price = Child(money.transform, "Crystals").AddComponent<Text>();
@@ -2040,6 +2091,12 @@ public static class Scenes
             sb.AppendLine("Dog's shadow: x " + Number(shadow.shadowGO.transform.position.x) + ", y " + Number(shadow.shadowGO.transform.position.y));
         foreach (var arrow in UnityEngine.Object.FindObjectsOfType<DogArrow>())
             sb.AppendLine("Arrow over the dog: x " + Number(arrow.transform.position.x) + ", y " + Number(arrow.transform.position.y));
+        foreach (var dust in UnityEngine.Object.FindObjectsOfType<DigAnimationController>())
+            sb.AppendLine("Dust: " + Cell(dust.transform) + ", " + dust.animator.runtimeAnimatorController.name);
+        // A flame that flickers fades out and back.
+        foreach (var torch in UnityEngine.Object.FindObjectsOfType<LighterBehaviour>())
+            foreach (var flame in torch.fireEffect.Select(f => f.GetComponent<SpriteRenderer>()).Where(f => f.color.a < 1))
+                sb.AppendLine("Torch: " + Cell(torch.transform) + ", " + flame.name + " flickers (" + Number(flame.color.a) + ")");
         foreach (var ground in UnityEngine.Object.FindObjectsOfType<AnimatedGroundObject>())
             sb.AppendLine(ground.name + ": " + Cell(ground.transform) + ", " + (ground.animation.state.GetCurrent(0) != null ? ground.animation.state.GetCurrent(0).Animation.Name : "still"));
         var review = NPBinding.Utility.RateMyApp;
@@ -2059,11 +2116,11 @@ public static class Scenes
         foreach (var item in UnityEngine.Object.FindObjectsOfType<ItemBehaviour>().Where(i => i.state == ItemBehaviour.ItemState.Free))
             sb.AppendLine(item.name + ": " + Cell(item.transform) + ", loose");
         foreach (var button in UnityEngine.Object.FindObjectsOfType<WorldButton>())
-            sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.localizedKey);
+            sb.AppendLine("World button over " + button.transform.parent.name + ": " + button.text.GetComponent<Text>().text);
         foreach (var arrow in UnityEngine.Object.FindObjectsOfType<IngameTutorialArrow>().Where(a => a.GetComponentInParent<Canvas>() == null))
             sb.AppendLine("Tutorial arrow " + arrow.name + ": over " + Cell(arrow.transform));
         var grandma = GrandmaCharacterController.Instance;
-        if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform));
+        if (grandma != null && grandma.gameObject.activeInHierarchy) sb.AppendLine("Grandma: " + Cell(grandma.transform) + ", " + grandma.anim.AnimationName);
         foreach (var bird in UnityEngine.Object.FindObjectsOfType<GameBird>())
             sb.AppendLine((bird.isBird ? "Bird" : "Leaf") + " flying by: x " + Mathf.RoundToInt(bird.transform.position.x));
         foreach (var enemy in UnityEngine.Object.FindObjectsOfType<AbstractEnemyBehaviour>())
@@ -2121,6 +2178,8 @@ public static class Scenes
         var image = t.GetComponent<Image>();
         if (image != null && image.enabled && image.type != Image.Type.Filled && image.sprite != null) sb.AppendLine(path + ": image " + image.sprite.name);
         if (image != null && image.enabled && image.type == Image.Type.Filled) sb.AppendLine(path + ": fill " + image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+        var sprite = t.GetComponent<SpriteRenderer>();
+        if (sprite != null && sprite.enabled && sprite.sprite != null) sb.AppendLine(path + ": sprite " + sprite.sprite.name);
         var mesh = t.GetComponent<TextMesh>();
         if (mesh != null && !string.IsNullOrEmpty(mesh.text)) sb.AppendLine(path + ": \"" + mesh.text + "\"");
         // A skeleton on a canvas (the dog in the wear shop): what its slots show.

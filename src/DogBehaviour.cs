@@ -674,6 +674,10 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			case MovementState.Idle:
 				break;
 			case MovementState.Run:
+				if (IsMapBorder()) {
+					JustStopDog();
+					break;
+				}
 				bool pos = curDirection == Direction.Right || curDirection == Direction.UpRight || curDirection == Direction.DownRight;
 				if (!pos) {
 					if (curDirection == Direction.Up) {
@@ -1023,7 +1027,9 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 	
 	
 	bool IsMapBorder() {
-		return ((transform.position.x < 1) && (oldDirection == Direction.Left)) || ((transform.position.x > MapController.MAP_WIDTH -2) && (oldDirection == Direction.Right));
+		// Pointing up, the dog runs on the way it ran before.
+		Direction heading = curDirection == Direction.Up ? oldDirection : curDirection;
+		return ((transform.position.x < 1) && (heading == Direction.Left)) || ((transform.position.x > MapController.MAP_WIDTH -2) && (heading == Direction.Right));
 	}
 
 	IEnumerator AutoMoveXCoroutine(float speed, float pos, System.Action callback) {

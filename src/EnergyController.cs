@@ -286,7 +286,7 @@ public class EnergyController : Singleton<EnergyController>
             float add = (float)pasttime.TotalSeconds / 60f;
 
             var newValue = Mathf.Min(Upgrader.GetMaxValue(), add + saveData.FloatValue);
-            AddEnergy(newValue, false);
+            SetEnergy(newValue, false);
         }
     }
 

@@ -1,7 +1,8 @@
 /*
- * The HUD and window manager. Windows register while they are open (RegisterOpenedValue) and the
- * pause panel reports itself through OnPause; both count for IsAnyWindowsOpened, and OnOpenWindow /
- * OnCloseWindow fire when the game goes from no window to some window and back. It shows and
+ * The HUD and window manager. Windows register while they are open (RegisterOpenedValue) and count
+ * for IsAnyWindowsOpened; OnOpenWindow / OnCloseWindow fire when the game goes from no window to
+ * some window and back. The pause panel is no window: a drag under it resumes the game and moves
+ * the dog, and its closing (OnPause) brings the HUD panels back. It shows and
  * hides the top and bottom HUD panels (the bool makes the change immediate instead of animated),
  * pools the world action buttons, points the first-sticker arrow and opens windows asked for by
  * name through UIEvents.ShowWindow. The inspector references are set in the scene.
@@ -41,7 +42,6 @@ public class InterfaceController : EventBehaviour
 
     private readonly List<GameObject> openedWindows = new List<GameObject>();
     private readonly List<WorldButton> freeWorldButtons = new List<WorldButton>();
-    private bool paused;
     private bool topShown = true;
     private bool downShown = true;
 
@@ -51,17 +51,10 @@ public class InterfaceController : EventBehaviour
         instance = this;
     }
 
-    protected override void OnDestroy()
-    {
-        base.OnDestroy();
-        if (instance == this)
-            instance = null;
-    }
-
     public bool IsAnyWindowsOpened()
     {
         openedWindows.RemoveAll(window => window == null);
-        return paused || openedWindows.Count > 0;
+        return openedWindows.Count > 0;
     }
 
     public void RegisterOpenedValue(GameObject window, bool opened)
@@ -81,14 +74,11 @@ public class InterfaceController : EventBehaviour
 
     public void OnPause(bool value)
     {
-        bool wasOpened = IsAnyWindowsOpened();
-        paused = value;
         if (!value && !IsAnyWindowsOpened())
         {
             TopPanelShow(true);
             DownPanelShow(true);
         }
-        RaiseChange(wasOpened);
     }
 
     private void RaiseChange(bool wasOpened)

@@ -77,6 +77,12 @@ public class ShopItemBehaviour : MonoBehaviour
 
         for (int i = 0; i < 6; i++)
         {
+            ItemData slot;
+            if (Singleton<InventoryItemsController>.Instance.inventoryItems.TryGetValue(i, out slot) && slot.item.GetBuyAbleParams() == item)
+            {
+                if (data == null) data = new ItemData(slot.item, 0);
+                data.count += slot.count;
+            }
         }
 
         if (data != null)

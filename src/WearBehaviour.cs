@@ -6,7 +6,7 @@
  */
 using UnityEngine;
 
-public class WearBehaviour : AbstractItem
+public class WearBehaviour : AbstractItem, IBuyAble
 {
     public WearSlot slot;
     public bool overrideSlot;
@@ -53,6 +53,14 @@ public class WearBehaviour : AbstractItem
     public override bool ClickFromPanel()
     {
         return false;
+    }
+
+    /// <summary>
+    /// Bought in a shop, the wear is the dog's and is put on, as the wear shop does.
+    /// </summary>
+    public void OnBuy(bool onlyInventory = true)
+    {
+        Singleton<WearController>.Instance.SetWearAsBoughtAndPutOn(this);
     }
 
     /// <summary>

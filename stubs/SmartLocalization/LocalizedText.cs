@@ -26,6 +26,12 @@ namespace SmartLocalization.Editor
             Refresh(manager);
         }
 
+        /// <summary>A key set in the scene shows its text once the component starts.</summary>
+        private void Start()
+        {
+            if (!string.IsNullOrEmpty(localizedKey)) SetKey(localizedKey);
+        }
+
         private void OnChangeLanguage(LanguageManager manager)
         {
             if (this == null) return;

@@ -32,6 +32,24 @@ public class DigTests : GameTest
     }
 
     [Fact]
+    public void TheDogStopsAtEitherEndOfTheMapAndTurnsBackFromIt()
+    {
+        StartAndPlay();
+        RunToShop();
+        Hold(-200, 0, 2f);
+        Assert.InRange(Dog.transform.position.x, 0.5f, 1f);
+        Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
+        Assert.Equal(MovementState.Idle, Dog.state);
+        Hold(200, 0, 1f);
+        Assert.InRange(Dog.transform.position.x, 2.5f, 3.5f);
+
+        Hold(200, 0, 26f);
+        Assert.InRange(Dog.transform.position.x, MapController.MAP_WIDTH - 2, MapController.MAP_WIDTH - 1.5f);
+        Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
     public void HoldingDownKeepsDiggingAtACostAndTheDugCellsStayAfterAReload()
     {
         StartAndPlay();

@@ -55,11 +55,13 @@ public class ItemsTests : GameTest
         StartAndPlay();
         Hold(-200, 0, 3f);
         Assert.Null(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>());
+        // The seller greets the dog with a line of his.
+        Assert.StartsWith("ANTIQUES_SELLER_", Host.FindByPath("Game/Seller").GetComponent<AudioSource>().clip.name);
         Hold(200, 0, 1f);
         BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
         Hold(-200, 0, 1f);
         var button = Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>();
-        Assert.Equal("UI.WorldButtons.Sell", button.text.localizedKey);
+        Assert.Equal("Sell", button.text.GetComponent<UnityEngine.UI.Text>().text);
         Hold(200, 0, 1f);
         Assert.Null(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>());
         // The sell bar would sell too: here it takes a minute, so the button alone sells.

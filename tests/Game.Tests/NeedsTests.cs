@@ -30,7 +30,9 @@ public class NeedsTests : GameTest
         Host.Run(1f);
         Assert.InRange(health._Value, 50.5f, 51.5f);
 
+        // Energy comes back by a unit a minute away, on top of the saved value.
         FoodController.Instance.SetFood(40, true);
+        energy.SetEnergy(energy.Upgrader.GetMaxValue() / 2, true);
         float food = FoodController.Instance.Value, energyNow = energy.Value, healthNow = health._Value;
         PauseAndSave();
         NewProcess();
@@ -39,6 +41,19 @@ public class NeedsTests : GameTest
         Assert.InRange(EnergyController.Instance.Value, energyNow - 1, energyNow + 1);
         Assert.InRange(HealthController.Instance._Value, healthNow - 1, healthNow + 3);
         Assert.InRange(Fill("Food"), 0.39f, 0.4f);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheKennelsStickersShowWhileTheDogIsAtHomeWhereItStartsAndGoWhenItLeaves()
+    {
+        StartAndPlay();
+        Host.Run(1f);
+        Assert.True(Host.FindByPath("KennelStickers/Sleep").activeSelf);
+        Hold(200, 0, 1.5f);
+        Assert.False(Host.FindByPath("KennelStickers/Sleep").activeSelf);
+        Hold(-200, 0, 1.5f);
+        Assert.True(Host.FindByPath("KennelStickers/Sleep").activeSelf);
         Assert.Empty(Host.Errors);
     }
 

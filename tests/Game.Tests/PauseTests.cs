@@ -38,6 +38,20 @@ public class PauseTests : GameTest
         Assert.True(Host.FindByPath("PauseButtons/Pause").activeSelf);
         Assert.NotEqual(x, enemy.transform.position.x);
 
+        // Paused again, a drag anywhere resumes the game and runs the dog; the pause button is back.
+        Host.Click(Host.FindByPath("PauseButtons/Pause/Pause"));
+        Host.Run(1f);
+        float dogX = Dog.transform.position.x;
+        Host.DragBegin(Host.FindByPath("Game/PausePanel/touch"), new Vector2(200, 0));
+        Host.Run(0.5f);
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(PausePanel.Instance.pauseGO.activeSelf);
+        Assert.True(Dog.transform.position.x > dogX + 0.5f);
+        Host.DragRelease();
+        Host.Run(0.5f);
+        Assert.True(Host.FindByPath("PauseButtons/Pause").activeSelf);
+        Assert.False(Host.FindByPath("Game/PausePanel/touch").activeSelf);
+
         // The developers' jump to location 0 loads it again, and the game runs on.
         Host.Click(Host.FindByPath("PauseButtons/Pause/Pause"));
         Host.Run(1f);

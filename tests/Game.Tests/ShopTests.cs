@@ -85,11 +85,21 @@ public class ShopTests : GameTest
         Host.Run(0.5f);
         Assert.Equal(gold - 40, MoneyController.Instance.Money);
         Assert.Equal("FoodPotion", InventoryItemsController.Instance.inventoryItems[0].item.name);
+        // A row counts how many of its item the new game's inventory held as the window was built.
+        Assert.Equal(new[] { "1", "0", "0", "1", "1" }, rows.Select(row => row.Count.text));
 
         Host.Click(Host.FindByPath("OldShopWindow/Window/WearTab/Wear"));
         Host.Run(0.5f);
         Assert.True(shop.WearScroll.gameObject.activeSelf);
         Assert.False(shop.InventoryScroll.gameObject.activeSelf);
+        // A wear bought there is the dog's and is put on, as in the wear shop.
+        var wearRow = shop.WearList.GetComponentsInChildren<ShopItemBehaviour>()[0];
+        var wear = shop.WearPrefabs[0].GetComponent<WearBehaviour>();
+        MoneyController.Instance.AddMoney(1000);
+        gold = MoneyController.Instance.Money;
+        Host.Click(wearRow.transform.Find("Buy").gameObject);
+        Assert.Equal(gold - shop.WearPrefabs[0].Cost, MoneyController.Instance.Money);
+        Assert.Equal(WearState.Used, WearController.Instance.GetStateOfWear(wear));
         Host.Click(Host.FindByPath("OldShopWindow/Window/Close"));
         Host.Run(1f);
         Assert.False(shop.gameObject.activeSelf);
@@ -110,7 +120,7 @@ public class ShopTests : GameTest
         // Every open slot is taken.
         Host.Click(Row("FoodPotion").transform.Find("Buy").gameObject);
         Host.Run(0.5f);
-        Assert.True(alert.alertText.gameObject.activeSelf);
+        Assert.Equal("No free slot in the bag", Text("AlertWindow/Window/NoSlot"));
         Assert.Equal(gold, MoneyController.Instance.Money);
         Host.Click(Host.FindByPath("AlertWindow/Window/CloseButton/Close"));
         Host.Run(1f);

@@ -134,5 +134,6 @@ public class StartTests : GameTest
         Assert.Equal(0, LevelController.currentLevel);
         Assert.Equal(new[] { "Loading" }, Host.LoadedScenes);
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
+        Assert.Equal("Idle", Dog.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName);
     }
 }

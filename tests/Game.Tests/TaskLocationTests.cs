@@ -8,6 +8,27 @@ using Xunit;
 public class TaskLocationTests : GameTest
 {
     [Fact]
+    public void GrandmaTalksWhenTheDogComesIdlesWhenItLeavesAndJumpsWhileAnAchievementsAwardWaits()
+    {
+        PlayOnLocation1();
+        var grandma = GrandmaCharacterController.Instance;
+        RunTo(34);
+        Assert.Equal("Talk", grandma.anim.AnimationName);
+        Host.Run(2f);
+        Assert.Equal("Idle", grandma.anim.AnimationName);
+        RunTo(30);
+        AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DIG_CELL, 10);
+        Host.Run(0.5f);
+        RunTo(34);
+        Assert.Equal("Jump", grandma.anim.AnimationName);
+        Host.Run(2f);
+        Assert.Equal("Jump", grandma.anim.AnimationName);
+        RunTo(30);
+        Assert.Equal("Idle", grandma.anim.AnimationName);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void GrandmasDailyTaskIsDoneAwardedAndTheNextDaysTaskUnlocksAfterARestart()
     {
         PlayOnLocation1();
