@@ -178,6 +178,8 @@ public class DigTests : GameTest
         tnt.Explode();
         Host.Frame();
         Assert.True(stone == null);
+        // Its dust takes the dig animation of the ground at its depth.
+        Assert.Equal("DigSand", Object.FindObjectsOfType<DigAnimationController>().Single().animator.runtimeAnimatorController.name);
     }
 
     [Fact]

@@ -96,6 +96,11 @@ public class NeedsTests : GameTest
         Hold(200, 0, 0.3f);
         Assert.True(sleep.IsSleeping && !sleep.IsSleepingHouse);
         Assert.Contains("SleepScreen/Zzz", Scenes.Screen());
+        // The Zzz flips through its frames.
+        var zzz = sleep.sleepGO.GetComponent<SpriteRenderer>();
+        var frame = zzz.sprite;
+        Host.Run(0.1f);
+        Assert.NotSame(frame, zzz.sprite);
         string left = Text("SleepScreen/SleepTimer/Time");
         float before = energy.Value;
         Host.Run(2f);

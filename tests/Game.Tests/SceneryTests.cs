@@ -106,6 +106,12 @@ public class SceneryTests : GameTest
         var flower = Object.FindObjectOfType<AnimatedGroundObject>();
         Assert.Equal("Idol_Calm", flower.animation.state.GetCurrent(0).Animation.Name);
         Assert.Contains("Flower: cell (12, -1), Idol_Calm", Scenes.Screen());
+
+        // The torch's flames flicker: now and then one fades out and back.
+        var flames = Object.FindObjectsOfType<LighterBehaviour>().Single(l => l.fireEffect.Count > 0).fireEffect.Select(f => f.GetComponent<SpriteRenderer>()).ToList();
+        bool flickered = false;
+        for (int i = 0; i < 120 && !flickered; i++, Host.Frame()) flickered = flames.Any(f => f.color.a < 1);
+        Assert.True(flickered);
     }
 
     [Fact]
