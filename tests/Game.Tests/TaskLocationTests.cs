@@ -16,6 +16,12 @@ public class TaskLocationTests : GameTest
         Assert.Equal("Talk", grandma.anim.AnimationName);
         Host.Run(2f);
         Assert.Equal("Idle", grandma.anim.AnimationName);
+        // Asleep beside her and woken, the dog hears her again.
+        EnergyController.Instance.SetEnergy(0.5f, true);
+        Hold(200, 0, 0.3f);
+        Assert.True(SleepController.Instance.IsSleeping);
+        Host.Click(Host.FindByPath("SleepScreen/FreeEnergy/FreeEnergy"));
+        Assert.Equal("Talk", grandma.anim.AnimationName);
         RunTo(30);
         AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DIG_CELL, 10);
         Host.Run(0.5f);
