@@ -718,7 +718,8 @@ public static class Scenes
             return;
         var grandma = Child(game.transform, "Grandma").AddComponent<GrandmaCharacterController>();
         grandma.transform.position = new Vector3(35, 1, 0);
-        grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), new[] { ("Idle", 1f), ("Talk", 3f), ("Jump", 1f) }.Select(a => (a.Item1, a.Item2, new (string, float)[0])).ToArray());
+        var noEvents = new (string, float)[0];
+        grandma.anim = Skeleton(Child(grandma.transform, "Skeleton"), ("Idle", 1f, noEvents), ("Talk", 3f, noEvents), ("Jump", 1f, noEvents));
         grandma.anim.loop = true;
         grandma.anim.AnimationName = "Idle";
         grandma.idle = "Idle"; grandma.talk = "Talk"; grandma.jump = "Jump";
