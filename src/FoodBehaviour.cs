@@ -69,6 +69,14 @@ public class FoodBehaviour : AbstractItem, IGuidObject, IBuyAble
 
 	public void OnBuy(bool  b)
 	{
-        Singleton<InventoryItemsController>.Instance.SetItemToSlot(this, b, -1);
+        try
+        {
+            Singleton<InventoryItemsController>.Instance.SetItemToSlot(this, b, -1);
+        }
+        catch (NotEnoughEmptySlotsException)
+        {
+            Vector3 v = DogBehaviour.instance.rigidbody2D.position;
+            Singleton<ItemsController>.Instance.SpawnFreeUseableItems(ItemGUID.ToString(), v.x, v.y);
+        }
 	}
 }

@@ -87,6 +87,12 @@ public class ShopTests : GameTest
         Assert.Equal("FoodPotion", InventoryItemsController.Instance.inventoryItems[0].item.name);
         // A row counts how many of its item the new game's inventory held as the window was built.
         Assert.Equal(new[] { "1", "0", "0", "1", "1" }, rows.Select(row => row.Count.text));
+        // With no free slot left, the potion bought lies beside the dog.
+        Host.Click(rows[1].transform.Find("Buy").gameObject);
+        Host.Run(0.5f);
+        Assert.Equal(gold - 80, MoneyController.Instance.Money);
+        var potion = ItemsController.Instance.useableItemsBehaviour.Single(item => item != null && item.useableItem is FoodBehaviour);
+        Assert.True(Vector2.Distance(potion.transform.position, Dog.transform.position) < 1f);
 
         Host.Click(Host.FindByPath("OldShopWindow/Window/WearTab/Wear"));
         Host.Run(0.5f);
