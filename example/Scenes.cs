@@ -411,6 +411,15 @@ public static class Scenes
         stones.stonesUnderGroundOne = Enumerable.Range(0, width).Select(i => i % 2).ToArray();
         stones.stonesUnderGroundTwo = Enumerable.Range(0, width).Select(i => (i + 1) % 2).ToArray();
         stones.stonesUnderGroundThird = new int[width];
+        // The map's sides, on the Map layer from over the flight's ceiling (y 5.6) down to the map's bottom: the dog in the air stops at either end.
+        int height = LevelController.currentLevelData != null ? LevelController.currentLevelData.Height : MapController.MAP_HEIGTH;
+        foreach (var (sideName, x) in new[] { ("LeftSide", -1f), ("RightSide", (float)width) })
+        {
+            var side = Child(map.transform, sideName);
+            side.layer = 9;
+            side.transform.position = new Vector3(x, (6.6f - height) / 2, 0);
+            side.AddComponent<BoxCollider2D>().size = new Vector2(1, 5.6f + height);
+        }
         // A round stone falls once the cell under it is dug, a square one stays; both on the Stones layer.
         stones.RoundStone = Stone(prefabs.transform, "RoundStone", true);
         stones.SquareStone = Stone(prefabs.transform, "SquareStone", false);

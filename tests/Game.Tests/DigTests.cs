@@ -40,8 +40,15 @@ public class DigTests : GameTest
         Assert.InRange(Dog.transform.position.x, 0.5f, 1f);
         Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
         Assert.Equal(MovementState.Idle, Dog.state);
+        // Up with the jetpack, then steered on in the air: the map's side stops the dog, which lands at the end.
+        Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, 200));
+        Host.Run(1.4f);
+        Host.DragRelease();
+        Hold(-200, 0, 1.5f);
+        Assert.InRange(Dog.transform.position.x, -0.5f, 0.5f);
+        Assert.InRange(Dog.transform.position.y, 0.8f, 1f);
         Hold(200, 0, 1f);
-        Assert.InRange(Dog.transform.position.x, 2.5f, 3.5f);
+        Assert.InRange(Dog.transform.position.x, 1.5f, 2.5f);
 
         Hold(200, 0, 26f);
         Assert.InRange(Dog.transform.position.x, MapController.MAP_WIDTH - 2, MapController.MAP_WIDTH - 1.5f);
