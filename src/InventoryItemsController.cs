@@ -462,6 +462,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         else
         {
             currentItems = chestItems;
+            chestChanged = true;
         }
         if (currentItems.ContainsKey(slot))
             currentItems.Remove(slot);
@@ -689,7 +690,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             keysChanged = true;
         _chestItems = Singleton<DBController>.Instance.GetParamData(1300);
         invData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_inventoryItems.StringValue);
-        chestData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
+        chestData = _chestItems == null ? new List<SaveItemData>() : (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
         if (_keys != null)
             keysData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_keys.StringValue);
 

@@ -217,7 +217,8 @@ public class ItemsController : Singleton<ItemsController>
                             break;
                         case ItemBehaviour.ItemState.Free:
                             var si = SpawnFreeItem(item.Guid, new Vector2(item.PositionX, item.PositionY), item.Count);
-                            si.DbData = item;
+                            if (si != null)
+                                si.DbData = item;
                             acFreeCount++;
                             break;
                     }
@@ -425,7 +426,7 @@ public class ItemsController : Singleton<ItemsController>
         if (guid == Singleton<InventoryItemsController>.Instance.GoldAsGood.useableItem.ItemGUID.ToString())
             return SpawnFreeItem(Singleton<InventoryItemsController>.Instance.GoldAsGood.ItemGUIDString, new Vector2(x, y), 1);
         if (guid == rollBallPrefab.useableItem.ItemGUID.ToString())
-            return SpawnFreeItem(Singleton<InventoryItemsController>.Instance.GoldAsGood.ItemGUIDString, new Vector2(x, y), 1);
+            return SpawnFreeItem(rollBallPrefab.ItemGUIDString, new Vector2(x, y), 1);
         var item = Singleton<UseableItemController>.Instance.GetItem(guid);
         if (item == null)
             return null;

@@ -41,7 +41,7 @@ public class PlayerController : Singleton<PlayerController>, Healthable
 
         }
         dataY = Singleton<DBController>.Instance.GetParamData(1000, LevelController.currentLevel);
-        if (dataX == null)
+        if (dataX == null || dataY == null)
         {
             transform.position = LevelController.currentLevelData.startPosition;
 

@@ -90,6 +90,7 @@ public class SQLiteController : Singleton<SQLiteController>
 
     public void CheckandOpenCon()
     {
+        if (currentThread != null) currentThread.Join();
         if (dbcon.State != ConnectionState.Open)
         {
             dbcon.Open();
@@ -154,6 +155,7 @@ public class SQLiteController : Singleton<SQLiteController>
 
         try
         {
+            if (currentThread != null) currentThread.Join();
             if (transaction == null)
             {
                 CheckandOpenCon();
@@ -207,13 +209,12 @@ public class SQLiteController : Singleton<SQLiteController>
             transaction.Commit();
             transaction.Dispose();
             transaction = null;
+            CloseDB();
         }
-        catch
+        catch (Exception e)
         {
-
+            Debug.LogException(e);
         }
-
-        CloseDB();
 
         if (withGC)
         {

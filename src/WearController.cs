@@ -172,6 +172,7 @@ public class WearController : Singleton<WearController>
 
                 SetWearState(wear.Key, wear.Value, true);
             }
+            wearsSaveData.ForEach(saveData => wearsState[saveData.guid].dateOfSet = saveData.time);
         }
     }
 

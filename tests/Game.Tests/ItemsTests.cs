@@ -247,6 +247,38 @@ public class ItemsTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void AClearedChestSlotStaysEmptyOverALoadAndASaveWithoutTheChestLoadsItEmpty()
+    {
+        StartAndPlay();
+        var inventory = InventoryItemsController.Instance;
+        inventory.Save();
+        Assert.True(inventory.chestItems.ContainsKey(0));
+        inventory.ClearSlot(false, 0);
+        inventory.Save();
+        inventory.Load();
+        Assert.False(inventory.chestItems.ContainsKey(0));
+
+        // An older save kept the inventory but never the chest.
+        var db = Singleton<DBController>.Instance;
+        db.DeleteObject(db.GetParamData(1300));
+        inventory.Load();
+        Assert.Empty(inventory.chestItems);
+        Assert.NotEmpty(inventory.inventoryItems);
+    }
+
+    [Fact]
+    public void AFreeBallLoadsAsABallAndAFreeAchievementItemWithNoPrefabIsPassedOver()
+    {
+        StartAndPlay();
+        var items = ItemsController.Instance;
+        Assert.True(items.SpawnFreeUseableItems(items.rollBallPrefab.useableItem.ItemGUID.ToString(), 3, 0).isRollBallItem);
+
+        Singleton<DBController>.Instance.AddObject(new DBDateItem { ItemType = ItemsTypes.ACHIEVEMENT, State = ItemBehaviour.ItemState.Free, Guid = "00000000-0000-0000-0000-0000000000a1", PositionX = 3, Count = 1 });
+        var load = items.LoadIfPossible();
+        while (load.MoveNext()) { }
+    }
+
     /// <summary>A tap on the ring's slot, then the given seconds.</summary>
     private static void UseSlot(int slot, float seconds)
     {

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -77,5 +80,75 @@ public class SaveTests : GameTest
         Host.Run(3f);
         Assert.Null(Singleton<DBController>.Instance.GetParamData(SaveController.MAP_GENERATED));
         Assert.Null(Singleton<DBController>.Instance.GetParamData(200));
+    }
+
+    [Fact]
+    public void TheCommitThreadIsDoneBeforeTheNextUseAndAFailedCommitKeepsItsWritesForTheNext()
+    {
+        var sql = new GameObject().AddComponent<SQLiteController>();
+        sql.Init();
+        string file = Path.Combine(Application.persistentDataPath, SQLiteController.DB_NAME);
+        // The game's connection waits a second, not thirty, for a database that another reader holds.
+        SQLiteController.dbcon.Close();
+        SQLiteController.dbcon = new SqliteConnection("URI=file:" + file + ";Default Timeout=1");
+        var reader = new SqliteConnection("URI=file:" + file);
+        reader.Open();
+        void Read(string text)
+        {
+            using (var cmd = reader.CreateCommand()) { cmd.CommandText = text; cmd.ExecuteNonQuery(); }
+        }
+        bool Saved(int param)
+        {
+            using (var cmd = reader.CreateCommand())
+            {
+                cmd.CommandText = "SELECT COUNT(*) FROM DBParametrData WHERE ParamID = " + param;
+                return System.Convert.ToInt32(cmd.ExecuteScalar()) > 0;
+            }
+        }
+
+        // A save commits on its thread while the reader holds the database for half a second; the next save's
+        // transaction begins meanwhile, and what it writes waits for its own commit.
+        sql.BeginTransaction();
+        Assert.True(sql.AddObject<DBParametrData>(new DBParametrData(7001)));
+        Read("BEGIN; SELECT COUNT(*) FROM DBParametrData");
+        sql.CommitTransaction(false);
+        var release = Task.Run(() => { Thread.Sleep(500); Read("ROLLBACK"); });
+        sql.BeginTransaction();
+        Assert.True(sql.AddObject<DBParametrData>(new DBParametrData(7002)));
+        release.Wait();
+        Assert.True(SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
+        Assert.True(Saved(7001));
+        Assert.False(Saved(7002));
+        sql.CommitTransaction(false);
+        Assert.True(SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
+        Assert.True(Saved(7002));
+
+        // The reader holds the database past the wait: the commit fails, is logged, and the next commit writes it.
+        sql.BeginTransaction();
+        Assert.True(sql.AddObject<DBParametrData>(new DBParametrData(7003)));
+        Read("BEGIN; SELECT COUNT(*) FROM DBParametrData");
+        sql.CommitTransaction(false);
+        Assert.True(SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
+        Read("ROLLBACK");
+        Assert.Contains(Host.Errors, error => error.Contains("locked"));
+        sql.BeginTransaction();
+        sql.CommitTransaction(false);
+        Assert.True(SpinWait.SpinUntil(() => !SQLiteController.Commiting, 5000));
+        Assert.True(Saved(7003));
+        reader.Close();
+    }
+
+    [Fact]
+    public void ASavedXWithoutItsYPutsTheDogAtTheLocationsStart()
+    {
+        StartAndPlay();
+        PauseAndSave();
+        var db = Singleton<DBController>.Instance;
+        db.DeleteObject(db.GetParamData(1000, LevelController.currentLevel));
+        PlayerController.Instance.transform.position += new Vector3(3f, 0f, 0f);
+        PlayerController.Instance.Init();
+        Vector3 start = LevelController.currentLevelData.startPosition;
+        Assert.Equal(start.x, PlayerController.Instance.transform.position.x);
+        Assert.Equal(start.y, PlayerController.Instance.transform.position.y);
     }
 }

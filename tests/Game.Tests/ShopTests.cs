@@ -390,4 +390,32 @@ public class ShopTests : GameTest
         Assert.NotEqual(speed, BuffController.Instance.GetDogSpeed());
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void WornAccessoriesKeepTheTimesTheyWerePutOnOverALoad()
+    {
+        new GameObject().AddComponent<SQLiteController>().Init();
+        new GameObject().AddComponent<DBController>();
+        var prefabs = new GameObject("Wears").transform;
+        WearBehaviour Accessory(string name, string guid)
+        {
+            var wear = Scenes.Item<WearBehaviour>(prefabs, name, guid);
+            wear.slot = new GameObject().AddComponent<WearSlot>();
+            wear.overrideSlot = true;
+            wear.overridedSlot = name;
+            return wear;
+        }
+        var later = Accessory("Scarf", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0ba1");
+        var earlier = Accessory("Bow", "7c0f7a4e-2b1e-4a53-9d2f-4d6c1a1f0ba2");
+        var saved = new System.Collections.Generic.List<WearController.WearSaveData>
+        {
+            new WearController.WearSaveData { guid = later.ItemGUID.ToString(), state = WearState.Used, time = new System.DateTime(2026, 1, 1, 10, 5, 0) },
+            new WearController.WearSaveData { guid = earlier.ItemGUID.ToString(), state = WearState.Used, time = new System.DateTime(2026, 1, 1, 10, 0, 0) },
+        };
+        Singleton<DBController>.Instance.AddObject(new DBParametrData(1900, 0) { StringValue = DBController.SerializeObject(saved) });
+        var wears = new GameObject().AddComponent<WearController>();
+        wears.wearsPrefabsArray = new[] { later, earlier };
+        wears.Start();
+        Assert.Same(earlier, wears.GetCurrentWearOfAccessuareSlot());
+    }
 }
