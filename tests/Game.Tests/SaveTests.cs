@@ -1,7 +1,11 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Mono.Data.Sqlite;
+using factoryFramework.database;
 using UnityEngine;
 using Xunit;
 
@@ -150,5 +154,40 @@ public class SaveTests : GameTest
         Vector3 start = LevelController.currentLevelData.startPosition;
         Assert.Equal(start.x, PlayerController.Instance.transform.position.x);
         Assert.Equal(start.y, PlayerController.Instance.transform.position.y);
+    }
+
+    [Fact]
+    public void FractionalValuesAreInsertedAndUpdatedUnderACommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            var sql = new GameObject().AddComponent<SQLiteController>();
+            sql.Init();
+            void Check<T>(T data, Func<T, float> value) where T : DBDataAbstract
+            {
+                Assert.True(sql.AddObject<T>(data), typeof(T).Name);
+                Assert.True(sql.AddObject<T>(data), typeof(T).Name);
+                Assert.Equal(value(data), value(sql.GetObjects<T>(0).Single(saved => saved.OID == data.OID)));
+            }
+            Check(new DBAchievementData { achievementGuid = "a", progress = 0.5f }, data => data.progress);
+            Check(new DBDataStone { PositionX = 1.5f, PositionY = -2.25f, Sprite = "s" }, data => data.PositionX + data.PositionY);
+            Check(new DBDataTunnel { positionX = 1.5f, positionY = -2.25f }, data => data.positionX + data.positionY);
+            Check(new DBDataEnemy { PositionX = 1.5f, PositionY = -2.25f, StartPositionX = 0.5f, StartPositionY = 0.75f, FloatValue = 0.125f }, data => data.PositionX + data.PositionY + data.StartPositionX + data.StartPositionY + data.FloatValue);
+            Check(new DBDataUseableItem { PositionX = 1.5f, PositionY = -2.25f, Guid = "g" }, data => data.PositionX + data.PositionY);
+            Check(new DBDataBox { PositionX = 1.5f, PositionY = -2.25f, Guid = "g" }, data => data.PositionX + data.PositionY);
+            Check(new DBDataSpike { positionX = 1.5f, positionY = -2.25f }, data => data.positionX + data.positionY);
+            Check(new DBDataThicket { positionX = 1.5f, positionY = -2.25f }, data => data.positionX + data.positionY);
+            Check(new DBDateItem { PositionX = 1.5f, PositionY = -2.25f, Guid = "g" }, data => data.PositionX + data.PositionY);
+            Check(new DBDataKey { PositionX = 1.5f, PositionY = -2.25f, Guid = "g" }, data => data.PositionX + data.PositionY);
+            Check(new DBParametrData(7000) { FloatValue = 1.5f }, data => data.FloatValue);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
