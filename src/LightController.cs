@@ -475,6 +475,7 @@ public class LightController : Singleton<LightController>
                     LightsData.SetPixel(0, i * 3 + 2, EncodeToColor(visibleLights[i].Range));
                 }
                 LightsData.Apply();
+                Destroy(LightMaterial.GetTexture("_Lights"));
                 LightMaterial.SetInt("_LightsSize", size);
                 LightMaterial.SetTexture("_Lights", LightsData);
             }

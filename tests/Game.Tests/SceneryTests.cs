@@ -28,6 +28,10 @@ public class SceneryTests : GameTest
         Assert.Contains("CollectionItem(Clone): cell (9, 2), buried, lit", screen);
         // The torch at x 29 lights its area too.
         Assert.Contains("torches lit around the screen: 1", screen);
+        // Each frame's lights replace the last frame's, which are let go.
+        var lights = LightController.Instance.LightMaterial.GetTexture("_Lights");
+        Host.Frame();
+        Assert.True(lights == null);
 
         DigTo(4);
         Assert.Equal((10, -4), (Mathf.RoundToInt(Dog.transform.position.x), Mathf.RoundToInt(Dog.transform.position.y)));
