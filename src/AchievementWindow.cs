@@ -176,13 +176,15 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
     [ExEventHandler(typeof(AchievementEvents.OnStartNewStage))]
     public void OnClickGetAwardItem(AchievementEvents.OnStartNewStage e)
     {
-        // A dictionary indexer is used, so the stage's achievement data must have a panel.
-        panels[e.stage.achievementData].Init(e.stage, false, false);
+        // Stages skipped in Init have no panel to refresh.
+        if (panels.ContainsKey(e.stage.achievementData))
+            panels[e.stage.achievementData].Init(e.stage, false, false);
     }
 
     [ExEvent.ExEventHandler(typeof(AchievementEvents.OnCloseAwardWindow))]
     public void OnCloseAwardWindow(AchievementEvents.OnCloseAwardWindow e)
     {
-        panels[e.achievement].Init(true, true);
+        if (panels.ContainsKey(e.achievement))
+            panels[e.achievement].Init(true, true);
     }
 }

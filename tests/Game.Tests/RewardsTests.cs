@@ -85,6 +85,13 @@ public class RewardsTests : GameTest
         Assert.Equal(gold + 50, MoneyController.Instance.Money);
         Assert.Equal("0/100", Text(panel + "progressText"));
         Assert.Equal(AchievementStageStatus.RUNNING, Stage("Digger").status);
+        // An achievement won by a login has no panel: its next stage and its award's close refresh none.
+        var login = new GameObject().AddComponent<AchievementData>();
+        login.conditions = new[] { new AchievementCondition { type = AchievementConditionTypes.FBLOGIN, maxProgress = 1 } };
+        var loginStage = new GameObject().AddComponent<AchievementStage>();
+        loginStage.Init(login, 0);
+        AchievementEvents.OnStartNewStage.Call(loginStage);
+        AchievementEvents.OnCloseAwardWindow.Call(login);
         Assert.Empty(Host.Errors);
     }
 
