@@ -20,14 +20,14 @@ public class StickerTutorial : MonoBehaviour
 
     void Start()
     {
+        this.arrowRenderer = this.arrow.transform.GetChild(0).GetComponent<Image>();
+        this.uiArrowRenderer = this.uiArrow.transform.GetChild(0).GetComponent<Image>();
+
         if (LevelController.ISTutorialStarted() == true)
         {
             return;
         }
         StartFirstStickerTutorial();
-
-        this.arrowRenderer = this.arrow.transform.GetChild(0).GetComponent<Image>();
-        this.uiArrowRenderer = this.uiArrow.transform.GetChild(0).GetComponent<Image>();
     }
 
     void OnDisable()

@@ -290,10 +290,10 @@ public static class PrefabSearcher {
 [Obsolete("Expremental, hash for lists")]
 public static class ExPrefabSearcher
 {
-    static SortedDictionary<WeakReference, SortedDictionary<Guid, GameObject>> hash;
+    static Dictionary<WeakReference, SortedDictionary<Guid, GameObject>> hash;
 
     static ExPrefabSearcher() {
-        hash = new SortedDictionary<WeakReference, SortedDictionary<Guid, GameObject>>();
+        hash = new Dictionary<WeakReference, SortedDictionary<Guid, GameObject>>();
     }
 
     private static GameObject SearchInHash(IEnumerable<Component> list, Guid guid) {
@@ -301,7 +301,7 @@ public static class ExPrefabSearcher
         foreach (var pair in hash) {
             if (pair.Key.IsAlive) {
                 if (pair.Key.Target == list)
-                    return pair.Value[guid];
+                    return pair.Value.ContainsKey(guid) ? pair.Value[guid] : null;
                 refs.Add(pair.Key);
             }
         }
@@ -335,7 +335,7 @@ public static class ExPrefabSearcher
         foreach (var pair in hash) {
             if (pair.Key.IsAlive) {
                 if (pair.Key.Target == list)
-                    return pair.Value[guid];
+                    return pair.Value.ContainsKey(guid) ? pair.Value[guid] : null;
                 refs.Add(pair.Key);
             }
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -158,5 +159,44 @@ public class TutorialTests : GameTest
         for (int i = 0; i < 300 && LoadingScreen.IS_LOADING_NOW; i++) Host.Frame();
         Assert.True(LevelController.ISTutorialStarted());
         Assert.True(Shown("Game/TutorialSign"));
+        // A sticker with its arrow that shows here skips the first-sticker arrow, and its click shows its own arrow.
+        Host.FindByPath("HUD/DailyBonus").SetActive(true);
+        Host.Frame();
+        Assert.False(InterfaceController.instance.stickerTutorialArrow.gameObject.activeSelf);
+        Host.Click(Host.FindByPath("HUD/DailyBonus"));
+        Assert.True(Shown("Game/DailyBonusArrow"));
+        Assert.Empty(Host.Errors);
     }
+
+#pragma warning disable CS0618
+    private static GameObject WithGuid(string guid)
+    {
+        var go = new GameObject();
+        go.SetActive(false);
+        go.AddComponent<GuidForObject>().ItemGUIDString = guid;
+        return go;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static void SearchAListLetGo(string guid)
+    {
+        Assert.NotNull(ExPrefabSearcher.Search(new List<GameObject> { WithGuid(guid) }, new System.Guid(guid)));
+    }
+
+    [Fact]
+    public void TheHashingSearcherFindsByGuidInAnyListAndNothingForAGuidNotThere()
+    {
+        const string a = "11111111-1111-1111-1111-111111111111", b = "22222222-2222-2222-2222-222222222222";
+        // A list searched and let go stays in the hash beside the lists searched after it.
+        SearchAListLetGo(a);
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
+        var first = new List<GameObject> { WithGuid(a) };
+        var second = new List<GameObject> { WithGuid(b) };
+        Assert.Same(first[0], ExPrefabSearcher.Search(first, new System.Guid(a)));
+        Assert.Same(second[0], ExPrefabSearcher.Search(second, new System.Guid(b)));
+        // A list searched before answers from its hash.
+        Assert.Null(ExPrefabSearcher.Search(second, new System.Guid(a)));
+    }
+#pragma warning restore CS0618
 }
