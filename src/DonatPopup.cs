@@ -207,8 +207,6 @@ public class DonatPopup : AbstractWindow<DonatPopup>
 
 	public override void Hide()
 	{
-        PausePanel.SpeedRaiseUp = true;
-        Time.timeScale = 1F;
         if (animation.AnimationName != null)
 	    {
 	        if (animation.AnimationName.Equals("In_big") || animation.AnimationName.Equals("Out_big"))
@@ -219,6 +217,8 @@ public class DonatPopup : AbstractWindow<DonatPopup>
 	            }
 	        }
 	    }
+        PausePanel.SpeedRaiseUp = true;
+        Time.timeScale = 1F;
         base.Hide();
         closeButton.Play("Out");
         animation.state.ClearTrack(0);

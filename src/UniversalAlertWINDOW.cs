@@ -65,6 +65,7 @@ public class UniversalAlertWindow : MonoBehaviour
         buyEnabled = false;
         notMoneyObjects.ForEach(o =>o.SetActive(false));
         alertText.gameObject.SetActive(true);
+        alertText.text = LanguageManager.Instance.GetTextValue("UI.Alert.NoSlot");
     }
 
     public void ShowAndInitAsNotGold(ShopElement item) {

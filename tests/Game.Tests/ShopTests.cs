@@ -131,6 +131,16 @@ public class ShopTests : GameTest
         Host.Click(Host.FindByPath("AlertWindow/Window/CloseButton/Close"));
         Host.Run(1f);
         Assert.False(alert.gameObject.activeSelf);
+        // After the alert of crystals short, the slot's alert tells of the slot again.
+        alert.ShowAndInitAsNotCrystal();
+        Host.Run(0.5f);
+        Host.Click(Host.FindByPath("AlertWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
+        Host.Click(Row("FoodPotion").transform.Find("Buy").gameObject);
+        Host.Run(0.5f);
+        Assert.Equal("No free slot in the bag", Text("AlertWindow/Window/NoSlot"));
+        Host.Click(Host.FindByPath("AlertWindow/Window/CloseButton/Close"));
+        Host.Run(1f);
 
         // 30 gold for a 50 gold potion: the 20 missing cost one crystal, which buys 200 gold, and the potion is bought.
         InventoryItemsController.Instance.ClearSlot(true, 0);
@@ -149,6 +159,8 @@ public class ShopTests : GameTest
         // Dynamite costs crystals: with none, the donate window opens on its crystal packs, and the game stops meanwhile.
         InventoryItemsController.Instance.ClearSlot(true, 0);
         Host.Click(Row("TNT").transform.Find("Buy").gameObject);
+        // A close pressed while the window opens leaves it open and the game stopped.
+        Host.Click(Host.FindByPath("DonatWindow/Window/CloseButton/Close"));
         Host.Run(0.5f);
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
         Assert.Equal(DonatType.DONAT, DonatPopup.Instance.currentMode);
