@@ -97,7 +97,7 @@ public class SocialWindowsController : MonoBehaviour
           
             case ' ':
                 {
-                    queue = queue.Remove(0);
+                    queue = queue.Remove(0, 1);
                 }
                 break;
         }

@@ -63,4 +63,15 @@ public class SocialTests : GameTest
         Assert.False(Host.FindByPath("SocialSticker").activeSelf || Host.FindByPath("SocialWindow/Window").activeSelf);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void ABlankAtTheHeadOfTheQueueSkipsTheRunAndKeepsTheShareWithoutItsAward()
+    {
+        PlayerPrefs.SetInt("GameRun", 1);
+        PlayerPrefs.SetString("SocialQueue", " 23");
+        StartAndPlay();
+        Assert.False(Singleton<WearController>.Instance.IsShareWearSolded());
+        Assert.False(Host.FindByPath("SocialSticker").activeSelf);
+        Assert.Empty(Host.Errors);
+    }
 }
