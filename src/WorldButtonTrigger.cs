@@ -94,6 +94,10 @@ public class WorldButtonTrigger : EventBehaviour
 
     public virtual void OnTriggerExit2D(Collider2D other)
     {
+        if (other.gameObject.layer != 8)
+        {
+            return;
+        }
         if (DisableOnSleep)
         {
             SleepController.OnWakeUpStatic -= SleepControllerOnOnWakeUp;

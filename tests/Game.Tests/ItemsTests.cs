@@ -67,6 +67,11 @@ public class ItemsTests : GameTest
         // The sell bar would sell too: here it takes a minute, so the button alone sells.
         TrashTrigger.instance.progressBar.waitTime = 60f;
         Hold(-200, 0, 1f);
+        // Something else than the dog leaving the seller's zone leaves the button to the dog still there.
+        var stone = new GameObject("Stone");
+        stone.SetActive(false);
+        Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButtonTrigger>().OnTriggerExit2D(stone.AddComponent<BoxCollider2D>());
+        Host.Run(1f);
         Host.Click(Host.FindByPath("Game/Seller").GetComponentInChildren<WorldButton>().gameObject);
         Host.Run(3f);
         Assert.Empty(BagController.Instance._itemsInBag);
