@@ -115,7 +115,7 @@ public class BeaconFlagBehaviour : MonoBehaviour
 	{
 		float m = 1.0f / ((y4 - y3) * (x2 - x1) - (x4 - x3) * (y2 - y1));
 
-		if(Mathf.Abs(m) < 0.001f)
+		if(Mathf.Abs(m) > 1000f)
 		{
 			return Vector3.zero;
 		}

@@ -141,6 +141,18 @@ public class ItemsTests : GameTest
         StartAndPlay();
         var beacon = Assert.Single(UseableItemController.Instance.GetBeaconsList());
         Assert.Equal(placed, beacon.transform.position);
+        // Out of view, however far, the beacon's flag shows at the screen's edge the way to it.
+        var arrow = beacon.flag.GetComponent<UnityEngine.UI.Image>();
+        Assert.False(arrow.enabled);
+        beacon.transform.position = placed + new Vector3(0, -20, 0);
+        Host.Frame();
+        Assert.True(arrow.enabled);
+        beacon.transform.position = placed + new Vector3(0, -100, 0);
+        Host.Frame();
+        Assert.True(arrow.enabled);
+        beacon.transform.position = placed;
+        Host.Frame();
+        Assert.False(arrow.enabled);
         // The dog digs a cell aside and stands by it: the take-back sign shows, and a tap on the beacon puts it in the
         // first free slot.
         Hold(-200, 0, 0.5f);
