@@ -105,6 +105,7 @@ public class MultipleTrigger : Singleton<MultipleTrigger>
 	{
 		if (CheckPlayer(other))
 		{
+			CancelInvoke("DelayedOnTriggerEnter2D");
 			triggered = false;
 			HideSound();
 		}

@@ -52,6 +52,13 @@ public class NeedsTests : GameTest
         Assert.True(Host.FindByPath("KennelStickers/Sleep").activeSelf);
         Hold(200, 0, 1.5f);
         Assert.False(Host.FindByPath("KennelStickers/Sleep").activeSelf);
+        // Passing through the kennel's area quicker than the stickers' delay leaves them closed.
+        var kennel = MultipleTrigger.Instance;
+        kennel.OnTriggerEnter2D(Dog.GetComponent<Collider2D>());
+        Host.Frame();
+        kennel.OnTriggerExit2D(Dog.GetComponent<Collider2D>());
+        Host.Run(1f);
+        Assert.False(Host.FindByPath("KennelStickers/Sleep").activeSelf);
         Hold(-200, 0, 1.5f);
         Assert.True(Host.FindByPath("KennelStickers/Sleep").activeSelf);
         Assert.Empty(Host.Errors);
