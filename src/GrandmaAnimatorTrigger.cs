@@ -29,6 +29,12 @@ public class GrandmaAnimatorTrigger : Singleton<GrandmaAnimatorTrigger>
 		}
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		SleepController.OnWakeUpStatic -= SleepControllerOnOnWakeUp;
+	}
+
 	private void SleepControllerOnOnWakeUp()
 	{
 		if (wasTriggered)

@@ -22,6 +22,12 @@ public class GrandmaQuestTrigger : Singleton<GrandmaQuestTrigger> {
 		SleepController.OnWakeUpStatic += SleepControllerOnOnWakeUp;
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		SleepController.OnWakeUpStatic -= SleepControllerOnOnWakeUp;
+	}
+
 	private void SleepControllerOnOnWakeUp()
 	{
 		if (wasTriggered)

@@ -28,6 +28,11 @@ public class SimpleAnimatorTrigger : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		SleepController.OnWakeUpStatic -= SleepControllerOnOnWakeUp;
+	}
+
 	/// <summary>
 	/// Re-applies CanOpen and the movement check, since either can change while sleeping.
 	/// </summary>

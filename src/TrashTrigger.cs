@@ -35,6 +35,11 @@ public class TrashTrigger : MonoBehaviour
 			this.transform.position.y, this.transform.position.z);
 	}
 
+	private void OnDestroy()
+	{
+		SleepController.OnWakeUpStatic -= SleepControllerOnOnWakeUp;
+	}
+
 	private void SleepControllerOnOnWakeUp()
 	{
 		// On wake-up, checks only the movement state before showing the bar.

@@ -159,4 +159,24 @@ public class TutorialTests : GameTest
         Assert.True(LevelController.ISTutorialStarted());
         Assert.True(Shown("Game/TutorialSign"));
     }
+
+    /// <summary>A tutorial trigger that counts the wake-ups it hears.</summary>
+    private class WakeCountingTrigger : SimpleAnimatorTrigger
+    {
+        public int wakeUps;
+
+        protected override void SleepControllerOnOnWakeUp() { wakeUps++; }
+    }
+
+    [Fact]
+    public void ATutorialTriggerThatIsGoneNoLongerHearsTheDogWake()
+    {
+        var trigger = new GameObject("Table").AddComponent<WakeCountingTrigger>();
+        var sleep = new GameObject("Sleep").AddComponent<SleepController>();
+        sleep.InvokeWakeUpEvent();
+        Assert.Equal(1, trigger.wakeUps);
+        Object.DestroyImmediate(trigger.gameObject);
+        sleep.InvokeWakeUpEvent();
+        Assert.Equal(1, trigger.wakeUps);
+    }
 }
