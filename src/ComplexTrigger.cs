@@ -58,6 +58,10 @@ public class ComplexTrigger: MonoBehaviour{
 		triggerGroup.Add(this);
 	}
 
+	private void OnDestroy() {
+		TriggerGroups[Group].Remove(this);
+	}
+
 	void Show () {
 		Animator.SetTrigger (ShowHideStrings[0]);
 	}
