@@ -6,7 +6,7 @@ public class RaycastDisabler : MonoBehaviour
 #pragma warning disable 0649
 	private GraphicRaycaster raycaster;
 	public bool DefaultValue;
-	private bool DisableOnMove;
+	[SerializeField] private bool DisableOnMove;
 #pragma warning restore 0649
 
 	private bool outSideBool = true;
