@@ -199,4 +199,24 @@ public class TutorialTests : GameTest
         Assert.Null(ExPrefabSearcher.Search(second, new System.Guid(a)));
     }
 #pragma warning restore CS0618
+
+    /// <summary>A tutorial trigger that counts the wake-ups it hears.</summary>
+    private class WakeCountingTrigger : SimpleAnimatorTrigger
+    {
+        public int wakeUps;
+
+        protected override void SleepControllerOnOnWakeUp() { wakeUps++; }
+    }
+
+    [Fact]
+    public void ATutorialTriggerThatIsGoneNoLongerHearsTheDogWake()
+    {
+        var trigger = new GameObject("Table").AddComponent<WakeCountingTrigger>();
+        var sleep = new GameObject("Sleep").AddComponent<SleepController>();
+        sleep.InvokeWakeUpEvent();
+        Assert.Equal(1, trigger.wakeUps);
+        Object.DestroyImmediate(trigger.gameObject);
+        sleep.InvokeWakeUpEvent();
+        Assert.Equal(1, trigger.wakeUps);
+    }
 }
