@@ -99,6 +99,7 @@ public class CellPathfind : Singleton<CellPathfind> {
         var v = GetDigableNeight(end);
         if(v == null) return null;
         var list = FindPath(pathfindMap, end, v.Value, true, true);
+        if(list == null) return null;
         foreach(var res in list) {
             path.Add(res);
         }
@@ -376,7 +377,7 @@ public class CellPathfind : Singleton<CellPathfind> {
         if(point_y < 0 || point_y >= field.GetLength(1)) return null;
         if (oneIsEmpty) {
 
-            if (!Mathf.Approximately(goal.x, point_x) && !Mathf.Approximately(goal.y, point_y) && field[(int) point_x, (int) point_y] == 2) {
+            if ((!Mathf.Approximately(goal.x, point_x) || !Mathf.Approximately(goal.y, point_y)) && field[(int) point_x, (int) point_y] == 2) {
                 return null;
             }
         }

@@ -96,7 +96,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
         }
 
 
-        if (Mathf.Abs(raz.magnitude) < 0.01f && state == EnemyState.GoOut && !path.Any())
+        if (Mathf.Abs(raz.magnitude) < 0.01f && state == EnemyState.GoOut && (path == null || !path.Any()))
         {
             Rigidbody2D.velocity = Vector2.zero;
             SetStateForce(EnemyState.GoToSleep);
@@ -584,7 +584,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
     public void OnDogDigCell(Vector2 vector2)
     {
-        if (state == EnemyState.GoOut || state == EnemyState.Dig)
+        if ((state == EnemyState.GoOut || state == EnemyState.Dig) && path != null)
         {
             var last = path.LastOrDefault();
             if (Vector2.Distance(vector2, last) < 0.4f)

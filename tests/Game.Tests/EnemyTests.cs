@@ -56,6 +56,26 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void AnInCellEnemyWalledInByStonesFindsNoWayIntoTheGroundAndStopsWhereItWasHeaded()
+    {
+        StartAndPlay();
+        DigToEnemy();
+        // Stones wall in the shaft the dog dug down to the enemy's cell: the cells on either side and the one below.
+        foreach (var (x, y) in new[] { (24, 0), (26, 0), (24, -1), (26, -1), (24, -2), (26, -2), (25, -3) })
+            MapController.getBC(new Vector2(x, y)).IsDigable = false;
+        CellPathfind.Instance.FullUpdateMap();
+        // The diggable cell nearest the enemy's lies past a stone in its column: no way leads there.
+        Assert.Null(CellPathfind.Instance.GetPathToDigableBlock(Enemy.transform.position, EnemyCell));
+
+        // Sent back without a way, while the dog digs on.
+        Enemy.SetStateForce(EnemyState.GoOut);
+        Enemy.OnDogDigCell(new Vector2(25, -3));
+        Host.Run(2f);
+        Assert.Equal(EnemyState.GoToSleep, Enemy.state);
+        AssertOnlyDebugLines();
+    }
+
+    [Fact]
     public void DynamiteLaidByTheDogIsSetOffByTheEnemyThatComesAtIt()
     {
         StartAndPlay();
