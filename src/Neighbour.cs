@@ -13,10 +13,10 @@ public struct Neighbour
 
     public enum NType
     {
-        Stone,
-        Block,
-        DestroyTrap,
-        None
+        Stone = 1,
+        Block = 2,
+        DestroyTrap = 4,
+        None = 8
     }
 
     /// <summary>

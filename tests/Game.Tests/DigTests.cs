@@ -8,6 +8,16 @@ public class DigTests : GameTest
     private static bool Dug(int x, int y) { return MapController.getBC(new Vector2(x, y)).IsEmpty; }
 
     [Fact]
+    public void ANeighbourMatchesTheFlagsOfItsOwnTypeOnly()
+    {
+        var stone = new Neighbour { Stone = new GameObject().AddComponent<DropStoneBehaviour>() };
+        Assert.True(stone.CheckFlags(Neighbour.NType.Stone | Neighbour.NType.Block));
+        var nothing = new Neighbour();
+        Assert.False(nothing.CheckFlags(Neighbour.NType.Block | Neighbour.NType.DestroyTrap));
+        Assert.True(nothing.CheckFlags(Neighbour.NType.None));
+    }
+
+    [Fact]
     public void TheDogRunsBothWaysOnTheSurfaceAndInATunnel()
     {
         StartAndPlay();
