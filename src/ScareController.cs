@@ -82,7 +82,7 @@ public class ScareController : Singleton<ScareController>
 
     private void OnUpgradeScare()
     {
-        SetScare(1f);
+        SetScare(0f);
     }
 
     void OnEnable()

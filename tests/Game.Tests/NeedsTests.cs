@@ -181,6 +181,11 @@ public class NeedsTests : GameTest
         Assert.InRange(Dog.transform.position.x, 12.8f, 13.6f);
 
         Assert.Equal(1f, ScareController.Instance.GetScare());
+        // A level of courage bought leaves the bar full.
+        MoneyController.Instance.AddMoney(100);
+        ScareController.Instance.Upgrader.Buy();
+        Assert.Equal(125, ScareController.Instance.Upgrader.GetMaxValue());
+        Assert.Equal(1f, ScareController.Instance.GetScare());
         Hold(0, -200, 1.4f);
         Assert.Equal(-2, Mathf.RoundToInt(Dog.transform.position.y));
         float scared = ScareController.Instance.GetScare();
