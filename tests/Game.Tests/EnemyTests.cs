@@ -192,6 +192,10 @@ public class EnemyTests : GameTest
         Host.Click(Host.FindByPath("Game/Map/Tunnel(Clone)[1]/WorldButton(Clone)"));
         Host.Run(1f);
         Assert.True(Vector2.Distance(new Vector2(16, 1), Dog.transform.position) < 0.6f);
+        // A gate spawned with no parameters is placed, with the number of the gate it copies.
+        gates[0].Spawn(20, -10);
+        var spawned = Object.FindObjectsOfType<NorbeLor.Gates.GateBehaviour>().Single(g => g.transform.position == new Vector3(20, -10, 0));
+        Assert.Equal(gates[0].gateNum, spawned.gateNum);
         AssertOnlyDebugLines();
     }
 

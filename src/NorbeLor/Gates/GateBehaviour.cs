@@ -102,6 +102,8 @@ namespace NorbeLor.Gates {
 		}
 
 		public void SetParam(List<KeyValuePairSer> spawnParam) {
+			if (spawnParam == null)
+				return;
 			foreach (var item in spawnParam) {
 				switch (item.key) {
 					case "number":
