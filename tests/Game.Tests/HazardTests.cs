@@ -63,6 +63,18 @@ public class HazardTests : GameTest
         float off = health._Value;
         Host.Run(3f);
         Assert.True(health._Value > off);
+
+        // Spikes spawned with no parameters sit on the top of their cell, which holds them; spikes generated under a block
+        // mark their own cell, not the block.
+        Object.FindObjectOfType<SpikesBehaviour>().Spawn(10, -8);
+        var spawned = Object.FindObjectsOfType<SpikesBehaviour>().Single(s => s.transform.position == new Vector3(10, -8, 0));
+        Assert.Equal(SpikesType.top, spawned.spikeType);
+        Assert.Equal(ContainObjectType.Spike, MapController.getBC(new Vector2(10, -8)).ContainType);
+        MapController.Instance.ExplodeZone(0, new Vector2(12, -8));
+        SpikesBehaviour.Generate(12, -8);
+        Assert.Single(Object.FindObjectsOfType<SpikesBehaviour>(), s => s.transform.position == new Vector3(12, -8, 0));
+        Assert.Equal(ContainObjectType.Spike, MapController.getBC(new Vector2(12, -8)).ContainType);
+        Assert.NotEqual(ContainObjectType.Spike, MapController.getBC(new Vector2(12, -7)).ContainType);
         AssertOnlyDebugLines();
     }
 

@@ -222,7 +222,7 @@ namespace NorbeLor.Spikes
         {
             SpikesType type = SpikesType.top;
             spikesPerCells[(int)posX, Mathf.Abs((int)posY)] = type;
-            foreach (KeyValuePairSer spawnPair in spawnParam)
+            foreach (KeyValuePairSer spawnPair in spawnParam ?? new List<KeyValuePairSer>())
             {
                 BlockController tempBc;
                 // Keys other than position are ignored; if several position pairs appear, the last
@@ -285,7 +285,7 @@ namespace NorbeLor.Spikes
                     return;
                 GameObject spikeTemplate = Singleton<PrefabLibrary>.Instance.prefabList.Find(x => x.type == PrefabLibrary.PrefabType.spike).prefab;
                 GameObject tempSpike = (GameObject)GameObject.Instantiate(spikeTemplate, new Vector3(posX, posY, 0), Quaternion.identity);
-                tempBc.ContainType = ContainObjectType.Spike;
+                MapController.getBC(new Vector2(posX, posY)).ContainType = ContainObjectType.Spike;
                 tempSpike.transform.SetParent(Singleton<Map>.Instance.transform);
             }
             catch (System.NullReferenceException ex)
