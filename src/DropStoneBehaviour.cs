@@ -162,7 +162,6 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
         List<BlockController> undigabelBlocks;
         MapController.Instance.DigBlock(ref bc, out itemBehaviour, out deletedBlockCloneOp, out blocks, out undigabelBlocks, Direction.Undefined, true, true, sourceIsGeneration);
         bc.gameObject.SetActive(false);
-        AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DROP_STONE, 1);
         SetToDropState();
     }
 
@@ -255,8 +254,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
         Debug.LogError(coll.gameObject.name);
         if (coll.gameObject.layer == StonesController.circleStoneLayer)
         {
-            Physics2D.OverlapCircleNonAlloc(this.rigidbody2D.worldCenterOfMass, (this.collider2D as CircleCollider2D).radius, overlapCollider, StonesController.circleStoneLayer);
-            if (overlapCollider[0] == null)
+            if (Physics2D.OverlapCircleNonAlloc(this.rigidbody2D.worldCenterOfMass, (this.collider2D as CircleCollider2D).radius, overlapCollider, 1 << StonesController.circleStoneLayer) == 0)
             {
                 this.rigidbody2D.gravityScale = 1;
             }

@@ -168,6 +168,7 @@ public class DigTests : GameTest
         // The location's template buried a round stone in cell (14, 0); the dog digs in under it.
         var stone = Object.FindObjectOfType<DropStoneBehaviour>();
         Assert.Equal(new Vector3(14, 0, 0), stone.transform.position);
+        var drops = new GameObject("DropCounter").AddComponent<DropStoneCounter>();
         Hold(200, 0, 2.5f);
         Hold(0, -200, 1f);
         Hold(-200, 0, 0.5f);
@@ -178,6 +179,8 @@ public class DigTests : GameTest
         Assert.True(stone != null && HealthController.Instance._Value >= health);
         Host.Run(2f);
         Assert.True(HealthController.Instance._Value < health);
+        // The drop counts once towards the achievements.
+        Assert.Equal(1, drops.count);
         // It is a stone that only dynamite breaks: it stays where it fell, and dynamite beside it breaks it.
         Assert.True(stone != null && stone.isDroppped);
         var tnt = new GameObject("TNT").AddComponent<TNTBehaviour>();
@@ -187,6 +190,50 @@ public class DigTests : GameTest
         Assert.True(stone == null);
         // Its dust takes the dig animation of the ground at its depth.
         Assert.Equal("DigSand", Object.FindObjectsOfType<DigAnimationController>().Single().animator.runtimeAnimatorController.name);
+    }
+
+    /// <summary>Adds up the drop-stone progress that the achievements are told of.</summary>
+    private class DropStoneCounter : ExEvent.EventBehaviour
+    {
+        public int count;
+
+        [ExEvent.ExEventHandler(typeof(AchievementEvents.OnProgressAdd))]
+        public void OnProgressAdd(AchievementEvents.OnProgressAdd e)
+        {
+            if (e.type == AchievementConditionTypes.DROP_STONE) count += (int)e.value;
+        }
+    }
+
+    [Fact]
+    public void ARoundStoneHeldInTheTriggersOfTheStonesLayerFallsOnlyOnceItHasLeftThemAll()
+    {
+        StonesController.circleStoneLayer = 14;
+        DropStoneBehaviour stone = null;
+        Host.Build(() =>
+        {
+            var go = new GameObject("RoundStone") { layer = 11 };
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<CircleCollider2D>().radius = 0.45f;
+            stone = Scenes.Wire(go.AddComponent<DropStoneBehaviour>());
+        });
+        Collider2D Holder()
+        {
+            var trigger = new GameObject("Holder") { layer = 14 }.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            return trigger;
+        }
+        var first = Holder();
+        var second = Holder();
+        var body = stone.GetComponent<Rigidbody2D>();
+        body.gravityScale = 0;
+        // Out of one, still in the other: it stays held.
+        first.transform.position = Vector3.right * 5;
+        stone.SendMessage("OnTriggerExit2D", first);
+        Assert.Equal(0, body.gravityScale);
+        // Out of the last: it falls.
+        second.transform.position = Vector3.left * 5;
+        stone.SendMessage("OnTriggerExit2D", second);
+        Assert.Equal(1, body.gravityScale);
     }
 
     [Fact]
