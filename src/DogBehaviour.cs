@@ -69,7 +69,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			}
 			if (_state != value) {
 				if (_state == MovementState.Run || _state == MovementState.Climb || _state == MovementState.Idle || _state == MovementState.JumpDown) {
-					if (value != MovementState.Run && _state != MovementState.Climb && _state != MovementState.Idle && _state == MovementState.Dig && _state != MovementState.JumpDown) {
+					if (value != MovementState.Run && _state != MovementState.Climb && _state != MovementState.Idle && value != MovementState.Dig && _state != MovementState.JumpDown) {
 						SoundsController.instance.StopIdle();
 					}
 				}

@@ -38,6 +38,10 @@ public class SoundTests : GameTest
         Assert.StartsWith("DOG_STEP_", Playing(Sounds.sourceRun));
         Host.DragRelease();
         Host.Run(1f);
+        // Stopped, the dog's steps are heard no more.
+        bool stepping = false;
+        for (int i = 0; i < 60; i++, Host.Frame()) stepping |= Playing(Sounds.sourceRun) != null;
+        Assert.False(stepping);
         // Digging sounds on for as long as the dog digs, past the clip's end.
         Host.DragBegin(Host.FindByPath("TouchBehaviour"), new Vector2(0, -200));
         Host.Run(1.5f);
