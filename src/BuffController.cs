@@ -79,7 +79,7 @@ public class BuffController : Singleton<BuffController>
         {
             return false;
         }
-        return wearBuffs[BuffType.SCAN_BALLS] == 1;
+        return wearBuffs[BuffType.SCAN_BALLS] >= 1;
     }
     public  bool CanShowCrystals()
     {
@@ -87,7 +87,7 @@ public class BuffController : Singleton<BuffController>
         {
             return false;
         }
-        return wearBuffs[BuffType.SCAN_CRYSTALS] == 1;
+        return wearBuffs[BuffType.SCAN_CRYSTALS] >= 1;
     }
 
     private void OnPutoffWear(string s)

@@ -31,6 +31,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
 
     private DBParametrData adData;
     private bool saveData = false;
+    private Coroutine countCoroutine;
 
     public event EventHandler<CrystalChangedArgs> CrystalCoroutineChanged;
 
@@ -139,9 +140,10 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
     public void AddCrystals(int value)
     {
        
-        StopAllCoroutines();
+        if (countCoroutine != null)
+            StopCoroutine(countCoroutine);
         int ncrystals = Crystals + value;
-        StartCoroutine(
+        countCoroutine = StartCoroutine(
             CurrencyControllerEnumerator.Coroutine(Crystals, ncrystals, s => WriteValue(s), m => RaiseEvent(CrystalCoroutineChanged, m.ToString()))
             );
 

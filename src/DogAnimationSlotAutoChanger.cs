@@ -23,8 +23,8 @@ public class DogAnimationSlotAutoChanger : MonoBehaviour
     bool isRightPlace = false;
 
     /// <summary>
-    /// Holds the nose attachment name while facing left. It is not cleared after the nose is put
-    /// back, so a later left turn with an empty nose slot restores the old name.
+    /// Holds the nose attachment name while facing left; a left turn with an empty nose slot
+    /// clears it.
     /// </summary>
     string noseLeft;
 
@@ -98,6 +98,8 @@ public class DogAnimationSlotAutoChanger : MonoBehaviour
             // The nose name is stored instead of copied, so NoseAtributeLeft is never filled.
             if ( animation.skeleton.FindSlot("NoseAtribute").Attachment != null)
                 noseLeft = animation.skeleton.FindSlot("NoseAtribute").Attachment.Name;
+            else
+                noseLeft = null;
 
             if (animation.skeleton.FindSlot("HatBack").Attachment != null)
                 animation.skeleton.SetAttachment("HatBack2", animation.skeleton.FindSlot("HatBack").Attachment.Name);

@@ -105,7 +105,7 @@ public class WearController : Singleton<WearController>
         {
             if (behaviour == null || behaviour.GuidForObject == null)
                 Debug.LogWarning("something is null " + (behaviour == null ? "behaviour null " : "" + (behaviour.GuidForObject == null)));
-            if (!wearsPrefabs.ContainsKey(behaviour.ItemGUID.ToString()))
+            else if (!wearsPrefabs.ContainsKey(behaviour.ItemGUID.ToString()))
                 wearsPrefabs.Add(behaviour.ItemGUID.ToString(), behaviour);
         }));
     }

@@ -267,7 +267,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
     private void OnScroll(Vector2 v) {
         if (centerCellBG.gameObject.activeInHierarchy && Vector2.Distance(scroller.velocity, Vector2.zero) >= 0.002f) {
             StopCoroutine("CenterLightCoroutine");
-            StartCoroutine(CenterLightCoroutine(0));
+            StartCoroutine("CenterLightCoroutine", 0f);
         }
     }
 
@@ -490,6 +490,8 @@ public class WearShopController : AbstractWindow<WearShopController> {
             }
             foreach (var slots in anim.disableIfUsing) {
                 var sl = dog.skeleton.FindSlot(slots);
+                if (sl == null)
+                    continue;
                 if (disabledSlots.ContainsKey(sl.ToString())) {
                     sl.Attachment = disabledSlots[sl.ToString()];
                 }
@@ -549,7 +551,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         lastVelocityF = scroller.verticalNormalizedPosition;
 
         StopCoroutine("CenterLightCoroutine");
-        StartCoroutine(CenterLightCoroutine(0));
+        StartCoroutine("CenterLightCoroutine", 0f);
     }
 
     public void StartShowHangers() {
@@ -620,7 +622,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         lastVelocity = Vector2.zero;
         lastVelocityF = scroller.verticalNormalizedPosition;
         Canvas.ForceUpdateCanvases();
-        StartCoroutine(CenterLightCoroutine(1));
+        StartCoroutine("CenterLightCoroutine", 1f);
     }
 
     IEnumerator CenterLightCoroutine(float endVal) {
@@ -761,7 +763,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         currentWearInited = wear;
 
         StopCoroutine("CenterLightCoroutine");
-        StartCoroutine(CenterLightCoroutine(1));
+        StartCoroutine("CenterLightCoroutine", 1f);
         itemName.text = LanguageManager.Instance.GetTextValue(wear.name);
         description.text = LanguageManager.Instance.GetTextValue(wear.buff.description);
 
@@ -855,7 +857,6 @@ public class WearShopController : AbstractWindow<WearShopController> {
         if (anim == DogAnimations.Dig || anim == DogAnimations.DigDown || anim == DogAnimations.EatIdle) {
             return;
         }
-        disabledSlots.Clear();
 
         bool need = Singleton<WearController>.Instance.GetUsedWears().Any(behaviour => behaviour.disableEars);
         if (settedCurrentChoiseWear != null && !ignoreCurrentItem && settedCurrentChoiseWear.RealSlot == "HatTop") {

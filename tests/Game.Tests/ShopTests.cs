@@ -214,6 +214,11 @@ public class ShopTests : GameTest
         Assert.False(Host.FindByPath("DonatWindow/Window/Packs/Video").activeSelf);
         Host.Run(1f);
         Assert.Matches("^7:59:5[0-9]$", Text("DonatWindow/Window/Packs/NextVideo/timer"));
+        // Crystals that come in while the wait runs leave it running: once it is over, the video shows again.
+        CrystalController.Instance.AddCrystals(10);
+        Host.Frame(CrystalController.TIME_AD);
+        Host.Run(1f);
+        Assert.True(Host.FindByPath("DonatWindow/Window/Packs/Video").activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -341,6 +346,33 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void ANoseTakenOffAfterTheDogFacedLeftStaysOffWhenItTurnsLeftAndBackRight()
+    {
+        var looks = new Spine.Unity.SkeletonDataAsset();
+        looks.AddAnimation("Walk", 3.6f);
+        foreach (var slot in new[] { "Glasses", "GlassesLeft", "HatTop", "HatTop2", "Mustache", "MustacheLeft", "NoseAtributeLeft", "HatBack", "HatBack2" })
+            looks.AddSlot(slot);
+        looks.AddSlot("NoseAtribute", "Nose");
+        var go = new GameObject("Dog");
+        go.SetActive(false);
+        var skeleton = go.AddComponent<Spine.Unity.SkeletonAnimation>();
+        skeleton.skeletonDataAsset = looks;
+        skeleton.loop = true;
+        skeleton.AnimationName = "Walk";
+        go.AddComponent<DogAnimationSlotAutoChanger>().animation = skeleton;
+        go.SetActive(true);
+        // The walk faces left from 1.33 s to 3 s of its 3.6 s.
+        Host.Run(2f);
+        Assert.Null(skeleton.skeleton.FindSlot("NoseAtribute").Attachment);
+        Host.Run(2f);
+        Assert.Equal("Nose", skeleton.skeleton.FindSlot("NoseAtribute").Attachment.Name);
+        skeleton.skeleton.SetAttachment("NoseAtribute", null);
+        Host.Run(2f);
+        Host.Run(2f);
+        Assert.Null(skeleton.skeleton.FindSlot("NoseAtribute").Attachment);
+    }
+
+    [Fact]
     public void TheWearShopTriesAHangersWearOnTheDogBuysPutsOnAndTakesOffAndTheWornStateSurvivesAReload()
     {
         StartAndPlay();
@@ -348,6 +380,9 @@ public class ShopTests : GameTest
         var dog = WearShopController.Instance.dog.skeleton;
         Assert.Equal("attachCap", dog.FindSlot("HatTop").Attachment.Name);
         Assert.Equal("Cap", Text("WearShop/Window/itemName"));
+        // The cap hides the bag's slot while it is on (it names a slot this dog lacks too): taken off, it gives the slot back.
+        WearController.Instance.wearsPrefabsArray[0].disableIfUsing = new[] { "Thor_png/Bag", "Tail" };
+        dog.SetAttachment("Thor_png/Bag", "attachBackpack");
         // The crown is tried on: it covers the ears; it costs crystals the dog lacks.
         Host.Click(Host.FindByPath("WearShop/Window/Hangers/content/Hanger(Clone)[1]/Tap"));
         Host.Run(1f);
@@ -376,6 +411,8 @@ public class ShopTests : GameTest
         Host.Run(1f);
         Assert.Equal(WearState.Sold, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[0]));
         Assert.Equal(speed, BuffController.Instance.GetDogSpeed());
+        Assert.Equal("attachBackpack", dog.FindSlot("Thor_png/Bag").Attachment.Name);
+        Assert.Empty(Host.Errors);
         Host.Click(Host.FindByPath("WearShop/Window/BottomButton/Press"));
         Host.Run(1f);
         Host.Click(Host.FindByPath("WearShop/Window/CloseButton/Close"));
@@ -388,6 +425,14 @@ public class ShopTests : GameTest
         Assert.Equal(WearState.Used, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[0]));
         Assert.Equal(WearState.NotSold, WearController.Instance.GetStateOfWear(WearController.Instance.wearsPrefabsArray[1]));
         Assert.NotEqual(speed, BuffController.Instance.GetDogSpeed());
+
+        // Two wears worn that both scan for balls: the balls show.
+        var wears = WearController.Instance.wearsPrefabsArray;
+        wears[0].buff = wears[2].buff = new BuffEntry { buff = BuffType.SCAN_BALLS, value = 1 };
+        WearController.Instance.SetWearState(wears[0].ItemGUID.ToString(), WearState.Sold);
+        WearController.Instance.SetWearState(wears[0].ItemGUID.ToString(), WearState.Used);
+        WearController.Instance.SetWearState(wears[2].ItemGUID.ToString(), WearState.Used);
+        Assert.True(BuffController.Instance.CanShowBalls());
         Assert.Empty(Host.Errors);
     }
 }
