@@ -17,8 +17,7 @@ public class BallAsGood : AbstractItem, IBuyAble
 
 	public System.Guid ItemGUID
 	{
-		get;
-		private set;
+		get { return GuidForObject.ItemGUID; }
 	}
 
 	public string ItemGUIDString

@@ -29,7 +29,7 @@ public class CollectionPanelBehaviour : MonoBehaviour
         }
 
         int count = 0;
-        Collection collection = null;
+        collection = null;
         foreach (AchivementItemBehaviour achivementItemBehaviour in items)
         {
             count++;

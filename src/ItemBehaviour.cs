@@ -943,7 +943,8 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         }
 
         yield return new WaitForSeconds(0.5f);
-        SellAnimationCost.SetActive(false);
+        if (SellAnimationCost != null)
+            SellAnimationCost.SetActive(false);
         Singleton<MoneyController>.Instance.AddMoneyWithoutSound((int)(iteminside.price * Singleton<BuffController>.Instance.GetSellItemGoldModify()));
         GameObject.Destroy(gameObject);
     }

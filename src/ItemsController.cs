@@ -406,7 +406,6 @@ public class ItemsController : Singleton<ItemsController>
         else
         {
             c.SetActive(false);
-            c.transform.position = block.Position;
             ib.SetState(ItemBehaviour.ItemState.Free);
         }
 
@@ -576,9 +575,9 @@ public class ItemsController : Singleton<ItemsController>
             }
         }
 
-        // The whole filtered list is returned; neededCount is only passed to Shake.
+        // At most neededCount entries are taken from the front after Shake.
         _list1.Shake(neededCount);
-        return _list1;
+        return _list1.Take(neededCount).ToList();
     }
 
     /// <summary>
@@ -611,7 +610,7 @@ public class ItemsController : Singleton<ItemsController>
         // candidate scans the whole stone list.
         var _list1 = freeBlocks.Where(controller => !listOfAnimBlocks.Any(blockController => blockController.Position.x == controller.Position.x && blockController.Position.y == controller.Position.y - 1)).ToList();
         _list1.Shake(neededCount);
-        return _list1;
+        return _list1.Take(neededCount).ToList();
     }
 
     /// <summary>

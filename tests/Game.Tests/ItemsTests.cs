@@ -47,6 +47,27 @@ public class ItemsTests : GameTest
         Assert.Empty(BagController.Instance._itemsInBag);
         Assert.Equal(500 + 2 * 40, MoneyController.Instance.Money);
         Assert.Empty(Host.Errors);
+
+        // An item without its price's sign still turns into its gold and goes.
+        BagController.Instance.PlaceToBag("2b7d5c1e-8f4a-4e6b-9c3d-0a1f2e3d4c5b", false);
+        var item = BagController.Instance._itemsInBag[0];
+        item.SellAnimationCost = null;
+        BagController.Instance.StartCoroutine(item.ToGoldAsCoroutine());
+        Host.Run(3f);
+        Assert.Equal(500 + 3 * 40, MoneyController.Instance.Money);
+        Assert.True(item == null);
+    }
+
+    [Fact]
+    public void ARollBallSpawnedWithoutABlockLiesFreeAndTheBlocksChosenForItemsComeInTheCountAsked()
+    {
+        StartAndPlay();
+        var items = ItemsController.Instance;
+        items.SpawnRollBall(null);
+        Assert.Equal(ItemBehaviour.ItemState.Free, items.Items[items.Items.Count - 1].state);
+        Assert.Equal(3, items.GetSpawnAbleBlocksWithAdminOnBottom(1, 10, 3).Count);
+        Assert.Equal(3, items.GetSpawnAbleBlocksWithoutAdminOnBottom(1, 10, 3).Count);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]

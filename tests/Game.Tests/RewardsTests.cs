@@ -140,6 +140,25 @@ public class RewardsTests : GameTest
         oldCoin = Resources.Load<LocationItemData>("Items/0/OldCoin");
         Assert.Equal(ShelfStates.Awarded, CollectionController.Instance.GetCollectionState(oldCoin.collection));
         Assert.True(CollectionController.Instance.IsItemCollected(oldCoin.GuidForObject.ItemGUIDString));
+
+        // A collection's panel filled with a coin passes the coins' collection: its items are no longer collected.
+        var coinItem = ItemsController.Instance.SpawnFreeItem(oldCoin.GuidForObject.ItemGUIDString, Dog.transform.position, 1);
+        var panel = new GameObject("Panel").AddComponent<CollectionPanelBehaviour>();
+        var sample = new GameObject("Sample");
+        sample.SetActive(false);
+        panel.ItemSample = sample.AddComponent<CollectionItemBehaviour>();
+        panel.ItemSample.Item = new GameObject("Item").AddComponent<UnityEngine.UI.Image>();
+        panel.ItemSample.Item.gameObject.AddComponent<ImageAutoScaler>();
+        panel.ItemSample.Light = new GameObject("Light");
+        panel.HLG = new GameObject("Items").AddComponent<UnityEngine.UI.HorizontalLayoutGroup>();
+        panel.rewardPanel = new GameObject("Reward").AddComponent<RewardPanel>();
+        panel.rewardPanel.label = new GameObject("Count").AddComponent<UnityEngine.UI.Text>();
+        panel.Title = new GameObject("Title").AddComponent<CollectionPanelTitleBerhaviour>();
+        panel.Title.TitleText = new GameObject("Name").AddComponent<UnityEngine.UI.Text>();
+        panel.SetPanel(new[] { (AchivementItemBehaviour)coinItem });
+        panel.UpdateItemsState(new[] { coinItem.ItemGUID });
+        panel.PassCollection();
+        Assert.False(panel.HLG.GetComponentInChildren<CollectionItemBehaviour>(true).Collected);
         Assert.Empty(Host.Errors);
     }
 
