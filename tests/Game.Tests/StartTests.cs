@@ -28,6 +28,7 @@ public abstract class GameTest : IDisposable
         LoadingScreen.ToTutorial = LoadingScreen.IS_LOADING_NOW = ItemPickupTrigger.isPicking = false;
         ItemPanelController.CanClick = true;
         typeof(SQLiteController).GetField("transaction", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SleepController).GetField("OnWakeUpStatic", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
