@@ -109,16 +109,16 @@ public class DBController : Singleton<DBController>
 		{
 			return;
 		}
-		DBParametrData CUR_VERSION_DATA = GetParamData(SaveController.CUR_VERSION, 0);
+		DBParametrData curVersionData = GetParamData(SaveController.CUR_VERSION, 0);
 
-		if (CUR_VERSION_DATA != null) {
-			PRE_VERSION = ParseVersion (CUR_VERSION_DATA.StringValue);
+		if (curVersionData != null) {
+			PRE_VERSION = ParseVersion (curVersionData.StringValue);
 			CUR_VERSION = ParseVersion (Application.version);
 
 			if (PRE_VERSION < CUR_VERSION) {
 				SocialWindowsController.instance.OnNewVersionStart();
-				CUR_VERSION_DATA.StringValue = Application.version.ToString();
-				AddObject<DBParametrData>( CUR_VERSION_DATA);
+				curVersionData.StringValue = Application.version.ToString();
+				AddObject<DBParametrData>( curVersionData);
 			}
 		} else {
 			AddObject<DBParametrData>(new DBParametrData(SaveController.CUR_VERSION, 0) { StringValue = Application.version.ToString() } );
@@ -138,7 +138,7 @@ public class DBController : Singleton<DBController>
 		Singleton<SQLiteController>.Instance.DropDB();
 
 		var chunks = Singleton<SQOController>.Instance.GetAllObjects<ChunkData>();
-		var newChunks = new List<DBDataUBlock>();
+		var newBlocks = new List<DBDataUBlock>();
 		int count = 0;
 
 		foreach (ChunkData c in chunks)
@@ -149,28 +149,28 @@ public class DBController : Singleton<DBController>
 				{
 					var cell = c.cells[x * CHUNK_SIDE_SIZEY + y];
 
-					var n = new DBDataUBlock(LevelController.currentLevel);
-					n.PositionY = cell.PositionY;
-					n.PositionX = cell.PositionX;
+					var block = new DBDataUBlock(LevelController.currentLevel);
+					block.PositionY = cell.PositionY;
+					block.PositionX = cell.PositionX;
 
 					if (cell is DBDataFilledBlock)
 					{
-						n.IsDigable = cell.IsDigable;
+						block.IsDigable = cell.IsDigable;
 
 					}
 					else
 					{
-						var t = cell as DBDataEmptyBLock;
+						var emptyBlock = cell as DBDataEmptyBLock;
 
-						n.IsDigable = false;
+						block.IsDigable = false;
 
-						n.BlockType = BlockType.EMPTY;
+						block.BlockType = BlockType.EMPTY;
 
-						n.Flags = t.Flags;
-						n.RndSprites = t.RndSprites;
+						block.Flags = emptyBlock.Flags;
+						block.RndSprites = emptyBlock.RndSprites;
 					}
 
-					newChunks.Add(n);
+					newBlocks.Add(block);
 				}
 			}
 			if (count %2==0)
@@ -179,9 +179,9 @@ public class DBController : Singleton<DBController>
 		}
 
 
-		foreach (DBDataUBlock c in newChunks)
+		foreach (DBDataUBlock block in newBlocks)
 		{
-			Singleton<SQLiteController>.Instance.AddObject<DBDataUBlock>(c);
+			Singleton<SQLiteController>.Instance.AddObject<DBDataUBlock>(block);
 		}
 
 		yield return null;
@@ -265,9 +265,9 @@ public class DBController : Singleton<DBController>
 			foreach (DBDataPortal data in sqoList)
 			{
 				data.OID = -1;
-				var par = new DBParametrData(4900, LevelController.currentLevel);
-				par.SetObjectContinedObject(data, typeof(DBDataPortal).ToString());
-				AddObject<DBParametrData>( par);
+				var portalData = new DBParametrData(SaveController.PORTAL_DATA, LevelController.currentLevel);
+				portalData.SetObjectContinedObject(data, typeof(DBDataPortal).ToString());
+				AddObject<DBParametrData>( portalData);
 			}
 		}
 
@@ -336,7 +336,7 @@ public class DBController : Singleton<DBController>
 					data.OID = -1;
 
 					// Обычная коллекция
-					if (data.paramid == 4500)
+					if (data.paramid == SaveController.COLLECTIONS_DATA)
 					{
 						var oldData = data;
 						var sqoCollection = (DBDataCollection)data.ObjectValue;
@@ -352,7 +352,7 @@ public class DBController : Singleton<DBController>
 					}
 					else
 					{
-						if (data.paramid == 2100)
+						if (data.paramid == SaveController.MAP_GENERATED)
 						{
 							continue;
 						}
@@ -369,7 +369,7 @@ public class DBController : Singleton<DBController>
 		}
 
 		// Указать, что перенос завершен!
-		Singleton<SQLiteController>.Instance.AddObject<DBParametrData>( new DBParametrData(2100, LevelController.currentLevel) { BoolValue = true });
+		Singleton<SQLiteController>.Instance.AddObject<DBParametrData>( new DBParametrData(SaveController.MAP_GENERATED, LevelController.currentLevel) { BoolValue = true });
 
 		FinishTransaction(false);
 
@@ -440,7 +440,7 @@ public class DBController : Singleton<DBController>
 	public int AddObject<T>(T data, bool category = false) where T : DBDataAbstract
 	{
 		Singleton<SQLiteController>.Instance.AddObject<T>(data);
-		return (data as DBDataAbstract).OID;
+		return data.OID;
 	}
 
 	public void DeleteObject (object obj)
@@ -574,7 +574,7 @@ public class DBController : Singleton<DBController>
 		}
 
 		MapController.Instance.UpdateTopCollidersInfo();
-		AddObject<DBParametrData>(new DBParametrData(2100, 0));
+		AddObject<DBParametrData>(new DBParametrData(SaveController.MAP_GENERATED, 0));
 
 		Time.timeScale = 1f;
 
@@ -896,11 +896,11 @@ public class DBController : Singleton<DBController>
 		if(versionData != null)
 			return;
 		
-		versionData = Singleton<DBController>.Instance.GetParamData(4800, 0);
+		versionData = Singleton<DBController>.Instance.GetParamData(SaveController.START_GAME_VERSION, 0);
 		
 		if (versionData == null)
 		{
-			versionData = new DBParametrData(4800, 0);
+			versionData = new DBParametrData(SaveController.START_GAME_VERSION, 0);
 			var vValue = Application.version.Trim();
 			vValue = vValue.Replace(".", string.Empty);
 			int value = int.Parse(vValue);
