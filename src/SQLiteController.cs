@@ -69,8 +69,7 @@ public class SQLiteController : Singleton<SQLiteController>
                 File.WriteAllBytes(filepath, loadDB.bytes);
                 Debug.Log("Database written");
             }
-            string conn = filepath;
-            string sqliteConnectionString = "URI=file:" + conn;
+            string sqliteConnectionString = "URI=file:" + filepath;
             dbcon = new SqliteConnection(sqliteConnectionString);
             CheckandOpenCon();
             BeginTransaction();
@@ -409,9 +408,9 @@ public class SQLiteController : Singleton<SQLiteController>
     /// <summary>
     /// Возвращает объект из таблицы DBParametrData
     /// </summary>
-    /// <param name="i"></param>
+    /// <param name="paramId"></param>
     /// <returns></returns>
-    public DBParametrData GetParamData(int i, int level)
+    public DBParametrData GetParamData(int paramId, int level)
     {
         if (LevelController.ISTutorialStarted())
         {
@@ -423,7 +422,7 @@ public class SQLiteController : Singleton<SQLiteController>
             CheckandOpenCon();
             using (SqliteCommand cmd = dbcon.CreateCommand())
             {
-                cmd.CommandText = "SELECT * FROM DBParametrData WHERE ParamID = " + i + " and level = " + level;
+                cmd.CommandText = "SELECT * FROM DBParametrData WHERE ParamID = " + paramId + " and level = " + level;
                 cmd.Prepare();
                 SqliteDataReader reader = cmd.ExecuteReader();
                 if (reader.Read())
@@ -491,7 +490,7 @@ public class SQLiteController : Singleton<SQLiteController>
     /// <returns></returns>
     public bool IsExistsAndFilled()
     {
-        return dbcon != null && (dbcon.State & ConnectionState.Open) != 0 && GetParamData(2100, 0) != null;
+        return dbcon != null && (dbcon.State & ConnectionState.Open) != 0 && GetParamData(SaveController.MAP_GENERATED, 0) != null;
     }
 
     private void CloseDB()
@@ -507,19 +506,18 @@ public class SQLiteController : Singleton<SQLiteController>
 	{
         Init();
 
-        string dbnamecomboine = string.Format("{0}/{1}", Application.persistentDataPath, DB_NAME);
+        string filepath = string.Format("{0}/{1}", Application.persistentDataPath, DB_NAME);
 
-        if (!File.Exists(dbnamecomboine))
+        if (!File.Exists(filepath))
         {
             Debug.Log("Database not in Persistent path");
             // если не существует, копируем из StreamingAssets
             WWW loadDB = new WWW("jar:file://" + Application.dataPath + "!/assets/" + DB_NAME);
             while (!loadDB.isDone) { }
             // then save to Application.persistentDataPath
-            File.WriteAllBytes(dbnamecomboine, loadDB.bytes);
+            File.WriteAllBytes(filepath, loadDB.bytes);
             Debug.Log("Database written");
         }
-        string conn = dbnamecomboine;
 
         try 
 		{

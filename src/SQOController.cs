@@ -166,7 +166,7 @@ public class SQOController : Singleton<SQOController>
     {
         try
         {
-            return _db != null && GetObjectsAny<DBParametrData>() && GetParamData(2100) != null && GetParamData(5000) == null;
+            return _db != null && GetObjectsAny<DBParametrData>() && GetParamData(SaveController.MAP_GENERATED) != null && GetParamData(SaveController.MIGRATED_FROM_SQO) == null;
         }
         catch (Exception ex)
         {
@@ -185,7 +185,7 @@ public class SQOController : Singleton<SQOController>
             }
    			if(migrated)
    			{
-   				AddObject<DBParametrData>(new DBParametrData(5000, 0) { BoolValue = true });
+   				AddObject<DBParametrData>(new DBParametrData(SaveController.MIGRATED_FROM_SQO, 0) { BoolValue = true });
    			}
             db.Close();
             db = null;
