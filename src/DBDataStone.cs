@@ -97,11 +97,11 @@ public class DBDataStone : DBDataAbstract
     public override void UpdateTable()
     {
         base.UpdateTable();
-        ChechUpdate1();
+        CheckUpdate1();
     }
 
 
-    private void ChechUpdate1()
+    private void CheckUpdate1()
     {
         try
         {

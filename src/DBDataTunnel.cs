@@ -26,8 +26,8 @@ public class DBDataTunnel : DBDataAbstract
         base.Fill(reader);        
         positionX = reader.GetFloat(2);
         positionY = reader.GetFloat(3);
-        Class = (TunnelClass)((reader.GetInt32(4)));
-        NumElement = (reader.GetInt32(5));
+        Class = (TunnelClass)reader.GetInt32(4);
+        NumElement = reader.GetInt32(5);
     }
 
     public override string ReadyToFillParamsStringQueryPart

@@ -30,9 +30,9 @@ public class DBDataUBlock : DBDataAbstract
         PositionX = reader.GetInt32(2);
         PositionY = reader.GetInt32(3);
         IsDigable = reader.GetBoolean(4);
-        BlockType = (BlockType)(reader.GetInt32(5));
-        Flags = (reader.GetString(6));
-        RndSprites = (reader.GetString(7));
+        BlockType = (BlockType)reader.GetInt32(5);
+        Flags = reader.GetString(6);
+        RndSprites = reader.GetString(7);
 
         if (reader.GetValue(8) != DBNull.Value)
         {
@@ -111,7 +111,7 @@ public class DBDataUBlock : DBDataAbstract
                 var reader = cmd1.ExecuteReader();
                 while (reader.Read())
                 {
-                    if (@reader.GetString(1) == "IsFloorFall")
+                    if (reader.GetString(1) == "IsFloorFall")
                     {
                         findcolumn = true;
                     }
