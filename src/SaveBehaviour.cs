@@ -4,8 +4,7 @@ public class SaveBehaviour : MonoBehaviour
 {
 	internal bool Search()
 	{
-		MonoBehaviour[] mBs = GetComponents<MonoBehaviour>();
-		foreach (MonoBehaviour mb in mBs)
+		foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
 		{
 			if (mb is ISaveObjectOnPause)
 			{
