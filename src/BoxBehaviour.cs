@@ -28,14 +28,13 @@ public class BoxBehaviour : ChestBehaviour
             return;
         }
 
-        BoxBehaviour component = ((!(other.transform.parent != null)) ? null : other.transform.parent.GetComponent<BoxBehaviour>());
-        if ((bool)component)
+        BoxBehaviour otherBox = other.transform.parent != null ? other.transform.parent.GetComponent<BoxBehaviour>() : null;
+        if (otherBox)
         {
-            int num = Random.Range(0, 2);
-            BoxBehaviour boxBehaviour = ((num == 0) ? this : component);
+            BoxBehaviour boxBehaviour = Random.Range(0, 2) == 0 ? this : otherBox;
             boxBehaviour.StartOpen();
         }
-        else if ((bool)other.GetComponent<DropStoneBehaviour>())
+        else if (other.GetComponent<DropStoneBehaviour>())
         {
             StartOpen();
         }
@@ -51,7 +50,7 @@ public class BoxBehaviour : ChestBehaviour
 
     private void Update()
     {
-        if (!(bool)Closed)
+        if (!Closed)
         {
             return;
         }
@@ -101,7 +100,7 @@ public class BoxBehaviour : ChestBehaviour
         }
 
         Singleton<DBController>.Instance.AddToDeletableList(data);
-        if (!(CloudAnimation != null))
+        if (CloudAnimation == null)
         {
             return;
         }
@@ -134,13 +133,13 @@ public class BoxBehaviour : ChestBehaviour
 
     protected override void SpawnObjects()
     {
-        Vector2 vector = transform.position;
-        vector.y += 0.1f;
+        Vector2 spawnPos = transform.position;
+        spawnPos.y += 0.1f;
         string[] itemsForBoxSpawn = Singleton<UseableItemController>.Instance.GetItemsForBoxSpawn(currentBoxType);
         for (int i = 0; i < itemsForBoxSpawn.Length; i++)
         {
             Singleton<ItemsController>.Instance
-                .SpawnFreeUseableItems(itemsForBoxSpawn[i], vector.x, vector.y)
+                .SpawnFreeUseableItems(itemsForBoxSpawn[i], spawnPos.x, spawnPos.y)
                 .GetComponent<Rigidbody2D>()
                 .AddForce(new Vector2(Random.Range(-35f, 30f), Random.Range(20f, 35f)));
         }

@@ -133,10 +133,10 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
         {
 
             Vector2 pos = Vector2.zero;
-            pos.x = Mathf.Sin((Time.time * 25f)) * 0.05f;
-            pos.y = Mathf.Cos((Time.time * 25f)) * 0.05f;
+            pos.x = Mathf.Sin(Time.time * 25f) * 0.05f;
+            pos.y = Mathf.Cos(Time.time * 25f) * 0.05f;
 
-            this.RendererGameObject.transform.localPosition = (Vector3)pos;
+            this.RendererGameObject.transform.localPosition = pos;
             yield return null;
         }
 
@@ -147,9 +147,9 @@ public class DropStoneBehaviour : BreakableMonoBehaviour
     private void Drop()
     {
         audioSource.StartPlay(SoundsController.instance.GetSoundClip(AudioTypes.ROCK_FALL));
-        GameObject obj = Instantiate(DropDustAnimation, transform.position, DropDustAnimation.transform.rotation) as GameObject;
-        obj.SetActive(false);
-        obj.SetActive(true);
+        GameObject dust = Instantiate(DropDustAnimation, transform.position, DropDustAnimation.transform.rotation) as GameObject;
+        dust.SetActive(false);
+        dust.SetActive(true);
 
         GameObject deletedBlockCloneOp;
         ItemBehaviour itemBehaviour;

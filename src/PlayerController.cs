@@ -33,14 +33,14 @@ public class PlayerController : Singleton<PlayerController>, Healthable
     }
     public void Init()
     {
-        dataX = Singleton<DBController>.Instance.GetParamData(900, LevelController.currentLevel);
+        dataX = Singleton<DBController>.Instance.GetParamData(SaveController.PLAYER_CONTROLLER_POSITION_X, LevelController.currentLevel);
         if (dataX == null)
         {
             transform.position = LevelController.currentLevelData.startPosition;
             SetScare(LevelController.currentLevelData.startPosition);
 
         }
-        dataY = Singleton<DBController>.Instance.GetParamData(1000, LevelController.currentLevel);
+        dataY = Singleton<DBController>.Instance.GetParamData(SaveController.PLAYER_CONTROLLER_POSITION_Y, LevelController.currentLevel);
         if (dataX == null || dataY == null)
         {
             transform.position = LevelController.currentLevelData.startPosition;
@@ -128,13 +128,13 @@ public class PlayerController : Singleton<PlayerController>, Healthable
             yield return new WaitForSeconds(0.1f);
         }
     }
-    private void SetScare(Vector2 pos1)
+    private void SetScare(Vector2 pos)
     {
         float depth = Mathf.Max(0f, -transform.position.y / Singleton<ScareController>.Instance.Upgrader.GetMaxValue());
         var fire = lightController.GetNearestFire();
         if (fire != null)
         {
-            var dist = Vector2.Distance(pos1, fire.transform.position);
+            var dist = Vector2.Distance(pos, fire.transform.position);
             if (depth > 1f) depth = 1f;
             depth -= (1f - dist / fire.FactRange);
             if (depth < 0) depth = 0;
@@ -228,31 +228,31 @@ public class PlayerController : Singleton<PlayerController>, Healthable
     }
     public void Save()
     {
-        Vector2 pc = transform.position;
+        Vector2 pos = transform.position;
         if (dataX == null)
         {
-            dataX = Singleton<DBController>.Instance.GetParamData(900, LevelController.currentLevel);
+            dataX = Singleton<DBController>.Instance.GetParamData(SaveController.PLAYER_CONTROLLER_POSITION_X, LevelController.currentLevel);
         }
         if (dataY == null)
         {
-            dataY = Singleton<DBController>.Instance.GetParamData(1000, LevelController.currentLevel);
+            dataY = Singleton<DBController>.Instance.GetParamData(SaveController.PLAYER_CONTROLLER_POSITION_Y, LevelController.currentLevel);
         }
         if (dataX == null)
         {
-            dataX = new DBParametrData(900, LevelController.currentLevel);
+            dataX = new DBParametrData(SaveController.PLAYER_CONTROLLER_POSITION_X, LevelController.currentLevel);
         }
         if (dataY == null)
         {
-            dataY = new DBParametrData(1000, LevelController.currentLevel);
+            dataY = new DBParametrData(SaveController.PLAYER_CONTROLLER_POSITION_Y, LevelController.currentLevel);
         }
-        if (dataX.FloatValue != pc.x || dataX.OID == -1)
+        if (dataX.FloatValue != pos.x || dataX.OID == -1)
         {
-            dataX.FloatValue = pc.x;
+            dataX.FloatValue = pos.x;
             Singleton<DBController>.Instance.AddObject<DBParametrData>(dataX, false);
         }
-        if (dataY.FloatValue != pc.y || dataY.OID == -1)
+        if (dataY.FloatValue != pos.y || dataY.OID == -1)
         {
-            dataY.FloatValue = pc.y;
+            dataY.FloatValue = pos.y;
             Singleton<DBController>.Instance.AddObject<DBParametrData>(dataY, false);
         }
 

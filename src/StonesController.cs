@@ -48,7 +48,7 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 
 	public void CreateStoneParts(Vector3 pos)
 	{
-		GameObject go = (GameObject)Instantiate(stoneParts);
+		GameObject go = Instantiate(stoneParts);
 		go.transform.localRotation = Quaternion.Euler(0f, 0f, Random.Range(0, 360));
 		go.SetActive(true);
 
@@ -98,8 +98,6 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 
 	public IEnumerator LoadIfPossible()
 	{
-		bool one = true;
-
 		if(!Singleton<DBController>.Instance.GetObjectsAny<DBDataStone>(LevelController.currentLevel))
 		{
 			yield break;
@@ -107,13 +105,11 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 
 		var stones = Singleton<DBController>.Instance.GetObjects<DBDataStone>(LevelController.currentLevel);
 
-		DBDataStone tempStone = null;
-		int zz = 0;
+		int loaded = 0;
 		foreach(var stone in stones)
 		{
-			zz++;
-			tempStone = stone;
-			if (zz % 10 == 0)
+			loaded++;
+			if (loaded % 10 == 0)
 			{
 				yield return 94;
 			}
@@ -122,25 +118,25 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 			if (!circle)
 			{
 				//Square
-				BlockController bc = MapController.getBC((int)tempStone.PositionX, (int)tempStone.PositionY, true);
+				BlockController bc = MapController.getBC((int)stone.PositionX, (int)stone.PositionY, true);
 				if (bc != null)
 				{
-					SpawnStone(bc as FilledBlockController, false, stone.IsAdmin, stone.IsFullUndigableAdmin, tempStone);
+					SpawnStone(bc as FilledBlockController, false, stone.IsAdmin, stone.IsFullUndigableAdmin, stone);
 				}
 			}
-			else if (circle == one)
+			else if (circle)
 			{
 				if (stone.PositionY < 0)
 				{
-					SpawnCircleStoneFree(tempStone.PositionX, tempStone.PositionY, tempStone, tempStone.Sprite, tempStone.IsUnDestroy);
+					SpawnCircleStoneFree(stone.PositionX, stone.PositionY, stone, stone.Sprite, stone.IsUnDestroy);
 				}
 				else
 				{
-					BlockController bc = MapController.getBC((int)tempStone.PositionX, (int)tempStone.PositionY, true);
+					BlockController bc = MapController.getBC((int)stone.PositionX, (int)stone.PositionY, true);
 
 					if (bc != null)
 					{
-						SpawnStone(bc as FilledBlockController, true, false, false, tempStone, tempStone.IsUnDestroy);
+						SpawnStone(bc as FilledBlockController, true, false, false, stone, stone.IsUnDestroy);
 						Singleton<MapController>.Instance.StoneCheckAndDrop(bc, false);
 					}
 				}
@@ -149,11 +145,11 @@ public class StonesController : Singleton<StonesController>, ISaveObjectOnPause
 	}
 
 
-	public void TNTDestroy(Vector2 posit)
+	public void TNTDestroy(Vector2 pos)
 	{
 		foreach (DropStoneBehaviour c in CircleStonesList)
 		{
-			if ((((c.isDroppped && c.IsUnDestroy) && (Vector3.Distance(c.transform.position, posit) <= 0.45f)) ? 1 : 0) != 0)
+			if (c.isDroppped && c.IsUnDestroy && Vector3.Distance(c.transform.position, pos) <= 0.45f)
 			{
 				c.Break();
 			}

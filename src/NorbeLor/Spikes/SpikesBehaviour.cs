@@ -154,7 +154,7 @@ namespace NorbeLor.Spikes
                 try
                 {
                     GameObject spikeTemplate = Singleton<PrefabLibrary>.Instance.prefabList.Find(x => x.type == PrefabLibrary.PrefabType.spike).prefab;
-                    GameObject tempSpike = (GameObject)GameObject.Instantiate(spikeTemplate, new Vector3(spikesData.positionX, spikesData.positionY, 0), Quaternion.identity);
+                    GameObject tempSpike = GameObject.Instantiate(spikeTemplate, new Vector3(spikesData.positionX, spikesData.positionY, 0), Quaternion.identity);
                     // Marks the block as holding a spike; assigning data on the next line then
                     // turns the spike through SetType.
                     MapController.getBC(new Vector2(spikesData.positionX, spikesData.positionY)).ContainType = ContainObjectType.Spike;
@@ -264,7 +264,7 @@ namespace NorbeLor.Spikes
                         break;
                 }
             }
-            Singleton<MapController>.Instance.ExplodeZone(0, new Vector2(posX, posY), false, false, new Vector3?(), false, true, false, true);
+            Singleton<MapController>.Instance.ExplodeZone(0, new Vector2(posX, posY), false, false, null, false, true, false, true);
             GameObject tempSpike = GameObject.Instantiate(gameObject);
             tempSpike.transform.position = new Vector3(posX, posY, 0);
             tempSpike.GetComponent<SpikesBehaviour>().SetType(type);
@@ -284,7 +284,7 @@ namespace NorbeLor.Spikes
                 if (tempBc == null || tempBc.IsEmpty || instanceList.Exists(x => (Vector2)x.transform.position == new Vector2(posX, posY - 1)) || instanceList.Exists(x => (Vector2)x.transform.position == new Vector2(posX, posY + 1)))
                     return;
                 GameObject spikeTemplate = Singleton<PrefabLibrary>.Instance.prefabList.Find(x => x.type == PrefabLibrary.PrefabType.spike).prefab;
-                GameObject tempSpike = (GameObject)GameObject.Instantiate(spikeTemplate, new Vector3(posX, posY, 0), Quaternion.identity);
+                GameObject tempSpike = GameObject.Instantiate(spikeTemplate, new Vector3(posX, posY, 0), Quaternion.identity);
                 MapController.getBC(new Vector2(posX, posY)).ContainType = ContainObjectType.Spike;
                 tempSpike.transform.SetParent(Singleton<Map>.Instance.transform);
             }
@@ -331,11 +331,11 @@ namespace NorbeLor.Spikes
         /// and timeDamage 2, staying 5 seconds gives hits at 0, 2 and 4 seconds, 15 health in
         /// total.
         /// </summary>
-        IEnumerator PlayerDamage(Healthable _h)
+        IEnumerator PlayerDamage(Healthable healthable)
         {
             while (true)
             {
-                _h.AddHealth(-damage);
+                healthable.AddHealth(-damage);
                 yield return new WaitForSeconds(timeDamage);
             }
         }
