@@ -47,9 +47,9 @@ public class AutoEatController : Singleton<AutoEatController>
         isEating = false;
         if (Singleton<MultipleTrigger>.Instance == null)
             return;
-        var a = Singleton<MultipleTrigger>.Instance.transform.position;
+        var kennelPos = Singleton<MultipleTrigger>.Instance.transform.position;
         Singleton<MultipleTrigger>.Instance.transform.position = Vector3.zero;
-        Singleton<MultipleTrigger>.Instance.transform.position = a;
+        Singleton<MultipleTrigger>.Instance.transform.position = kennelPos;
     }
 
     public void OnDeath()

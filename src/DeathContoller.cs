@@ -36,7 +36,7 @@ public class DeathContoller : Singleton<DeathContoller>
     [ExEvent.ExEventHandler(typeof(ApplicationEvents.OnLoad))]
     public void InitByLocation(ApplicationEvents.OnLoad e)
     {
-        respData = Singleton<DBController>.Instance.GetParamData(3000, 0);
+        respData = Singleton<DBController>.Instance.GetParamData(SaveController.CAN_RESP_FREE, 0);
         respCost.text = respCrystalPrice.ToString();
         Load();
 
@@ -297,7 +297,7 @@ public class DeathContoller : Singleton<DeathContoller>
             {
                 if (isDeathData == null)
                 {
-                    isDeathData = new DBParametrData(500, 0);
+                    isDeathData = new DBParametrData(SaveController.DEATH_IS_DEATH, 0);
                 }
                 
                 CrystalController.Instance.AddCrystals(-price);
@@ -323,7 +323,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
             if (RestIsFree())
             {
-                respData = new DBParametrData(3000, 0);
+                respData = new DBParametrData(SaveController.CAN_RESP_FREE, 0);
                 respData.BoolValue = true;
             }
         }
@@ -452,32 +452,32 @@ public class DeathContoller : Singleton<DeathContoller>
 
         if (resData == null)
         {
-            resData = Singleton<DBController>.Instance.GetParamData(FREE_LEFT_SECONDS, 0);
+            resData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_RES_TIME, 0);
         }
 
         if (resData == null)
         {
-            resData = new DBParametrData(FREE_LEFT_SECONDS, 0);
+            resData = new DBParametrData(SaveController.DEATH_RES_TIME, 0);
         }
 
         if (isDeathData == null)
         {
-            isDeathData = Singleton<DBController>.Instance.GetParamData(500, 0);
+            isDeathData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_IS_DEATH, 0);
         }
 
         if (isDeathData == null)
         {
-            isDeathData = new DBParametrData(500, 0);
+            isDeathData = new DBParametrData(SaveController.DEATH_IS_DEATH, 0);
         }
 
         if (deathTimeData == null)
         {
-            deathTimeData = Singleton<DBController>.Instance.GetParamData(400, 0);
+            deathTimeData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_DEATHTIME, 0);
         }
 
         if (deathTimeData == null)
         {
-            deathTimeData = new DBParametrData(400, 0);
+            deathTimeData = new DBParametrData(SaveController.DEATH_DEATHTIME, 0);
         }
 
         if (isDeathData.BoolValue == !IsAlive && IsAlive)
@@ -504,14 +504,14 @@ public class DeathContoller : Singleton<DeathContoller>
     private DBParametrData deathTimeData;
     public void Load()
     {
-        resData = Singleton<DBController>.Instance.GetParamData(FREE_LEFT_SECONDS,0);
-        isDeathData = Singleton<DBController>.Instance.GetParamData(500, 0);
-        deathTimeData = Singleton<DBController>.Instance.GetParamData(400, 0);
+        resData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_RES_TIME, 0);
+        isDeathData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_IS_DEATH, 0);
+        deathTimeData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_DEATHTIME, 0);
         
 
         if (isDeathData == null)
         {
-            isDeathData = new DBParametrData(500, 0);
+            isDeathData = new DBParametrData(SaveController.DEATH_IS_DEATH, 0);
             return;
         }
 
@@ -541,9 +541,9 @@ public class DeathContoller : Singleton<DeathContoller>
 
     public static bool IsDeathStatic()
     {
-        DBParametrData resData = Singleton<DBController>.Instance.GetParamData(FREE_LEFT_SECONDS, 0);
-        DBParametrData isDeathData = Singleton<DBController>.Instance.GetParamData(500, 0);
-        DBParametrData deathTimeData = Singleton<DBController>.Instance.GetParamData(400, 0);
+        DBParametrData resData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_RES_TIME, 0);
+        DBParametrData isDeathData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_IS_DEATH, 0);
+        DBParametrData deathTimeData = Singleton<DBController>.Instance.GetParamData(SaveController.DEATH_DEATHTIME, 0);
 
 
         if (isDeathData == null)

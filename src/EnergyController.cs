@@ -107,8 +107,8 @@ public class EnergyController : Singleton<EnergyController>
 
     public float GetSecondsForTimer()
     {
-        var test1 = lostEnergyPerSecond / frequency;
-        var test2 = sleepController.IsSleeping ?
+        var lossPerTick = lostEnergyPerSecond / frequency;
+        var changePerTick = sleepController.IsSleeping ?
             sleepController.IsSleepingHouse ?
                 RES_IN_SEC / frequency :
                 PlayerController.Instance.transform.position.y > 0.8f ?
@@ -118,9 +118,9 @@ public class EnergyController : Singleton<EnergyController>
             : EnergyController.Instance.IsUnderBoundaryValue(true)
                 || FoodController.Instance.IsUnderBoundaryValue(true)
                 || HealthController.Instance.IsUnderBoundaryValue()
-                    ? -test1 * 0.6f : -test1;
+                    ? -lossPerTick * 0.6f : -lossPerTick;
 
-        return (Upgrader.GetMaxValue() - Value) / (test2 * frequency);
+        return (Upgrader.GetMaxValue() - Value) / (changePerTick * frequency);
     }
 
     public bool loaded = false;
@@ -232,9 +232,9 @@ public class EnergyController : Singleton<EnergyController>
             IngameTutorial.StartTutorial(IngameTutorialTypes.SLEEP);
         }
 
-        float _v = v / max;
-        bool autoSave = (_v < 0.1f) && (v > 0) && (value < 0); //Значит это отнимание энергии во сне
-        Bar.Glow(_v < 0.1f && v > 0 && value < 0);
+        float fraction = v / max;
+        bool autoSave = (fraction < 0.1f) && (v > 0) && (value < 0); //Значит это отнимание энергии во сне
+        Bar.Glow(fraction < 0.1f && v > 0 && value < 0);
 
         if (v <= 0)
         {

@@ -109,10 +109,10 @@ public class FoodController : Singleton<FoodController>
             v = boundaryValue * max;
         }
 
-        float _v = v / max;
-        bool autoSave = (_v < 0.25f) && (v > 0) && (Singleton<SleepController>.Instance != null && !Singleton<SleepController>.Instance.IsSleeping);
-        Bar.Glow(_v < 0.25f);
-        if (_v < 0.25f && withAnim)
+        float fraction = v / max;
+        bool autoSave = (fraction < 0.25f) && (v > 0) && (Singleton<SleepController>.Instance != null && !Singleton<SleepController>.Instance.IsSleeping);
+        Bar.Glow(fraction < 0.25f);
+        if (fraction < 0.25f && withAnim)
         {
             StatsController.instance.ShowFoodAnim();
         }

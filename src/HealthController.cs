@@ -140,8 +140,8 @@ public class HealthController : Singleton<HealthController>, Healthable
 
         float max = Upgrader.GetMaxValue();
 
-        var _v = v / max;
-        bool autoSave = (_v < 0.1f) && (v > 0);
+        var fraction = v / max;
+        bool autoSave = (fraction < 0.1f) && (v > 0);
 
         if (v <= 0)
         {

@@ -119,7 +119,7 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
         raz.Normalize();
         raz = raz * speed;
-        Rigidbody2D.velocity = (raz);
+        Rigidbody2D.velocity = raz;
         animator.SetFlip(Rigidbody2D.velocity.x < 0);
     }
 
@@ -234,18 +234,18 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
             if (state == EnemyState.Follow)
             {
-                var ca = CheckObtacle();
+                var blocked = CheckObtacle();
 
-                if (ca && state == EnemyState.Follow)
+                if (blocked && state == EnemyState.Follow)
                 {
                     cachedPathCooldown = 2f;
 
 
-                    var ap = GetPath(transform.position, Singleton<PlayerController>.Instance.transform.position, false);
+                    var newPath = GetPath(transform.position, Singleton<PlayerController>.Instance.transform.position, false);
 
-                    if (ap != null && ap.Any() && ap.Count <= 15)
+                    if (newPath != null && newPath.Any() && newPath.Count <= 15)
                     {
-                        path = ap;
+                        path = newPath;
                         for (int i = 0; i < path.Count; i++)
                         {
                             if (path[i].y > 0)
@@ -265,11 +265,11 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
     public BlockController CheckDigableWallOnDirection(Vector2 dir)
     {
-        var rc = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
+        var hit = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
 
-        var cast = rc.collider;
+        var wall = hit.collider;
 
-        if (cast == null)
+        if (wall == null)
         {
             dir.y = 0;
             if (dir.x < 0)
@@ -277,12 +277,12 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
             else
                 dir.x = 1;
 
-            rc = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
+            hit = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
 
-            cast = rc.collider;
+            wall = hit.collider;
         }
 
-        if (cast == null)
+        if (wall == null)
         {
             dir.x = 0;
             if (dir.y < 0)
@@ -290,16 +290,15 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
             else
                 dir.y = 1;
 
-            rc = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
+            hit = Physics2D.Raycast(Rigidbody2D.worldCenterOfMass, dir, 0.3f, _mapLayerMask);
 
-            cast = rc.collider;
+            wall = hit.collider;
         }
 
-        if (cast == null)
+        if (wall == null)
             return null;
 
-        var enemy = cast.GetComponent<BlockController>();
-        return enemy;
+        return wall.GetComponent<BlockController>();
     }
 
     public override void Save(bool full)
@@ -454,12 +453,12 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
         return flying;
     }
 
-    List<Vector2> GetPath(Vector3 v, Vector3 v2, bool b)
+    List<Vector2> GetPath(Vector3 from, Vector3 to, bool withDig)
     {
         if (cachedPathCooldown > 0.5f)
         {
             cachedPathCooldown = 0f;
-            path = Singleton<CellPathfind>.Instance.GetPath(v, v2, b);
+            path = Singleton<CellPathfind>.Instance.GetPath(from, to, withDig);
 
             if (path != null && path.Count > 1)
             {
@@ -496,9 +495,9 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
 
     List<Vector2> _path;
 
-    public virtual void GoToCell(Vector2 v)
+    public virtual void GoToCell(Vector2 cell)
     {
-        path = Singleton<CellPathfind>.Instance.GetPathToDigableBlock(transform.position, v);
+        path = Singleton<CellPathfind>.Instance.GetPathToDigableBlock(transform.position, cell);
 
         if (path == null)
         {
@@ -582,12 +581,12 @@ public class IncellEnemyBehaviour : AbstractEnemyBehaviour
         }
     }
 
-    public void OnDogDigCell(Vector2 vector2)
+    public void OnDogDigCell(Vector2 cell)
     {
         if ((state == EnemyState.GoOut || state == EnemyState.Dig) && path != null)
         {
             var last = path.LastOrDefault();
-            if (Vector2.Distance(vector2, last) < 0.4f)
+            if (Vector2.Distance(cell, last) < 0.4f)
             {
                 state = EnemyState.Follow;
                 animator.PlayIdle(isFlying());

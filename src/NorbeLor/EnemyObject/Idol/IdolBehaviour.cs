@@ -84,7 +84,7 @@ namespace NorbeLor.EnemyObject.Idol
             _isActive = true;
 
             playerChecker.OnEnter += PlayerCheckerEnter;
-            playerChecker.OnExit += OkaterCheckerExit;
+            playerChecker.OnExit += PlayerCheckerExit;
         }
         private void OnDisable()
         {
@@ -93,7 +93,7 @@ namespace NorbeLor.EnemyObject.Idol
                 StopCoroutine(_shootCoroutine);
 
             playerChecker.OnEnter -= PlayerCheckerEnter;
-            playerChecker.OnExit -= OkaterCheckerExit;
+            playerChecker.OnExit -= PlayerCheckerExit;
         }
 
         void PlayerCheckerEnter(Collider2D collision)
@@ -107,9 +107,9 @@ namespace NorbeLor.EnemyObject.Idol
                 _shootCoroutine = StartCoroutine(ShootProcess());
             }
         }
-        void OkaterCheckerExit(Collider2D collusion)
+        void PlayerCheckerExit(Collider2D collision)
         {
-            var player = collusion.gameObject.GetComponent<PlayerController>();
+            var player = collision.gameObject.GetComponent<PlayerController>();
             if (player != null)
             {
                 if (_shootCoroutine != null)
@@ -331,10 +331,10 @@ namespace NorbeLor.EnemyObject.Idol
             }
         }
 
-        private void SetGraphicPosition(GraphicVector grap)
+        private void SetGraphicPosition(GraphicVector position)
         {
-            _graphicBody = grap;
-            switch (grap)
+            _graphicBody = position;
+            switch (position)
             {
                 case GraphicVector.up:
                     body.transform.localEulerAngles = new Vector3(0, 0, 180);
@@ -353,9 +353,9 @@ namespace NorbeLor.EnemyObject.Idol
                     break;
             }
         }
-        private void SetGraphicSide(GraphicVector grap)
+        private void SetGraphicSide(GraphicVector side)
         {
-            switch (grap)
+            switch (side)
             {
                 case GraphicVector.left:
                     _sideBody = GraphicVector.left;
