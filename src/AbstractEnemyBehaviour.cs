@@ -124,8 +124,8 @@ public abstract class AbstractEnemyBehaviour : ICanBeInTemplate, Healthable
     /// <summary>
     /// Places this enemy at the cell through EnemiesController, which keeps and saves it.
     /// </summary>
-    public override void Spawn(float i, float j, List<KeyValuePairSer> spawnParam = null)
+    public override void Spawn(float posX, float posY, List<KeyValuePairSer> spawnParam = null)
     {
-        Singleton<EnemiesController>.Instance.SpawnEnemy(this, new Vector2(i, j), spawnParam);
+        Singleton<EnemiesController>.Instance.SpawnEnemy(this, new Vector2(posX, posY), spawnParam);
     }
 }

@@ -124,10 +124,10 @@ public struct Neighbour
         // Each set flag moves the point by overlap on its axis, so diagonal directions combine:
         // from (3, -2) with Right and Down and overlap 0.6 the probe is (3.6, -2.6), which rounds
         // to grid cell (4, -3).
-        position.x += (((direction & Direction.Right) != Direction.Right) ? 0f : overlap);
-        position.x -= (((direction & Direction.Left) != Direction.Left) ? 0f : overlap);
-        position.y += (((direction & Direction.Up) != Direction.Up) ? 0f : overlap);
-        position.y -= (((direction & Direction.Down) != Direction.Down) ? 0f : overlap);
+        position.x += (direction & Direction.Right) == Direction.Right ? overlap : 0f;
+        position.x -= (direction & Direction.Left) == Direction.Left ? overlap : 0f;
+        position.y += (direction & Direction.Up) == Direction.Up ? overlap : 0f;
+        position.y -= (direction & Direction.Down) == Direction.Down ? overlap : 0f;
         BlockController blockController = MapController.getBC(Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.y), withCaching: false);
         Collider2D collider2D = Physics2D.OverlapPoint(position, _mapLayerMask);
         // Above ground, a downward probe that finds no grid block is retried 0.3 lower, so it can
@@ -143,7 +143,7 @@ public struct Neighbour
         return new Neighbour
         {
             BC = blockController,
-            Stone = ((!(bool)collider2D) ? null : collider2D.GetComponent<DropStoneBehaviour>())
+            Stone = collider2D ? collider2D.GetComponent<DropStoneBehaviour>() : null
         };
     }
 }

@@ -155,17 +155,17 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	}
 
 	/// <summary>
-	/// Wakes only from the enum's zero state while the player is awake and alive; next to an enemy
+	/// Wakes only from Sleep while the player is awake and alive; next to an enemy
 	/// light it records an achievement and stays asleep.
 	/// </summary>
 	public override void WakeUp()
 	{
-		if (Singleton<SleepController>.Instance == null || Singleton<SleepController>.Instance.IsSleeping || Singleton<DeathContoller>.Instance == null || !Singleton<DeathContoller>.Instance.IsAlive || state != 0)
+		if (Singleton<SleepController>.Instance == null || Singleton<SleepController>.Instance.IsSleeping || Singleton<DeathContoller>.Instance == null || !Singleton<DeathContoller>.Instance.IsAlive || state != EnemyState.Sleep)
 		{
 			return;
 		}
 		TutorialController.OnWakeUpEnemy();
-		if (Singleton<LightController>.Instance.IsNearEnemyLight(base.transform.position))
+		if (Singleton<LightController>.Instance.IsNearEnemyLight(transform.position))
 		{
 			AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.ENEMY_GO_OUT_BY_LIGHT, 1f);
 		}
@@ -208,7 +208,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		{
 			return;
 		}
-		raz = (Vector2)base.transform.position - GetDogpoint();
+		raz = (Vector2)transform.position - GetDogpoint();
 		// An exhausted cell path drops back to plain Follow, so the target becomes the player
 		// again.
 		if (path != null && !path.Any() && state == EnemyState.FollowToCell)
@@ -220,7 +220,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		if (path != null && path.Any() && state != EnemyState.Dig && (Mathf.Abs(raz.magnitude) < 0.05f || CheckPositionBug(nextPoint)))
 		{
 			UpdateNextPoint();
-			raz = (Vector2)base.transform.position - GetDogpoint();
+			raz = (Vector2)transform.position - GetDogpoint();
 		}
 		if (state == EnemyState.Dig && opacityAction != null)
 		{
@@ -277,23 +277,23 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	{
 		if (startPointBeforeGoPoint.x >= nextPoint.x)
 		{
-			if (base.transform.position.x > nextPoint.x)
+			if (transform.position.x > nextPoint.x)
 			{
 				return false;
 			}
 		}
-		else if (base.transform.position.x < nextPoint.x)
+		else if (transform.position.x < nextPoint.x)
 		{
 			return false;
 		}
 		if (startPointBeforeGoPoint.y >= nextPoint.y)
 		{
-			if (base.transform.position.y > nextPoint.y)
+			if (transform.position.y > nextPoint.y)
 			{
 				return false;
 			}
 		}
-		else if (base.transform.position.y < nextPoint.y)
+		else if (transform.position.y < nextPoint.y)
 		{
 			return false;
 		}
@@ -316,7 +316,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	{
 		// The light check runs before the state filter below, so it applies even when the method
 		// returns early.
-		if ((state == EnemyState.Follow || state == EnemyState.FollowToCell) && Singleton<LightController>.Instance.IsNearEnemyLight(base.transform.position))
+		if ((state == EnemyState.Follow || state == EnemyState.FollowToCell) && Singleton<LightController>.Instance.IsNearEnemyLight(transform.position))
 		{
 			AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.GO_AWAY_FROM_ENEMY, 1f);
 			AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.ENEMY_GO_OUT_BY_LIGHT, 1f);
@@ -339,7 +339,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		}
 		// The chase is abandoned when the dog is above y 0.3 or the player point is 3.3 or more
 		// units away.
-		if (state == EnemyState.Follow && ((DogBehaviour.instance).transform.position.y > 0.3f || ((Vector2)base.transform.position - GetDogpoint()).magnitude >= 3.3f))
+		if (state == EnemyState.Follow && (DogBehaviour.instance.transform.position.y > 0.3f || ((Vector2)transform.position - GetDogpoint()).magnitude >= 3.3f))
 		{
 			AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.GO_AWAY_FROM_ENEMY, 1f);
 			SetStateForce(EnemyState.GoOut);
@@ -352,7 +352,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			// Pushing the cooldown above 0.5 forces GetPath to recompute instead of returning the
 			// cached path.
 			cachedPathCooldown = 2f;
-			List<Vector2> newPath = GetPath(base.transform.position, (Singleton<PlayerController>.Instance).transform.position, b: false);
+			List<Vector2> newPath = GetPath(transform.position, Singleton<PlayerController>.Instance.transform.position, withDig: false);
 			// Only non-empty paths of at most 15 waypoints are followed; otherwise the code falls
 			// through to digging.
 			if (newPath != null && newPath.Any() && newPath.Count <= 15)
@@ -362,18 +362,18 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 				{
 					if (path[i].y > 0f)
 					{
-						path[i] = new Vector2(path[i].x, 0f - path[i].y);
+						path[i] = new Vector2(path[i].x, -path[i].y);
 					}
 				}
 				UpdateNextPoint();
 				SetStateForce(EnemyState.FollowToCell);
-				base.Invoke("ResetFollowCell", 1f);
+				Invoke("ResetFollowCell", 1f);
 				return;
 			}
 		}
 		// Digs only when the line to the player is blocked and the wall ray hit a block; paths and
 		// retreats never dig.
-		if ((bool)blockController && hasObstacle && state != EnemyState.FollowToCell && state != EnemyState.GoOut)
+		if (blockController && hasObstacle && state != EnemyState.FollowToCell && state != EnemyState.GoOut)
 		{
 			if (!blockController.IsDigable)
 			{
@@ -381,7 +381,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			}
 			// The larger axis picks the direction: body (3.2, -2.5) and block (4, -2.5) give
 			// toBlock (0.8, 0), so Right; blocks above are never dug.
-			Vector2 toBlock = ((Vector2)base.transform.position - blockController.Position) * -1f;
+			Vector2 toBlock = ((Vector2)transform.position - blockController.Position) * -1f;
 			if (Mathf.Abs(toBlock.x) > Mathf.Abs(toBlock.y))
 			{
 				if (toBlock.x > 0f)
@@ -405,19 +405,19 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	/// Otherwise it overwrites the path field, mirrors positive y to negative, and pops the head
 	/// into nextPoint, so the returned list no longer holds that head.
 	/// </summary>
-	private List<Vector2> GetPath(Vector3 v, Vector3 v2, bool b, bool fullPath = false)
+	private List<Vector2> GetPath(Vector3 from, Vector3 to, bool withDig, bool fullPath = false)
 	{
 		if (cachedPathCooldown > 0.5f)
 		{
 			cachedPathCooldown = 0f;
-			path = Singleton<CellPathfind>.Instance.GetPath(v, v2, b, false);
+			path = Singleton<CellPathfind>.Instance.GetPath(from, to, withDig, false);
 			if (path != null && path.Count > 1)
 			{
 				for (int i = 0; i < path.Count; i++)
 				{
 					if (path[i].y > 0f)
 					{
-						path[i] = new Vector2(path[i].x, 0f - path[i].y);
+						path[i] = new Vector2(path[i].x, -path[i].y);
 					}
 				}
 			}
@@ -438,13 +438,12 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	public BlockController CheckDigableWallOnDirection(Vector2 dir, float distance = 0.3f)
 	{
 		Debug.DrawRay(Rigidbody2D.worldCenterOfMass, dir, Color.green);
-		Collider2D collider = Physics2D.Raycast(base.transform.position, dir, distance, _mapLayerMask).collider;
+		Collider2D collider = Physics2D.Raycast(transform.position, dir, distance, _mapLayerMask).collider;
 		if (collider == null)
 		{
 			return null;
 		}
-		BlockController block = collider.GetComponent<BlockController>();
-		return block;
+		return collider.GetComponent<BlockController>();
 	}
 
 	/// <summary>
@@ -454,7 +453,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	/// </summary>
 	public bool CheckObtacle()
 	{
-		Vector2 toPlayer = Rigidbody2D.worldCenterOfMass - (Vector2)((Singleton<PlayerController>.Instance).transform.position + new Vector3(0f, -0.4f));
+		Vector2 toPlayer = Rigidbody2D.worldCenterOfMass - (Vector2)(Singleton<PlayerController>.Instance.transform.position + new Vector3(0f, -0.4f));
 		if (Physics2D.RaycastNonAlloc(Rigidbody2D.worldCenterOfMass, -toPlayer, arrRaycastHit2D, 1f, _mapLayerMask) > 0)
 		{
 			return true;
@@ -485,21 +484,21 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			{
 				return _digObject.transform.position + new Vector3(0f, -0.4f);
 			}
-			catch (Exception message)
+			catch (Exception e)
 			{
 				SetStateForce(EnemyState.Follow);
-				throw new NullReferenceException(message.Message + "Dig");
+				throw new NullReferenceException(e.Message + "Dig");
 			}
 		}
 		if (nextPoint == Vector2.zero || state == EnemyState.Follow)
 		{
 			try
 			{
-				return (Singleton<PlayerController>.Instance).transform.position + new Vector3(0f, -0.4f);
+				return Singleton<PlayerController>.Instance.transform.position + new Vector3(0f, -0.4f);
 			}
-			catch (Exception message2)
+			catch (Exception e)
 			{
-				throw new NullReferenceException(message2.Message + "Dog");
+				throw new NullReferenceException(e.Message + "Dog");
 			}
 		}
 		return nextPoint;
@@ -513,8 +512,8 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			return;
 		}
 		data.state = state;
-		data.PositionX = base.transform.position.x;
-		data.PositionY = base.transform.position.y;
+		data.PositionX = transform.position.x;
+		data.PositionY = transform.position.y;
 		if (full)
 		{
 			// Only full saves record the shell position as the start position.
@@ -536,9 +535,9 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			// other waypoints, is appended as the final waypoint, and the body stays kinematic
 			// during the retreat.
 			GoToCell(((ShellEnemyAnimator)animator).shellAnimation.transform.position);
-			Vector2 item = ((ShellEnemyAnimator)animator).shellAnimation.transform.position;
-			item.y *= -1f;
-			path.Add(item);
+			Vector2 shellPoint = ((ShellEnemyAnimator)animator).shellAnimation.transform.position;
+			shellPoint.y *= -1f;
+			path.Add(shellPoint);
 			Rigidbody2D.isKinematic = true;
 		}
 		if (state == EnemyState.GoToSleep)
@@ -602,7 +601,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 
 	private void SaveStartPointBeforeGoPoint()
 	{
-		startPointBeforeGoPoint = base.transform.position;
+		startPointBeforeGoPoint = transform.position;
 	}
 
 	/// <summary>
@@ -620,9 +619,9 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 				return;
 			}
 		}
-		catch (Exception message)
+		catch (Exception e)
 		{
-			throw new NullReferenceException(message.Message + "Any");
+			throw new NullReferenceException(e.Message + "Any");
 		}
 		try
 		{
@@ -632,25 +631,25 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 				nextPoint = new Vector2(nextPoint.x, nextPoint.y * -1f);
 			}
 		}
-		catch (Exception message2)
+		catch (Exception e)
 		{
-			throw new NullReferenceException(message2.Message + "path");
+			throw new NullReferenceException(e.Message + "path");
 		}
 		try
 		{
 			path.RemoveAt(0);
 		}
-		catch (Exception message3)
+		catch (Exception e)
 		{
-			throw new NullReferenceException(message3.Message + "remove");
+			throw new NullReferenceException(e.Message + "remove");
 		}
 	}
 
-	public virtual void GoToCell(Vector2 v)
+	public virtual void GoToCell(Vector2 cell)
 	{
 		// The fourth argument is true here, unlike GetPath; a null result becomes an empty list so
 		// the later Add and Any calls do not throw.
-		path = Singleton<CellPathfind>.Instance.GetPath(base.transform.position, v, false, true);
+		path = Singleton<CellPathfind>.Instance.GetPath(transform.position, cell, false, true);
 		if (path == null)
 		{
 			path = new List<Vector2>();
@@ -664,7 +663,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		DBDataUBlock digElement = null;
 		// The cell is taken before the block is destroyed below, using absolute coordinates,
 		// because the neighbour update at the end needs it.
-		Vector2D digCell = ((_digObject == null) ? null : new Vector2D((int)Mathf.Abs(_digObject.Position.x), (int)Mathf.Abs(_digObject.Position.y)));
+		Vector2D digCell = _digObject == null ? null : new Vector2D((int)Mathf.Abs(_digObject.Position.x), (int)Mathf.Abs(_digObject.Position.y));
 		animator.EnableHeadAlternative();
 		if (_digObject != null)
 		{
@@ -712,7 +711,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		}
 		// The moving part must be removed before the neighbour blocks are rebuilt.
 		AutoMove_MovePartCheck();
-		BlockController currentBlock = MapController.getBC(base.transform.position);
+		BlockController currentBlock = MapController.getBC(transform.position);
 		if (currentBlock != null && currentBlock.IsTopDoor)
 		{
 			(currentBlock as TopBlockController).UpdateHoleSprite();
@@ -758,7 +757,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	/// </summary>
 	public void AutoMove_MovePartCheck()
 	{
-		if (!(_digMovePart == null))
+		if (_digMovePart != null)
 		{
 			_digMovePartScript.OnForceDestroy();
 			UnityEngine.Object.Destroy(_digMovePart);
@@ -771,17 +770,17 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			if (updateWhileList != null)
 			{
 				List<BlockController> emptyBlocks = new List<BlockController>();
-				foreach (BlockController item in updateWhileList)
+				foreach (BlockController block in updateWhileList)
 				{
-					if (item.IsEmpty)
+					if (block.IsEmpty)
 					{
-						emptyBlocks.Add(item);
+						emptyBlocks.Add(block);
 					}
 				}
 				Singleton<MapController>.Instance.UpdateBlocks(emptyBlocks);
-				foreach (BlockController item2 in updateWhileList)
+				foreach (BlockController block in updateWhileList)
 				{
-					item2.UnsetSubFill();
+					block.UnsetSubFill();
 				}
 			}
 		}
@@ -820,14 +819,14 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			}
 			wantedBlock = block.Position;
 			_digObject = block;
-			if ((bool)_digObject && _digObject.IsDigable)
+			if (_digObject && _digObject.IsDigable)
 			{
 				Dig_Common(direction);
 				// The horizontal target is fixed once: x 3.4 digging right gives round(4.4) = 4.
-				float pos = ((direction != Direction.Right) ? (Mathf.Round(base.transform.position.x - 1f)) : Mathf.Round(base.transform.position.x + 1f));
+				float pos = direction != Direction.Right ? Mathf.Round(transform.position.x - 1f) : Mathf.Round(transform.position.x + 1f);
 				opacityAction = delegate
 				{
-					AutoMove_DigOpacity(1f, pos, base.transform.position.x, 1f);
+					AutoMove_DigOpacity(1f, pos, transform.position.x, 1f);
 				};
 			}
 		}
@@ -844,13 +843,13 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		}
 		wantedBlock = block.Position;
 		_digObject = block;
-		if ((bool)_digObject && _digObject.IsDigable)
+		if (_digObject && _digObject.IsDigable)
 		{
 			Dig_Common(Direction.Down);
-			float pos = Mathf.Round(base.transform.position.y - 1f);
+			float pos = Mathf.Round(transform.position.y - 1f);
 			opacityAction = delegate
 			{
-				AutoMove_DigOpacity(1f, pos, base.transform.position.y, 1f);
+				AutoMove_DigOpacity(1f, pos, transform.position.y, 1f);
 			};
 		}
 	}
@@ -858,19 +857,19 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 	private void Dig_Common(Direction direction)
 	{
 		// State becomes Dig before nextPoint is set, so GetDogpoint already targets the block.
-		animator.PlayDig(!(direction == Direction.Down), false);
+		animator.PlayDig(direction != Direction.Down, false);
 		SetStateForce(EnemyState.Dig);
 		Rigidbody2D.isKinematic = true;
 		switch (direction)
 		{
 		case Direction.Down:
-			nextPoint = base.transform.position - Vector3.up;
+			nextPoint = transform.position - Vector3.up;
 			break;
 		case Direction.Left:
-			nextPoint = base.transform.position - Vector3.right;
+			nextPoint = transform.position - Vector3.right;
 			break;
 		case Direction.Right:
-			nextPoint = base.transform.position + Vector3.right;
+			nextPoint = transform.position + Vector3.right;
 			break;
 		}
 		// MapController carves the block, may replace _digObject by reference, and returns the
@@ -929,7 +928,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		{
 			BlockController sideBlock = MapController.getBC(_digObject.Position - Vector2.right);
 			BlockController cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f, 1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetTopLeftInnerBorder();
 			}
@@ -937,13 +936,13 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			{
 				_digObject.SetLeftTopFill(false);
 			}
-			if ((bool)sideBlock && !sideBlock.IsEmpty && (cornerBlock == null || cornerBlock.IsEmpty))
+			if (sideBlock && !sideBlock.IsEmpty && (cornerBlock == null || cornerBlock.IsEmpty))
 			{
 				(sideBlock as FilledBlockController).SetRightTopFill(false);
 			}
 			sideBlock = MapController.getBC(_digObject.Position + Vector2.right);
 			cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetTopRightInnerBorder();
 			}
@@ -951,7 +950,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			{
 				_digObject.SetRightTopFill(false);
 			}
-			if ((bool)sideBlock && !sideBlock.IsEmpty && (cornerBlock == null || cornerBlock.IsEmpty))
+			if (sideBlock && !sideBlock.IsEmpty && (cornerBlock == null || cornerBlock.IsEmpty))
 			{
 				(sideBlock as FilledBlockController).SetLeftTopFill(false);
 			}
@@ -961,7 +960,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		{
 			BlockController sideBlock = MapController.getBC(_digObject.Position + Vector2.up);
 			BlockController cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetLeftTopInnerBorder();
 			}
@@ -971,7 +970,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			}
 			sideBlock = MapController.getBC(_digObject.Position - Vector2.up);
 			cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, -1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetLeftBottomInnerBorder();
 			}
@@ -985,7 +984,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		{
 			BlockController sideBlock = MapController.getBC(_digObject.Position + Vector2.up);
 			BlockController cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f, 1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetLeftTopInnerBorder();
 			}
@@ -995,7 +994,7 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 			}
 			sideBlock = MapController.getBC(_digObject.Position - Vector2.up);
 			cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f, -1f));
-			if ((bool)sideBlock && (bool)cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
+			if (sideBlock && cornerBlock && !sideBlock.IsEmpty && !cornerBlock.IsEmpty)
 			{
 				_digMovePartScript.SetLeftBottomInnerBorder();
 			}
@@ -1031,12 +1030,12 @@ public class ShellEnemyBehaviour : AbstractEnemyBehaviour
 		}
 	}
 
-	public override void Spawn(float i, float j, List<KeyValuePairSer> spawnParam)
+	public override void Spawn(float posX, float posY, List<KeyValuePairSer> spawnParam)
 	{
 		// Clears the zone at the cell, then spawns a sleeping shell enemy there, also passing a
 		// point 0.44 below it.
-		Singleton<MapController>.Instance.ExplodeZone(0, new Vector2(i, j), false, false, null, false, false, false, true);
-		EnemiesController.Instance.SpawnShellEnemy(new Vector2(i, j), new Vector2(i, j - 0.44f), EnemyState.Sleep, new DBDataEnemy
+		Singleton<MapController>.Instance.ExplodeZone(0, new Vector2(posX, posY), false, false, null, false, false, false, true);
+		EnemiesController.Instance.SpawnShellEnemy(new Vector2(posX, posY), new Vector2(posX, posY - 0.44f), EnemyState.Sleep, new DBDataEnemy
 		{
 			Type = EnemiesTypes.SHELL
 		}, false);
