@@ -1,5 +1,5 @@
 /// <summary>
-/// Animations of the dog. 5 and 6 are cast from ints: the side and the downward "can't dig".
+/// Animations of the dog. DontDig and DontDigDown are the side and the downward "can't dig".
 /// </summary>
 public enum DogAnimations
 {

@@ -196,7 +196,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
                         }
                     }
                     SoundsController.instance.PlaySound(AudioTypes.DOG_NO_DIG);
-                    dogAnimator.ShowAnimation((DogAnimations)(curDirection == Direction.Down ? 6 : 5), (DogAnimations animations) => {
+                    dogAnimator.ShowAnimation(curDirection == Direction.Down ? DogAnimations.DontDigDown : DogAnimations.DontDig, (DogAnimations animations) => {
                         dogAnimator.ShowIdle(dogAnimator.FlippedNow());
                     }, curDirection == Direction.Left || curDirection == Direction.UpLeft || curDirection == Direction.DownLeft);
                     state = MovementState.CancelDig;
@@ -262,7 +262,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 				if (!Singleton<FrameTutorialController>.Instance.window.isActiveAndEnabled) {
 					SoundsController.instance.PlaySound(AudioTypes.DOG_NO_DIG);
 				}
-				dogAnimator.ShowAnimation((DogAnimations)(curDirection == Direction.Down ? 6 : 5), (DogAnimations animations) => {
+				dogAnimator.ShowAnimation(curDirection == Direction.Down ? DogAnimations.DontDigDown : DogAnimations.DontDig, (DogAnimations animations) => {
 					dogAnimator.ShowIdle(dogAnimator.FlippedNow());
 				}, curDirection == Direction.Left || curDirection == Direction.UpLeft || curDirection == Direction.DownLeft);
 			}
@@ -315,7 +315,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
                         }
 
                         state = MovementState.CancelDig;
-                        dogAnimator.ShowAnimation((DogAnimations)(curDirection == Direction.Down ? 6 : 5), (DogAnimations animations) => {
+                        dogAnimator.ShowAnimation(curDirection == Direction.Down ? DogAnimations.DontDigDown : DogAnimations.DontDig, (DogAnimations animations) => {
                             dogAnimator.ShowIdle(dogAnimator.FlippedNow());
                         }, curDirection == Direction.Left || curDirection == Direction.UpLeft || curDirection == Direction.DownLeft);
                         return;
@@ -383,7 +383,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 	void CancelDig() {
 		state = MovementState.CancelDig;
 		SoundsController.instance.PlaySound(AudioTypes.DOG_NO_DIG);
-		dogAnimator.ShowAnimation((DogAnimations)(curDirection == Direction.Down ? 6 : 5), (DogAnimations animations) => {
+		dogAnimator.ShowAnimation(curDirection == Direction.Down ? DogAnimations.DontDigDown : DogAnimations.DontDig, (DogAnimations animations) => {
 			dogAnimator.ShowIdle(dogAnimator.FlippedNow());
 			state = MovementState.Idle;
 		}, dogAnimator.FlippedNow());
@@ -476,16 +476,16 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 		//Проверяем смену ячейки для рефреша движения монстров
 		int x = Mathf.RoundToInt(transform.position.x);
 		int y = Mathf.RoundToInt(transform.position.y);
-		bool flag = false;
+		bool changed = false;
 		if (currentCellX != x) {
 			currentCellX = x;
-			flag = true;
+			changed = true;
 		}
 		if (currentCellY != y) {
 			currentCellY = y;
-			flag = true;
+			changed = true;
 		}
-		if (flag && EnemiesController.Instance != null) {
+		if (changed && EnemiesController.Instance != null) {
 			EnemiesController.Instance.OnChangeDogCell();
 		}
 	}
@@ -544,9 +544,9 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 							BlockController bc = MapController.getBC(pos);
 							if (!bc.IsEmpty) {
 								BlockController bcLeft = MapController.Instance.GetNeighbour(bc.Position, Direction.Left);
-								BlockController bc2 = MapController.Instance.GetNeighbour(bc.Position, Direction.Right);
-								if (Vector2.Distance(bcLeft.Position, coll.contacts[0].point) > Vector2.Distance(bc2.Position, coll.contacts[0].point)) {
-									if (bc2.IsEmpty) {
+								BlockController bcRight = MapController.Instance.GetNeighbour(bc.Position, Direction.Right);
+								if (Vector2.Distance(bcLeft.Position, coll.contacts[0].point) > Vector2.Distance(bcRight.Position, coll.contacts[0].point)) {
+									if (bcRight.IsEmpty) {
 										HealthController.Instance.DamageForBoostFlyStop();
 									}
 								} else {
@@ -678,15 +678,15 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 					JustStopDog();
 					break;
 				}
-				bool pos = curDirection == Direction.Right || curDirection == Direction.UpRight || curDirection == Direction.DownRight;
-				if (!pos) {
+				bool positive = curDirection == Direction.Right || curDirection == Direction.UpRight || curDirection == Direction.DownRight;
+				if (!positive) {
 					if (curDirection == Direction.Up) {
 						if (oldDirection == Direction.Right || oldDirection == Direction.UpRight || oldDirection == Direction.DownRight) {
-							pos = true;
+							positive = true;
 						}
 					}
 				}
-				MovingX(pos);
+				MovingX(positive);
 				break;
 			case MovementState.Climb:
 				if (TouchBehaviour.Instance.delta.normalized.y <0) {
@@ -702,9 +702,9 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 
 	#region state method's
 
-	void StartFall(bool FlipedNow) {
+	void StartFall(bool flipped) {
 		state = MovementState.Fall;
-		dogAnimator.ShowAnimation(DogAnimations.FlyDown, FlipedNow, true);
+		dogAnimator.ShowAnimation(DogAnimations.FlyDown, flipped, true);
 		rigidbody2D.bodyType = RigidbodyType2D.Dynamic;
 		SoundsController.instance.PlayIdle(SoundsController.IdleTypes.FALLING);
 		fallTimer = 0;
@@ -920,7 +920,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 
 	void StartDig(Direction direction) {
 
-		float d = ScareController.Instance.GetDigDamage(direction == Direction.Down);
+		float fearDamage = ScareController.Instance.GetDigDamage(direction == Direction.Down);
 
 		if (direction == Direction.Right || direction == Direction.Left) {
 			_digObject = _neighbourBlock[direction].BC as FilledBlockController;
@@ -942,26 +942,26 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 				curIgonoreDirection = Direction.Down;
 				StartDigDown();
 
-				if (d > 0) {
-					HealthController.Instance.AddHealth(-d);
+				if (fearDamage > 0) {
+					HealthController.Instance.AddHealth(-fearDamage);
 				}
 
 				return;
 			}
 			float moveToX = _neighbourBlock[Direction.Undefined].BC == null ? Mathf.Round(transform.position.x) : _neighbourBlock[Direction.Undefined].BC.Position.x;
-			bool pos = moveToX < transform.position.x;
+			bool flip = moveToX < transform.position.x;
 			inputIgnore = true;
 			curIgonoreDirection = Direction.Down;
 			state = MovementState.Run;
-			dogAnimator.ShowRun(pos);
+			dogAnimator.ShowRun(flip);
 			StartCoroutine(AutoMoveXCoroutine(moveSpeed, moveToX, () =>
 			{
 				StartDigDown();
 			}));
 		}
 
-		if (d > 0) {
-			HealthController.Instance.AddHealth(-d);
+		if (fearDamage > 0) {
+			HealthController.Instance.AddHealth(-fearDamage);
 		}
 	}
 
@@ -974,7 +974,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			inputIgnore = true;
 			state = MovementState.Dig;
 			Dig_Common(Direction.Down);
-			rigidbody2D.velocity = (Vector2.down * DigSpeed);
+			rigidbody2D.velocity = Vector2.down * DigSpeed;
 
 
 			float moveToY = Mathf.Round(transform.position.y - 1.12f);
@@ -1076,9 +1076,9 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 				ItemBehaviour item = _digObject.ContainObject.GetComponent<ItemBehaviour>();
 				if (item == null) {
 					// особый случай - ящик
-					BoxBehaviour b = _digObject.ContainObject.GetComponent<BoxBehaviour>();
-					if (b != null) {
-						b.WakeUp();
+					BoxBehaviour box = _digObject.ContainObject.GetComponent<BoxBehaviour>();
+					if (box != null) {
+						box.WakeUp();
 					}
 				} else {
 					if (item.setItemLayerWhenDig) {
@@ -1112,10 +1112,10 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 
 		AutoMove_MovePartCheck();
 		AutoMove_ItemInDigCheck();
-		BlockController b2 = _neighbourBlock[Direction.Undefined].BC;
-		if (b2 != null && b2.IsTopDoor) {
-			(b2 as TopBlockController).UpdateHoleSprite();
-			(b2 as TopBlockController).DisableCollider();
+		BlockController currentBlock = _neighbourBlock[Direction.Undefined].BC;
+		if (currentBlock != null && currentBlock.IsTopDoor) {
+			(currentBlock as TopBlockController).UpdateHoleSprite();
+			(currentBlock as TopBlockController).DisableCollider();
 		}
 		if (deleteBlock != null) {
 			MapController.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, block);
@@ -1211,15 +1211,15 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			yield return new WaitForFixedUpdate();
 		}
 		Vector2D deleteBlock = _digObject == null ? null : new Vector2D((int) Mathf.Abs(_digObject.Position.x), (int) Mathf.Abs(_digObject.Position.y));
-		DBDataUBlock db = _digObject.Element;
+		DBDataUBlock element = _digObject.Element;
 		if (_digObject) {
 			if (_digObject.ContainObject) {
 				ItemBehaviour item = _digObject.ContainObject.GetComponent<ItemBehaviour>();
 				if (item == null) {
 					// особый случай - ящик
-					BoxBehaviour b = _digObject.ContainObject.GetComponent<BoxBehaviour>();
-					if (b != null) {
-						b.WakeUp();
+					BoxBehaviour box = _digObject.ContainObject.GetComponent<BoxBehaviour>();
+					if (box != null) {
+						box.WakeUp();
 					}
 				} else {
 					if (item.setItemLayerWhenDig) {
@@ -1261,7 +1261,7 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 		}
 
 		if (deleteBlock != null) {
-			MapController.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, db);
+			MapController.Instance.DeleteAndSaveNeightBlocks(deleteBlock.x, deleteBlock.y, 1, element);
 			if (onDigEnd != null) {
 				onDigEnd(deleteBlock.x, deleteBlock.y);
 			}
@@ -1342,8 +1342,8 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 			}
 		}
 
-		BlockController r;
-		BlockController q;
+		BlockController sideBlock;
+		BlockController cornerBlock;
 		switch (direction) {
 			case Direction.Undefined: {
 					break;
@@ -1352,78 +1352,78 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 					break;
 				}
 			case Direction.Down: {
-					r = MapController.getBC(_digObject.Position - Vector2.right);
-					q = MapController.getBC(_digObject.Position + new Vector2(-1f,1f));
-					if (r != null && q != null && !q.IsEmpty && !r.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position - Vector2.right);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f,1f));
+					if (sideBlock != null && cornerBlock != null && !cornerBlock.IsEmpty && !sideBlock.IsEmpty) {
 						_digMovePartScript.SetTopLeftInnerBorder();
 					}
 
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetLeftTopFill(false);
 					}
 
-					if (r != null && !r.IsEmpty) {
-						if (q == null || q.IsEmpty) {
-							((FilledBlockController)r).SetRightTopFill(false);
+					if (sideBlock != null && !sideBlock.IsEmpty) {
+						if (cornerBlock == null || cornerBlock.IsEmpty) {
+							((FilledBlockController)sideBlock).SetRightTopFill(false);
 						}
 					}
-					r = MapController.getBC(_digObject.Position + Vector2.right);
-					q = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
-					if (r != null && q != null && !q.IsEmpty && !r.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position + Vector2.right);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
+					if (sideBlock != null && cornerBlock != null && !cornerBlock.IsEmpty && !sideBlock.IsEmpty) {
 						_digMovePartScript.SetTopRightInnerBorder();
 					}
 
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetRightTopFill(false);
 					}
 					
-					if (r != null && !r.IsEmpty) {
-						if (q == null || q.IsEmpty) {
-							((FilledBlockController)r).SetLeftTopFill(false);
+					if (sideBlock != null && !sideBlock.IsEmpty) {
+						if (cornerBlock == null || cornerBlock.IsEmpty) {
+							((FilledBlockController)sideBlock).SetLeftTopFill(false);
 						}
 					}
 					break;
 				}
 			case Direction.Left: {
-					r = MapController.getBC(_digObject.Position + Vector2.up);
-					q = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
-					if (r != null && q != null && !r.IsEmpty && !q.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position + Vector2.up);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, 1f));
+					if (sideBlock != null && cornerBlock != null && !sideBlock.IsEmpty && !cornerBlock.IsEmpty) {
 						_digMovePartScript.SetLeftTopInnerBorder();
 					}
 
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetRightTopFill(false);
 					}
 
-					r = MapController.getBC(_digObject.Position - Vector2.up);
-					q = MapController.getBC(_digObject.Position + new Vector2(1f, -1f));
-					if (r != null && q != null && !r.IsEmpty && !q.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position - Vector2.up);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(1f, -1f));
+					if (sideBlock != null && cornerBlock != null && !sideBlock.IsEmpty && !cornerBlock.IsEmpty) {
 						_digMovePartScript.SetLeftBottomInnerBorder();
 					}
 
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetRightBottomFill(false);
 					}
 					break;
 				}
 			case Direction.Right: {
-					r = MapController.getBC(_digObject.Position+Vector2.up);
-					q = MapController.getBC(_digObject.Position + new Vector2(-1f,1f));
-					if (r != null && q != null && !r.IsEmpty && !q.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position+Vector2.up);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f,1f));
+					if (sideBlock != null && cornerBlock != null && !sideBlock.IsEmpty && !cornerBlock.IsEmpty) {
 						_digMovePartScript.SetLeftTopInnerBorder();
 					}
 					
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetLeftTopFill(false);
 					}
 					
-					r = MapController.getBC(_digObject.Position-Vector2.up);
-					q = MapController.getBC(_digObject.Position + new Vector2(-1f,-1f));
-					if (r != null && q != null && !r.IsEmpty && !q.IsEmpty) {
+					sideBlock = MapController.getBC(_digObject.Position-Vector2.up);
+					cornerBlock = MapController.getBC(_digObject.Position + new Vector2(-1f,-1f));
+					if (sideBlock != null && cornerBlock != null && !sideBlock.IsEmpty && !cornerBlock.IsEmpty) {
 						_digMovePartScript.SetLeftBottomInnerBorder();
 					}
 					
-					if (r == null || r.IsEmpty) {
+					if (sideBlock == null || sideBlock.IsEmpty) {
 						_digObject.SetLeftTopFill(false);
 					}
 					break;
@@ -1557,9 +1557,9 @@ public class DogBehaviour: ExEvent.EventBehaviour {
 	}
 
     public float GetClimbFood() {
-        float dk = Vector2.Distance(lastFoodFlyCoords, lastFlyPosition);
+        float distance = Vector2.Distance(lastFoodFlyCoords, lastFlyPosition);
         lastFoodFlyCoords = lastFlyPosition;
-        return dk;
+        return distance;
 	}
 
 	public void JustStopDog() {
