@@ -70,12 +70,12 @@ public class OptimizedPathLinkedList
     }
 
     static CellPathfind.PathNode indexSearchNode;
-    public void AddBefore(CellPathfind.PathNode target, CellPathfind.PathNode last)
+    public void AddBefore(CellPathfind.PathNode target, CellPathfind.PathNode node)
     {
         indexSearchNode = first;
 
-        last.prePathNode = null;
-        last.nextPathNode = null;
+        node.prePathNode = null;
+        node.nextPathNode = null;
 
         var i = 0;
 
@@ -92,14 +92,14 @@ public class OptimizedPathLinkedList
         }
 
         if (indexSearchNode.prePathNode == null)
-            AddFirst(last);
+            AddFirst(node);
         else
         {
             var element = indexSearchNode.prePathNode;
-            element.nextPathNode = last;
-            last.nextPathNode = indexSearchNode;
-            last.prePathNode = element;
-            indexSearchNode.prePathNode = last;
+            element.nextPathNode = node;
+            node.nextPathNode = indexSearchNode;
+            node.prePathNode = element;
+            indexSearchNode.prePathNode = node;
         }
     }
 

@@ -112,8 +112,7 @@ public class ScareController : Singleton<ScareController>
             return 0f;
         }
         int deep = (int)bc.Position.y;
-        var dmg = HealthController.GetDamageForFearDig(deep);
-        return dmg;
+        return HealthController.GetDamageForFearDig(deep);
     }
 
     private IEnumerator ScareTimer()

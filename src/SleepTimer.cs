@@ -34,14 +34,14 @@ public class SleepTimer : MonoBehaviour {
         if (hour != 0)
             minutes = minutes % 60;
 
-        string sec1 = sec.ToString();
-        string min1 = minutes.ToString();
+        string secText = sec.ToString();
+        string minText = minutes.ToString();
 
-        if (sec1.Length < 2)
-            sec1 = "0" + sec1;
-        if (min1.Length < 2)
-            min1 = "0" + minutes;
+        if (secText.Length < 2)
+            secText = "0" + secText;
+        if (minText.Length < 2)
+            minText = "0" + minutes;
 
-        timer.text = (hour != 0 ? hour + ":" : string.Empty) + (minutes != 0 ? min1 + ":" : string.Empty) + sec1;
+        timer.text = (hour != 0 ? hour + ":" : string.Empty) + (minutes != 0 ? minText + ":" : string.Empty) + secText;
     }
 }
