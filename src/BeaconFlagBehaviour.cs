@@ -85,10 +85,10 @@ public class BeaconFlagBehaviour : MonoBehaviour
             selfRectTransform.localPosition = new Vector3(selfRectTransform.localPosition.x, selfRectTransform.localPosition.y, 0);
 
             // Рассчитываем угол для поворота иконки, чтоб она по направлению вектора была
-			Vector3 vector = toTargetPoint2 - toTargetPoint1;
+			Vector3 direction = toTargetPoint2 - toTargetPoint1;
 			
-			float sign = Vector3.Angle(vector, Vector3.right);
-			float tSign = Vector3.Angle(vector, Vector3.up);
+			float sign = Vector3.Angle(direction, Vector3.right);
+			float tSign = Vector3.Angle(direction, Vector3.up);
 			
             if (tSign <= 90)
 			{

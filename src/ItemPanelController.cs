@@ -221,29 +221,26 @@ public class ItemPanelController : MonoBehaviour
 		{
 			return;
 		}
-		// This overload always uses the ring layout: value stays false, so openedOnRightSide is
+		// This overload always uses the ring layout: onRightSide stays false, so openedOnRightSide is
 		// false and the vertical group stays off.
-		bool value = false;
+		bool onRightSide = false;
 		TutorialController.OnOpenInventory();
 		CircleLayoutGroup.enabled = true;
 		VerticalLayoutGroup.enabled = false;
-		InventoryElement[] array = elements;
-		foreach (InventoryElement inventoryElement in array)
+		foreach (InventoryElement element in elements)
 		{
-			inventoryElement.SetBlockedObjectsToDown(enable: true);
+			element.SetBlockedObjectsToDown(enable: true);
 		}
-		openedOnRightSide = value;
-		InventoryElement[] array2 = elements;
-		foreach (InventoryElement inventoryElement2 in array2)
+		openedOnRightSide = onRightSide;
+		foreach (InventoryElement element in elements)
 		{
-			inventoryElement2.CheckSide();
+			element.CheckSide();
 		}
 		if (IngameTutorial.instance != null && IngameTutorial.instance.refreshInventory)
 		{
-			InventoryElement[] array3 = elements;
-			foreach (InventoryElement inventoryElement3 in array3)
+			foreach (InventoryElement element in elements)
 			{
-				inventoryElement3.RefreshAfterTutorial();
+				element.RefreshAfterTutorial();
 			}
 			IngameTutorial.instance.refreshInventory = false;
 		}
@@ -251,20 +248,20 @@ public class ItemPanelController : MonoBehaviour
 		// Places the panel just below the player: the world position is turned into viewport
 		// coordinates (0 to 1) and mapped onto the canvas centred at 0. For example, width 1920
 		// and viewport x 0.75 give 1920 × 0.75 − 960 = 480.
-		Vector3 position2 = Singleton<PlayerController>.Instance.transform.position;
-		position2.y -= 0.2f;
-		Vector3 vector = Camera.main.WorldToViewportPoint(position2);
-		RectTransform component = mainUICanvas.GetComponent<RectTransform>();
+		Vector3 belowPlayer = Singleton<PlayerController>.Instance.transform.position;
+		belowPlayer.y -= 0.2f;
+		Vector3 viewportPoint = Camera.main.WorldToViewportPoint(belowPlayer);
+		RectTransform canvasRect = mainUICanvas.GetComponent<RectTransform>();
 		Vector3 localPosition;
-		localPosition.x = component.rect.width * vector.x - component.rect.width / 2f;
-		localPosition.y = component.rect.height * vector.y - component.rect.height / 2f;
+		localPosition.x = canvasRect.rect.width * viewportPoint.x - canvasRect.rect.width / 2f;
+		localPosition.y = canvasRect.rect.height * viewportPoint.y - canvasRect.rect.height / 2f;
 		localPosition.z = 0f;
 		base.transform.localPosition = localPosition;
 		animation = true;
 		closed = false;
-		VerticalLayoutGroup.enabled = value;
+		VerticalLayoutGroup.enabled = onRightSide;
 		base.gameObject.SetActive(value: true);
-		CircleLayoutGroup.enabled = !value;
+		CircleLayoutGroup.enabled = !onRightSide;
 		animator.SetTrigger("Show");
 		SoundsController.instance.PlaySound(AudioTypes.INVENTORY_OPEN);
 	}
@@ -285,27 +282,26 @@ public class ItemPanelController : MonoBehaviour
 		}
 		if (IngameTutorial.instance != null && IngameTutorial.instance.refreshInventory)
 		{
-			InventoryElement[] array = elements;
-			foreach (InventoryElement inventoryElement in array)
+			foreach (InventoryElement element in elements)
 			{
-				inventoryElement.RefreshAfterTutorial();
+				element.RefreshAfterTutorial();
 			}
 			IngameTutorial.instance.refreshInventory = false;
 		}
 		TutorialController.OnOpenInventory();
 		TouchBehaviour.Instance.DisableTouchCircle();
-		bool flag = false;
+		bool onRightSide = false;
 		float width = mainUICanvas.GetComponent<RectTransform>().rect.width;
 		float height = mainUICanvas.GetComponent<RectTransform>().rect.height;
-		// The flag is set when a 180-unit margin around the point crosses any canvas edge; for
+		// onRightSide is set when a 180-unit margin around the point crosses any canvas edge; for
 		// example, width 1920 and x 800 give 980 > 960. The panel then moves to horizontalPosition
 		// and uses the vertical layout.
-		flag |= 180f + ScreenPoint.x > width / 2f;
-		flag |= -180f + ScreenPoint.x < (0f - width) / 2f;
-		flag |= 180f + ScreenPoint.y > height / 2f;
-		flag |= -180f + ScreenPoint.y < (0f - height) / 2f;
-		openedOnRightSide = flag;
-		if (!flag)
+		onRightSide |= 180f + ScreenPoint.x > width / 2f;
+		onRightSide |= -180f + ScreenPoint.x < -width / 2f;
+		onRightSide |= 180f + ScreenPoint.y > height / 2f;
+		onRightSide |= -180f + ScreenPoint.y < -height / 2f;
+		openedOnRightSide = onRightSide;
+		if (!onRightSide)
 		{
 			base.transform.localPosition = ScreenPoint;
 		}
@@ -319,12 +315,11 @@ public class ItemPanelController : MonoBehaviour
 		VerticalLayoutGroup.enabled = false;
 		base.gameObject.SetActive(value: true);
 		Canvas.ForceUpdateCanvases();
-		CircleLayoutGroup.enabled = !flag;
-		VerticalLayoutGroup.enabled = flag;
-		InventoryElement[] array2 = elements;
-		foreach (InventoryElement inventoryElement2 in array2)
+		CircleLayoutGroup.enabled = !onRightSide;
+		VerticalLayoutGroup.enabled = onRightSide;
+		foreach (InventoryElement element in elements)
 		{
-			inventoryElement2.SetBlockedObjectsToDown(!flag);
+			element.SetBlockedObjectsToDown(!onRightSide);
 		}
 		animator.SetTrigger("Show");
 		animator.Play("CommonUIShowAnimation");
@@ -407,10 +402,9 @@ public class ItemPanelController : MonoBehaviour
 		while (true)
 		{
 			TouchBehaviour.Instance.FixedUpdate();
-			InventoryElement[] array = elements;
-			foreach (InventoryElement inventoryElement in array)
+			foreach (InventoryElement element in elements)
 			{
-				inventoryElement.Update();
+				element.Update();
 			}
 			yield return null;
 		}
