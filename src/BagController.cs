@@ -155,7 +155,7 @@ public class BagController : Singleton<BagController>
     public void Load()
     {
 
-        bagData = Singleton<DBController>.Instance.GetParamData(4600,LevelController.currentLevel);
+        bagData = Singleton<DBController>.Instance.GetParamData(SaveController.BAG_DATA,LevelController.currentLevel);
         if (bagData == null)
         {
             SetBag(0, true);
@@ -204,7 +204,7 @@ public class BagController : Singleton<BagController>
 
         if (bagData == null)
         {
-            bagData = new DBParametrData(4600, LevelController.currentLevel);
+            bagData = new DBParametrData(SaveController.BAG_DATA, LevelController.currentLevel);
             deserializedBagData = new DBBagData();
         }
 

@@ -62,8 +62,8 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
 
     public void Awake()
     {
-        data = Singleton<DBController>.Instance.GetParamData(100, 0);
-        adData = Singleton<DBController>.Instance.GetParamData(4200, 0);
+        data = Singleton<DBController>.Instance.GetParamData(SaveController.CRYSTALS_COUNT, 0);
+        adData = Singleton<DBController>.Instance.GetParamData(SaveController.AD_TIMER_IN_DONAT_WINDOW, 0);
         if (data != null)
         {
             SetCrystals(data.IntValue);
@@ -83,7 +83,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
                 if ((currentADTimerStartTime.AddSeconds(TIME_AD) - UnbiasedTime.UtcNow()).TotalSeconds > TIME_AD)
                 {
                     saveData = true;
-                    adAvailableCount = 3;
+                    adAvailableCount = MAX_AD_COUNT;
                 }
                 else
                 {
@@ -93,7 +93,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
         }
         else
         {
-            adAvailableCount = 3;
+            adAvailableCount = MAX_AD_COUNT;
         }
     }
 
@@ -102,12 +102,12 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
     {
         if (data == null)
         {
-            data = Singleton<DBController>.Instance.GetParamData(100, 0);
+            data = Singleton<DBController>.Instance.GetParamData(SaveController.CRYSTALS_COUNT, 0);
         }
 
         if (data == null)
         {
-            data = new DBParametrData(100, 0);
+            data = new DBParametrData(SaveController.CRYSTALS_COUNT, 0);
         }
 
         if (data.IntValue != Crystals)
@@ -120,7 +120,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
         {
             if (adData == null)
             {
-                adData = new DBParametrData(4200, 0);
+                adData = new DBParametrData(SaveController.AD_TIMER_IN_DONAT_WINDOW, 0);
             }
 
             adData.BoolValue = adAvailableCount < MAX_AD_COUNT;
@@ -216,7 +216,7 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
             yield return new WaitForSecondsRealtime(1f);
         }
 
-        adAvailableCount = 3;
+        adAvailableCount = MAX_AD_COUNT;
         saveData = true;
 
         if (Singleton<DonatPopup>.Instance != null && Singleton<DonatPopup>.Instance.gameObject.activeInHierarchy)

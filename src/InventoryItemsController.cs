@@ -544,7 +544,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             }
             if (_inventoryItems == null)
             {
-                _inventoryItems = new DBParametrData(1400);
+                _inventoryItems = new DBParametrData(SaveController.INVENTORY_ITEMS_INVENTORY_ITEM);
             }
             _inventoryItems.StringValue = DBController.SerializeObject(invData);
             Singleton<DBController>.Instance.AddObject(_inventoryItems, false);
@@ -558,7 +558,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             }
             if (_chestItems == null)
             {
-                _chestItems = new DBParametrData(1300);
+                _chestItems = new DBParametrData(SaveController.INVENTORY_ITEMS_CHEST_ITEMS);
             }
             _chestItems.StringValue = DBController.SerializeObject(chestData);
             Singleton<DBController>.Instance.AddObject(_chestItems, false);
@@ -572,7 +572,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             }
             if (_keys == null)
             {
-                _keys = new DBParametrData(1500, LevelController.currentMainLevel);
+                _keys = new DBParametrData(SaveController.INVENTORY_ITEMS_KEYS, LevelController.currentMainLevel);
             }
             _keys.StringValue = DBController.SerializeObject(keysData);
             _keys.BoolValue = IsMasterKeyWasBought();
@@ -607,8 +607,8 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         keyItems = new Dictionary<string, int>();
         chestItems = new Dictionary<int, ItemData>();
 
-        _inventoryItems = Singleton<DBController>.Instance.GetParamData(1400);
-        blockData = Singleton<DBController>.Instance.GetParamData(1450);
+        _inventoryItems = Singleton<DBController>.Instance.GetParamData(SaveController.INVENTORY_ITEMS_INVENTORY_ITEM);
+        blockData = Singleton<DBController>.Instance.GetParamData(SaveController.INVENTORY_BLOCK_DATA);
 
 
         if (_inventoryItems == null)
@@ -625,7 +625,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             for (int i = 0; i < availableSlot.Length; ++i)
                 itemPanelController.elements[i].SetBlocked(availableSlot[i]);
             saveBlockData = true;
-            blockData = new DBParametrData(1450);
+            blockData = new DBParametrData(SaveController.INVENTORY_BLOCK_DATA);
             if (LevelController.currentLevelData.defaultItemsInventory != null && LevelController.currentLevelData.defaultItemsInventory.Any())
             {
                 LevelController.currentLevelData.defaultItemsInventory.ToList().ForEach((data) =>
@@ -670,7 +670,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         {
             availableSlot = new[] { false, false, false, false, false, false };
             saveBlockData = true;
-            blockData = new DBParametrData(1450);
+            blockData = new DBParametrData(SaveController.INVENTORY_BLOCK_DATA);
         }
         else
         {
@@ -683,12 +683,12 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         for (int i = 0; i < availableSlot.Length; ++i)
             itemPanelController.elements[i].SetBlocked(availableSlot[i]);
 
-        _keys = Singleton<DBController>.Instance.GetParamData(1500, LevelController.currentMainLevel);
+        _keys = Singleton<DBController>.Instance.GetParamData(SaveController.INVENTORY_ITEMS_KEYS, LevelController.currentMainLevel);
         if (_keys != null)
             masterKeyBought = _keys.BoolValue;
         else
             keysChanged = true;
-        _chestItems = Singleton<DBController>.Instance.GetParamData(1300);
+        _chestItems = Singleton<DBController>.Instance.GetParamData(SaveController.INVENTORY_ITEMS_CHEST_ITEMS);
         invData = (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_inventoryItems.StringValue);
         chestData = _chestItems == null ? new List<SaveItemData>() : (List<SaveItemData>)DBController.DeserializeObject<List<SaveItemData>>(_chestItems.StringValue);
         if (_keys != null)

@@ -54,7 +54,7 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
 
     public void Awake()
     {
-        data = DBController.Instance.GetParamData(200, 0);
+        data = DBController.Instance.GetParamData(SaveController.MONEY_COUNT, 0);
         if (data != null)
         {
             SetMoney(data.IntValue);
@@ -69,11 +69,11 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
     {
         if(data == null)
         {
-            data = DBController.Instance.GetParamData(200, 0);
+            data = DBController.Instance.GetParamData(SaveController.MONEY_COUNT, 0);
         }
         if (data == null)
         {
-            data = new DBParametrData(200, 0);
+            data = new DBParametrData(SaveController.MONEY_COUNT, 0);
         }
         if(data.IntValue == Money)
         {

@@ -31,7 +31,7 @@ public class UpgradeBehaviour : MonoBehaviour
 	public void Load(int key)
 	{
 		loadKey = key;
-		var data = DBController.Instance.GetParamData(loadKey + 2000);
+		var data = DBController.Instance.GetParamData(loadKey + SaveController.UPGRADER1);
 		if (data != null)
 		{
 			SetValue(data.IntValue);
@@ -63,10 +63,10 @@ public class UpgradeBehaviour : MonoBehaviour
 
 	public void Save()
 	{
-		var currentData = DBController.Instance.GetParamData(loadKey + 2000);
+		var currentData = DBController.Instance.GetParamData(loadKey + SaveController.UPGRADER1);
 		if(currentData == null)
 		{
-			currentData = new DBParametrData(loadKey + 2000);
+			currentData = new DBParametrData(loadKey + SaveController.UPGRADER1);
 		}
 		currentData.IntValue = UpgradeValue;
 		DBController.Instance.AddObject(currentData, false);

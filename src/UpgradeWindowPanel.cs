@@ -72,7 +72,7 @@ public class UpgradeWindowPanel : MonoBehaviour, ISaveObjectOnPause
     public void Load(int key)
     {
         loadKey = key;
-        data = Singleton<DBController>.Instance.GetParamData(loadKey + 2000, 0);
+        data = Singleton<DBController>.Instance.GetParamData(loadKey + SaveController.UPGRADER1, 0);
         if (data != null)
         {
             SetValue(data.IntValue);
@@ -149,11 +149,11 @@ public class UpgradeWindowPanel : MonoBehaviour, ISaveObjectOnPause
     {
         if (data == null)
         {
-            data = Singleton<DBController>.Instance.GetParamData(loadKey + 2000, 0);
+            data = Singleton<DBController>.Instance.GetParamData(loadKey + SaveController.UPGRADER1, 0);
         }
         if (data == null)
         {
-            data = new DBParametrData(loadKey + 2000, 0);
+            data = new DBParametrData(loadKey + SaveController.UPGRADER1, 0);
         }
         if (data.IntValue == UpgradeValue)
         {

@@ -138,9 +138,9 @@ public class WearController : Singleton<WearController>
             return;
         durtySave = false;
         if(data == null)
-            data = Singleton<DBController>.Instance.GetParamData(1900, 0);
+            data = Singleton<DBController>.Instance.GetParamData(SaveController.WEAR_CONTROLLER_WEAR_STATES1, 0);
         if (data == null)
-            data = new DBParametrData(1900, 0);
+            data = new DBParametrData(SaveController.WEAR_CONTROLLER_WEAR_STATES1, 0);
         var saveData = new List<WearSaveData>();
         foreach (var state in wearsState)
         {
@@ -161,7 +161,7 @@ public class WearController : Singleton<WearController>
     /// </summary>
     public void Load()
     {
-        data = Singleton<DBController>.Instance.GetParamData(1900, 0);
+        data = Singleton<DBController>.Instance.GetParamData(SaveController.WEAR_CONTROLLER_WEAR_STATES1, 0);
         if (data != null)
         {
             var wears = new Dictionary<string, WearState>();
