@@ -97,14 +97,14 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
             AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.GET_MONEY, value);
         }
         StopAllCoroutines();
-        int num = Money + value > 0 ? Money + value : 0;
+        int newMoney = Money + value > 0 ? Money + value : 0;
         StartCoroutine(CurrencyControllerEnumerator.
             Coroutine(
             Money, 
-            num, 
+            newMoney, 
             s => WriteValue(s),
             m => RaiseEvent(MoneyCoroutineChanged, m.ToString())));
-        Money = num;
+        Money = newMoney;
         RaiseEvent(MoneyChanged, (Money).ToString());
         if (value > 0)
         {
@@ -115,7 +115,7 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
     public void AddMoneyWithoutSound(int value)
     {
         StopAllCoroutines();
-        int num = Money + value > 0 ? Money + value : 0;
+        int newMoney = Money + value > 0 ? Money + value : 0;
         if (value > 0)
         {
             AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.GET_MONEY, value);
@@ -123,10 +123,10 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
         StartCoroutine(CurrencyControllerEnumerator.
             Coroutine(
             Money,
-            num,
+            newMoney,
             s => WriteValue(s),
             m => RaiseEvent(MoneyCoroutineChanged, m.ToString())));
-        Money = num;
+        Money = newMoney;
         RaiseEvent(MoneyChanged, Money.ToString());
     }
 
@@ -137,16 +137,16 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
 
     public void CreateMoneyAnimation(string s)
     {
-        var obj = moneyAnimationObjects.FirstOrDefault(text1 => !text1.gameObject.activeInHierarchy);
-        if (obj == null)
+        var label = moneyAnimationObjects.FirstOrDefault(t => !t.gameObject.activeInHierarchy);
+        if (label == null)
         {
             var go = Instantiate(moneyAnimation);
             go.transform.SetParent(UiCamera);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
-            obj = go.transform.GetChild(0).GetComponent<TextMesh>();
-            moneyAnimationObjects.Add(obj);
+            label = go.transform.GetChild(0).GetComponent<TextMesh>();
+            moneyAnimationObjects.Add(label);
         }
-        obj.transform.parent.gameObject.SetActive(true);
+        label.transform.parent.gameObject.SetActive(true);
         Vector3 playerPos = Camera.main.WorldToViewportPoint(PlayerController.Instance.transform.position);
         RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
         Vector3 position = new Vector3
@@ -155,8 +155,8 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController
             y = CanvasRect.rect.height * playerPos.y - CanvasRect.rect.height / 2,
             z = 0
         };
-        obj.transform.parent.localPosition = position;
-        obj.text = s;
+        label.transform.parent.localPosition = position;
+        label.text = s;
     }
 
     public bool CanBuy(int value)

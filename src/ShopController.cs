@@ -80,18 +80,18 @@ public class ShopController : Singleton<ShopController>
 
     private void Switch_StateChanged(object sender, EventArgs e)
     {
-        Switch killer = sender as Switch;
-        if (killer != null)
+        Switch changed = sender as Switch;
+        if (changed != null)
         {
-            if (killer == InvSwitch)
+            if (changed == InvSwitch)
             {
                 SetScroll(InventoryScroll.gameObject, InvSwitch.State);
             }
-            else if (killer == CrystalSwitch)
+            else if (changed == CrystalSwitch)
             {
                 SetScroll(CrystalScroll.gameObject, CrystalSwitch.State);
             }
-            else if (killer == WearSwitch)
+            else if (changed == WearSwitch)
             {
                 SetScroll(WearScroll.gameObject, WearSwitch.State);
             }

@@ -61,8 +61,8 @@ public class ShopElement : MonoBehaviour {
         }
 
         if (item is BeaconBehaviour) {
-            BeaconBehaviour item_new = item as BeaconBehaviour;
-            if (Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair=>pair.Value.item!=null&&pair.Value.item.GuidForObject.ItemGUIDString.Equals(item_new.ItemGUIDString))||Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour=>behaviour.ItemGUIDString.Equals(item_new.ItemGUIDString))) {
+            BeaconBehaviour beacon = item as BeaconBehaviour;
+            if (Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair=>pair.Value.item!=null&&pair.Value.item.GuidForObject.ItemGUIDString.Equals(beacon.ItemGUIDString))||Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour=>behaviour.ItemGUIDString.Equals(beacon.ItemGUIDString))) {
                 lbl_textbutton_loc.SetKey("UI.Shop.BoughtButton");
                 textButton.transform.parent.GetComponent<Image>().color = new Color(0, 0, 0, 0);
             }
@@ -121,8 +121,8 @@ public class ShopElement : MonoBehaviour {
     public void Buy() {
         
         if (item is BeaconBehaviour) {
-            BeaconBehaviour item_new = item as BeaconBehaviour;
-            if (Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair=>pair.Value.item!=null&&pair.Value.item.GuidForObject.ItemGUIDString.Equals(item_new.ItemGUIDString))||Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour=>behaviour.ItemGUIDString.Equals(item_new.ItemGUIDString))) {
+            BeaconBehaviour beacon = item as BeaconBehaviour;
+            if (Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair=>pair.Value.item!=null&&pair.Value.item.GuidForObject.ItemGUIDString.Equals(beacon.ItemGUIDString))||Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour=>behaviour.ItemGUIDString.Equals(beacon.ItemGUIDString))) {
                 return;
             }
         }
@@ -131,10 +131,10 @@ public class ShopElement : MonoBehaviour {
             Singleton<InventoryItemsController>.Instance.BuyItem(item);
             animator.Play(opened ? "BuyOpen" : "BuyClose", 0, 0);
             if (item is BeaconBehaviour) {
-                BeaconBehaviour item_new = item as BeaconBehaviour;
+                BeaconBehaviour beacon = item as BeaconBehaviour;
                 if (
-                    Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair => pair.Value.item != null && pair.Value.item.GuidForObject.ItemGUIDString.Equals(item_new.ItemGUIDString))
-                    || Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour => behaviour.ItemGUIDString.Equals(item_new.ItemGUIDString))
+                    Singleton<InventoryItemsController>.Instance.inventoryItems.Any(pair => pair.Value.item != null && pair.Value.item.GuidForObject.ItemGUIDString.Equals(beacon.ItemGUIDString))
+                    || Singleton<UseableItemController>.Instance.GetBeaconsList().Any(behaviour => behaviour.ItemGUIDString.Equals(beacon.ItemGUIDString))
                     ) {
                     textButton.text = LanguageManager.Instance.GetTextValue("UI.Shop.BoughtButton");
                     textButton.transform.parent.GetComponent<Image>().color = new Color(0, 0, 0, 0);
@@ -199,11 +199,11 @@ public class ShopElement : MonoBehaviour {
 
     void Update() {
         float pos = transform.position.y;
-        var rayt = Singleton<NewShopController>.Instance.scrollRectTransform;
+        var scrollRect = Singleton<NewShopController>.Instance.scrollRectTransform;
         
         if (hided) {
-            if (pos <= rayt.position.y + (rayt.sizeDelta.y / 2)) {
-                if (pos >= rayt.position.y - (rayt.sizeDelta.y / 2)) {
+            if (pos <= scrollRect.position.y + (scrollRect.sizeDelta.y / 2)) {
+                if (pos >= scrollRect.position.y - (scrollRect.sizeDelta.y / 2)) {
                     hided = false;
                     foreach (var image in raycastImages) {
                         image.raycastTarget = true;
@@ -224,7 +224,7 @@ public class ShopElement : MonoBehaviour {
         }
 
         if (!hided) {
-            if (pos > rayt.position.y + (rayt.sizeDelta.y / 2) || pos < rayt.position.y - (rayt.sizeDelta.y / 2)) {
+            if (pos > scrollRect.position.y + (scrollRect.sizeDelta.y / 2) || pos < scrollRect.position.y - (scrollRect.sizeDelta.y / 2)) {
                 hideObjects.ForEach((o) => { o.SetActive(false); });
                 hided = true;
                 foreach (var image in raycastImages) {

@@ -167,16 +167,16 @@ public class UpgradeWindowPanel : MonoBehaviour, ISaveObjectOnPause
 
     public void Upgrade()
     {
-        int NeedCoins = UpgradeValue + 1;
-        if (CostPerUpgrade != null && CostPerUpgrade.Length > NeedCoins)
+        int nextValue = UpgradeValue + 1;
+        if (CostPerUpgrade != null && CostPerUpgrade.Length > nextValue)
         {
-            if(CurrencyPerUpgrade[NeedCoins] == BuyAbleItem.CurrencyType.Crystal)
+            if(CurrencyPerUpgrade[nextValue] == BuyAbleItem.CurrencyType.Crystal)
             {
-                if (Singleton<CrystalController>.Instance.Crystals >= CostPerUpgrade[NeedCoins])
+                if (Singleton<CrystalController>.Instance.Crystals >= CostPerUpgrade[nextValue])
                 {
-                    Singleton<CrystalController>.Instance.AddCrystals(-CostPerUpgrade[NeedCoins]);
+                    Singleton<CrystalController>.Instance.AddCrystals(-CostPerUpgrade[nextValue]);
 
-                    SetValue(NeedCoins);
+                    SetValue(nextValue);
                     if (OnUpgrade != null)
                     {
                         OnUpgrade();
@@ -195,11 +195,11 @@ public class UpgradeWindowPanel : MonoBehaviour, ISaveObjectOnPause
             }
             else
             {
-                if (Singleton<MoneyController>.Instance.Money >= CostPerUpgrade[NeedCoins])
+                if (Singleton<MoneyController>.Instance.Money >= CostPerUpgrade[nextValue])
                 {
-                    Singleton<MoneyController>.Instance.AddMoney(-CostPerUpgrade[NeedCoins]);
+                    Singleton<MoneyController>.Instance.AddMoney(-CostPerUpgrade[nextValue]);
 
-                    SetValue(NeedCoins);
+                    SetValue(nextValue);
                     if (OnUpgrade != null)
                     {
                         OnUpgrade();
@@ -213,7 +213,7 @@ public class UpgradeWindowPanel : MonoBehaviour, ISaveObjectOnPause
                 }
                 else
                 {
-                    InterfaceController.instance.UniversalAlertWindow.ShowAndInitAsNotGold((float)CostPerUpgrade[NeedCoins], () => Upgrade());
+                    InterfaceController.instance.UniversalAlertWindow.ShowAndInitAsNotGold((float)CostPerUpgrade[nextValue], () => Upgrade());
                 }
             }
         }
