@@ -182,7 +182,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         ////statistics////Analytics/////
         string eventName = ("BUY_ITEM");
         Hashtable eventData = new Hashtable();
-        eventData.Add("Name", ((GameObject)item.gameObject).name);
+        eventData.Add("Name", item.gameObject.name);
         eventData.Add("Type", "Shop");
         eventData.Add("Price", item.GetBuyAbleParams().Cost);
         eventData.Add("Currency", item.GetBuyAbleParams().Currency);

@@ -211,7 +211,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
     const int FLYOUT_FRAME_COUNT = 225;
     const float FLYOUT_TIME = 0.5f;
-    float ifNormal = 0.0f;
+    float pickupBagBarValue = 0.0f;
     bool wasCenterAnimation = false;
     bool moveToBag = false;
     bool animBlock = false;
@@ -384,9 +384,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             bgGoList = new List<GameObject>();
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
-        bg = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleport)).transform;
-        Transform t = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop)).transform;
-        Transform td = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText)).transform;
+        bg = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleport).transform;
+        Transform t = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleportTop).transform;
+        Transform td = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialTeleportTopText).transform;
         bg.SetParent(this.SpriteRenderer.transform);
         t.SetParent(bg.transform);
         td.SetParent(t);
@@ -428,9 +428,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             bgGoList = new List<GameObject>();
         }
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
-        bg = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuest)).transform;
-        Transform t = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuestTop)).transform;
-        Transform td = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText)).transform;
+        bg = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuest).transform;
+        Transform t = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuestTop).transform;
+        Transform td = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialQuestTopText).transform;
         bg.SetParent(this.SpriteRenderer.transform);
         t.SetParent(bg.transform);
         td.SetParent(t);
@@ -462,9 +462,9 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             bgGoList = new List<GameObject>();
         SoundsController.instance.PlaySound(AudioTypes.NEW_OBJECT_FIND, false);
         haveBg = true;
-        bg = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollection)).transform;
-        Transform t = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop)).transform;
-        Transform td = ((GameObject)GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText)).transform;
+        bg = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollection).transform;
+        Transform t = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollectionTop).transform;
+        Transform td = GameObject.Instantiate(Singleton<ItemsController>.Instance.specialCollectionTopText).transform;
         bg.SetParent(this.SpriteRenderer.transform);
         t.SetParent(bg.transform);
         td.SetParent(t);
@@ -518,10 +518,10 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         this.state = state;
     }
 
-    IEnumerator FlyOutCoroutine(Vector2 start, Vector2 end, float cbhValue, CrystalController crystals = null, bool questItem = false)
+    IEnumerator FlyOutCoroutine(Vector2 start, Vector2 end, float bagBarValue, CrystalController crystals = null, bool questItem = false)
     {
         state = ItemState.IsFlyingToBag;
-        ifNormal = cbhValue;
+        pickupBagBarValue = bagBarValue;
         CheckAndSetBackGround();
         if (haveBg && bg != null)
         {
@@ -560,7 +560,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             yield return FlyToTaskStickerCoroutine(Singleton<TaskLocationController>.Instance.stickerinProgress.transform, new Vector3(0.05f, -0.2f));
         }
 
-        PostFlyOut(cbhValue, crystals, questItem);
+        PostFlyOut(bagBarValue, crystals, questItem);
     }
 
     IEnumerator FlyToPortalStickerCoroutine()
@@ -723,7 +723,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
     }
 
 
-    void PostFlyOut(float cbhValue, CrystalController crystals, bool questItem)
+    void PostFlyOut(float bagBarValue, CrystalController crystals, bool questItem)
     {
         if (LevelController.ISTutorialStarted())
         {
@@ -733,7 +733,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         if (isCrystalItem)
         {
             Singleton<CrystalController>.Instance.AddCrystals(Count);
-            ifNormal = 0;
+            pickupBagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -743,7 +743,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         else if (isGoldItem)
         {
             Singleton<MoneyController>.Instance.AddMoney(Count);
-            ifNormal = 0;
+            pickupBagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<ItemsController>.Instance.Items.Remove(this);
             Singleton<LightController>.Instance.StopLookOnItem(this);
@@ -760,7 +760,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         else if (isRollBallItem)
         {
             RollController.instance.OnGetBall();
-            ifNormal = 0;
+            pickupBagBarValue = 0;
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
             Singleton<LightController>.Instance.StopLookOnItem(this);
             Singleton<ItemsController>.Instance.Items.Remove(this);
@@ -770,14 +770,14 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         else if (isPortalItem)
         {
             Singleton<PortalController>.Instance.CollectPart(this);
-            ifNormal = 0;
+            pickupBagBarValue = 0;
             Singleton<ItemsController>.Instance.Items.Remove(this);
             GameObject.Destroy(gameObject);
             return;
         }
         else if (IsUseableItem)
         {
-            ifNormal = 0;
+            pickupBagBarValue = 0;
             (useableItem as IBuyAble).OnBuy(true);
             Singleton<ItemsController>.Instance.useableItemsBehaviour.Remove(this);
             Singleton<DBController>.Instance.AddToDeletableList(dbData);
@@ -812,7 +812,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         {
             RaiseCheckAchievment();
         }
-        ifNormal = 0;
+        pickupBagBarValue = 0;
     }
 
     IEnumerator FlyOutScaleCoroutine(Vector3 start, Vector3 end)
@@ -995,10 +995,10 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
         startTime = Time.time;
         endTime = startTime + NOSPACE_JUMP_TIME / 2.0f;
-        Vector3 position2 = SpriteRenderer.transform.localPosition;
+        Vector3 topPosition = SpriteRenderer.transform.localPosition;
         while (Time.time < endTime)
         {
-            Vector3 pos = position2;
+            Vector3 pos = topPosition;
             pos.y -= speed * (Time.time - startTime);
             SpriteRenderer.transform.localPosition = pos;
             yield return null;

@@ -75,7 +75,7 @@ public class ShopItemBehaviour : MonoBehaviour
 
         ItemData data = null;
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < InventoryItemsController.MAX_ITEMS_IN_INVENTORY; i++)
         {
             ItemData slot;
             if (Singleton<InventoryItemsController>.Instance.inventoryItems.TryGetValue(i, out slot) && slot.item.GetBuyAbleParams() == item)
