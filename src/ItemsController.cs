@@ -97,20 +97,20 @@ public class ItemsController : Singleton<ItemsController>
             return;
         // Maps each location item to whether it is already accounted for; starts every distinct
         // item at false.
-        var random = new Dictionary<LocationItemData, bool>();
+        var accounted = new Dictionary<LocationItemData, bool>();
         foreach (var xItem in items)
-            if (!random.ContainsKey(xItem))
-                random.Add(xItem, false);
-        var a = Singleton<CollectionController>.Instance.GetCollections();
-        foreach (var collection in a)
+            if (!accounted.ContainsKey(xItem))
+                accounted.Add(xItem, false);
+        var collections = Singleton<CollectionController>.Instance.GetCollections();
+        foreach (var collection in collections)
         foreach (var item in collection.Value)
-            random[item] = random[item] || Singleton<CollectionController>.Instance.IsItemCollected(item.GuidForObject.ItemGUIDString);
+            accounted[item] = accounted[item] || Singleton<CollectionController>.Instance.IsItemCollected(item.GuidForObject.ItemGUIDString);
         foreach (var aitem in Items)
             if (aitem.iteminside != null)
-                random[aitem.iteminside] = true;
+                accounted[aitem.iteminside] = true;
         // Example: items A, B, C where A is collected, B is inside an Items entry and C is neither
         // and not a task item; only C is spawned, loose at positionInKennel with count 1.
-        foreach (var keyValuePair in random)
+        foreach (var keyValuePair in accounted)
             if (!keyValuePair.Value && !keyValuePair.Key.isTaskItem)
                 SpawnFreeItem(keyValuePair.Key.GuidForObject.ItemGUIDString, LevelController.currentLevelData.positionInKennel, 1);
     }
@@ -119,8 +119,8 @@ public class ItemsController : Singleton<ItemsController>
     {
         // Items that belong to a collection use the achievement prefab, all others the universal
         // one; Init then fills the clone from the data.
-        var licketthis = Instantiate((item.collection != null ? AchievementUniversalItem : UniversalItem).gameObject);
-        var behaviour = licketthis.GetComponent<ItemBehaviour>();
+        var clone = Instantiate((item.collection != null ? AchievementUniversalItem : UniversalItem).gameObject);
+        var behaviour = clone.GetComponent<ItemBehaviour>();
         behaviour.Init(item);
         return behaviour;
     }
@@ -130,8 +130,8 @@ public class ItemsController : Singleton<ItemsController>
     /// </summary>
     private ItemBehaviour SpawnItemLikeThis(ItemBehaviour prefab)
     {
-        var licketthis = Instantiate(prefab.gameObject);
-        var behaviour = licketthis.GetComponent<ItemBehaviour>();
+        var clone = Instantiate(prefab.gameObject);
+        var behaviour = clone.GetComponent<ItemBehaviour>();
         return behaviour;
     }
 
@@ -140,8 +140,8 @@ public class ItemsController : Singleton<ItemsController>
 
     private ItemBehaviour SpawnItemLikeThis()
     {
-        var licketthis = Instantiate(crystalPrefab.gameObject);
-        var behaviour = licketthis.GetComponent<ItemBehaviour>();
+        var clone = Instantiate(crystalPrefab.gameObject);
+        var behaviour = clone.GetComponent<ItemBehaviour>();
         return behaviour;
     }
 
@@ -149,18 +149,18 @@ public class ItemsController : Singleton<ItemsController>
     {
         int siBlockCount = 0, siFreeCount = 0;
         int acFreeCount = 0, acBlockCount = 0;
-        var _items = Singleton<DBController>.Instance.GetObjects<DBDateItem>(LevelController.currentLevel);
+        var records = Singleton<DBController>.Instance.GetObjects<DBDateItem>(LevelController.currentLevel);
         // With no saved records, loaded stays false and OnFinishLoad will not respawn anything.
-        if (_items == null)
+        if (records == null)
             yield break;
         DBDateItem item = null;
 
-        var zz = 0;
-        foreach ( var savedItem in _items )
+        var recordCount = 0;
+        foreach ( var savedItem in records )
         {
         // Unity waits one frame whenever the coroutine yields, so loading pauses after every tenth
         // saved record to spread the work.
-        zz++; item = (savedItem); if ( zz % 10 == 0 ) yield return 92;
+        recordCount++; item = savedItem; if ( recordCount % 10 == 0 ) yield return 92;
             if (item == null)
                 continue;
             switch (item.ItemType)
@@ -228,9 +228,9 @@ public class ItemsController : Singleton<ItemsController>
                     // Free useable records always spawn loose at their saved coordinates.
                     if (item.State == ItemBehaviour.ItemState.Free)
                     {
-                        var a = SpawnFreeUseableItems(item.Guid, item.PositionX, item.PositionY);
-                        if (a != null)
-                            a.DbData = item;
+                        var spawned = SpawnFreeUseableItems(item.Guid, item.PositionX, item.PositionY);
+                        if (spawned != null)
+                            spawned.DbData = item;
                     }
                     else
                     {
@@ -240,15 +240,15 @@ public class ItemsController : Singleton<ItemsController>
                         // coordinates, so a dug-out block does not lose the item.
                         if (bc == null || bc.IsEmpty || !bc.IsDigable)
                         {
-                            var af = SpawnFreeUseableItems(item.Guid, item.PositionX, item.PositionY);
-                            if (af != null)
-                                af.DbData = item;
+                            var spawned = SpawnFreeUseableItems(item.Guid, item.PositionX, item.PositionY);
+                            if (spawned != null)
+                                spawned.DbData = item;
                         }
                         else
                         {
-                            var asdf = SpawnUseableItemsInBlock(item.Guid, bc as FilledBlockController);
-                            if (asdf != null)
-                                asdf.DbData = item;
+                            var spawned = SpawnUseableItemsInBlock(item.Guid, bc as FilledBlockController);
+                            if (spawned != null)
+                                spawned.DbData = item;
                         }
                     }
 
@@ -533,10 +533,10 @@ public class ItemsController : Singleton<ItemsController>
         // After Shake, at most neededCount entries are taken from the front, so the result never
         // exceeds the count or the number of candidates.
         blocks.Shake(neededCount);
-        var _list = new List<FilledBlockController>();
+        var result = new List<FilledBlockController>();
         for (int i = 0; i < neededCount && i < blocks.Count; ++i)
-            _list.Add(blocks[i]);
-        return _list;
+            result.Add(blocks[i]);
+        return result;
     }
 
     /// <summary>
@@ -562,23 +562,23 @@ public class ItemsController : Singleton<ItemsController>
 
         var freeStones = Map.Instance.GetBlocks(0, MapController.MAP_WIDTH, -startY, -endY, new List<int>(), b => b.IsDigable && b.ContainObject == null);
 
-        var _list1 = new List<FilledBlockController>();
-        var _list2 = new List<FilledBlockController>();
+        var candidates = new List<FilledBlockController>();
+        var blocksBelow = new List<FilledBlockController>();
         foreach (var fb in freeStones)
         {
             var bottomBlock = Map.Instance.GetBlockController((int)fb.Position.x, -(int)(fb.Position.y - 1)) as FilledBlockController;
             // Each block below may pair with only one candidate, and a block already chosen as a
             // candidate cannot serve as the block below another.
-            if (bottomBlock != null && bottomBlock.IsDigable && bottomBlock.ContainObject == null && !_list2.Contains(bottomBlock) && !_list1.Contains(bottomBlock))
+            if (bottomBlock != null && bottomBlock.IsDigable && bottomBlock.ContainObject == null && !blocksBelow.Contains(bottomBlock) && !candidates.Contains(bottomBlock))
             {
-                _list2.Add(bottomBlock);
-                _list1.Add(fb);
+                blocksBelow.Add(bottomBlock);
+                candidates.Add(fb);
             }
         }
 
         // At most neededCount entries are taken from the front after Shake.
-        _list1.Shake(neededCount);
-        return _list1.Take(neededCount).ToList();
+        candidates.Shake(neededCount);
+        return candidates.Take(neededCount).ToList();
     }
 
     /// <summary>
@@ -604,14 +604,14 @@ public class ItemsController : Singleton<ItemsController>
         var freeBlocks = Map.Instance.GetBlocks(0, MapController.MAP_WIDTH, -startY, -endY, new List<int>(), b => b.IsDigable && !b.IsContainItem);
         // Collects non-digable, non-empty blocks, then keeps those holding an UndigableStone or
         // AdminStone object.
-        var listOfAnimBlocks = Map.Instance.GetBlocks(0, MapController.MAP_WIDTH, -startY, -endY, new List<int>(), b => !b.IsDigable && !b.IsEmpty);
-        listOfAnimBlocks = listOfAnimBlocks.Where(controller => controller.ContainObject != null && (controller.ContainType == ContainObjectType.UndigableStone || controller.ContainType == ContainObjectType.AdminStone)).ToList();
+        var stoneBlocks = Map.Instance.GetBlocks(0, MapController.MAP_WIDTH, -startY, -endY, new List<int>(), b => !b.IsDigable && !b.IsEmpty);
+        stoneBlocks = stoneBlocks.Where(controller => controller.ContainObject != null && (controller.ContainType == ContainObjectType.UndigableStone || controller.ContainType == ContainObjectType.AdminStone)).ToList();
 
         // Drops every candidate whose block one unit lower in y is such a stone block; each
         // candidate scans the whole stone list.
-        var _list1 = freeBlocks.Where(controller => !listOfAnimBlocks.Any(blockController => blockController.Position.x == controller.Position.x && blockController.Position.y == controller.Position.y - 1)).ToList();
-        _list1.Shake(neededCount);
-        return _list1.Take(neededCount).ToList();
+        var candidates = freeBlocks.Where(controller => !stoneBlocks.Any(blockController => blockController.Position.x == controller.Position.x && blockController.Position.y == controller.Position.y - 1)).ToList();
+        candidates.Shake(neededCount);
+        return candidates.Take(neededCount).ToList();
     }
 
     /// <summary>
@@ -674,37 +674,37 @@ public class ItemsController : Singleton<ItemsController>
             main_go = SpawnItemLikeThis(lid);
         }
 
-        var licketthis = main_go.GetComponent<ItemBehaviour>();
-        licketthis.transform.Rotate(0, 0, Random.Range(-30, 30));
-        licketthis.transform.parent = ItemsInField;
-        licketthis.SetIsContainedTrue(block);
-        Items.Add(licketthis);
+        var spawned = main_go.GetComponent<ItemBehaviour>();
+        spawned.transform.Rotate(0, 0, Random.Range(-30, 30));
+        spawned.transform.parent = ItemsInField;
+        spawned.SetIsContainedTrue(block);
+        Items.Add(spawned);
         // Only items flagged setItemLayerWhenDig are switched to Underground; the others keep the
         // state their prefab gives them.
-        if (licketthis.setItemLayerWhenDig)
-            licketthis.SetState(ItemBehaviour.ItemState.Underground);
+        if (spawned.setItemLayerWhenDig)
+            spawned.SetState(ItemBehaviour.ItemState.Underground);
 
         if (block != null)
         {
-            licketthis.transform.position = block.Position;
-            block.ContainObject = licketthis.gameObject;
+            spawned.transform.position = block.Position;
+            block.ContainObject = spawned.gameObject;
             block.ContainType = ContainObjectType.Item;
         }
         else
         {
             // With no block the item is registered but hidden.
-            licketthis.gameObject.SetActive(false);
+            spawned.gameObject.SetActive(false);
         }
 
         // Roll balls and crystals go on the Items layer only while the matching buff allows them
         // to be shown.
-        if (licketthis.isRollBallItem && Singleton<BuffController>.Instance.CanShowBalls())
-            licketthis.SpriteRenderer.sortingLayerName = "Items";
+        if (spawned.isRollBallItem && Singleton<BuffController>.Instance.CanShowBalls())
+            spawned.SpriteRenderer.sortingLayerName = "Items";
 
-        if (licketthis.isCrystalItem && Singleton<BuffController>.Instance.CanShowCrystals())
-            licketthis.SpriteRenderer.sortingLayerName = "Items";
+        if (spawned.isCrystalItem && Singleton<BuffController>.Instance.CanShowCrystals())
+            spawned.SpriteRenderer.sortingLayerName = "Items";
 
-        return licketthis;
+        return spawned;
     }
 
     public ItemBehaviour SpawnFreeItem(string guid, Vector2 position, int count)
