@@ -39,7 +39,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
     public ScrollRect scroller;
 
     private Vector2 lastVelocity = Vector2.zero;
-    private float lastVelocityF = 0;
+    private float lastScrollPosition = 0;
     private HangerController.HangerDirection direction = HangerController.HangerDirection.None;
 
     public event Action OnEndDrag;
@@ -121,14 +121,14 @@ public class WearShopController : AbstractWindow<WearShopController> {
         mslot.transform.localScale = new Vector3(.75f, .75f, 1);
         rslot.transform.localScale = new Vector3(.75f, .75f, 1);
 
-        var a = mslot.sprite == null ? 1 : mslot.sprite.rect.width / mslot.sprite.rect.height;
-        mslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+        var aspect = mslot.sprite == null ? 1 : mslot.sprite.rect.width / mslot.sprite.rect.height;
+        mslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
 
-        a = lslot.sprite == null ? 1 : lslot.sprite.rect.width / lslot.sprite.rect.height;
-        lslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+        aspect = lslot.sprite == null ? 1 : lslot.sprite.rect.width / lslot.sprite.rect.height;
+        lslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
 
-        a = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
-        rslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+        aspect = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
+        rslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
     }
 
     public void ShowBottomButton() {
@@ -278,27 +278,27 @@ public class WearShopController : AbstractWindow<WearShopController> {
 
     void LateUpdate() {
 
-        if (Math.Abs(lastVelocityF - scroller.verticalNormalizedPosition) < 0.00005f && direction != HangerController.HangerDirection.None) {
+        if (Math.Abs(lastScrollPosition - scroller.verticalNormalizedPosition) < 0.00005f && direction != HangerController.HangerDirection.None) {
             direction = HangerController.HangerDirection.None;
             if (OnChangeScrollDirection != null) {
                 OnChangeScrollDirection(direction);
             }
         }
-        if (lastVelocityF < scroller.verticalNormalizedPosition && Math.Abs(lastVelocityF - scroller.verticalNormalizedPosition) > 0.001f &&
+        if (lastScrollPosition < scroller.verticalNormalizedPosition && Math.Abs(lastScrollPosition - scroller.verticalNormalizedPosition) > 0.001f &&
             direction != HangerController.HangerDirection.Right) {
             direction = HangerController.HangerDirection.Right;
             if (OnChangeScrollDirection != null) {
                 OnChangeScrollDirection(direction);
             }
         }
-        if (lastVelocityF > scroller.verticalNormalizedPosition && Math.Abs(lastVelocityF - scroller.verticalNormalizedPosition) > 0.001f &&
+        if (lastScrollPosition > scroller.verticalNormalizedPosition && Math.Abs(lastScrollPosition - scroller.verticalNormalizedPosition) > 0.001f &&
             direction != HangerController.HangerDirection.Left) {
             direction = HangerController.HangerDirection.Left;
             if (OnChangeScrollDirection != null) {
                 OnChangeScrollDirection(direction);
             }
         }
-        lastVelocityF = scroller.verticalNormalizedPosition;
+        lastScrollPosition = scroller.verticalNormalizedPosition;
     }
 
     public void Close() {
@@ -344,8 +344,8 @@ public class WearShopController : AbstractWindow<WearShopController> {
     private WearBehaviour currentWearInited;
 
     public void ActionForWear(WearBehaviour wearBehaviour) {
-        var wear = wearController.GetStateOfWear(wearBehaviour);
-        switch (wear) {
+        var state = wearController.GetStateOfWear(wearBehaviour);
+        switch (state) {
             case WearState.NotSold:
                 {
                     if (wearBehaviour.onlyQuestAvailable)
@@ -398,7 +398,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
                 break;
         }
 
-        FixEars(DogAnimations.Idle, (wear == WearState.Used) ? true : false);
+        FixEars(DogAnimations.Idle, (state == WearState.Used) ? true : false);
     }
 
     private void SetWearToSlot(WearBehaviour wear, bool disable = false) {
@@ -407,38 +407,38 @@ public class WearShopController : AbstractWindow<WearShopController> {
         }
         var slot = GetSlot(wear);
         var icon = disable ? null : wear.GetIcon();
-        var a = disable ? 1 : icon.rect.width / icon.rect.height;
+        var aspect = disable ? 1 : icon.rect.width / icon.rect.height;
         if (slot.Equals("HatTop")) {
             lslot.sprite = icon;
-            lslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            lslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
 
             if (lslot.sprite == null) {
                 lslot.sprite = lsSlotEmptyIcon;
             }
-            a = lslot.sprite == null ? 1 : lslot.sprite.rect.width / lslot.sprite.rect.height;
-            lslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            aspect = lslot.sprite == null ? 1 : lslot.sprite.rect.width / lslot.sprite.rect.height;
+            lslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
         }
         else if (slot.Equals("Thor_png/Bag")) {
             mslot.sprite = icon;
-            mslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            mslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
 
             if (mslot.sprite == null) {
                 mslot.sprite = msSlotEmptyIcon;
             }
-            a = mslot.sprite == null ? 1 : mslot.sprite.rect.width / mslot.sprite.rect.height;
-            mslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            aspect = mslot.sprite == null ? 1 : mslot.sprite.rect.width / mslot.sprite.rect.height;
+            mslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
         }
         else {
             var wearBehaviour = Singleton<WearController>.Instance.GetCurrentWearOfAccessuareSlot();
             rslot.sprite = wearBehaviour == null ? null : wearBehaviour.icon;
 
-            a = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
-            rslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            aspect = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
+            rslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
             if (rslot.sprite == null) {
                 rslot.sprite = rsSlotEmptyIcon;
             }
-            a = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
-            rslot.GetComponent<AspectRatioFitter>().aspectRatio = a;
+            aspect = rslot.sprite == null ? 1 : rslot.sprite.rect.width / rslot.sprite.rect.height;
+            rslot.GetComponent<AspectRatioFitter>().aspectRatio = aspect;
         }
     }
 
@@ -474,21 +474,21 @@ public class WearShopController : AbstractWindow<WearShopController> {
     }
 
     private void InstanceOnOnWearChange(string guid, WearState oldState, WearState newState) {
-        var anim = Singleton<WearController>.Instance.GetWearBehaviour(guid);
+        var wear = Singleton<WearController>.Instance.GetWearBehaviour(guid);
 
         if (oldState == WearState.Used) {
-            SetWearToSlot(anim, true);
+            SetWearToSlot(wear, true);
         }
 
         if (oldState == WearState.Used && newState != WearState.Used) {
-            if (activeWears.Contains(anim)) {
-                activeWears.Remove(anim);
+            if (activeWears.Contains(wear)) {
+                activeWears.Remove(wear);
             }
-            SetAttach(GetSlot(anim), anim.defaultSlotAttach);
-            if (anim.haveBackSprite) {
-                SetAttach(anim.slot.backSlot, null);
+            SetAttach(GetSlot(wear), wear.defaultSlotAttach);
+            if (wear.haveBackSprite) {
+                SetAttach(wear.slot.backSlot, null);
             }
-            foreach (var slots in anim.disableIfUsing) {
+            foreach (var slots in wear.disableIfUsing) {
                 var sl = dog.skeleton.FindSlot(slots);
                 if (sl == null)
                     continue;
@@ -502,7 +502,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
             }
         }
         if (oldState != WearState.Used && newState == WearState.Used) {
-            SetWear(anim);
+            SetWear(wear);
         }
     }
 
@@ -548,7 +548,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         spanner.OnFinishAutoScroll += ClearAfterInit;
 
         lastVelocity = Vector2.zero;
-        lastVelocityF = scroller.verticalNormalizedPosition;
+        lastScrollPosition = scroller.verticalNormalizedPosition;
 
         StopCoroutine("CenterLightCoroutine");
         StartCoroutine("CenterLightCoroutine", 0f);
@@ -592,7 +592,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         spanner.startSnap = true;
         spanner.maxSpeed = true;
         lastVelocity = Vector2.zero;
-        lastVelocityF = scroller.verticalNormalizedPosition;
+        lastScrollPosition = scroller.verticalNormalizedPosition;
         spanner.OnFinishAutoScroll -= InitElem;
     }
 
@@ -620,7 +620,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
         Canvas.ForceUpdateCanvases();
         spanner.ScrollPermament(0);
         lastVelocity = Vector2.zero;
-        lastVelocityF = scroller.verticalNormalizedPosition;
+        lastScrollPosition = scroller.verticalNormalizedPosition;
         Canvas.ForceUpdateCanvases();
         StartCoroutine("CenterLightCoroutine", 1f);
     }
@@ -647,7 +647,7 @@ public class WearShopController : AbstractWindow<WearShopController> {
     public override void OnDisable() {
         base.OnDisable();
         centerCellBG.gameObject.SetActive(false);
-        lastVelocityF = scroller.verticalNormalizedPosition;
+        lastScrollPosition = scroller.verticalNormalizedPosition;
         bottomButton.gameObject.SetActive(false);
         ClearTempItem();
     }
@@ -866,26 +866,26 @@ public class WearShopController : AbstractWindow<WearShopController> {
             }
         }
         if (!need) {
-            var rslot = dog.skeleton.FindSlot("Thor_png/rEar");
-            var lslot = dog.skeleton.FindSlot("Thor_png/lEar");
+            var rightEar = dog.skeleton.FindSlot("Thor_png/rEar");
+            var leftEar = dog.skeleton.FindSlot("Thor_png/lEar");
 
-            var attachments = new List<Attachment>();
-            var attachments2 = new List<Attachment>();
+            var rightAttachments = new List<Attachment>();
+            var leftAttachments = new List<Attachment>();
 
             var skin = dog.skeleton.skin;
-            if (rslot != null && lslot != null) {
-                skin.FindAttachmentsForSlot(dog.skeleton.FindSlotIndex(rslot.ToString()), attachments);
-                skin.FindAttachmentsForSlot(dog.skeleton.FindSlotIndex(lslot.ToString()), attachments2);
+            if (rightEar != null && leftEar != null) {
+                skin.FindAttachmentsForSlot(dog.skeleton.FindSlotIndex(rightEar.ToString()), rightAttachments);
+                skin.FindAttachmentsForSlot(dog.skeleton.FindSlotIndex(leftEar.ToString()), leftAttachments);
 
-                rslot.Attachment = attachments.FirstOrDefault();
-                lslot.Attachment = attachments2.FirstOrDefault();
+                rightEar.Attachment = rightAttachments.FirstOrDefault();
+                leftEar.Attachment = leftAttachments.FirstOrDefault();
             }
         }
         else if (need) {
-            var rslot = dog.skeleton.FindSlot("Thor_png/rEar");
-            var lslot = dog.skeleton.FindSlot("Thor_png/lEar");
-            rslot.Attachment = null;
-            lslot.Attachment = null;
+            var rightEar = dog.skeleton.FindSlot("Thor_png/rEar");
+            var leftEar = dog.skeleton.FindSlot("Thor_png/lEar");
+            rightEar.Attachment = null;
+            leftEar.Attachment = null;
         }
     }
 }
