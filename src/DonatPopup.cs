@@ -665,9 +665,9 @@ public class DonatPopup : AbstractWindow<DonatPopup>
 	    Debug.Log(showResult);
 
 	    string eventId = "VIDEO_SHOW";
-	    Hashtable level = new Hashtable();
-	    level.Add("Awarded", showResult);
-	    GameCenterController.ReportEvent(eventId, level);
+	    Hashtable eventData = new Hashtable();
+	    eventData.Add("Awarded", showResult);
+	    GameCenterController.ReportEvent(eventId, eventData);
 
         if (showResult)
 		{

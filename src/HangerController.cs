@@ -79,17 +79,17 @@ public class HangerController : MonoBehaviour
     {
         float dist = ControllerTransform.position.x - transform.position.x;
 
-        float value = SpriteRenderer.alpha;
+        float alpha = SpriteRenderer.alpha;
         if (Mathf.Abs(dist) > maxDistance)
         {
-            value = 0.5f;
+            alpha = 0.5f;
         }
         else
         {
-            value = Mathf.Lerp(1f, 0.5f, Mathf.Abs(dist)/maxDistance);
+            alpha = Mathf.Lerp(1f, 0.5f, Mathf.Abs(dist)/maxDistance);
         }
 
-        SpriteRenderer.alpha = value;
+        SpriteRenderer.alpha = alpha;
 
         if (lastPos > 0 && dist < 0 || lastPos < 0 && dist > 0)
         {

@@ -103,7 +103,7 @@ public class ItemPanelController : MonoBehaviour
 		try
 		{
 			// Deactivation comes first, so the panel starts hidden even if subscribing throws.
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 			Singleton<InventoryItemsController>.Instance.OnInventoryItemsChange += InstanceOnOnInventoryItemsChange;
 		}
 		catch (Exception)
@@ -256,11 +256,11 @@ public class ItemPanelController : MonoBehaviour
 		localPosition.x = canvasRect.rect.width * viewportPoint.x - canvasRect.rect.width / 2f;
 		localPosition.y = canvasRect.rect.height * viewportPoint.y - canvasRect.rect.height / 2f;
 		localPosition.z = 0f;
-		base.transform.localPosition = localPosition;
+		transform.localPosition = localPosition;
 		animation = true;
 		closed = false;
 		VerticalLayoutGroup.enabled = onRightSide;
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		CircleLayoutGroup.enabled = !onRightSide;
 		animator.SetTrigger("Show");
 		SoundsController.instance.PlaySound(AudioTypes.INVENTORY_OPEN);
@@ -303,17 +303,17 @@ public class ItemPanelController : MonoBehaviour
 		openedOnRightSide = onRightSide;
 		if (!onRightSide)
 		{
-			base.transform.localPosition = ScreenPoint;
+			transform.localPosition = ScreenPoint;
 		}
 		else
 		{
-			base.transform.localPosition = horizontalPosition.localPosition;
+			transform.localPosition = horizontalPosition.localPosition;
 		}
 		animation = true;
 		closed = false;
 		CircleLayoutGroup.enabled = false;
 		VerticalLayoutGroup.enabled = false;
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		Canvas.ForceUpdateCanvases();
 		CircleLayoutGroup.enabled = !onRightSide;
 		VerticalLayoutGroup.enabled = onRightSide;
@@ -382,7 +382,7 @@ public class ItemPanelController : MonoBehaviour
 		{
 			animation = false;
 		}
-		if (base.transform.localScale.x > 1f && IngameTutorial.instance != null)
+		if (transform.localScale.x > 1f && IngameTutorial.instance != null)
 		{
 			IngameTutorial.instance.OnOpenInventory();
 		}
@@ -393,7 +393,7 @@ public class ItemPanelController : MonoBehaviour
 		// Clearing the flag and deactivating lets OnDisable restore input and lets the next Open
 		// go ahead.
 		animation = false;
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	private IEnumerator WaitUntouch3d()

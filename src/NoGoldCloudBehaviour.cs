@@ -23,7 +23,7 @@ public class NoGoldCloudBehaviour : MonoBehaviour
         {
             goldSprite.SetActive(gold);
             crystalSprite.SetActive(!gold);
-            base.gameObject.SetActive(value: true);
+            gameObject.SetActive(true);
             SoundsController.instance.PlayRandomSound(new AudioTypes[3] { AudioTypes.DOG_REACTION_2, AudioTypes.DOG_REACTION_3, AudioTypes.DOG_REACTION_4 });
             animator.Play("CloudAnim");
             timer = 3.5f;
