@@ -121,7 +121,7 @@ public class CollectionController : Singleton<CollectionController>
 
         if (dataCollection == null)
         {
-            dataCollection = new DBParametrData(4500, LevelController.currentMainLevel);
+            dataCollection = new DBParametrData(SaveController.COLLECTIONS_DATA, LevelController.currentMainLevel);
             deserializedDataCollcetion = new DBDataSQLiteCollection();
         }
         deserializedDataCollcetion.CollectionCollected = arr;
@@ -170,7 +170,7 @@ public class CollectionController : Singleton<CollectionController>
         {
             return;
         }
-        dataCollection = Singleton<DBController>.Instance.GetParamData(4500, LevelController.currentMainLevel);
+        dataCollection = Singleton<DBController>.Instance.GetParamData(SaveController.COLLECTIONS_DATA, LevelController.currentMainLevel);
         if (dataCollection == null)
         {
             return;

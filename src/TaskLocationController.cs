@@ -62,10 +62,10 @@ public class TaskLocationController : Singleton<TaskLocationController>
 		if (!IsTaskLocationsEnabled())
 			return;
 		grandmaForce = true;
-		currentDataParam = DBController.Instance.GetParamData(5500, LevelController.currentMainLevel);
+		currentDataParam = DBController.Instance.GetParamData(SaveController.TASKLOCATION, LevelController.currentMainLevel);
 		if (currentDataParam == null)
 		{
-			currentDataParam = new DBParametrData(5500, LevelController.currentMainLevel);
+			currentDataParam = new DBParametrData(SaveController.TASKLOCATION, LevelController.currentMainLevel);
 			// Stored date at midnight is the base for unlock times: GetLeftTime adds the task's
 			// day to it, so a day-2 task unlocks two midnights after the first run.
 			currentDataParam.DateTimeValue = DateTime.Now.Date;
@@ -240,7 +240,7 @@ public class TaskLocationController : Singleton<TaskLocationController>
 		TaskLocationState oldState = GetStateOfCurrentTask();
 		if (currentDataParam == null)
 		{
-			currentDataParam = new DBParametrData(5500, LevelController.currentMainLevel);
+			currentDataParam = new DBParametrData(SaveController.TASKLOCATION, LevelController.currentMainLevel);
 			// This path stores the full current time, while Init stores only the date.
 			currentDataParam.DateTimeValue = DateTime.Now;
 		}
