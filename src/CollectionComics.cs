@@ -49,7 +49,7 @@ public class CollectionComics : AbstractComics
         entries = null;
         SoundsController.instance.EnableComicsSnapshot(true);
 
-		ComicsImageEntry[] entries1 = new ComicsImageEntry[]
+		ComicsImageEntry[] pageEntries = new ComicsImageEntry[]
         {
 			new ComicsImageEntry
             {
@@ -58,7 +58,7 @@ public class CollectionComics : AbstractComics
                 min = minColor,
             }
         };
-		yield return FadeEnumerator(entries1, true);
+		yield return FadeEnumerator(pageEntries, true);
 
         subText.gameObject.SetActive(true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.2.1");
@@ -66,9 +66,9 @@ public class CollectionComics : AbstractComics
         while (!tapped)
             yield return 0;
         subText.gameObject.SetActive(false);
-		yield return FadeEnumerator(entries1, false);
+		yield return FadeEnumerator(pageEntries, false);
 
-        entries1 = new ComicsImageEntry[]
+        pageEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry
             {
@@ -77,16 +77,16 @@ public class CollectionComics : AbstractComics
                 min = minColor,
             }
         };
-        yield return FadeEnumerator(entries1, true);
+        yield return FadeEnumerator(pageEntries, true);
 
         subText.gameObject.SetActive(true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.2.2");
         PlaySound(1);
         while (!tapped)
             yield return 0;
-        yield return FadeEnumerator(entries1, false);
+        yield return FadeEnumerator(pageEntries, false);
 
-        entries1 = new ComicsImageEntry[]
+        pageEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry
             {
@@ -95,7 +95,7 @@ public class CollectionComics : AbstractComics
                 min = minColor,
             }
         };
-        yield return FadeEnumerator(entries1, true);
+        yield return FadeEnumerator(pageEntries, true);
 
         subText.gameObject.SetActive(true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.2.3");
@@ -107,7 +107,7 @@ public class CollectionComics : AbstractComics
         skipButton.Play();
         skipButton.Sample();
 
-        entries1 = new ComicsImageEntry[]
+        pageEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry
             {
@@ -123,7 +123,7 @@ public class CollectionComics : AbstractComics
                 needChangeScale = false,
             }
         };
-        yield return FadeEnumerator(entries1, false);
+        yield return FadeEnumerator(pageEntries, false);
         FinishComics();
     }
 

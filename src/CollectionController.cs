@@ -112,11 +112,11 @@ public class CollectionController : Singleton<CollectionController>
         {
             return;
         }
-        string[] arr = new string[collectedGuids.Count];
+        string[] collected = new string[collectedGuids.Count];
         int i = 0;
         foreach (string guid in collectedGuids)
         {
-            arr[i++] = guid;
+            collected[i++] = guid;
         }
 
         if (dataCollection == null)
@@ -124,7 +124,7 @@ public class CollectionController : Singleton<CollectionController>
             dataCollection = new DBParametrData(SaveController.COLLECTIONS_DATA, LevelController.currentMainLevel);
             deserializedDataCollcetion = new DBDataSQLiteCollection();
         }
-        deserializedDataCollcetion.CollectionCollected = arr;
+        deserializedDataCollcetion.CollectionCollected = collected;
         deserializedDataCollcetion.CollectionsShelftStates = ConvertShelfStates(ShelfStateses);
         deserializedDataCollcetion.NewItems = newItems.ToArray();
         deserializedDataCollcetion.oldItems = oldItems.ToArray();
@@ -135,26 +135,26 @@ public class CollectionController : Singleton<CollectionController>
 
     public static DBDataSQLiteCollectionEntry[] ConvertShelfStates(Dictionary<string, ShelfStates> dict)
     {
-        DBDataSQLiteCollectionEntry[] arr = new DBDataSQLiteCollectionEntry[dict.Count];
+        DBDataSQLiteCollectionEntry[] entries = new DBDataSQLiteCollectionEntry[dict.Count];
         int i = 0;
         foreach (var pair in dict)
         {
-            arr[i] = new DBDataSQLiteCollectionEntry();
-            arr[i].Guid = pair.Key;
-            arr[i].state = pair.Value;
+            entries[i] = new DBDataSQLiteCollectionEntry();
+            entries[i].Guid = pair.Key;
+            entries[i].state = pair.Value;
             i++;
         }
 
-        return arr;
+        return entries;
     }
 
     public static Dictionary<string, ShelfStates> ConvertShelfStatesBack(
-        DBDataSQLiteCollectionEntry[] arr)
+        DBDataSQLiteCollectionEntry[] entries)
     {
         var dict = new Dictionary<string, ShelfStates>();
-        for (int i = 0; i < arr.Length; i++)
+        for (int i = 0; i < entries.Length; i++)
         {
-            dict.Add(arr[i].Guid, arr[i].state);
+            dict.Add(entries[i].Guid, entries[i].state);
         }
         return dict;
     }

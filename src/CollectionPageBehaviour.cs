@@ -18,9 +18,9 @@ public class CollectionPageBehaviour : MonoBehaviour
         }
 
         int i = 0;
-        foreach (IEnumerable<AchivementItemBehaviour> behaviour in items)
+        foreach (IEnumerable<AchivementItemBehaviour> panelItems in items)
         {
-            GetPanel(i++).SetPanel(behaviour);
+            GetPanel(i++).SetPanel(panelItems);
         }
 
         while (i < 3)
@@ -28,9 +28,9 @@ public class CollectionPageBehaviour : MonoBehaviour
             GetPanel(i++).SetPanel(null);
         }
 
-        foreach (Transform trans in pictures)
+        foreach (Transform picture in pictures)
         {
-            GameObject go = trans.gameObject;
+            GameObject go = picture.gameObject;
             if (go.name.Equals(page.ToString()))
             {
                 go.SetActive(true);
@@ -46,9 +46,9 @@ public class CollectionPageBehaviour : MonoBehaviour
         Panel3.UpdateItemsState(guids);
     }
 
-    private CollectionPanelBehaviour GetPanel(int iter)
+    private CollectionPanelBehaviour GetPanel(int index)
     {
-        switch (iter)
+        switch (index)
         {
             case 0:
                 return Panel1;

@@ -33,11 +33,11 @@ public class CollectionPanelBehaviour : MonoBehaviour
         foreach (AchivementItemBehaviour achivementItemBehaviour in items)
         {
             count++;
-            GameObject obj = Instantiate(ItemSample.gameObject);
-            CollectionItemBehaviour collectionItemBehaviour = obj.GetComponent<CollectionItemBehaviour>();
+            GameObject itemObject = Instantiate(ItemSample.gameObject);
+            CollectionItemBehaviour collectionItemBehaviour = itemObject.GetComponent<CollectionItemBehaviour>();
             collectionItemBehaviour.SetItem(achivementItemBehaviour.SpriteRenderer.sprite, achivementItemBehaviour.ItemGUID);
             collection = achivementItemBehaviour.AchievmentGroup;
-            obj.SetActive(true);
+            itemObject.SetActive(true);
 
             collectionItemBehaviour.transform.SetParent(HLG.transform, false);
             this.items.Add(collectionItemBehaviour.Guid, collectionItemBehaviour);
@@ -55,11 +55,11 @@ public class CollectionPanelBehaviour : MonoBehaviour
         }
     }
 
-    public void UpdateItemsState(ICollection<Guid> items)
+    public void UpdateItemsState(ICollection<Guid> guids)
     {
         foreach (KeyValuePair<Guid, CollectionItemBehaviour> pair in this.items)
         {
-            pair.Value.Collected = items.Contains(pair.Key);
+            pair.Value.Collected = guids.Contains(pair.Key);
         }
     }
 

@@ -25,8 +25,7 @@ public class CollectionsShelf : MonoBehaviour
 
     void Awake()
     {
-        int i = 0;
-        for (; i < items.Count(); i++)
+        for (int i = 0; i < items.Count(); i++)
         {
             var rt = items[i].transform.GetChild(0).GetComponent<RectTransform>();
             rt.sizeDelta = new Vector2(80, 80);

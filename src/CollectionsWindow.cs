@@ -30,7 +30,7 @@ public class CollectionsWindow : AbstractWindow<CollectionsWindow>
 	public void Init()
 	{
 	    List<Collection> collections = Singleton<CollectionController>.Instance.GetCollections().Keys.ToList();
-        collections.Sort((collection, collection1) => collection.indexInWindow.CompareTo(collection1.indexInWindow));
+        collections.Sort((first, second) => first.indexInWindow.CompareTo(second.indexInWindow));
 		for (int i = 0; i < collections.Count; i++)
 		{
 			SpawnShelf(i, collections[i]);
@@ -49,8 +49,8 @@ public class CollectionsWindow : AbstractWindow<CollectionsWindow>
 		{
 			SpawnEmptyDecor();
 		}
-		GameObject tempGo = Instantiate(prefab.gameObject) as GameObject;
-		CollectionsShelf shelf = tempGo.GetComponent<CollectionsShelf>();
+		GameObject shelfObject = Instantiate(prefab.gameObject);
+		CollectionsShelf shelf = shelfObject.GetComponent<CollectionsShelf>();
 		shelf.gameObject.SetActive(true);
 		shelf.transform.SetParent(shelfsParent);
 		shelf.transform.SetAsLastSibling();
@@ -63,10 +63,10 @@ public class CollectionsWindow : AbstractWindow<CollectionsWindow>
 
 	void SpawnEmptyDecor()
 	{
-		GameObject tempGo = Instantiate(emptryDecor);
-		tempGo.gameObject.SetActive(true);
-		tempGo.transform.SetParent(shelfsParent);
-		tempGo.transform.SetAsLastSibling();
+		GameObject decor = Instantiate(emptryDecor);
+		decor.gameObject.SetActive(true);
+		decor.transform.SetParent(shelfsParent);
+		decor.transform.SetAsLastSibling();
 	}
 
 	protected override void OnForceClose()
@@ -175,22 +175,22 @@ public class CollectionsWindow : AbstractWindow<CollectionsWindow>
 		return shelf;
 	}
 
-    void CenterOnChild(RectTransform obj)
+    void CenterOnChild(RectTransform child)
     {
-		if (obj == null)
+		if (child == null)
 		{
 			ScrollRect.verticalNormalizedPosition = 1f;
 			return;
 		}
-        float _groupSize = group.GetComponent<RectTransform>().sizeDelta.y;
-        float pos = -obj.anchoredPosition.y;
-        float diff = _groupSize - pos;
-        var position = new Vector2(0, _groupSize / 2 + (_groupSize / 2 - diff) - screenRect.sizeDelta.y + screenRect.sizeDelta.y / 2);
+        float groupSize = group.GetComponent<RectTransform>().sizeDelta.y;
+        float pos = -child.anchoredPosition.y;
+        float diff = groupSize - pos;
+        var position = new Vector2(0, groupSize / 2 + (groupSize / 2 - diff) - screenRect.sizeDelta.y + screenRect.sizeDelta.y / 2);
 
         if (position.y < 0) position.y = 0f;
-        if (position.y > _groupSize - screenRect.sizeDelta.y)
+        if (position.y > groupSize - screenRect.sizeDelta.y)
         {
-            position.y = _groupSize - screenRect.sizeDelta.y;
+            position.y = groupSize - screenRect.sizeDelta.y;
         }
         group.GetComponent<RectTransform>().anchoredPosition = position;
     }
