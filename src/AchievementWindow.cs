@@ -53,8 +53,7 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
 
     public void Init()
     {
-        var list = AchievementsController.instance.GetStages();
-        foreach (var stage in list)
+        foreach (var stage in AchievementsController.instance.GetStages())
         {
             // Stages with any FBLOGIN condition get no panel.
             if (stage.achievementData.conditions.ToList().Exists(x => x.type == AchievementConditionTypes.FBLOGIN))
@@ -137,9 +136,9 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
         Singleton<LightController>.Instance.ShowCollectionWindow(FinishShow);
         // Every panel is re-initialised on each show, so it reflects progress made since the last
         // show.
-        foreach (var item in panels.Values)
+        foreach (var panel in panels.Values)
         {
-            item.Init(false, true);
+            panel.Init(false, true);
         }
     }
 
@@ -149,9 +148,9 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
     /// viewport 800 and child at y -900, the result is 1000 - 100 - 400 = 500, which is then
     /// clamped to the range 0 to 1200.
     /// </summary>
-    private void CenterOnChild(RectTransform obj)
+    private void CenterOnChild(RectTransform child)
     {
-        if (obj == null)
+        if (child == null)
         {
             ScrollRect.verticalNormalizedPosition = 1f;
             return;
@@ -159,7 +158,7 @@ public class AchievementWindow : AbstractWindow<AchievementWindow>
 
 
         float contentHeight = group.GetComponent<RectTransform>().sizeDelta.y;
-        float aPosY = -obj.anchoredPosition.y;
+        float aPosY = -child.anchoredPosition.y;
         float cPosY = contentHeight - aPosY;
 
 

@@ -37,21 +37,21 @@ public class BuffController : Singleton<BuffController>
     /// Only changes that cross Used matter; a change such as Sold to NotSold leaves the totals
     /// alone.
     /// </summary>
-    private void InstanceOnOnWearChange(string s, WearState oldState, WearState newState)
+    private void InstanceOnOnWearChange(string guid, WearState oldState, WearState newState)
     {
         if (oldState != WearState.Used && newState == WearState.Used)
         {
-            OnPutonWear(s);
+            OnPutonWear(guid);
         }
         else if (oldState == WearState.Used && newState != WearState.Used)
         {
-            OnPutoffWear(s);
+            OnPutoffWear(guid);
         }
     }
 
-    private void OnPutonWear(string s)
+    private void OnPutonWear(string guid)
     {
-        var wear = Singleton<WearController>.Instance.GetWearBehaviour(s );
+        var wear = Singleton<WearController>.Instance.GetWearBehaviour(guid );
         var buff = wear.buff;
         if (buff.buff == BuffType.NONE)
         {
@@ -90,9 +90,9 @@ public class BuffController : Singleton<BuffController>
         return wearBuffs[BuffType.SCAN_CRYSTALS] >= 1;
     }
 
-    private void OnPutoffWear(string s)
+    private void OnPutoffWear(string guid)
     {
-        var wear = Singleton<WearController>.Instance.GetWearBehaviour(s);
+        var wear = Singleton<WearController>.Instance.GetWearBehaviour(guid);
         var buff = wear.buff;
         if (buff.buff == BuffType.NONE)
             return;

@@ -46,7 +46,7 @@ public class DailyBonusWindow : AbstractWindow<DailyBonusWindow>
 
         foreach (var disableSlotName in disableSlots)
         {
-            var i = animation.skeleton.FindSlot(disableSlotName);
+            var slot = animation.skeleton.FindSlot(disableSlotName);
         }
 
         DailyBonusController.instance.CheckAndMaybeGenerateBonus();

@@ -84,7 +84,7 @@ public class RollWindowController : AbstractWindow<RollWindowController>
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        mStartPosition = new Vector2((Input.mousePosition.x), (Input.mousePosition.y));
+        mStartPosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         mSwipeStartTime = Time.time;
         
         downXPositive = eventData.position.x - Screen.width / 2f > 0;
@@ -249,7 +249,7 @@ public class RollWindowController : AbstractWindow<RollWindowController>
     {
         float mSwipeTime = Time.time - mSwipeStartTime;
 
-        var mEndPosition = new Vector2((Input.mousePosition.x), (Input.mousePosition.y));
+        var mEndPosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         var mSwipe = mEndPosition - mStartPosition;
         var mSwipeVelocity = mSwipe.magnitude / mSwipeTime;
 
@@ -459,10 +459,9 @@ public class RollWindowController : AbstractWindow<RollWindowController>
 
     private void ResultCallback(bool showResult)
     {
-        var name = "VIDEO_SHOW";
         var dict = new Hashtable();
         dict.Add("Awarded", showResult);
-        GameCenterController.ReportEvent(name, dict);
+        GameCenterController.ReportEvent("VIDEO_SHOW", dict);
         if (showResult)
         {
             RollController.instance.OnShowVideoFinish();
