@@ -16,28 +16,28 @@ public class CenterOnChild : ScrollRect
 
     private int GetIndex()
     {
-        int num = (int)base.content.anchoredPosition.x / 320;
+        int index = (int)content.anchoredPosition.x / 320;
 
-        if (num < 0)
+        if (index < 0)
         {
-            num = 0;
+            index = 0;
         }
 
-        if (num >= base.content.transform.childCount)
+        if (index >= content.transform.childCount)
         {
-            num = base.content.transform.childCount - 1;
+            index = content.transform.childCount - 1;
         }
 
-        return num;
+        return index;
     }
 
-    public void CenterToItem(RectTransform obj)
+    public void CenterToItem(RectTransform item)
     {
-        base.velocity = new Vector2(0f, 0f);
-        float num = GetComponent<RectTransform>().anchorMin.y - obj.anchoredPosition.y;
-        num += (float)obj.transform.GetSiblingIndex() / (float)base.content.transform.childCount;
-        num /= 1000f;
-        num = Mathf.Clamp01(1f - num);
-        base.verticalNormalizedPosition = num;
+        velocity = new Vector2(0f, 0f);
+        float position = GetComponent<RectTransform>().anchorMin.y - item.anchoredPosition.y;
+        position += (float)item.transform.GetSiblingIndex() / content.transform.childCount;
+        position /= 1000f;
+        position = Mathf.Clamp01(1f - position);
+        verticalNormalizedPosition = position;
     }
 }

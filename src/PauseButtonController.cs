@@ -26,8 +26,8 @@ public class PauseButtonController : MonoBehaviour
     {
         if (change)
         {
-            base.gameObject.SetActive(value: false);
-            secondButton.gameObject.SetActive(value: true);
+            gameObject.SetActive(false);
+            secondButton.gameObject.SetActive(true);
             change = false;
             // Time is copied both before and after Play, so the shown button carries on from where
             // this one reached.
@@ -39,8 +39,8 @@ public class PauseButtonController : MonoBehaviour
 
     public void OnIconChangeForce()
     {
-        base.gameObject.SetActive(value: false);
-        secondButton.gameObject.SetActive(value: true);
+        gameObject.SetActive(false);
+        secondButton.gameObject.SetActive(true);
         secondButton.transform.GetChild(0).localScale = Vector3.one;
     }
 
