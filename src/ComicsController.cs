@@ -65,9 +65,9 @@ public class ComicsController : EventBehaviour {
         }
         else
         {
-            foreach (Image imiage in comics.images)
+            foreach (Image image in comics.images)
             {
-                Resources.UnloadAsset(imiage.sprite);
+                Resources.UnloadAsset(image.sprite);
             }
             foreach (AudioClip clip in comics.clips)
             {

@@ -228,10 +228,10 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow> {
 		if (this.offCounters.Count < count) {
 			int remain = count - this.offCounters.Count;
 			for (int i = 0; i < remain; ++i) {
-				var gameObject = Instantiate (this.counterPrefab, this.counterPrefab.transform.parent);
-				gameObject.SetActive (true);
-				this.offCounters.Add (gameObject.transform.GetChild (0).gameObject);
-				this.onCounters.Add (gameObject.transform.GetChild (0).GetChild (0).gameObject);
+				var counter = Instantiate (this.counterPrefab, this.counterPrefab.transform.parent);
+				counter.SetActive (true);
+				this.offCounters.Add (counter.transform.GetChild (0).gameObject);
+				this.onCounters.Add (counter.transform.GetChild (0).GetChild (0).gameObject);
 			}
 		}
 
@@ -274,8 +274,8 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow> {
 	bool scrollingByHand = false;
 	bool scrolled = false;
 
-	void Call (Vector2 arg0) {
-		if (arg0.x > 0.01f && this.scrollingByHand) {
+	void Call (Vector2 position) {
+		if (position.x > 0.01f && this.scrollingByHand) {
 			this.scrolled = true;
 		}
 	}

@@ -135,14 +135,14 @@ public class LanguageChoisePanel : Dropdown
     }
 
 
-    void Call(int arg0)
+    void Call(int index)
     {
         if (skipNextValue)
         {
             skipNextValue = false;
             return;
         }
-        LanguageController.SetLanguage(LanguageController.GetLanguageIndex(arg0));
+        LanguageController.SetLanguage(LanguageController.GetLanguageIndex(index));
         SetSettedLanguage();
         _hided = true;
     }

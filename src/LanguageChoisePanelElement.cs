@@ -30,7 +30,7 @@ public class LanguageChoisePanelElement : MonoBehaviour
         GetComponent<Toggle>().onValueChanged.AddListener(Call);
     }
 
-    void Call(bool arg0)
+    void Call(bool isOn)
     {
         LanguageChoisePanel._hided = true;
         SoundsController.instance.PlaySoundUI(AudioTypes.CLICK, 0f);

@@ -182,14 +182,14 @@ public class SocialWindowsController : MonoBehaviour
         if (hour != 0)
             minutes = minutes % 60;
 
-        string sec1 = sec.ToString();
-        string min1 = minutes.ToString();
+        string secText = sec.ToString();
+        string minText = minutes.ToString();
 
-        if (sec1.Length < 2)
-            sec1 = "0" + sec1;
-        if (min1.Length < 2)
-            min1 = "0" + minutes;
-        sticker.GetComponentInChildren<UnityEngine.UI.Text>(true).text = min1 + ":" + sec1;
+        if (secText.Length < 2)
+            secText = "0" + secText;
+        if (minText.Length < 2)
+            minText = "0" + minutes;
+        sticker.GetComponentInChildren<UnityEngine.UI.Text>(true).text = minText + ":" + secText;
     }
 
     IEnumerator PushTenMinutesTimer(float minutes, System.Action action)

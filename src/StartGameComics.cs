@@ -44,11 +44,11 @@ public class StartGameComics : AbstractComics
         }
         entries = null;
 
-        ComicsImageEntry[] entries2 = new ComicsImageEntry[]
+        ComicsImageEntry[] frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[0], max = maxAlpha, min = minAlpha }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.gameObject.SetActive(true);
 
@@ -62,12 +62,12 @@ public class StartGameComics : AbstractComics
 
         this.subText.gameObject.SetActive(false);
 
-        yield return FadeEnumerator(entries2, false);
-        entries2 = new ComicsImageEntry[]
+        yield return FadeEnumerator(frameEntries, false);
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[1], max = maxAlpha, min = minAlpha },
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.text = LanguageManager.Instance.GetTextValue("Comics.1.2");
 
@@ -80,11 +80,11 @@ public class StartGameComics : AbstractComics
             yield return 0;
         }
 
-        entries2 = new ComicsImageEntry[]
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[2], max = maxAlpha, min = minAlpha },
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.text = LanguageManager.Instance.GetTextValue("Comics.1.3");
 
@@ -95,11 +95,11 @@ public class StartGameComics : AbstractComics
             yield return 0;
         }
 
-        entries2 = new ComicsImageEntry[]
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[3], max = maxAlpha, min = minAlpha },
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.text = LanguageManager.Instance.GetTextValue("Comics.1.4");
 
@@ -110,7 +110,7 @@ public class StartGameComics : AbstractComics
             yield return 0;
         }
 
-        entries2 = new ComicsImageEntry[]
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[1], max = maxAlpha, min = minAlpha },
             new ComicsImageEntry() { image = images[2], max = maxAlpha, min = minAlpha },
@@ -119,12 +119,12 @@ public class StartGameComics : AbstractComics
 
         this.subText.gameObject.SetActive(false);
 
-        yield return FadeEnumerator(entries2, false);
-        entries2 = new ComicsImageEntry[]
+        yield return FadeEnumerator(frameEntries, false);
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[4], max = maxAlpha, min = minAlpha },
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.text = LanguageManager.Instance.GetTextValue("Comics.1.5");
 
@@ -135,11 +135,11 @@ public class StartGameComics : AbstractComics
         {
             yield return 0;
         }
-        entries2 = new ComicsImageEntry[]
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[5], max = maxAlpha, min = minAlpha },
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(frameEntries, true);
 
         this.subText.text = LanguageManager.Instance.GetTextValue("Comics.1.6");
 
@@ -155,7 +155,7 @@ public class StartGameComics : AbstractComics
         this.skipButton.Play();
         this.skipButton.Sample();
 
-        entries2 = new ComicsImageEntry[]
+        frameEntries = new ComicsImageEntry[]
         {
             new ComicsImageEntry() { image = images[4], max = maxAlpha, min = minAlpha },
             new ComicsImageEntry() { image = images[5], max = maxAlpha, min = minAlpha },
@@ -163,7 +163,7 @@ public class StartGameComics : AbstractComics
             new ComicsImageEntry() { image = this.GetComponent<Image>(), max = new Color(0f, 0f, 0f, 1f), min = new Color(0f, 0f, 0f, 0f), offset = 0.3f, needChangeScale = false },
         };
 
-        yield return FadeEnumerator(entries2, false);
+        yield return FadeEnumerator(frameEntries, false);
 
         this.FinishComics();
     }

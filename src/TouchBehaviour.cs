@@ -207,7 +207,7 @@ public class TouchBehaviour : MonoBehaviour, IDragHandler, IPointerUpHandler, IP
 	{
 		if(Time.timeScale < 1f)
 		{
-			var previusState = PRESSURE_TOUCH;
+			var previousState = PRESSURE_TOUCH;
 			if (Input.touchCount == 0)
 			{
 				pressureInventory = false;
@@ -215,12 +215,12 @@ public class TouchBehaviour : MonoBehaviour, IDragHandler, IPointerUpHandler, IP
 			}
 			else
 			{
-				pressureInventory = isTablet ? false : (previusState || (Input.GetTouch(0).pressure > Input.GetTouch(0).maximumPossiblePressure / PRESSURE_TOUCH_MAX_PERCENT && Input.touchPressureSupported));
+				pressureInventory = isTablet ? false : (previousState || (Input.GetTouch(0).pressure > Input.GetTouch(0).maximumPossiblePressure / PRESSURE_TOUCH_MAX_PERCENT && Input.touchPressureSupported));
 			}
 			pressureInventory &= !PausePanel.Instance.pauseGO.activeInHierarchy;
 			PRESSURE_TOUCH = pressureInventory;
 
-			if(previusState && !PRESSURE_TOUCH)
+			if(previousState && !PRESSURE_TOUCH)
 			{
 				if (inventoryInstance.gameObject.activeInHierarchy)
 				{

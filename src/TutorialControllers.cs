@@ -77,9 +77,9 @@ public class FollowBehaviour : EventBehaviour {
 
         if (isCameraFollow)
         {
-            Vector3 rigth = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height*0.7f, Camera.main.nearClipPlane));
+            Vector3 right = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height*0.7f, Camera.main.nearClipPlane));
             Vector3 left = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, Camera.main.nearClipPlane));
-            cameraHalfSize = Mathf.Abs(left.x - rigth.x)/2f;
+            cameraHalfSize = Mathf.Abs(left.x - right.x)/2f;
             rightCameraBOrder += MapController.MAP_WIDTH - 52;
         }
     }

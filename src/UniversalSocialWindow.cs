@@ -85,17 +85,17 @@ public class UniversalSocialWindow : AbstractWindow<UniversalSocialWindow>
     public void ShowAsRateWindow()
     {
         closeButton.gameObject.SetActive(false);
-        foreach(GameObject push in shareObjects)
+        foreach(GameObject shareObject in shareObjects)
         {
-            push.SetActive(false);
+            shareObject.SetActive(false);
         }
         foreach(GameObject push in pushObjects)
         {
             push.SetActive(false);
         }
-        foreach(GameObject push in rateObjects)
+        foreach(GameObject rateObject in rateObjects)
         {
-            push.SetActive(true);
+            rateObject.SetActive(true);
         }
         Show();
     }
@@ -113,17 +113,17 @@ public class UniversalSocialWindow : AbstractWindow<UniversalSocialWindow>
         if(!PlayerPrefs.HasKey("PushTryDateTime"))
             PlayerPrefs.SetString("PushTryDateTime", UnbiasedTime.UtcNow().ToBinary().ToString());
         Show();
-        foreach(GameObject push in shareObjects)
+        foreach(GameObject shareObject in shareObjects)
         {
-            push.SetActive(false);
+            shareObject.SetActive(false);
         }
         foreach(GameObject push in pushObjects)
         {
             push.SetActive(true);
         }
-        foreach(GameObject push in rateObjects)
+        foreach(GameObject rateObject in rateObjects)
         {
-            push.SetActive(false);
+            rateObject.SetActive(false);
         }
     }
 
