@@ -31,7 +31,7 @@ public class ComicsController : EventBehaviour {
     public void ShowComics(int i)
     {
         i++;
-        lastComicsPrefab = Resources.Load("Comicses/" + i + "/ComicsPrefab");
+        lastComicsPrefab = Resources.Load(COMICSES_PATH + "/" + i + "/ComicsPrefab");
         GameObject goComics = Instantiate(lastComicsPrefab) as GameObject;
         goComics.transform.SetParent(comicsesParent);
         goComics.transform.localScale = Vector3.one;

@@ -77,9 +77,7 @@ public class FrameTutorialController : Singleton<FrameTutorialController> {
 	}
 
 	public Sprite LoadTutorialFromResources(FrameTutorialTypes frame) {
-		var sprite = Resources.Load<Sprite>(LOAD_PATH + frame);
-
-		return sprite;
+		return Resources.Load<Sprite>(LOAD_PATH + frame);
 	}
 
 	public void UnloadData(Sprite currentFrameData) {

@@ -55,7 +55,7 @@ public class PausePanel : MonoBehaviour
 
     public void GoToTutorial()
     {
-        Singleton<LevelController>.Instance.GoToLocation(-1);
+        Singleton<LevelController>.Instance.GoToLocation(LevelController.TUTORIAL_LEVEL);
     }
 
     public void GoToAdditiveLoc()
@@ -201,8 +201,7 @@ public class PausePanel : MonoBehaviour
     {
         anim.clip = anim["InfoShow"].clip;
         anim.Play("InfoShow");
-        var clip = unpauseButton.animation["Out"].clip;
-        unpauseButton.animation.clip = clip;
+        unpauseButton.animation.clip = unpauseButton.animation["Out"].clip;
         unpauseButton.animation.Play("Out");
         lPanel.Hide();
     }
@@ -311,7 +310,7 @@ public class PausePanel : MonoBehaviour
 
     public void GoToFirstLocation()
     {
-        Singleton<LevelController>.Instance.GoToLocation(0);
+        Singleton<LevelController>.Instance.GoToLocation(LevelController.FIRST_LEVEL);
     }
 
     public void StartRestorePurchases()
