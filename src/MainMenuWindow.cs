@@ -155,8 +155,7 @@ public class MainMenuWindow : MonoBehaviour
         }));
         dogAnimation.state.SetAnimation(0, "Run", true);
 
-        Vector3 size = dogSize;
-        dogAnimation.transform.localScale = size;
+        dogAnimation.transform.localScale = dogSize;
 
         flyingItem.sprite = manItem.sprite;
         flyingItem.gameObject.SetActive(true);
