@@ -31,7 +31,7 @@ public class ComicsController : EventBehaviour {
     public void ShowComics(int i)
     {
         i++;
-        lastComicsPrefab = Resources.Load("Comicses/" + i + "/ComicsPrefab");
+        lastComicsPrefab = Resources.Load(COMICSES_PATH + "/" + i + "/ComicsPrefab");
         GameObject goComics = Instantiate(lastComicsPrefab) as GameObject;
         goComics.transform.SetParent(comicsesParent);
         goComics.transform.localScale = Vector3.one;
@@ -65,9 +65,9 @@ public class ComicsController : EventBehaviour {
         }
         else
         {
-            foreach (Image imiage in comics.images)
+            foreach (Image image in comics.images)
             {
-                Resources.UnloadAsset(imiage.sprite);
+                Resources.UnloadAsset(image.sprite);
             }
             foreach (AudioClip clip in comics.clips)
             {
