@@ -33,13 +33,13 @@ public class PersonalCrutchableTractorAudioSource : MonoBehaviour
         }
         if (dogTransform == null || cachedTransform == null)
             return;
-        var d = Vector3.Distance(dogTransform.position, cachedTransform.position);
-        if (d > maxDistance)
+        var distance = Vector3.Distance(dogTransform.position, cachedTransform.position);
+        if (distance > maxDistance)
         {
             source.volume = 0;
             return;
         }
-        source.volume = (1f - d/maxDistance)*maxVolume;
+        source.volume = (1f - distance/maxDistance)*maxVolume;
     }
 
     public void StartPlay(AudioClip clip)

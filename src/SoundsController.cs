@@ -653,23 +653,23 @@ public class SoundsController : MonoBehaviour
         StopIdle();
     }
 
-    public void StopSound(AudioTypes dogEat)
+    public void StopSound(AudioTypes code)
     {
         AudioEntry entry;
-        GetAudioClip(dogEat, out entry);
+        GetAudioClip(code, out entry);
         if (entry == null)
         {
             return;
         }
 
 
-        var n = source.FirstOrDefault(audioSource => audioSource.clip == entry.sound);
-        if (n == null)
+        var clipSource = source.FirstOrDefault(audioSource => audioSource.clip == entry.sound);
+        if (clipSource == null)
         {
             return;
         }
 
-        n.Stop();
+        clipSource.Stop();
     }
 
     public void StartAmbient(Transform t)
@@ -739,10 +739,10 @@ public class SoundsController : MonoBehaviour
             return;
         }
 
-        var n = idleArr[Random.Range(0, idleArr.Length)];
+        var type = idleArr[Random.Range(0, idleArr.Length)];
 
         AudioEntry entry;
-        GetAudioClip(n, out entry);
+        GetAudioClip(type, out entry);
         if (sourceRun.clip != null && sourceRun.clip.name.Contains("Fear") && sourceRun.time < 0.1f)
         {
             damageCooldown = DateTime.MinValue;
