@@ -142,7 +142,7 @@ public class LightController : Singleton<LightController>
         while (t < 1f)
         {
 
-            t += Time.deltaTime / (windowAnimTime * (4));
+            t += Time.deltaTime / (windowAnimTime * 4);
             float rad = Mathf.Lerp(lastRad, 0f, t);
             LightMaterialUI.SetVector("_Point", new Vector4(pos.x, pos.y, 0, rad));
             yield return 0f;
@@ -408,8 +408,7 @@ public class LightController : Singleton<LightController>
 
     public bool IsActiveTorchNearPlayer(Vector2 pos)
     {
-        bool value = LightsWithR.Any(light => Vector2.Distance(light.transform.position, pos) <= light.Range);
-        return value;
+        return LightsWithR.Any(light => Vector2.Distance(light.transform.position, pos) <= light.Range);
     }
     public LighterBehaviour GetNearestFire()
     {
@@ -417,19 +416,19 @@ public class LightController : Singleton<LightController>
     }
     public LighterBehaviour GetNearestFire(Vector3 pos)
     {
-        float maxDist = float.MaxValue;
-        float cudfist = float.MaxValue;
-        LighterBehaviour cu = null;
+        float nearestDist = float.MaxValue;
+        float curDist = float.MaxValue;
+        LighterBehaviour nearest = null;
         foreach (var fire in LightsWithR)
         {
-            cudfist = Vector2.Distance(fire.transform.position, pos);
-            if (cudfist < maxDist && cudfist < fire.FactRange)
+            curDist = Vector2.Distance(fire.transform.position, pos);
+            if (curDist < nearestDist && curDist < fire.FactRange)
             {
-                cu = fire;
-                maxDist = Vector2.Distance(fire.transform.position, pos);
+                nearest = fire;
+                nearestDist = Vector2.Distance(fire.transform.position, pos);
             }
         }
-        return cu;
+        return nearest;
     }
     public void AddLight(LighterBehaviour r)
     {
@@ -512,7 +511,7 @@ public class LightController : Singleton<LightController>
         byte value = 0;
         for (int i = 0; i < 2; ++i)
         {
-            floatIn *= THRESHOLD;
+            floatIn *= 10f;
             var first = (int)floatIn;
             floatIn -= first;
             if (value != 0)
