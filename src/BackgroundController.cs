@@ -38,7 +38,7 @@ public class BackgroundController : Singleton<BackgroundController>
         if (free.Count == 0)
             return;
         BgObjectEntry entry = free[Random.Range(0, free.Count)];
-        GameObject go = Instantiate(entry.go, place.transform.position, place.transform.rotation) as GameObject;
+        GameObject go = Instantiate(entry.go, place.transform.position, place.transform.rotation);
         go.transform.SetParent(transform);
         go.SetActive(true);
         setted.Add(new BgObjectSettedEntry(go, place));

@@ -37,7 +37,7 @@ public class GrandmaCharacterController : Singleton<GrandmaCharacterController>
 	public void StartSpeak()
 	{
 		this.anim.state.SetAnimation(0, this.talk, false);
-		this.action = new Action(this.StartIdle);
+		this.action = this.StartIdle;
 	}
 
 	public void StartJump()

@@ -32,8 +32,8 @@ public class ParallaxBehaviour : MonoBehaviour
     {
         Vector3 localPosition = base.transform.localPosition;
         startTime = UnbiasedTime.UtcNow();
-        float num = Mathf.Abs(lastCamPos) - Mathf.Abs(Target.transform.position.x);
+        float shift = Mathf.Abs(lastCamPos) - Mathf.Abs(Target.transform.position.x);
         lastCamPos = Target.position.x;
-        localPosition.x -= num * Parallax;
+        localPosition.x -= shift * Parallax;
     }
 }

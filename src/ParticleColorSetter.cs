@@ -17,7 +17,7 @@ public class ParticleColorSetter : MonoBehaviour
         colorAnimation[4] = colors[1];
         for (int i = 1; i < 5; i++)
         {
-            colorAnimation[i] = Color.Lerp(colors[0], colors[1], (float)i / 4f);
+            colorAnimation[i] = Color.Lerp(colors[0], colors[1], i / 4f);
         }
         animator.colorAnimation = colorAnimation;
     }

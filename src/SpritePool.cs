@@ -26,7 +26,6 @@ public class SpritePool : Singleton<SpritePool>
     {
         var sprite = Singleton<SpritePool>.Instance.EnableObject();
         sprite.gameObject.SetActive(true);
-        var t = sprite.transform;
         sprite.color = color;
         sprite.sortingOrder = sortingOrder;
         sprite.sortingLayerID = sortingLayerID;
