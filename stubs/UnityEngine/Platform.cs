@@ -1,7 +1,7 @@
-// Stand-in for the Unity engine's platform services: Application, Debug, PlayerPrefs (kept in a file under
-// Application.persistentDataPath, which the PERSISTENT_DATA_PATH environment variable sets), Debug (a development
-// build when the DEVELOPMENT_BUILD environment variable is 1), Resources (a
-// registry the host fills), Handheld, and the inspector attributes. Written from the game's calls.
+// Stand-in for the Unity engine's platform services: Application, Debug (a development build when the
+// DEVELOPMENT_BUILD environment variable is 1), PlayerPrefs (kept in a file under Application.persistentDataPath,
+// which the PERSISTENT_DATA_PATH environment variable sets), Resources (a registry the host fills), Handheld, and
+// the inspector attributes. Written from the game's calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

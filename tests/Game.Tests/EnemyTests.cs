@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Enemies and hazards on location 0's map.</summary>
+/// <summary>Enemies and enemy objects on location 0's map, its tunnel and gates, and location 1's birds (the hazards are in HazardTests).</summary>
 public class EnemyTests : GameTest
 {
     private static readonly Vector2 EnemyCell = new Vector2(25, -2);
