@@ -10,16 +10,16 @@ public class ObjectActiveDubler : MonoBehaviour
 
     private void Start()
     {
-        target.SetActive(base.gameObject.activeInHierarchy);
+        target.SetActive(gameObject.activeInHierarchy);
     }
 
     private void OnEnable()
     {
-        target.SetActive(value: true);
+        target.SetActive(true);
     }
 
     private void OnDisable()
     {
-        target.SetActive(value: false);
+        target.SetActive(false);
     }
 }

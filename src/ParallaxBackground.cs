@@ -13,7 +13,7 @@ public class ParallaxBackground : MonoBehaviour
 	private void Start()
 	{
 		this.parallaxCamera.onCameraTranslate += this.Move;
-		this.parallaxLayers = base.GetComponentsInChildren<ParallaxLayer>();
+		this.parallaxLayers = GetComponentsInChildren<ParallaxLayer>();
 	}
 
 	private void Move(float delta)

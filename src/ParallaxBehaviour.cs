@@ -25,12 +25,12 @@ public class ParallaxBehaviour : MonoBehaviour
 
     private void Start()
     {
-        base.enabled = false;
+        enabled = false;
     }
 
     private void Update()
     {
-        Vector3 localPosition = base.transform.localPosition;
+        Vector3 localPosition = transform.localPosition;
         startTime = UnbiasedTime.UtcNow();
         float shift = Mathf.Abs(lastCamPos) - Mathf.Abs(Target.transform.position.x);
         lastCamPos = Target.position.x;

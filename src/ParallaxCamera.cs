@@ -24,15 +24,15 @@ public class ParallaxCamera : MonoBehaviour
 
 	private void Update()
 	{
-		if (base.transform.position.x != this.oldPosition)
+		if (transform.position.x != this.oldPosition)
 		{
-			this.delta = this.oldPosition - base.transform.position.x;
+			this.delta = this.oldPosition - transform.position.x;
 			this.fullDelta += this.delta;
 			if (this.onCameraTranslate != null)
 			{
 				this.onCameraTranslate(this.delta);
 			}
-			this.oldPosition = base.transform.position.x;
+			this.oldPosition = transform.position.x;
 		}
 	}
 }

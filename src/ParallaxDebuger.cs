@@ -9,6 +9,6 @@ public class ParallaxDebuger : MonoBehaviour
 
     private void Update()
     {
-        Debug.Log(base.gameObject.name + " " + Vector3.Distance(base.transform.position, camera.position));
+        Debug.Log(gameObject.name + " " + Vector3.Distance(transform.position, camera.position));
     }
 }

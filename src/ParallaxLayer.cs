@@ -13,23 +13,23 @@ public class ParallaxLayer : MonoBehaviour
 
     private void OnEnable()
     {
-        Vector3 position = base.transform.position;
+        Vector3 position = transform.position;
         position.x = offset;
-        base.transform.position = position;
+        transform.position = position;
     }
 
     public void Move(float delta)
     {
-        Vector3 position = base.transform.position;
+        Vector3 position = transform.position;
         position.x -= delta * parallaxFactor;
-        base.transform.position = position;
+        transform.position = position;
     }
 
     public void PreMove(float delta)
     {
-        Vector3 position = base.transform.position;
+        Vector3 position = transform.position;
         position.x = 0f;
         position.x -= delta * parallaxFactor;
-        base.transform.position = position;
+        transform.position = position;
     }
 }
