@@ -474,7 +474,7 @@ public class SQLiteController : Singleton<SQLiteController>
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
             }
-            dbcon.Close();
+            if (transaction == null) dbcon.Close();
         }
         catch (Exception ex)
         {

@@ -33,6 +33,7 @@ public class MigrationTests : GameTest
         // The next start keeps what the game saved since.
         MoneyController.Instance.AddMoney(5);
         PauseAndSave();
+        Assert.Empty(Host.Errors);
         Host.Reset();
         StartAndPlay();
         Assert.Equal(1239, MoneyController.Instance.Money);
